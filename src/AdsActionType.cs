@@ -1,0 +1,6 @@
+public enum AdsActionType
+{
+    Default,
+    SpeedUp,
+    Reward
+}

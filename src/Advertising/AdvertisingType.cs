@@ -1,0 +1,8 @@
+namespace Advertising
+{
+    public enum AdvertisingType
+    {
+        BIGSALE,
+        NULL
+    }
+}

@@ -1,0 +1,11 @@
+namespace CalendarX
+{
+    public enum ItemState
+    {
+        unknown,
+        open,
+        available,
+        taked,
+        lose
+    }
+}

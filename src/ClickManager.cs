@@ -1,0 +1,40 @@
+using UnityEngine;
+using Gameplay.Barn.Scripts;
+
+
+/// <summary>
+/// Routes a release to the component that handles the released object's tag. Each handler is looked
+/// up on this same GameObject, and unknown tags are ignored.
+/// </summary>
+public class ClickManager : MonoBehaviour
+{
+
+    public void MouseDown(GameObject unit)
+    {
+
+    }
+    public void MouseUp(GameObject unit)
+    {
+        switch(unit.tag)
+        {
+            case "ConfirmReplaceBar":
+                // GetComponent returns null when the component is missing, so the tag and the
+                // component must be on the same object.
+                GetComponent<ConfirmReplace>().MouseUp();
+                break;
+            case "Cloud":
+                GetComponent<MaterialSample>().MouseUp();
+                break;
+            case "ConstructConfirm":
+                GetComponent<ConstructConfirm>().MouseUp();
+                break;
+            case "BonusItemResource":
+                GetComponent<BonusItemResource>().MouseUp();
+                break;
+            case "BonusItem":
+                GetComponent<BonusItem>().MouseUp();
+                break;
+        } 
+
+    }
+}

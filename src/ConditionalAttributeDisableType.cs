@@ -1,0 +1,5 @@
+public enum ConditionalAttributeDisableType
+{
+    Hidden,
+    Disabled
+}

@@ -1,0 +1,11 @@
+namespace Core.GameServices
+{
+    public enum ConnectionState
+    {
+        Default,
+        NeedConnect,
+        Connected,
+        Disconnected,
+        ConnectionBlocked
+    }
+}

@@ -1,0 +1,7 @@
+namespace Core.SceneConfigurator
+{
+    public interface IController
+    {
+        void Init();
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+
+namespace Core.SceneConfigurator
+{
+    [Serializable]
+    public enum SerializableType
+    {
+        None,
+        Protobuf,
+        Newtonsoft
+    }
+}

@@ -1,0 +1,7 @@
+namespace Core.Territory.AdditionalEffects
+{
+    public interface IGridItem
+    {
+        void UseItem();
+    }
+}

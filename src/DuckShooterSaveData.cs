@@ -1,0 +1,8 @@
+public struct DuckShooterSaveData
+{
+	public int miniGameId;
+	public int score;
+	public int rewardTaken;
+	public int startLifes;
+	public int level;
+}

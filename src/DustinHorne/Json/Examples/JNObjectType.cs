@@ -1,0 +1,8 @@
+namespace DustinHorne.Json.Examples
+{
+    public enum JNObjectType
+    {
+        BaseClass,
+        SubClass
+    }
+}

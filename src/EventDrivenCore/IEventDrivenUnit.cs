@@ -1,0 +1,7 @@
+namespace EventDrivenCore
+{
+    public interface IEventDrivenUnit
+    {
+        void Push(PushTriggers pushType);
+    }
+}

@@ -1,0 +1,9 @@
+namespace EventDrivenCore
+{
+    public interface IProduct
+    {
+        void StartProduct();
+
+        void FinishProduct();
+    }
+}

@@ -1,0 +1,9 @@
+namespace EventDrivenCore
+{
+    public enum PushTriggers
+    {
+        None,
+        StartProduct,
+        FinishProduct
+    }
+}

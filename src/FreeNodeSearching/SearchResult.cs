@@ -1,0 +1,13 @@
+namespace FreeNodeSearching
+{
+    /// <summary>
+    /// Результат поиска свободной точки.
+    /// </summary>
+    public enum SearchResult
+    {
+        Default,
+        NotFound,
+        Success,
+        GridError
+    }
+}

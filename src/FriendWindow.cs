@@ -1,0 +1,32 @@
+using UnityEngine;
+
+/// <summary>
+/// Window with no behaviour yet beyond a click sound on invite.
+/// </summary>
+public class FriendWindow : Window
+{
+	public GameObject friendItemPrefab;
+
+	public UILabel titleLabel;
+	public UILabel buttonInviteLabel;
+
+	
+
+	protected override void Initialization ()
+	{
+	
+	}
+
+
+	public void InviteFriend () {
+		SoundManager.Instance.PlaySingle("Click");
+	}
+
+	public void FirdFriend() {
+
+	}
+
+	public void ClearInputField () {
+
+	}
+}

@@ -1,0 +1,9 @@
+namespace GameDataModel
+{
+    public enum ActionTarget
+    {
+        bomj,
+        premium,
+        all
+    }
+}

@@ -1,0 +1,14 @@
+namespace GameDataModel
+{
+    public enum AnnuityDiscountType
+    {
+        None,
+        Active,
+        Passive,
+
+        /// <summary>
+        /// Для списка всех скидок, чтобы прочитать любую
+        /// </summary>
+        Any
+    }
+}

@@ -1,0 +1,9 @@
+namespace GameDataModel
+{
+    public enum AnnuityPos
+    {
+        None,
+        Left,
+        Right
+    }
+}

@@ -1,0 +1,7 @@
+namespace GameDataModel
+{
+    public interface IQuestDataParser
+    {
+        QuestData[] GetQuestData();
+    }
+}

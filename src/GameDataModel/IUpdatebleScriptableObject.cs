@@ -1,0 +1,7 @@
+namespace GameDataModel
+{
+    public interface IUpdatebleScriptableObject
+    {
+        void UpdateObject();
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace GameDataModel
+{
+    [Serializable]
+    public enum LandType
+    {
+        Lands,
+        Expedition
+    }
+}

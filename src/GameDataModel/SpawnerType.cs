@@ -1,0 +1,7 @@
+namespace GameDataModel
+{
+    public enum SpawnerType
+    {
+        standart = 1
+    }
+}

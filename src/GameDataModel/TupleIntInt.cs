@@ -1,0 +1,11 @@
+using System;
+
+namespace GameDataModel
+{
+    [Serializable]
+    public struct TupleIntInt
+    {
+        public int A;
+        public int B;
+    }
+}

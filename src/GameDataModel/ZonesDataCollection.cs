@@ -1,0 +1,12 @@
+using System;
+
+namespace GameDataModel
+{
+    /// <summary>
+    /// Maps a zone id to its zone.
+    /// </summary>
+    [Serializable]
+    public class ZonesDataCollection : SerializableDictionary<int, ZonesData>
+    {
+    }
+}

@@ -1,0 +1,38 @@
+using Core.Territory.AdditionalEffects;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Grid cell as seen through IGridNode. The IsWall property wraps the private field.
+/// </summary>
+public class GridNode : IGridNode
+{
+	public int zoneId;
+
+	private bool isWall;
+
+    public bool isWalkable;
+
+    public List<Unit> obj;
+
+	public GridNode(int setId, bool setWall)
+    {
+		zoneId = setId;
+        IsWall = setWall;
+		obj = new List<Unit>();
+	}
+
+    public bool IsWall
+    {
+        get => isWall;
+        set => isWall = value;
+    }
+
+    /// <summary>
+    /// Returns a new empty array on every call.
+    /// </summary>
+    public IGridItem[] GetItems()
+    {
+        return new IGridItem[0];
+    }
+}

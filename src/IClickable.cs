@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public interface IClickable
+{
+    void MouseDown();
+    void MouseUp();
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public interface IGameEvent
+{
+    void Initialization();
+
+    void OpenWindow();
+
+    object GetSave();
+}

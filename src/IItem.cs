@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public interface IItem
+{
+    void SetButtonOk();
+    void SetButtonClosed();
+    void ResetButtons();
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public interface IMiniGame
+{
+
+    void Initialization();
+
+    void OpenWindow();
+
+    object GetSave();
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public interface IProductableWindow
+{
+    IPressableItem ProdItem(int key);
+    int ProdItemsCount { get; }
+    UIScrollView ScrollView { get; }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public interface ISaveManager
+{
+
+    /// <summary>
+    /// Returns save data
+    /// </summary>
+    object GetSaveData();
+
+}

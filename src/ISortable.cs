@@ -1,0 +1,4 @@
+public interface ISortable
+{
+    int SortOrder { get; set; }
+}

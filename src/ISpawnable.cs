@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public interface ISpawnable
+{
+    void AddToSpawner();
+    void Remove();
+    int GetSid();
+    void SpawnInit();
+}

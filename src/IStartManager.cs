@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public interface IStartManager
+{
+
+    void LoadGameData();
+
+}

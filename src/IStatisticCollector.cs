@@ -1,0 +1,6 @@
+public interface IStatisticCollector
+{
+    void Initialize();
+    void StartCollect();
+    void StopCollect();
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+interface IStorableUnit {
+    void OnMoveToStore();
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+interface ITutorialUnit
+{
+    void MouseDown();
+    void MouseUp();
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public interface IZoneHightlighInput
+{
+    void Init();
+
+    void OnDestroy();
+
+    void CheckInput();
+}

@@ -1,0 +1,8 @@
+public enum InterfaceState
+{
+    Full,
+    AllTop,
+    TopLeftOnly,
+    TopLeftAndRight,
+    None
+}

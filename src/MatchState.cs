@@ -1,0 +1,6 @@
+enum MatchState
+{
+    HasSymbol = 1,
+    HasMatch = 2,
+    HasSymbolAndMatch = 3
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class PositionAndTime
+{
+    public float position;
+    public float time;
+}

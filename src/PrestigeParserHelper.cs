@@ -1,0 +1,9 @@
+using LitJson;
+
+public class PrestigeParserHelper : JsonParserHelper
+{
+	public PrestigeParserHelper(JsonData dataToSearch)
+		{
+			this.dataToSearch = dataToSearch;
+		}
+}

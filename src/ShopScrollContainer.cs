@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds the tiles of one shop scroll list.
+/// </summary>
+public class ShopScrollContainer : MonoBehaviour
+{
+    public ShopItem[] ShopItems;
+}

@@ -1,0 +1,22 @@
+public enum SimpleWindowType
+{
+	Default,
+	BirdsHelp,
+	Territory,
+	LevelCraft,
+	LevelPlant,
+	Gift,
+    Stock,
+    Shop,
+    Update,
+    ClearCache,
+    Reload,
+    WindowError,
+    MessageCallback,
+    MessageDelay,
+    WrongMail,
+    InventoryIsFull,
+    Error,
+    NotFound,
+    Singledecor
+}

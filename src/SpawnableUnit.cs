@@ -1,0 +1,49 @@
+using UnityEngine;
+
+/// <summary>
+/// A unit that registers itself with SpawnManager.
+/// </summary>
+public interface ISpawnable
+{
+    void AddToSpawner();
+    void Remove();
+    int GetSid();
+    void SpawnInit();
+}
+
+
+public class SpawnableUnit : MonoBehaviour, ISpawnable
+{
+	int sid;
+	void Start()
+	{
+		sid = GetComponent<Unit>().sid;
+		AddToSpawner();
+	}
+
+	public void AddToSpawner()
+	{
+        SpawnManager.instance.AddUnitToList(this);
+	}
+    
+    public void Remove()
+    {
+        SpawnManager.instance.RemoveUnitFromList(this);
+    }
+    
+    public int GetSid()
+    {
+		return sid;
+	}
+
+    public void SpawnInit() { }
+
+	void OnDestroy()
+	{
+		// On destroy the manager may already be gone, so unregistering is skipped in that case.
+		if(SpawnManager.instance != null)
+		{
+			Remove();
+		}
+	}
+}

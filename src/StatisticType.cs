@@ -1,0 +1,11 @@
+public enum StatisticType
+{
+    none,
+    total,
+    actions,
+    objects,
+    fb,
+    session,
+    crafts,
+    unityads
+}

@@ -1,0 +1,5 @@
+public enum TeachPhase
+{
+    TEACH,
+    NOT_TEACH
+}

@@ -1,0 +1,6 @@
+public enum TerrainType
+{
+    None=0,
+    Ground=0,
+    Water=1,
+} 

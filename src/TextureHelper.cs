@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds only a water material reference.
+/// </summary>
+public class TextureHelper : MonoBehaviour {
+	public Material waterMat;
+}

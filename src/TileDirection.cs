@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum TileDirection
+{
+    X,
+    Y,
+    NULL
+}

@@ -1,0 +1,5 @@
+public struct TimeFromServer
+{
+    public int startTime;
+    public int endTime;
+}

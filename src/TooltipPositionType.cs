@@ -1,0 +1,5 @@
+public enum TooltipPositionType
+{
+    Mouse,
+    ScreneEdge
+}

@@ -1,0 +1,6 @@
+public enum TouchState
+{
+    None,
+    TouchStart,
+    TouchEnd
+}

@@ -1,0 +1,5 @@
+public enum TravelType
+{
+    ToOwnIsland,
+    ToFriendIsland
+}

@@ -1,0 +1,14 @@
+using GameDataModel;
+using LitJson;
+using UnityEngine;
+
+/// <summary>
+/// Adds nothing to JsonParserHelper beyond setting the object it searches.
+/// </summary>
+public class TributeJsonParserHelper : JsonParserHelper
+{
+    public TributeJsonParserHelper(JsonData dataToSearch)
+    {
+        this.dataToSearch = dataToSearch;
+    }
+}

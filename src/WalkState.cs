@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public enum WalkState
+{
+    Default,
+    Walk,
+    Stay,
+    PathNotFound
+}

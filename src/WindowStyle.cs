@@ -1,0 +1,5 @@
+public enum WindowStyle
+{
+    NormalStyle,
+    PinkStyle
+}
