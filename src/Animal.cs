@@ -117,7 +117,7 @@ public class Animal : Unit, IHandCaller, IProduct
 
 		if (_materialProduct == inSid)
 		{
-            if (unitState == UnitState.Work || unitState == UnitState.Initializing)
+            if (unitState == UnitState.None || unitState == UnitState.Initializing)
             {
                 Action("Feed");
             }
@@ -607,7 +607,7 @@ public class Animal : Unit, IHandCaller, IProduct
     {
         if (_materialProduct == inSid)
         {
-            if (unitState == UnitState.Work || unitState == UnitState.Initializing)
+            if (unitState == UnitState.None || unitState == UnitState.Initializing)
             {
                 Action("Feed");
             }

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using UnityEngine.SceneManagement;
 using Facebook.Unity;
-using SimpleSocials.CrossPlatform;
 using LitJson;
 using System;
 using System.IO;

@@ -486,7 +486,7 @@ public class Building : Unit, EventDrivenCore.IProduct {
     }
 
     //метод собирает подарок из здания в инвентарь
-    public override void Collect(bool isConstruct) {
+    public override void Collect(bool isConstruct = false) {
         //для коллекта вещей из построенного здания
         if (upgrade != 0) {
             ParticleManager.instance.GenerateConstructParticle(transform);

@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Facebook.Unity;
-using Quavolix;
 
 /// <summary>
 /// Window that lays in-game friends out eight to a page, one container per page, each with a

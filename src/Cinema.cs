@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Holders.Cards;
 using UnityAds;
 using UnityEngine;
 

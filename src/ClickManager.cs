@@ -1,5 +1,4 @@
 using UnityEngine;
-using Gameplay.Barn.Scripts;
 
 
 /// <summary>

@@ -8,6 +8,10 @@ using System.Collections;
 public class Cloud : MonoBehaviour , IClickable
 {
     public ParticleSystem partycles;
+    protected const float ITEM_INITIAL_SCALE = 1.0f;
+    protected const float SCALE_MULTIPLIER = 0.75f;
+    protected const float WORKER_PRODUCT_SCALE_MULTIPLIER = 0.9f;
+    protected const float START_PARTICLE_SCALE = 3.5f;
 
     public enum CloudPos { BOTTOMCENTER, BOTTOMRIGHT, NULL };
     #region std

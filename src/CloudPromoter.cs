@@ -1,13 +1,6 @@
 using System;
 using System.Collections;
-using Holders;
-using GameEvents;
-using Gameplay.Barn.Scripts;
-using Gameplay.Generation.Scripts;
-using UI.Scripts;
 using UnityEngine;
-using UI.Scripts.Windows;
-using UI.Scripts.Windows.AbilityFillWindow;
 
 
 

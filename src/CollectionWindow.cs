@@ -274,7 +274,7 @@ public class CollectionWindow : Window, SuperBank.IBankSection
             // upper bound is exclusive, so every index is valid.
             var item = RewardCollectionItem[sid][UnityEngine.Random.Range(0, RewardCollectionItem[sid].Count)];
             ScrollTo(item.PageNumber);
-            item.Highlight();
+            item.Highlight(true);
         }
     }
 

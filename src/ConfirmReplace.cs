@@ -1,13 +1,9 @@
-using GameEvents;
-using UI.Scripts.Windows;
 using UnityEngine;
 
 using System.Collections;
 
 
 using Core;
-using Core.StructEvents;
-using Event;
 using GameDataModel;
 
 /// <summary>
@@ -217,7 +213,7 @@ public class ConfirmReplace : Cloud
 
                 if (replace.canPlace)
                 {
-                    replace.DeniedConfirmReplace();
+                    replace.DeniedConfirmReplace(false);
                     ConfirmReplacePanel.Instance.MakeUnActive();
                 }
 

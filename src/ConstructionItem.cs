@@ -63,17 +63,17 @@ public class ConstructionItem : MonoBehaviour, ISortable
         if (!isEnough)
         {
             NGUITools.SetActive(buyButton, true);
-            ConstructWindow.ClickOnUnactiveButton += HighlightItemButtons;
+            SingleWindow.InactiveButtonClick += HighlightItemButtons;
         }
         else
         {
-            ConstructWindow.ClickOnUnactiveButton -= HighlightItemButtons;
+            SingleWindow.InactiveButtonClick -= HighlightItemButtons;
 			NGUITools.SetActive(buyButton, false);
 		}
         
         haveNeedCountLabel.text = Stock.instance.GetMaterialCount(sid) + "/" + needCount;
 
-        GameDataModel.MaterialsData matData = GameDataModel.GameData.GetModel<GameDataModel.MaterialsDataModel>().GetMaterial(sid);
+        GameDataModel.MaterialsData matData = GameData.GetModel<GameDataModel.MaterialsDataModel>().GetMaterial(sid);
         if (matData.Price != null && matData.Price.Count > 0)
         {
             buyPrice = matData.Price.First().Value;
@@ -206,8 +206,8 @@ public class ConstructionItem : MonoBehaviour, ISortable
 
 		NGUITools.SetActive(buyButton, false);
 
-        ConstructWindow.ClickOnUnactiveButton -= HighlightItemButtons;
-        ConstructWindow.ClickOnUnactiveButton -= HighlightItemButtons;
+        SingleWindow.InactiveButtonClick -= HighlightItemButtons;
+        SingleWindow.InactiveButtonClick -= HighlightItemButtons;
 
         Stock.OnStockUpdate -= RefreshItem;
     }
@@ -279,11 +279,11 @@ public class ConstructionItem : MonoBehaviour, ISortable
 
     void OnEnable(){
 		if (!isEnough) {
-			ConstructWindow.ClickOnUnactiveButton += HighlightItemButtons;		
+			SingleWindow.InactiveButtonClick += HighlightItemButtons;		
 		}
 	}
 	
 	void OnDisable(){
-        ConstructWindow.ClickOnUnactiveButton -= HighlightItemButtons;
+        SingleWindow.InactiveButtonClick -= HighlightItemButtons;
     }
 }

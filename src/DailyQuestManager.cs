@@ -11,7 +11,7 @@ using System.Collections;
 public class DailyQuestManager : MonoBehaviour
 {
     private static DailyQuestManager _instance;
-    private LitJson.JsonData dailyQuestsData;
+    public static LitJson.JsonData dailyQuestsData;
     private Dictionary<string, int> dailyQuests;
     private int stage;
 

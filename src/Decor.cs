@@ -1,6 +1,4 @@
 using UnityEngine;
-using Assets.Scripts.Tutorial;
-using Assets.Scripts.Commands;
 
 public class Decor : Unit, IDuplicated
 {

@@ -3,19 +3,6 @@ using System;
 using LitJson;
 
 
-/// <summary>
-/// Persisted progress for one mini-game run; the whole struct is returned by GetSave for
-/// serialization.
-/// </summary>
-public struct DuckShooterSaveData
-{
-	public int miniGameId;
-	public int score;
-	public int rewardTaken;
-	public int startLifes;
-	public int level;
-}
-
 public class DuckShooterMiniGame : IMiniGame
 {
 	public DuckShooterSaveData miniGameSave;

@@ -266,7 +266,7 @@ public class FieldTile : Unit, IHandCaller, IDuplicated, IProduct
 
         // Manure spends one unit and finishes the crop immediately. If that unit cannot be taken,
         // the speed window opens instead.
-        if (paramsString == ((int)MaterialManager.MaterialSid.Manure).ToString() && unitState == UnitState.Product)
+        if (paramsString == (Stock.MANURE).ToString() && unitState == UnitState.Product)
         {
             int sid = int.Parse(paramsString);
             int count = 1;
@@ -839,7 +839,7 @@ public class FieldTile : Unit, IHandCaller, IDuplicated, IProduct
         // Manure and seeds are excluded as well.
         if (unitState == UnitState.NeedCollect &&
                   Hand.instance.IsMouseClickOnHand == true &&
-                  inSid != (int)MaterialManager.MaterialSid.Manure &&
+                  inSid != Stock.MANURE &&
                   !ProductFieldWindow.plantsData.Contains(inSid) &&
                   inSid == 0)
         {
@@ -855,7 +855,7 @@ public class FieldTile : Unit, IHandCaller, IDuplicated, IProduct
             return;
         }
 
-        if (inSid == (int)MaterialManager.MaterialSid.Manure && unitState == UnitState.Product)
+        if (inSid == Stock.MANURE && unitState == UnitState.Product)
             Action(inSid.ToString());
     }
 

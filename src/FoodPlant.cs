@@ -398,8 +398,8 @@ public class FoodPlant : Unit, IHandCaller
             // second destroy delay.
             GetComponent<Collider>().enabled = false;
 
-            Dictionary<int, int> treasureDictionaryFormat;
-            List<TreasuresItemVO> treasureList = Treasures.instance.Generate(treasure, false, out treasureDictionaryFormat, Treasures.TreasureType.SIMPLE);
+            Dictionary<int, int> treasureDictionaryFormat = new Dictionary<int, int>();
+            List<TreasuresItemVO> treasureList = Treasures.instance.Generate(treasure, false, ref treasureDictionaryFormat, Treasures.TreasureType.SIMPLE);
             Stock.instance.AddAll(treasureDictionaryFormat);
             Treasures.instance.StartCoroutine(Treasures.instance.InstantiateBonus(treasureList, transform.position + new Vector3(0f, 1f, 0f)));
 

@@ -100,7 +100,7 @@ public class Golden : Unit, EventDrivenCore.IProduct
         if (GetComponentInChildren<BonusItem>() != null) return;
         formulaId[0] = "1";
         string bonusTreasure = UnitInfo.Shake;
-        Treasures.instance.Generate(bonusTreasure, needAdditional, out refBonus, Treasures.TreasureType.SIMPLE);
+        Treasures.instance.Generate(bonusTreasure, needAdditional, ref refBonus, Treasures.TreasureType.SIMPLE);
         GameObject newBonus = Instantiate(PrefabsManager.instance.bonusItem, Vector3.zero, Quaternion.identity);
         newBonus.transform.parent = transform;
         float f = GetComponent<SpriteRenderer>().sprite.rect.height * 0.01f;

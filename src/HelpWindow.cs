@@ -1,4 +1,3 @@
-using InGameLogger;
 using UnityEngine;
 using System.Collections.Generic;
 public class HelpWindow : Window

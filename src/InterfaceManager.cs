@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using CommandPatternNamespace;
 using GameServices;
-using TopPanelBridge;
-using Tutorial;
 using UnityEngine;
 
 /// <summary>

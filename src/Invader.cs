@@ -235,8 +235,8 @@ public class Invader : Unit, IHandCaller, ISpawnable
     {
         if (needMaterial == inSid)
         {
-            // Feeding by hand is accepted only while the unit is Moving or Initializing.
-            if (unitState == UnitState.Moving || unitState == UnitState.Initializing)
+            // Feeding by hand is accepted only while the unit is idle (None) or Initializing.
+            if (unitState == UnitState.None || unitState == UnitState.Initializing)
             {
                 Action("feed");
             }

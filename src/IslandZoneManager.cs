@@ -1,5 +1,4 @@
 using System;
-using Island;
 using UnityEngine;
 using UnityEngine.UI;
 

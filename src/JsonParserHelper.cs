@@ -256,10 +256,9 @@ public abstract class JsonParserHelper
             {
                 string json = dataToSearch["levels"][key].ToJson();
                 GameDataModel.BFloorsLevels obj = new GameDataModel.BFloorsLevels();
-                obj.skip = new DictInt_Int();
-                // ToObject replaces obj, so the skip dictionary set two lines above is discarded.
-                // The loop below adds to whatever skip the mapper produced.
+                // The skip the mapper produced is replaced, and the loop below fills it.
                 obj = LitJson.JsonMapper.ToObject<GameDataModel.BFloorsLevels>(json);
+                obj.skip = new DictInt_Int();
                 foreach (string key2 in dataToSearch["levels"][key]["skip"].Keys)
                 {
                     obj.skip.Add(int.Parse(key2), StringToInt(dataToSearch["levels"][key]["skip"][key2].ToString()));

@@ -97,8 +97,8 @@ public class Lantern : Unit
         IngameAchievementManager.SetIngameAchievementProgress("lamp", "kick", 0, 1, true);
         // Quote characters are trimmed from the treasure string before it is passed to Generate.
         treasure = GameData.GetModel<LampDataModels>().GetLamp(sid).Treasure.Trim('"');
-        Dictionary<int, int> collectedFood;
-        Treasures.instance.Generate(treasure, false, out collectedFood, Treasures.TreasureType.SIMPLE);
+        Dictionary<int, int> collectedFood = new Dictionary<int, int>();
+        Treasures.instance.Generate(treasure, false, ref collectedFood, Treasures.TreasureType.SIMPLE);
         Stock.instance.AddAll(collectedFood);
         Treasures.instance.StartCoroutine(Treasures.instance.InstantiateBonus(Treasures.instance.ConvertToTreasureFormat(collectedFood), transform.position));
         QuestManager.instance.CheckAction("gift", "light", this.sid, 1, 0.5f);

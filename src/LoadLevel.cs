@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
-using CommandPatternNamespace;
 using SaveManagerNamespace;
-using Tutorial;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

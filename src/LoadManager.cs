@@ -5,10 +5,8 @@ using System.Linq;
 using UnityEngine;
 using SaveManagerNamespace;
 using LitJson;
-using DevToDev;
 using CalendarX;
 using UnityEngine.SceneManagement;
-using GameBalance;
 
 /// <summary>
 /// Runs every load step from Awake, so all managers referenced here must already exist in the scene

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using LitJson;
 using UnityEngine;
 using System.Text.RegularExpressions;
-using SimpleJSON;
 
 public class Locale : MonoBehaviour {
 
@@ -14,7 +13,7 @@ public class Locale : MonoBehaviour {
     /// apples|%d apples]" with "21" takes form 0, "12" takes form 2; other text fills %s and %d in
     /// order.
     /// </summary>
-    public static string Concat(string text, string[] p = null) {
+    public static string Concat(string text, params string[] p) {
 		if( p != null) {
 			//replace if need
 			if( Lang.localeDictionary.ContainsKey( text)) {

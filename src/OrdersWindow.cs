@@ -1,4 +1,3 @@
-using Ext;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -88,7 +88,7 @@ public class PersonageView : TechnoView
             // Without a chosen look the chooser is queued after 0.1 s and nothing is rebound until
             // a choice is made.
             case HeroView.Default:
-                WindowManager.instance.AddToQueueWithDelay(WindowUtility.choosePersonageWindow, WindowPriority.Immediately, new Hashtable() {
+                WindowManager.instance.AddToQueueWithDelay(WindowUtility.choosePersonageWindow, WindowPriority.OverOtherWindows, new Hashtable() {
                 { "personageView", this },
                 {"openByClick", false } }
                     , 0.1f);

@@ -1,7 +1,4 @@
 using System.Threading;
-using Communication;
-using Quests;
-using GameLogic;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -11,7 +8,6 @@ using UnityAds;
 using Workers;
 
 using Random = UnityEngine.Random;
-using GameDataEditor;
 using GameDataModel;
 
 public class ProductionWindow : Window

@@ -3,15 +3,12 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
-using SocialEvents;
 using LitJson;
 using FreeNodeSearching;
 using GameDataModel;
-using IslandExpansion;
 using Newtonsoft.Json;
 using static GameDataModel.QuestData;
 using SaveManagerNamespace;
-using GameDataModel.ProfitAction;
 
 
 public class QuestManager : MonoBehaviour
@@ -265,7 +262,7 @@ public class QuestManager : MonoBehaviour
 
     // Action quests and the tutorial world show no reward window. In the teach phase, the window
     // appears only while UI clicks are enabled.
-    if (qType != QuestType.ACTION && !WorldManager.instance.IsTutorial)
+    if (qType != QuestType.CUT_SCENE && !WorldManager.instance.IsTutorial)
       if (WorldManager.instance.IsTeachPhase)
       {
         if (UIButton.canBeClicked)
@@ -349,7 +346,7 @@ public class QuestManager : MonoBehaviour
     foreach (int id in new List<int>(openQuests.Keys))
     {
       int type = questDataModel.GetQuest(id).type;
-      if (type == QuestType.TIME_EVENT)
+      if (type == QuestType.TIMER)
       {
         //если квест уже не active - заливаем его назад
         if (!CheckQuestByTime(id))
@@ -447,11 +444,11 @@ public class QuestManager : MonoBehaviour
               CheckChapterEnd(serverQuestDataID);
               break;
 
-            case QuestType.CHAPTER_STORY:
+            case QuestType.STORY:
               CheckChapterStory(serverQuestDataID);
               break;
 
-            case QuestType.ACTION:
+            case QuestType.CUT_SCENE:
               openQuests.Add(serverQuestDataID, questItemData);
               questDataDictionary.Add(serverQuestDataID, questItemData);
               StartCoroutine(BeginCutScene(serverQuestDataID));
@@ -743,7 +740,7 @@ public class QuestManager : MonoBehaviour
 
 
       //TIMER квесты удаляем сразу, если время истекло
-      if (questData.type == QuestType.TIME_EVENT)
+      if (questData.type == QuestType.TIMER)
       {
         //пропускаем квесты, время которых закончилось
         bool expired = CheckExpired(questKeyInt);
@@ -773,7 +770,7 @@ public class QuestManager : MonoBehaviour
       if (questDataModel.Contains(questKeyInt) && questKeyInt != 26)
       {
         int questType = questDataModel.GetQuest(questKeyInt).type;
-        if (questType == QuestType.ACTION)
+        if (questType == QuestType.CUT_SCENE)
           StartCoroutine(BeginCutScene(questKeyInt));
         else
           continue;
@@ -790,7 +787,7 @@ public class QuestManager : MonoBehaviour
     int questType = questDataModel.GetQuest(qId).type;
 
     //если квест с таймером, и еще не наступил - перекидываем тайлы не в этот список
-    if (questType == QuestType.TIME_EVENT)
+    if (questType == QuestType.TIMER)
     {
       questWaitingTime.Add(qId, questItemData);
     }
@@ -1204,7 +1201,7 @@ public class QuestManager : MonoBehaviour
   {
     QuestData da = questDataModel.GetQuest(qId);
 
-    if (da.type != QuestType.TIME_EVENT)
+    if (da.type != QuestType.TIMER)
       return true;
 
     int worldTime = UnixTime.instance.GetNowTime();
@@ -1221,7 +1218,7 @@ public class QuestManager : MonoBehaviour
   {
     QuestData da = questDataModel.GetQuest(qId);
 
-    if (da.type != QuestType.TIME_EVENT)
+    if (da.type != QuestType.TIMER)
       return false;
 
     int worldTime = UnixTime.instance.GetNowTime();
@@ -1276,7 +1273,7 @@ public class QuestManager : MonoBehaviour
     if (questDataModel.Contains(qid))
     {
       int questType = questDataModel.GetQuest(qid).type;
-      if (questType == QuestType.ACTION || questType == QuestType.DIALOG)
+      if (questType == QuestType.CUT_SCENE || questType == QuestType.DIALOG)
       {
         return true;
       }
@@ -1355,24 +1352,3 @@ public class QuestManager : MonoBehaviour
   private const int minStartLevel = 3;
 
 }
-
-
-#region EventHandlers
-public class QuestEventArgs : EventArgs
-{
-  public int QuestID { get; set; }
-  public QuestItemData QuestData { get; set; }
-
-  public void InitializeQuestArgs(int id, QuestItemData data)
-  {
-    QuestID = id;
-    QuestData = data;
-  }
-}
-
-public class MissionEventArgs : EventArgs
-{
-  public int QuestID { get; set; }
-  public int MissionID { get; set; }
-}
-#endregion

@@ -1,4 +1,3 @@
-using Analytics;
 using GameDataModel;
 using UnityEngine;
 

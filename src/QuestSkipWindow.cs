@@ -2,14 +2,10 @@ using System;
 using System.Collections.Generic;
 using Facebook.Unity;
 using GameDataModel;
-using LPTimerView;
-using ModestTree;
 using Others;
 using UnityEngine;
 using System.Collections;
 using System.Linq;
-using RSG;
-using Service;
 
 /// <summary>
 /// Lists the missing materials of a quest and completes it at once for the summed skip price of

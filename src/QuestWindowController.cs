@@ -1,5 +1,3 @@
-using Device;
-using LPTimerView;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using GameDataModel;
-using SimpleUI;
 
 /// <summary>
 /// Harvestable map resource; registers with the spawn manager on start and removes itself from the

@@ -126,7 +126,7 @@ public class RotateUnit : IPanelEvents
             Treasures.instance.ConvertToTreasureFormat(info),
             _replaceComponentRef.unit.transform.position + new Vector3(0, 1)));
 
-        Stock.instance.Add(_replaceComponentRef.unit.sid);
+        Stock.instance.Add(_replaceComponentRef.unit.sid, 1);
 
         this.Unsubscribe();
     }

@@ -63,9 +63,9 @@ public class SceneGameData : MonoBehaviour
             HeroView = (HeroView)int.Parse(userJsonFile["heroView"].ToString());
         }
 
-        // A missing or None heroView means a new player: it defaults to Female and starts the
+        // A missing or Default heroView means a new player: it defaults to Female and starts the
         // tutorial.
-        if (HeroView == HeroView.None)
+        if (HeroView == HeroView.Default)
         {
             HeroView = HeroView.Female;
             WorldManager.instance.worldState = WorldState.TUTORIAL;

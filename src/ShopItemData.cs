@@ -1,5 +1,4 @@
 using System.Linq;
-using kube.LiteCode;
 
 [System.Serializable]
 public class ShopItemData

@@ -2,24 +2,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Community.CommunityCore.Source.ClientData.GameDataModel;
-using Community.CommunityCore.Source.ClientData.GameDataModel.Models;
-using Community.CommunityCore.Source.ClientData.GameDataModel.Partials.StorageCore;
-using Community.CommunityCore.Source.ClientData.GameDataModel.Partials.StorageCore.Partials;
-using Community.CommunityCore.Source.ClientData.ScriptingWork.Commands.Internal;
-using Community.CommunityCore.Source.ClientData.Storage;
-using Community.CommunityCore.Source.ServerAPI.Data;
-using Community.Windows.ContentCore;
-using DG.Tweening;
+using GameDataModel;
 using UnityEngine;
-using Community.Editor.Core;
-using Community.Resources.Content;
-using Community.Scenes.Main;
 using SuperBank;
-using Community.Resources.Unity;
-using Community.Support.Unity;
-using Community.Support.Unity.Utilities;
-using Community.Research;
 
 public class ShopWindow : Window, IBankSection
 {

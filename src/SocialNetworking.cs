@@ -7,7 +7,6 @@ using System.Linq;
 using Facebook.Unity;
 using LitJson;
 using Newtonsoft.Json.Linq;
-using SimpleJSON;
 using UnityEngine;
 using Core.GameServices;
 using CustomLogger;
@@ -285,7 +284,7 @@ public class SocialNetworking : MonoBehaviour {
     bool CheckBan() {
         BanType banType = UnixTime.instance.GetBanType();
         // Any ban clears queued windows so the ban window comes first.
-        if (banType != BanType.NONE) {
+        if (banType != BanType.NO_BAN) {
             WindowManager.instance.ClearQueue();
         }
         var checkPlayerIsCheater = false;

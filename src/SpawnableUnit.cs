@@ -1,17 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// A unit that registers itself with SpawnManager.
-/// </summary>
-public interface ISpawnable
-{
-    void AddToSpawner();
-    void Remove();
-    int GetSid();
-    void SpawnInit();
-}
-
-
 public class SpawnableUnit : MonoBehaviour, ISpawnable
 {
 	int sid;

@@ -259,7 +259,7 @@ public class SpecialOffersWindow : Window, SuperBank.IBankSection
 
     private void OnScrollButtonPress(int direction)
     {
-        this.sharpScroll.ScrollManual(direction > 0 ? SharpScroll.ScrollDirection.next : SharpScroll.ScrollDirection.previous);
+        this.sharpScroll.ScrollManual(direction > 0 ? SharpScroll.ScrollDirection.Next : SharpScroll.ScrollDirection.Previous);
         this.centerOnChild.CenterOn(this.sharpScroll.ActiveNode.Value);
     }
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using System;
-using SwrveUnityIntegration;
 /// <summary>
 /// Pop-up for speeding up a timed unit: shows time left and yield, and finishes it for premium
 /// currency (material 3) or a rewarded ad.

@@ -3,11 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using Facebook.Unity;
 using IAP.IAPSystem;
-using Island;
+using static Island;
 using MiniJSON;
 using Newtonsoft.Json;
 using SaveManagerNamespace;
-using Unity.IO.Compression;
+using System.IO.Compression;
 using UnityEngine;
 using UnityEngine.Purchasing;
 

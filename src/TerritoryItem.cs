@@ -1,11 +1,8 @@
 using System;
 using System.Collections;
 using System.Linq;
-using Factories;
 using GameDataModel;
-using LockWindows;
 using SaveManagerNamespace;
-using Travel;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
 using Random = UnityEngine.Random;

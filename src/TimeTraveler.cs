@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using LitJson;
 using UnityEngine;
-using WindowParams;
 
 /// <summary>
 /// Compares device time with server time and counts suspicious jumps in pPoints.

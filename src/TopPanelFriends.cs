@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using CustomLogger;
 using LitJson;
 using UnityEngine;
-using UnityEngine.Serialization;
 
 /// <summary>
 /// Top bar used in the friend world. It shares the resource animation with TopPanel, but uses 2 s

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Facebook.Unity;
-using FriendNamespace;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

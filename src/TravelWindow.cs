@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using GameDataModel;
+using SaveManagerNamespace;
 using UnityEngine;
 
 /// <summary>

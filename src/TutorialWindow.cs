@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using ConstructionManager;
 using LitJson;
 /// <summary>
 /// Окошко туториала с псевдодиалогом или анимацией падения самолета.

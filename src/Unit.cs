@@ -4,7 +4,6 @@ using CustomLogger;
 using UnityEngine;
 using System.Linq;
 using System;
-using UiEffectModule;
 
 public abstract class Unit : MonoBehaviour, EventDrivenCore.IEventDrivenUnit
 {
@@ -266,7 +265,7 @@ public abstract class Unit : MonoBehaviour, EventDrivenCore.IEventDrivenUnit
         }
     }
 
-    public virtual bool OnHelp(object param)
+    public virtual bool OnHelp(object param = null)
     {
         bool check = this.GetViewportPos();
         // The camera recentres only when the unit lies outside the central band. Either way the
@@ -310,7 +309,7 @@ public abstract class Unit : MonoBehaviour, EventDrivenCore.IEventDrivenUnit
     ///  нужен при первом строительстве, т.к. нет необходимости запускать высчитывание зародившихся бонусов
     /// </summary>
     /// <param name="isConstruct">если вызвана при строительстве или покупке юнита</param>
-    public virtual void Collect(bool isConstruct)
+    public virtual void Collect(bool isConstruct = false)
     {
         // The flag is cleared before the event is raised, so handlers already see the unit as
         // collected.

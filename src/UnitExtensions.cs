@@ -14,7 +14,7 @@ public static class UnitExtensions
     /// Returns seconds left. For Unit.UnitCratedType.None no algorithm is chosen and the null
     /// delegate call throws.
     /// </summary>
-    public static int GetLeftTimeForCurrentRecipe(Unit unit)
+    public static int GetLeftTimeForCurrentRecipe(this Unit unit)
     {
         var algorithm = ChooseLeftTimeAlghoritm(unit);
         var result = algorithm(unit);

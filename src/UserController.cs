@@ -6,11 +6,8 @@ using UnityEngine;
 
 using GameDataModel;
 using LitJson;
-using UnityStandardAssets.ImageEffects;
 using Newtonsoft.Json;
 using System.Security.Cryptography;
-using MapScene;
-using ObscuredTypes;
 
 /**
  * Контроллер игрока, отвечает за сохранение, загрузку - данных игрока

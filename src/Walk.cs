@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using SettlersEngine;
-using TMPro;
 using UnityEngine;
 using Random = UnityEngine.Random;
 
@@ -80,7 +79,7 @@ public class Walk : MonoBehaviour
         set
         {
             _isWalked = value;
-            var state = value ? WalkState.Start : WalkState.Stop;
+            var state = value ? WalkState.Walk : WalkState.Stay;
             OnStateChange.Invoke(state);
         }
     }

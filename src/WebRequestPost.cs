@@ -82,9 +82,9 @@ public static class WebRequestPost
     /// </summary>
     public static Action<string> WebRequestCompleteAction;
     /// <summary>
-    /// Every request goes to this one URL whatever the route type.
+    /// Every request goes to this one URL whatever the route type; the GAME_SERVER_URL setting points it elsewhere.
     /// </summary>
-    private const string URL = "http://game-server.example";
+    private static readonly string URL = Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? "http://game-server.example";
     //ожидание после каждой неудачной попытки 
     public const float WaitDelay = 0.1f;
 

@@ -2,9 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using AssemblyCSharp;
-using Server;
-using SimpleJSON;
 using Newtonsoft.Json;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using DebugLogger;
 using System;
 using SuperBank;
 

@@ -1,7 +1,4 @@
 using UnityEngine;
-using ENCHANTX_CONTROLLERS;
-using BgAdditions;
-using DebugLogger;
 
 namespace CalendarX
 {

@@ -2,9 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using ENCHANTX_MODELS;
 using SuperBank;
-using TMPro;
 using UnityEngine;
 
 namespace CalendarX

@@ -1,4 +1,3 @@
-using ENCHANTX_CONTROLLERS;
 using UnityEngine;
 using System;
 

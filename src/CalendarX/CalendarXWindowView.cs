@@ -1,6 +1,4 @@
-using ENCHANTX_CONTROLLERS;
 using System.Linq;
-using TMPro;
 using UnityEngine;
 using System;
 

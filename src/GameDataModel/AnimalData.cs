@@ -1,4 +1,3 @@
-using HappyHarvest;
 using System;
 
 namespace GameDataModel

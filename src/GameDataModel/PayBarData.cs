@@ -1,4 +1,3 @@
-using HappyHarvest;
 using System;
 using System.Collections.Generic;
 

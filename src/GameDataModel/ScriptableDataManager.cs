@@ -1,4 +1,3 @@
-using GameAnalyticsSDK;
 using GameDataModel;
 using System;
 using System.Collections.Generic;

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 using GameDataModel;
 using Others;
-using Stories;
 
 namespace Others
 {

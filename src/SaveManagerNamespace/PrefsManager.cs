@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using CustomLogger;
-using HUD.Sign;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

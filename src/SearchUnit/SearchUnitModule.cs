@@ -117,7 +117,7 @@ namespace SearchUnit
         //Проверка на объект класса Unit - свободный или нет.
         private static bool CheckForFree(Unit unit)
         {
-            bool result = unit.unitState == Unit.UnitState.Free && unit.replace.isBlocked == false;
+            bool result = unit.unitState == Unit.UnitState.None && unit.replace.isBlocked == false;
             return result;
         }
 
@@ -432,7 +432,7 @@ namespace SearchUnit
 
             Hashtable arg = new Hashtable();
             arg.Add("section", SuperBank.BankTabsList.Shop);
-            if (itemType != ShopItemType.none)
+            if (itemType != ShopItemType.Invisible)
             {
                 arg.Add("highlightSid", sid);
                 arg.Add("highlightType", itemType);

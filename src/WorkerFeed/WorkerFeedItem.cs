@@ -5,7 +5,6 @@ using GameDataModel;
 using System.Collections.Generic;
 using System.Linq;
 using CustomLogger;
-using TMPro;
 
 namespace WorkerFeed
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using CustomLogger;
-using DG.Tweening;
-using Meta.Code;
 using UnityEngine;
 
 namespace Workers

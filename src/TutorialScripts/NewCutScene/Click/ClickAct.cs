@@ -92,7 +92,7 @@ namespace TutorialScripts.NewCutScene.Click
         
         private void ClickConstructionItemByOrder()
         {
-            var window = WindowManager.instance.GetWindow(WindowUtility.constructWindow) as ConstructWindow;
+            var window = WindowManager.instance.GetWindow(WindowUtility.constructWindow) as SingleWindow;
             var allUnits = new List<ConstructionItem>();
             allUnits.AddRange(window.grid.GetComponentsInChildren<ConstructionItem>());
             // ItemOrderInGrid is 1-based here. The pre-decrement writes the new value back to the

@@ -153,7 +153,7 @@ namespace TutorialScripts.NewCutScene.UIHighlight
 
         IEnumerator HighlightConstructionItemByOrder()
         {
-            ConstructWindow window = WindowManager.instance.GetWindow(WindowUtility.constructWindow) as ConstructWindow;
+            SingleWindow window = WindowManager.instance.GetWindow(WindowUtility.constructWindow) as SingleWindow;
 
             List<ConstructionItem> constructionItems = new List<ConstructionItem>();
             constructionItems.AddRange(window.grid.GetComponentsInChildren<ConstructionItem>());

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Security;
 using UI.Windows.SuperRatingWindow.PrestigeWindow;
 using UnityEngine;
 

@@ -1,0 +1,4 @@
+namespace NotificationEnx {
+    public interface ILocalNotificationObserver : INotificationObserver<LocalNotificationData> {
+    }
+}

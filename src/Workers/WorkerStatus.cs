@@ -1,0 +1,10 @@
+namespace Workers
+{
+    public enum WorkerStatus
+    {
+        Hungry,
+        Ready,
+        Crafting,
+        Collecting
+    }
+}

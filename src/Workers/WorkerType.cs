@@ -1,0 +1,9 @@
+namespace Workers
+{
+    public enum WorkerType
+    {
+        SimpleWorker,
+        PremiumWorker,
+        Personage
+    }
+}

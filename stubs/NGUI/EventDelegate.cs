@@ -1,0 +1,115 @@
+// Stand-in for NGUI's EventDelegate: one callback in a widget's event list (a delegate, or a method named on a target).
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+
+[System.Serializable]
+public class EventDelegate
+{
+    public delegate void Callback();
+
+    private Callback mCallback;
+    [SerializeField] private MonoBehaviour mTarget;
+    [SerializeField] private string mMethodName;
+
+    public bool oneShot;
+
+    public EventDelegate() { }
+
+    public EventDelegate(Callback call) { mCallback = call; }
+
+    public EventDelegate(MonoBehaviour target, string methodName)
+    {
+        mTarget = target;
+        mMethodName = methodName;
+    }
+
+    public MonoBehaviour target => mTarget;
+    public string methodName => mMethodName;
+    public bool isValid => mCallback != null || (mTarget != null && !string.IsNullOrEmpty(mMethodName));
+
+    public bool Execute()
+    {
+        if (mCallback != null)
+        {
+            mCallback();
+            return true;
+        }
+        if (mTarget == null || string.IsNullOrEmpty(mMethodName)) return false;
+        MethodInfo m = mTarget.GetType().GetMethod(mMethodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, System.Type.EmptyTypes, null);
+        if (m == null) return false;
+        m.Invoke(mTarget, null);
+        return true;
+    }
+
+    private bool Same(Callback call) => mCallback != null && mCallback.Equals(call);
+
+    /// <summary>Runs every delegate of the list in order; a one-shot delegate is removed after it ran.</summary>
+    public static void Execute(List<EventDelegate> list)
+    {
+        if (list == null) return;
+        for (int i = 0; i < list.Count;)
+        {
+            EventDelegate del = list[i];
+            if (del == null)
+            {
+                list.RemoveAt(i);
+                continue;
+            }
+            del.Execute();
+            // The callback may have changed the list.
+            if (i >= list.Count || list[i] != del) continue;
+            if (del.oneShot)
+            {
+                list.RemoveAt(i);
+                continue;
+            }
+            i++;
+        }
+    }
+
+    public static EventDelegate Add(List<EventDelegate> list, Callback callback) => Add(list, callback, false);
+
+    public static EventDelegate Add(List<EventDelegate> list, Callback callback, bool oneShot)
+    {
+        if (list == null) return null;
+        foreach (EventDelegate d in list)
+            if (d != null && d.Same(callback)) return d;
+        EventDelegate ed = new EventDelegate(callback) { oneShot = oneShot };
+        list.Add(ed);
+        return ed;
+    }
+
+    public static void Add(List<EventDelegate> list, EventDelegate ev)
+    {
+        if (list != null && ev != null && !list.Contains(ev)) list.Add(ev);
+    }
+
+    public static void Set(List<EventDelegate> list, Callback callback)
+    {
+        if (list == null) return;
+        list.Clear();
+        if (callback != null) list.Add(new EventDelegate(callback));
+    }
+
+    public static void Set(List<EventDelegate> list, EventDelegate del)
+    {
+        if (list == null) return;
+        list.Clear();
+        if (del != null) list.Add(del);
+    }
+
+    public static bool Remove(List<EventDelegate> list, Callback callback)
+    {
+        if (list == null) return false;
+        for (int i = 0; i < list.Count; i++)
+        {
+            if (list[i] != null && list[i].Same(callback))
+            {
+                list.RemoveAt(i);
+                return true;
+            }
+        }
+        return false;
+    }
+}

@@ -1,0 +1,50 @@
+// Stand-in for NGUI's UICamera: the camera that draws the UI and the state of the current touch (no input is read here).
+using System.Collections.Generic;
+using UnityEngine;
+
+public class UICamera : MonoBehaviour
+{
+    public enum ControlScheme { Mouse, Touch, Controller }
+
+    /// <summary>One pointer: where it is and how far it moved since it was pressed.</summary>
+    public class MouseOrTouch
+    {
+        public Vector2 pos;
+        public Vector2 lastPos;
+        public Vector2 delta;
+        public Vector2 totalDelta;
+        /// <summary>The object under the pointer.</summary>
+        public GameObject current;
+        public GameObject pressed;
+        public GameObject dragged;
+        public float pressTime;
+    }
+
+    private static readonly List<UICamera> list = new List<UICamera>();
+
+    public static MouseOrTouch currentTouch;
+    public static int currentTouchID = -100;
+    public static ControlScheme currentScheme = ControlScheme.Touch;
+    public static Vector3 lastWorldPosition = Vector3.zero;
+
+    /// <summary>Camera of the first enabled UICamera, or null when there is none.</summary>
+    public static Camera mainCamera
+    {
+        get
+        {
+            foreach (UICamera c in list)
+                if (c != null && c.enabled) return c.GetComponent<Camera>();
+            return null;
+        }
+    }
+
+    protected virtual void OnEnable()
+    {
+        if (!list.Contains(this)) list.Add(this);
+    }
+
+    protected virtual void OnDisable()
+    {
+        list.Remove(this);
+    }
+}
