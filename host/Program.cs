@@ -72,19 +72,20 @@ public static class Program
     {
         SceneManager.RegisterBuilder(Preloader, () => Build(PreloaderScripts));
         foreach (var island in new[] { "150", "420", "692", "277" })
-            SceneManager.RegisterBuilder(island, BuildIsland);
+            SceneManager.RegisterBuilder(island, () => BuildIsland(island));
         SceneManager.RegisterBuilder("LoadLevel", () => Build(LoadLevelScripts));
     }
 
-    static void BuildIsland()
+    // The island object is named after its scene: its map, units and territories go by that name.
+    static void BuildIsland(string scene)
     {
         var camera = new GameObject("Main Camera");
         camera.tag = "MainCamera";
-        camera.AddComponent<Camera>().orthographic = true;
-        Build(IslandScripts);
+        camera.AddComponent<Camera>();
+        Build(IslandScripts, scene);
     }
 
-    static void Build(IEnumerable<string> scripts)
+    static void Build(IEnumerable<string> scripts, string islandName = null)
     {
         foreach (var name in scripts)
         {
@@ -94,7 +95,7 @@ public static class Program
                 Debug.LogWarning("host: script " + name + " is not in the build");
                 continue;
             }
-            var go = new GameObject(name);
+            var go = new GameObject(name == "Island" && islandName != null ? islandName : name);
             Wire(go.AddComponent(type), 2);
         }
     }

@@ -60,6 +60,7 @@ public class AssetBundleLoader : MonoBehaviour
 
     void Awake()
     {
+        _instance = this;
         // The loader serves the island scenes as well, so it outlives the preloader.
         DontDestroyOnLoad(gameObject);
     }
@@ -88,8 +89,7 @@ public class AssetBundleLoader : MonoBehaviour
         }
         dataFromBundles["pathdatamodel"] = pathModel;
 
-        // The models the path model lists, in the order of their types; each path is the file
-        // that its data comes from.
+        // The models the path model lists, each with the path of its asset.
         var models = new List<KeyValuePair<Type, string>>();
         foreach (Type type in typeof(AssetBundleLoader).Assembly.GetTypes())
         {
@@ -125,23 +125,20 @@ public class AssetBundleLoader : MonoBehaviour
     }
 
     /// <summary>
-    /// A BaseModel is built by its own ParseData from the app data; any other model is an asset
-    /// read from its path. A model that fails is logged and left out, as a bundle that failed to
-    /// load would be.
+    /// A model is the asset at its path; a BaseModel may have none, and it is then filled by its
+    /// own ParseData from the app data alone. A model that fails is logged and left out, as a
+    /// bundle that failed to load would be.
     /// </summary>
     private void LoadModel(Type type, string path, JsonData appData)
     {
         try
         {
-            ScriptableObject model;
+            var model = Resources.Load(path, type) as ScriptableObject;
             if (typeof(BaseModel).IsAssignableFrom(type))
             {
-                model = ScriptableObject.CreateInstance(type);
+                if (model == null)
+                    model = ScriptableObject.CreateInstance(type);
                 ((BaseModel)model).UpdateData(appData);
-            }
-            else
-            {
-                model = Resources.Load(path, type) as ScriptableObject;
             }
 
             if (model == null)
@@ -149,7 +146,6 @@ public class AssetBundleLoader : MonoBehaviour
                 Debug.LogError("No data file: " + path + " for " + type.Name);
                 return;
             }
-            model.name = type.Name;
             dataFromBundles[type.Name.ToLower()] = model;
         }
         catch (Exception e)

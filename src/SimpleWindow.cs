@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using UnityEngine;
-using CommunityDebug = Community.Support.Unity.Debugging.CommunityDebug;
 
 
 public class SimpleWindow : Window

@@ -10,6 +10,7 @@ using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Core.GameServices;
 using CustomLogger;
+using UserSaveExtensions;
 
 public class SocialNetworking : MonoBehaviour {
     public delegate void NextRequest();

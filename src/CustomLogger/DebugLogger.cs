@@ -8,7 +8,7 @@ namespace CustomLogger
     /// </summary>
     public static class DebugLogger
     {
-        public static void Log(object sender, string message, LogColor color = LogColor.White, LogPriority priority = LogPriority.Low)
+        public static void Log(object sender, object message, LogColor color = LogColor.White, LogPriority priority = LogPriority.Low)
         {
             string line = Format(sender, message, color);
             if (IsError(priority))
@@ -17,7 +17,7 @@ namespace CustomLogger
                 Debug.Log(line);
         }
 
-        public static void Warning(object sender, string message, LogColor color = LogColor.yellow, LogPriority priority = LogPriority.Low)
+        public static void Warning(object sender, object message, LogColor color = LogColor.yellow, LogPriority priority = LogPriority.Low)
         {
             string line = Format(sender, message, color);
             if (IsError(priority))
@@ -26,7 +26,7 @@ namespace CustomLogger
                 Debug.LogWarning(line);
         }
 
-        public static void Error(object sender, string message, LogColor color = LogColor.red, LogPriority priority = LogPriority.Error)
+        public static void Error(object sender, object message, LogColor color = LogColor.red, LogPriority priority = LogPriority.Error)
         {
             Debug.LogError(Format(sender, message, color));
         }
@@ -41,7 +41,7 @@ namespace CustomLogger
             return priority == LogPriority.Error;
         }
 
-        private static string Format(object sender, string message, LogColor color)
+        private static string Format(object sender, object message, LogColor color)
         {
             // A null sender (static callers) gets no prefix.
             string prefix = sender == null ? string.Empty : "[" + sender.GetType().Name + "] ";

@@ -24,10 +24,6 @@ public class EventDelegate
         mMethodName = methodName;
     }
 
-    public MonoBehaviour target => mTarget;
-    public string methodName => mMethodName;
-    public bool isValid => mCallback != null || (mTarget != null && !string.IsNullOrEmpty(mMethodName));
-
     public bool Execute()
     {
         if (mCallback != null)

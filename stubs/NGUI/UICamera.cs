@@ -6,18 +6,13 @@ public class UICamera : MonoBehaviour
 {
     public enum ControlScheme { Mouse, Touch, Controller }
 
-    /// <summary>One pointer: where it is and how far it moved since it was pressed.</summary>
+    /// <summary>One pointer: how far it moved last frame and since it was pressed, and what it is over.</summary>
     public class MouseOrTouch
     {
-        public Vector2 pos;
-        public Vector2 lastPos;
         public Vector2 delta;
         public Vector2 totalDelta;
         /// <summary>The object under the pointer.</summary>
         public GameObject current;
-        public GameObject pressed;
-        public GameObject dragged;
-        public float pressTime;
     }
 
     private static readonly List<UICamera> list = new List<UICamera>();

@@ -35,8 +35,6 @@ public class UIPanel : UIRect
         set => mClipping = value;
     }
 
-    public bool hasClipping => mClipping == UIDrawCall.Clipping.SoftClip || mClipping == UIDrawCall.Clipping.TextureMask;
-
     /// <summary>Shift of the clip rectangle; a scroll view moves it against the panel's position.</summary>
     public Vector2 clipOffset
     {

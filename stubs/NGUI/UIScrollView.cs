@@ -50,8 +50,6 @@ public class UIScrollView : MonoBehaviour
         }
     }
 
-    public bool isDragging => mPressed && mDragStarted;
-
     public bool canMoveHorizontally => movement == Movement.Horizontal || movement == Movement.Unrestricted;
 
     public bool canMoveVertically => movement == Movement.Vertical || movement == Movement.Unrestricted;

@@ -86,7 +86,6 @@ public class UIWidget : UIRect
         mHeight = Mathf.Max(h, 2);
         if (keepAspectRatio == AspectRatioSource.Free) mAspectRatio = (float)mWidth / mHeight;
         else ApplyAspect();
-        OnDimensionsChanged();
     }
 
     private void ApplyAspect()
@@ -95,8 +94,6 @@ public class UIWidget : UIRect
         if (keepAspectRatio == AspectRatioSource.BasedOnWidth) mHeight = Mathf.Max(2, Mathf.RoundToInt(mWidth / mAspectRatio));
         else if (keepAspectRatio == AspectRatioSource.BasedOnHeight) mWidth = Mathf.Max(2, Mathf.RoundToInt(mHeight * mAspectRatio));
     }
-
-    protected virtual void OnDimensionsChanged() { }
 
     public Vector2 localSize => new Vector2(mWidth, mHeight);
 
@@ -216,7 +213,6 @@ public class UIWidget : UIRect
         mHeight = Mathf.Max(2, Mathf.RoundToInt(top - bottom));
         Vector2 po = pivotOffset;
         transform.localPosition = new Vector3(left + po.x * mWidth, bottom + po.y * mHeight, pos.z);
-        OnDimensionsChanged();
     }
 
     private float AnchorEdge(AnchorPoint a, bool horizontal)

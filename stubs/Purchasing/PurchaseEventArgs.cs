@@ -1,6 +1,11 @@
-// Stand-in for Unity IAP's purchase data (UnityEngine.Purchasing.PurchaseEventArgs, Product): plain data; the stand-in sells nothing, so only a test builds one.
+// Stand-in for Unity IAP's product data (UnityEngine.Purchasing.Product, ProductDefinition, ProductMetadata, PurchaseEventArgs): plain data; the stand-in store knows no prices.
 namespace UnityEngine.Purchasing
 {
+    public enum ProductType
+    {
+        Consumable,
+    }
+
     public class ProductDefinition
     {
         public string storeSpecificId { get; }
@@ -13,12 +18,15 @@ namespace UnityEngine.Purchasing
 
     public class ProductMetadata
     {
+        public string localizedPriceString { get; }
+
         public decimal localizedPrice { get; }
 
         public string isoCurrencyCode { get; }
 
-        public ProductMetadata(decimal localizedPrice, string isoCurrencyCode)
+        public ProductMetadata(string localizedPriceString, decimal localizedPrice, string isoCurrencyCode)
         {
+            this.localizedPriceString = localizedPriceString;
             this.localizedPrice = localizedPrice;
             this.isoCurrencyCode = isoCurrencyCode;
         }
@@ -30,10 +38,13 @@ namespace UnityEngine.Purchasing
 
         public ProductMetadata metadata { get; }
 
-        public Product(ProductDefinition definition, ProductMetadata metadata)
+        public bool availableToPurchase { get; }
+
+        public Product(ProductDefinition definition, ProductMetadata metadata, bool availableToPurchase = true)
         {
             this.definition = definition;
             this.metadata = metadata;
+            this.availableToPurchase = availableToPurchase;
         }
     }
 

@@ -90,8 +90,6 @@ namespace UnityEngine
     public abstract class StateMachineBehaviour : ScriptableObject
     {
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
 
     public class Animator : Behaviour
@@ -104,7 +102,6 @@ namespace UnityEngine
         private readonly List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
 
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-        public float speed { get; set; } = 1f;
         public float playbackTime { get; set; }
 
         /// <summary>Stand-in only: the state last asked for by Play, "" before any.</summary>

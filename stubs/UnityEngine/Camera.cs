@@ -3,12 +3,9 @@ namespace UnityEngine
 {
     public class Camera : Behaviour
     {
-        public bool orthographic { get; set; } = true;
         public float orthographicSize { get; set; } = 5f;
         public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
         public int cullingMask { get; set; } = -1;
-        public float depth { get; set; }
 
         public float aspect => (float)Screen.width / Screen.height;
 
@@ -65,5 +62,7 @@ namespace UnityEngine
         // Stand-in: settable, 1280x720 until a host or test changes them.
         public static int width { get; set; } = 1280;
         public static int height { get; set; } = 720;
+        // 0: not known, as the engine reports when the device does not tell.
+        public static float dpi { get; set; }
     }
 }

@@ -31,13 +31,13 @@ namespace UnityEngine
             extentsValue = size * 0.5f;
         }
 
-        public Vector3 center { get => centerValue; set => centerValue = value; }
-        public Vector3 extents { get => extentsValue; set => extentsValue = value; }
-        public Vector3 size { get => extentsValue * 2f; set => extentsValue = value * 0.5f; }
+        public Vector3 center => centerValue;
+        public Vector3 extents => extentsValue;
+        public Vector3 size => extentsValue * 2f;
         public Vector3 min => centerValue - extentsValue;
         public Vector3 max => centerValue + extentsValue;
 
-        public void SetMinMax(Vector3 min, Vector3 max)
+        private void SetMinMax(Vector3 min, Vector3 max)
         {
             extentsValue = (max - min) * 0.5f;
             centerValue = min + extentsValue;
@@ -67,8 +67,8 @@ namespace UnityEngine
             directionValue = direction.normalized;
         }
 
-        public Vector3 origin { get => originValue; set => originValue = value; }
-        public Vector3 direction { get => directionValue; set => directionValue = value.normalized; }
+        public Vector3 origin => originValue;
+        public Vector3 direction => directionValue;
 
         public override string ToString() => "Origin: " + originValue + ", Dir: " + directionValue;
     }

@@ -17,23 +17,18 @@ namespace UnityEngine
 
         public EmissionModule emission => new EmissionModule(this);
 
-        // Play and Stop act on this system and, by default, the systems below it.
-        public void Play() => Play(true);
-
-        public void Play(bool withChildren)
+        // Play and Stop act on this system and the systems below it, as the engine does by default.
+        public void Play()
         {
-            foreach (var ps in Systems(withChildren)) ps.playing = true;
+            foreach (var ps in Systems()) ps.playing = true;
         }
 
-        public void Stop() => Stop(true);
-
-        public void Stop(bool withChildren)
+        public void Stop()
         {
-            foreach (var ps in Systems(withChildren)) ps.playing = false;
+            foreach (var ps in Systems()) ps.playing = false;
         }
 
-        private ParticleSystem[] Systems(bool withChildren) =>
-            withChildren && gameObject != null ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
+        private ParticleSystem[] Systems() => gameObject != null ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
 
         // A view on its system: setting enabled changes the system.
         public struct EmissionModule

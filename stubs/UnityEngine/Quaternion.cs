@@ -33,22 +33,25 @@ namespace UnityEngine
         {
             get
             {
-                // Rotation matrix entries of this (normalized) quaternion.
-                float m12 = 2f * (y * z - w * x);
-                float sx = Mathf.Clamp(-m12, -1f, 1f);
-                float ex, ey, ez;
-                ex = (float)Math.Asin(sx);
-                if (Math.Abs(sx) < 0.9999f)
+                // Entries of the rotation matrix R = Ry * Rx * Rz of this (normalized) quaternion.
+                double qx = x, qy = y, qz = z, qw = w;
+                double r02 = 2 * (qx * qz + qw * qy), r22 = 1 - 2 * (qx * qx + qy * qy);
+                double r10 = 2 * (qx * qy + qw * qz), r11 = 1 - 2 * (qx * qx + qz * qz);
+                double r12 = 2 * (qy * qz - qw * qx);
+                double cosX = Math.Sqrt(r02 * r02 + r22 * r22);
+                double ex = Math.Atan2(-r12, cosX), ey, ez;
+                if (cosX > 1e-6)
                 {
-                    ey = (float)Math.Atan2(2f * (x * z + w * y), 1f - 2f * (x * x + y * y));
-                    ez = (float)Math.Atan2(2f * (x * y + w * z), 1f - 2f * (x * x + z * z));
+                    ey = Math.Atan2(r02, r22);
+                    ez = Math.Atan2(r10, r11);
                 }
                 else
                 {
-                    ey = (float)Math.Atan2(-2f * (x * z - w * y), 1f - 2f * (y * y + z * z));
-                    ez = 0f;
+                    // Looking straight up or down: z folds into y.
+                    ey = Math.Atan2(-2 * (qx * qz - qw * qy), 1 - 2 * (qy * qy + qz * qz));
+                    ez = 0;
                 }
-                return new Vector3(Wrap(ex * Mathf.Rad2Deg), Wrap(ey * Mathf.Rad2Deg), Wrap(ez * Mathf.Rad2Deg));
+                return new Vector3(Wrap((float)(ex * 180 / Math.PI)), Wrap((float)(ey * 180 / Math.PI)), Wrap((float)(ez * 180 / Math.PI)));
             }
             set => this = Euler(value);
         }

@@ -1,10 +1,8 @@
-// Stand-in for the engine's social API (UnityEngine.SocialPlatforms): the achievement interface that game services hand back.
+// Stand-in for the engine's social API (UnityEngine.SocialPlatforms): the achievement type that src's game-service interface names.
 namespace UnityEngine.SocialPlatforms
 {
+    // src only passes achievements along; no member of it is read.
     public interface IAchievement
     {
-        string id { get; set; }
-        double percentCompleted { get; set; }
-        bool completed { get; }
     }
 }

@@ -29,8 +29,6 @@ namespace UnityEngine
         // One level: the stand-in keeps no mipmaps.
         public int mipmapCount => 1;
 
-        public Color[] GetPixels() => GetPixels(0);
-
         public Color[] GetPixels(int miplevel) => (Color[])pixels.Clone();
 
         public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)

@@ -1,0 +1,13 @@
+#!/usr/bin/env bash
+# The start command: builds, starts the game server stand-in on 127.0.0.1, points the program at it
+# (GAME_SERVER_URL) and runs the program's start. Arguments go to the host (--frames N, --after SECONDS).
+set -e
+cd "$(dirname "$0")/.."
+dotnet build stubs/GameServer/GameServer.csproj -v:q -nologo -clp:NoSummary
+dotnet build host/Host.csproj -v:q -nologo -clp:NoSummary
+port=${GAME_SERVER_PORT:-5080}
+dotnet stubs/GameServer/bin/Debug/net10.0/GameServer.dll "$port" &
+server=$!
+trap 'kill $server' EXIT
+for i in $(seq 100); do (exec 3<>"/dev/tcp/127.0.0.1/$port") 2>/dev/null && break; sleep 0.1; done
+GAME_SERVER_URL="http://127.0.0.1:$port/" dotnet host/bin/Debug/net10.0/Host.dll "$@"

@@ -1,0 +1,9 @@
+namespace Networking.Data
+{
+	/// <summary>
+	/// Item that a unit request is about; DefaultItemRequestData carries its material id.
+	/// </summary>
+	public interface IItemRequestData
+	{
+	}
+}
