@@ -155,6 +155,20 @@ public class App : MonoBehaviour
         return resources.Count > 0 ? resources[0] : null;
     }
 
+    /// <summary>
+    /// The first open resource of the first sid in the list that has one.
+    /// </summary>
+    public Unit GetOpenResource(List<int> sids)
+    {
+        foreach (int sid in sids)
+        {
+            Unit resource = GetOpenResource(sid);
+            if (resource != null)
+                return resource;
+        }
+        return null;
+    }
+
     public void RemoveOpenResource(Resource resource)
     {
         List<Resource> resources;

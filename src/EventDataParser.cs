@@ -36,9 +36,9 @@ public class EventDataParser
 			
 			parseHelper = new EventDataParserHelper(data);
 
-			// GetBoolean throws unless "enabled" is a JSON boolean, unlike the "1" text checks in
+			// The cast throws unless "enabled" is a JSON boolean, unlike the "1" text checks in
 			// the other parsers.
-			bool enabled = data["enabled"].GetBoolean();
+			bool enabled = (bool)data["enabled"];
 
 			if (!enabled)
 			{

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 
-using IAP.IAPSystem;
 
 /// <summary>
 /// Survives scene loads, so one instance takes every analytics call for the whole session.

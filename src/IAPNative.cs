@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using IAP.IAPSystem;
 using IAPSystem;
 using IAPSystem.IapTypes;
 using LitJson;

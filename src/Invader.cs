@@ -105,7 +105,7 @@ public class Invader : Unit, IHandCaller, ISpawnable
             ParticleManager.instance.GenerateParticle(ParticleType.LightAir, this.transform);
             string treasuresSet = unitInfo.treasures[unitLevel];
 			var bonus = Treasures.instance.Generate(treasuresSet,false, ref refBonus,Treasures.TreasureType.SIMPLE);
-			Treasures.instance.StartCoroutine(Treasures.instance.InstantiateBonus(bonus, this.transform.position,isMagnitToStock:true));
+			Treasures.instance.StartCoroutine(Treasures.instance.InstantiateBonus(bonus, this.transform.position, true));
 			// Rewards are added to stock directly; the bonus instance only shows the effect.
 			foreach(var item in bonus){
 				Stock.instance.Add(item.sid, item.count);

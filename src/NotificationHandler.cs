@@ -56,20 +56,20 @@ public class LocalNotificationHandler : ILocalNotificationHandler {
             CustomLayout        = true
         };
 		Debug.Log("Notification. " + notificationData.Message);
-        NotificationManager.SendCustom(LocalNotificationData);
+        Assets.SimpleAndroidNotifications.NotificationManager.SendCustom(LocalNotificationData);
     }
 
     public void CancelNotification(int id) {
-        NotificationManager.Cancel(id);
+        Assets.SimpleAndroidNotifications.NotificationManager.Cancel(id);
     }
 
     public void CancelAllNotifications() {
-        NotificationManager.CancelAll();
+        Assets.SimpleAndroidNotifications.NotificationManager.CancelAll();
     }
 
     public bool GetNotificationCallbackInfo(out int id) {
         id = default(int);
-        NotificationCallback data = NotificationManager.GetNotificationCallback();
+        NotificationCallback data = Assets.SimpleAndroidNotifications.NotificationManager.GetNotificationCallback();
         // A default callback means the app was not launched from a notification.
         if(data == default(NotificationCallback)){
             return false;

@@ -447,12 +447,12 @@ public class RecipePanel : MonoBehaviour
 		// so it must exist before any stock update arrives.
 		prodWindow = WindowManager.instance.GetWindow(WindowUtility.productionWindow) as ProductionWindow;
 		Stock.OnStockUpdate += CheckButtonState;
-		WorkersController.instance.SafeSubscribe(Workers.EventType.OnFedWorkersCountChange, UpdateWorkerLabel);
+		WorkersController.instance.SafeSubscribe(Workers.EventType.OnFedWorkersCountChange, (Action<int>)UpdateWorkerLabel);
 	}
 
 	private void OnDisable()
 	{
 		Stock.OnStockUpdate -= CheckButtonState;
-		WorkersController.instance.SafeUnsubscribe(Workers.EventType.OnFedWorkersCountChange, UpdateWorkerLabel);
+		WorkersController.instance.SafeUnsubscribe(Workers.EventType.OnFedWorkersCountChange, (Action<int>)UpdateWorkerLabel);
 	}
 }

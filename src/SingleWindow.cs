@@ -164,7 +164,7 @@ public class SingleWindow : Window
                 var startTime = UnixTime.instance.GetNowTime();
                 var finishTime = startTime + upgradeTime;
                 QuestManager.instance.CheckAction(unit.type, "reward", unit.sid, 1);
-                unit.StartWork(finishTime);
+                unit.StartWork(finishTime, 0, "0");
                 App.instance.EnableDisableCamera(false);
                 WindowManager.instance.ClearQueue();
             }

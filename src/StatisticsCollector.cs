@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Facebook.Unity;
-using IAP.IAPSystem;
 using static Island;
 using MiniJSON;
 using Newtonsoft.Json;

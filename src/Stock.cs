@@ -43,6 +43,11 @@ public class Stock : IStartManager, ISaveManager
 	
 	public const int PERMISSION_BUY_FIRE_TOWER = 893;
 	public const int ADDITIONAL_PRESTIGE = 1018;
+
+	public static class GameMaterialType
+	{
+		public const int glassParticles = 614;
+	}
 	
 	public static event stockDelegate OnStockUpdate;
 	public static event stockDelegate OnGuestAction;

@@ -38,7 +38,7 @@ namespace WorkerFeed
                 Lang.localeDictionary["storage:74:description"]);
             // Every subscription made here must be undone in CloseWindow, because the window may
             // be reopened.
-            WorkersController.instance.SafeSubscribe(Workers.EventType.OnWorkersCountChange, UpdateWorkersCount);
+            WorkersController.instance.SafeSubscribe(Workers.EventType.OnWorkersCountChange, (System.Action<int>)UpdateWorkersCount);
             UpdateFoodCount();
             SetLocales();
             CreateItems();
@@ -285,7 +285,7 @@ namespace WorkerFeed
             Timer.OnTick -= Tick;
             _workerItems.Clear();
             Stock.UnsubscribeOnUpdate(UpdateFoodCount);
-            WorkersController.instance.SafeUnsubscribe(Workers.EventType.OnWorkersCountChange, UpdateWorkersCount);
+            WorkersController.instance.SafeUnsubscribe(Workers.EventType.OnWorkersCountChange, (System.Action<int>)UpdateWorkersCount);
             ClearObjects();
         }
     }

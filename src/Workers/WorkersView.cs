@@ -22,8 +22,8 @@ namespace Workers
         {
             _model = model;
 
-            WorkersController.instance.SafeSubscribe(EventType.OnFedWorkersCountChange, UpdateWorkersLabel);
-            WorkersController.instance.SafeSubscribe(EventType.OnWorkersCollecting, OnWorkersCollecting);
+            WorkersController.instance.SafeSubscribe(EventType.OnFedWorkersCountChange, (System.Action<int>)UpdateWorkersLabel);
+            WorkersController.instance.SafeSubscribe(EventType.OnWorkersCollecting, (System.Action)OnWorkersCollecting);
 
             UpdateWorkersLabel(_model.FedWorkers.Count);
             OnWorkersCollecting();
