@@ -13,7 +13,7 @@ public static class Program
     public const string Preloader = "PreGameScene";
 
     // Scripts of the preloader scene (ApplicationLoader, LoaderWait and what they wait for).
-    static readonly string[] PreloaderScripts = { "AssetBundleLoader", "UnixTime", "ApplicationLoader" };
+    static readonly string[] PreloaderScripts = { "NetworkManager", "AssetBundleLoader", "UnixTime", "ApplicationLoader" };
 
     // Scripts that an island scene holds: the managers that LoadManager's steps call, those that
     // start themselves, and LoadManager last, since its Awake runs every load step.

@@ -1,0 +1,91 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Runtime.CompilerServices;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// The engine stand-in is one static world: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Starts the game as the host does: a game server stand-in on a free loopback port (before any
+/// request is made), PlayerPrefs in a file of the test run's own, and the scenes of host/Program.cs.
+/// </summary>
+public static class TestGame
+{
+    static Process server;
+    public static string ServerUrl { get; private set; }
+    public static readonly string Folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
+
+    [ModuleInitializer]
+    internal static void StartServer()
+    {
+        Directory.CreateDirectory(Folder);
+        Environment.SetEnvironmentVariable("PLAYERPREFS_PATH", Path.Combine(Folder, "playerprefs.json"));
+        // tests/bin/<configuration>/<framework>/ → stubs/GameServer/bin/<configuration>/<framework>/
+        var output = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
+        var root = output.Parent.Parent.Parent.Parent.FullName;
+        var dll = Path.Combine(root, "stubs", "GameServer", "bin", output.Parent.Name, output.Name, "GameServer.dll");
+        server = Process.Start(new ProcessStartInfo("dotnet", $"\"{dll}\" 0 \"{Path.Combine(Folder, "server-state.json")}\"")
+        {
+            RedirectStandardOutput = true,
+            UseShellExecute = false,
+        });
+        string line;
+        while ((line = server.StandardOutput.ReadLine()) != null && !line.StartsWith("listening on "))
+        {
+        }
+        ServerUrl = line?.Substring("listening on ".Length);
+        Environment.SetEnvironmentVariable("GAME_SERVER_URL", ServerUrl);
+        System.Threading.Tasks.Task.Run(() => server.StandardOutput.ReadToEnd());
+        AppDomain.CurrentDomain.ProcessExit += (s, e) =>
+        {
+            try { server.Kill(); } catch (InvalidOperationException) { }
+        };
+    }
+
+    /// <summary>A fresh world: no objects, no prefs, time at zero.</summary>
+    public static void Reset()
+    {
+        EngineLoop.Reset();
+        EngineLoop.RealTime = false;
+        PlayerPrefs.DeleteAll();
+    }
+
+    /// <summary>Resets and runs frames until <paramref name="condition"/> holds; fails after maxFrames.</summary>
+    public static void RunUntil(Func<bool> condition, int maxFrames = 3000, bool realTime = true)
+    {
+        EngineLoop.RealTime = realTime;
+        Assert.True(EngineLoop.RunUntil(condition, maxFrames), "condition not reached in " + maxFrames + " frames");
+    }
+
+    /// <summary>Loads the app data as the preloader does (AssetBundleLoader fills GameData's models).</summary>
+    public static void LoadData()
+    {
+        if (AssetBundleLoader.instance == null || !AssetBundleLoader.instance.IsBundlesLoaded)
+        {
+            new GameObject("AssetBundleLoader").AddComponent<AssetBundleLoader>();
+            RunUntil(() => AssetBundleLoader.instance.IsBundlesLoaded, 300, false);
+        }
+    }
+
+    /// <summary>Runs the program's start from the preloader to the loaded island scene.</summary>
+    public static void StartIsland()
+    {
+        bool loaded = false;
+        Action onLoad = () => loaded = true;
+        LoadManager.SceneLoad += onLoad;
+        try
+        {
+            Program.RegisterScenes();
+            SceneManager.LoadScene(Program.Preloader);
+            RunUntil(() => loaded);
+        }
+        finally
+        {
+            LoadManager.SceneLoad -= onLoad;
+        }
+    }
+}
