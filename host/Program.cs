@@ -19,19 +19,22 @@ public static class Program
     // start themselves, and LoadManager last, since its Awake runs every load step.
     static readonly string[] IslandScripts =
     {
-        "App", "GameData", "SpriteManager", "SceneGameData", "WorldManager", "Stock", "User", "UserController",
+        "App", "Timer", "SpriteManager", "SceneGameData", "WorldManager", "User", "UserController", "UnitsManager",
         "QuestManager", "UpdateNewsManager", "FriendsManager", "EnergyManager", "GuestBonusManager",
-        "SoundManager", "TipsController", "SalesManager", "IAPNative", "GameEventManager", "MiniGameManager",
+        "SoundManager", "TipsController", "SalesManager", "GameEventManager", "MiniGameManager",
         "GameRatingManager", "FairManager", "WindowManager", "Island", "UnitPool", "PrefabsManager",
         "SpawnManager", "SocialNetworking", "SyncManager", "TimeTraveler", "SaveManager", "TravelManager",
         "FacebookManager", "GameServicesManager", "NotificationManager", "StatisticsCollector", "GoogleStatistic",
         "AdsManager", "LocalNotificationManager", "EverydayBonusManager", "RetentionManager", "PrestigeManager",
-        "CollectionManager", "CalendarWindowController", "OnlineStatistics", "SessionStatisticCollector",
-        "QuestStatisticCollector", "NetworkManager", "InterfaceManager", "ButtonManager", "DailyQuestManager",
+        "CollectionManager", "CalendarWindowController", "OnlineStatistics", "NetworkManager", "InterfaceManager", "ButtonManager", "DailyQuestManager",
         "LoadManager",
     };
 
     static readonly string[] LoadLevelScripts = { "LoadLevel" };
+
+    // Serialized fields of the game's own types that a scene sets to another of its objects; fields of
+    // the engine's and the UI kit's types, and GameObjects, are always set.
+    static readonly string[] GameTypedFields = { "ApplicationLoader.loaderWindow" };
 
     static readonly Assembly Game = Assembly.Load("Game");
 
@@ -82,10 +85,11 @@ public static class Program
         var camera = new GameObject("Main Camera");
         camera.tag = "MainCamera";
         camera.AddComponent<Camera>();
+        Build(new[] { "CameraControl", "CameraScale", "RaycastThrow" }, null, camera);
         Build(IslandScripts, scene);
     }
 
-    static void Build(IEnumerable<string> scripts, string islandName = null)
+    static void Build(IEnumerable<string> scripts, string islandName = null, GameObject holder = null)
     {
         foreach (var name in scripts)
         {
@@ -95,13 +99,13 @@ public static class Program
                 Debug.LogWarning("host: script " + name + " is not in the build");
                 continue;
             }
-            var go = new GameObject(name == "Island" && islandName != null ? islandName : name);
+            var go = holder ?? new GameObject(name == "Island" && islandName != null ? islandName : name);
             Wire(go.AddComponent(type), 2);
         }
     }
 
     // Sets each serialized field that is still empty to a plain object of the type it names: a new
-    // GameObject, or a child object holding a component of that type.
+    // GameObject, or a child object holding a component of that type (game types only where listed).
     static void Wire(Component component, int depth)
     {
         if (depth == 0 || component == null)
@@ -114,7 +118,8 @@ public static class Program
                     continue;
                 if (field.GetValue(component) is UnityEngine.Object existing && existing != null)
                     continue;
-                bool isComponent = typeof(Component).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract;
+                bool isComponent = typeof(Component).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract
+                    && (field.FieldType.Assembly != Game || GameTypedFields.Contains(t.Name + "." + field.Name));
                 if (field.FieldType != typeof(GameObject) && !isComponent)
                     continue;
                 var child = new GameObject(field.Name);

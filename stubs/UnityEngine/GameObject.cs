@@ -82,6 +82,7 @@ namespace UnityEngine
             try
             {
                 var c = (Component)Activator.CreateInstance(type, true);
+                Cloner.InitSerialized(c);
                 c.gameObjectRef = this;
                 components.Add(c);
                 if (c is MonoBehaviour mb) EngineLoop.Register(mb);
