@@ -86,6 +86,11 @@ public static class Program
         camera.tag = "MainCamera";
         camera.AddComponent<Camera>();
         Build(new[] { "CameraControl", "CameraScale", "RaycastThrow" }, null, camera);
+        var ui = new GameObject("UI Root");
+        Build(new[] { "UIRoot", "UIPanel" }, null, ui);
+        var uiCamera = new GameObject("Camera");
+        uiCamera.transform.SetParent(ui.transform);
+        Build(new[] { "Camera", "UICamera" }, null, uiCamera);
         Build(IslandScripts, scene);
     }
 
@@ -93,7 +98,7 @@ public static class Program
     {
         foreach (var name in scripts)
         {
-            var type = Game.GetType(name);
+            var type = Game.GetTypes().Concat(typeof(UIRoot).Assembly.GetTypes()).FirstOrDefault(x => x.Name == name);
             if (type == null)
             {
                 Debug.LogWarning("host: script " + name + " is not in the build");
