@@ -169,10 +169,10 @@ public class AnnuityManager : MonoBehaviour
         state.annuities.RemoveAll(a => a.endTime <= now);
 
         activeActions = new Dictionary<int, ActiveAnnuity>();
-        var model = GameData.GetModel<AnnuityDataModel>();
+        List<AnnuityData> offers = GameData.GetModel<AnnuityDataModel>().GetList() ?? new List<AnnuityData>();
         foreach (SavedAnnuity saved in state.annuities)
         {
-            AnnuityData data = model.GetList().FirstOrDefault(a => a.id == saved.id);
+            AnnuityData data = offers.FirstOrDefault(a => a.id == saved.id);
             if (data == null)
             {
                 continue;

@@ -52,7 +52,7 @@ public class EnergyManager : MonoBehaviour, IStartManager, ISaveManager
     public void LoadGameData()
     {
         lastRestoreTime = UnixTime.instance.GetNowTime();
-        if (SceneGameData.instance.userJsonFile.Keys.Contains(SAVE_KEY))
+        if (SceneGameData.instance.userJsonFile.Keys.Contains(SAVE_KEY) && SceneGameData.instance.userJsonFile[SAVE_KEY] != null)
         {
             try
             {
@@ -64,8 +64,8 @@ public class EnergyManager : MonoBehaviour, IStartManager, ISaveManager
             }
         }
 
-        lastEnergy = Stock.instance.GetMaterialCount(Stock.ENERGY);
         Restore();
+        lastEnergy = Stock.instance.GetMaterialCount(Stock.ENERGY);
 
         // Removed before adding so a second load in the same scene never doubles the handlers.
         Timer.OnTick -= Restore;

@@ -40,7 +40,7 @@ public class FairManager : MonoBehaviour, IStartManager, ISaveManager
     public void LoadGameData()
     {
         bars = new Dictionary<int, Dictionary<int, FairBarSaveData>>();
-        if (!SceneGameData.instance.userJsonFile.Keys.Contains(SAVE_KEY))
+        if (!SceneGameData.instance.userJsonFile.Keys.Contains(SAVE_KEY) || SceneGameData.instance.userJsonFile[SAVE_KEY] == null)
         {
             return;
         }

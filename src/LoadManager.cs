@@ -248,12 +248,12 @@ public class LoadManager : MonoBehaviour
 		{
 			int currVersion = int.Parse(applicationVersions[i]);
 			int serVersion = int.Parse(serverVersions[i]);
+			// The first part that differs decides: app "2.1.0" vs server "1.1.5" returns true;
+			// "1.2" vs "1.3" returns false.
+			if (currVersion > serVersion)
+				return true;
 			if (currVersion < serVersion)
 			{
-				// A lower part is forgiven when the part before it is higher. App "2.0" vs server
-				// "1.5" returns true; "1.2" vs "1.3" returns false.
-				if (i > 0 && int.Parse(applicationVersions[i - 1]) > int.Parse(serverVersions[i - 1]))
-					return true;
 				Debug.LogError("Can play: " + false);
 				return false;
 			}

@@ -41,7 +41,7 @@ public class Locale : MonoBehaviour {
 							{
 								// Endings 11 to 19 use the third form: 11 gives form 2, while 1
 								// and 21 give form 0.
-								id = ((number < 11 || number > 19) ? 0 : 2);
+								id = ((number % 100 < 11 || number % 100 > 19) ? 0 : 2);
 								int index1 = strVm[id].IndexOf( "%d");
 								strings[i] = strVm[id].Remove( index1, 2);
 								strings[i] = strings[i].Insert( index1, temp);
@@ -51,7 +51,7 @@ public class Locale : MonoBehaviour {
 							{
 								// 2, 3, 4 and 22 take form 1; 12, 13 and 14 fall into the teens
 								// and take form 2.
-								id = ((number < 11 || number > 19) ? 1 : 2);
+								id = ((number % 100 < 11 || number % 100 > 19) ? 1 : 2);
 								int index2 = strVm[id].IndexOf( "%d");
 								strings[i] = strVm[id].Remove( index2, 2);
 								strings[i] = strings[i].Insert( index2, temp);
@@ -59,7 +59,7 @@ public class Locale : MonoBehaviour {
 							break;
 							case 3:
 							{
-								id = ((number < 11 || number > 19) ? 1 : 2);
+								id = ((number % 100 < 11 || number % 100 > 19) ? 1 : 2);
 								int index3 = strVm[id].IndexOf( "%d");
 								strings[i] = strVm[id].Remove( index3, 2);
 								strings[i] = strings[i].Insert( index3, temp);
@@ -67,7 +67,7 @@ public class Locale : MonoBehaviour {
 							break;
 							case 4:
 							{
-								id = ((number < 11 || number > 19) ? 1 : 2);
+								id = ((number % 100 < 11 || number % 100 > 19) ? 1 : 2);
 								int index4 = strVm[id].IndexOf( "%d");
 								strings[i] = strVm[id].Remove( index4, 2);
 								strings[i] = strings[i].Insert( index4, temp);

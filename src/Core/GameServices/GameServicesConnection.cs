@@ -20,14 +20,23 @@ namespace Core.GameServices
         }
 
         /// <summary>
-        /// A manual connect may show the sign-in dialog; an automatic one signs in silently.
+        /// A manual connect may show the sign-in dialog; an automatic one signs in silently. A
+        /// failed manual connect stops the automatic ones, a failed automatic one is tried again on
+        /// the next start.
         /// </summary>
         public static void TryConnectToGameService(Action<bool> callback, bool isManual)
         {
             Activate();
             PlayGamesPlatform.Instance.Authenticate(success =>
             {
-                SaveState(success ? ConnectionState.Connected : ConnectionState.Disconnected);
+                if (success)
+                {
+                    SaveState(ConnectionState.Connected);
+                }
+                else
+                {
+                    SaveState(isManual ? ConnectionState.Disconnected : ConnectionState.NeedConnect);
+                }
                 Debug.Log("Game services sign-in: " + success);
                 if (callback != null)
                 {
