@@ -5,8 +5,9 @@ using UnityEngine;
 namespace GameDataModel
 {
     /// <summary>
-    /// One zone; it has no Serializable attribute.
+    /// One zone.
     /// </summary>
+    [System.Serializable]
     public class ZonesData
     {
         public bool Visible;
