@@ -47,6 +47,17 @@ namespace UnityEngine
 
         internal static void Register(MonoBehaviour mb) => behaviours.Add(mb);
 
+        /// <summary>A loaded prefab is an asset: out of the registry and of every scene, so it gets no messages, is not found and outlives scene loads.</summary>
+        internal static void MakeAsset(GameObject go)
+        {
+            go.asset = true;
+            go.sceneRef = default;
+            objects.Remove(go);
+            foreach (var c in go.components)
+                if (c is MonoBehaviour mb) behaviours.Remove(mb);
+            foreach (var child in go.transform.children) MakeAsset(child.gameObject);
+        }
+
         internal static IEnumerable<GameObject> LiveObjects()
         {
             foreach (var go in objects.ToArray())
@@ -68,7 +79,7 @@ namespace UnityEngine
 
         internal static void Activate(GameObject go)
         {
-            if (suspendAwake > 0 || go.destroyed || !go.activeInHierarchy) return;
+            if (suspendAwake > 0 || go.destroyed || go.asset || !go.activeInHierarchy) return;
             foreach (var c in go.components.ToArray())
                 if (c is MonoBehaviour mb) Awaken(mb);
             foreach (var child in go.transform.children.ToArray())
@@ -77,7 +88,7 @@ namespace UnityEngine
 
         internal static void Awaken(MonoBehaviour mb)
         {
-            if (suspendAwake > 0 || mb.destroyed || !mb.gameObject.activeInHierarchy) return;
+            if (suspendAwake > 0 || mb.destroyed || mb.gameObject.asset || !mb.gameObject.activeInHierarchy) return;
             if (!mb.awoken)
             {
                 mb.awoken = true;

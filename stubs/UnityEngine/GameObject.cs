@@ -17,6 +17,7 @@ namespace UnityEngine
 
         internal readonly List<Component> components = new List<Component>();
         internal Scene sceneRef;
+        internal bool asset;   // a loaded prefab (Resources): outside every scene, gets no messages
         private bool activeSelfValue = true;
         private string tagValue = "Untagged";
         private readonly Transform transformValue;

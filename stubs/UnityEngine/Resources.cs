@@ -1,4 +1,4 @@
-// Stand-in for the engine's Resources, TextAsset and ScriptableObject: data files from a Resources/ folder beside the program, blank placeholders for art.
+// Stand-in for the engine's Resources, TextAsset and ScriptableObject: data files and prefabs (Prefab.cs) from a Resources/ folder beside the program, blank placeholders for art.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -99,6 +99,14 @@ namespace UnityEngine
         private static Object LoadUncached(string path, Type type)
         {
             string name = path.Substring(path.LastIndexOf('/') + 1);
+            string prefab = Path.Combine(Folder, path + Prefab.Extension);
+            if ((type.IsAssignableFrom(typeof(GameObject)) || typeof(Component).IsAssignableFrom(type)) && File.Exists(prefab))
+            {
+                // One asset per prefab file, whatever type it is asked for; a component type gives that component of the root.
+                var key = (path, typeof(GameObject));
+                if (!(cache.TryGetValue(key, out var go) && go)) cache[key] = go = Prefab.Load(prefab, name);
+                return type.IsAssignableFrom(typeof(GameObject)) ? go : ((GameObject)go).GetComponent(type);
+            }
             string file = FindFile(path);
             Object result;
             if (type.IsAssignableFrom(typeof(TextAsset)))
@@ -117,7 +125,7 @@ namespace UnityEngine
             }
             else if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) || type.IsAbstract)
             {
-                return null;   // no prefab files: the engine gives null for a missing asset
+                return null;   // no prefab file: the engine gives null for a missing asset
             }
             else
             {
@@ -149,7 +157,8 @@ namespace UnityEngine
             if (!Directory.Exists(dir)) return list.ToArray();
             var names = new SortedSet<string>(StringComparer.Ordinal);
             foreach (var f in Directory.GetFiles(dir))
-                if (Array.IndexOf(TextExtensions, Path.GetExtension(f)) >= 0) names.Add(Path.GetFileNameWithoutExtension(f));
+                if (Array.IndexOf(TextExtensions, Path.GetExtension(f)) >= 0)
+                    names.Add(f.EndsWith(Prefab.Extension, StringComparison.Ordinal) ? Path.GetFileName(f)[..^Prefab.Extension.Length] : Path.GetFileNameWithoutExtension(f));
             foreach (var n in names)
                 if (Load(path.Length == 0 ? n : path + "/" + n, typeof(T)) is T t) list.Add(t);
             return list.ToArray();
