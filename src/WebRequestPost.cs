@@ -121,14 +121,16 @@ public static class WebRequestPost
     {
         //Create new socket
         HttpWebRequest socket = (HttpWebRequest)WebRequest.Create(URL);
-        // id is taken from curMaxID, which tracks the index this request's result gets in
-        // wrResultList: each call adds one entry and increments once.
+        // The result is listed before anything can throw, so id stays its index in wrResultList
+        // and a reply never arrives before its entry.
         var obj = new WebRequestObject()
         {
             workSocket = socket,
-            id = curMaxID,
+            id = wrResultList.Count,
             Callback = callback
         };
+        var result = new WebRequestResult() { id = obj.id };
+        wrResultList.Add(result);
 
         curMaxID++;
         // Both counters start at 0, so the first request has id 0 and is sent with index=1.
@@ -176,9 +178,6 @@ public static class WebRequestPost
 
         // Returns at once; finish stays false until a callback fills the result.
         socket.BeginGetRequestStream(GetRequestStreamCallback, obj);
-
-        var result = new WebRequestResult() { id = obj.id };
-        wrResultList.Add(result);
 
         return result;
     }

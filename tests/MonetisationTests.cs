@@ -1,0 +1,105 @@
+using System.Linq;
+using GameDataModel;
+using SaveManagerNamespace;
+using UnityAds;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+
+public class MonetisationTests
+{
+    const int HandfulOfCoins = 278;
+
+    // Job 56: a coins pack bought in the bank gives nothing unless the store says it was paid.
+    [Fact]
+    public void BankPackIsGrantedOnlyWhenPaid()
+    {
+        SystemSupport.StartIsland();
+        var pack = SystemSupport.Wired<BankItem>(false);
+        pack.countLabel2 = null; // a one-prize tile has no second prize
+        pack.Initialize(GameData.GetModel<BankItemDataModel>().GetBankItem(HandfulOfCoins));
+        int coins = Stock.instance.GetMaterialCount(Stock.COINS);
+
+        pack.BuyIapWithReward();
+        Assert.Equal(coins, Stock.instance.GetMaterialCount(Stock.COINS));
+        Assert.Null(IAPNative.Instance.GetSaveData());
+
+        UnityPurchasing.ApproveNextPurchase();
+        pack.BuyIapWithReward();
+        Assert.Equal(coins + 500, Stock.instance.GetMaterialCount(Stock.COINS));
+        string uid = User.instance.userID;
+        SystemSupport.WaitFor(() => SystemSupport.ServerState()["orders"]?.AsArray()
+            .Any(o => (string)o["uID"] == uid && ((string)o["order"]).Contains("\"sid\":\"" + HandfulOfCoins + "\"")) == true);
+    }
+
+    // Job 57: a subscription costs gems, pays its bonus at once and its daily bonus once a day.
+    [Fact]
+    public void SubscriptionPaysItsBonusAndADailyBonusOnce()
+    {
+        SystemSupport.StartIsland();
+        int gems = Stock.instance.GetMaterialCount(Stock.GEMS);
+        AnnuityData offer = AnnuityManager.instance.GetActualLeft();
+
+        AnnuityManager.instance.Buy(offer.id);
+        int afterBuy = gems - 5 + 10;
+        Assert.Equal(afterBuy, Stock.instance.GetMaterialCount(Stock.GEMS));
+        Assert.True(AnnuityManager.instance.CanGetReward(offer.id));
+
+        AnnuityManager.instance.GetDailyReward(offer.id);
+        AnnuityManager.instance.GetDailyReward(offer.id);
+        Assert.Equal(afterBuy + 2, Stock.instance.GetMaterialCount(Stock.GEMS));
+        Assert.False(AnnuityManager.instance.CanGetReward(offer.id));
+    }
+
+    // Job 58: a promo unlocks at its level, is saved with its start, and a bought one leaves the offers.
+    [Fact]
+    public void PromoOpensAtItsLevelAndLeavesWhenBought()
+    {
+        SystemSupport.StartIsland(level: 1);
+        SystemSupport.WaitFor(() => ActionsFromServer.IsReady);
+        EngineLoop.Step();
+        SalesManager sales = SalesManager.Instance;
+        Assert.DoesNotContain("1_actions", sales._offers.Keys);
+
+        User.instance.LevelUp();
+        Assert.Contains("1_actions", sales._offers.Keys);
+        SaveManager.instance.SaveGame();
+        Assert.Equal("1", (string)SystemSupport.SavedUser()["newActions"]["1"]["sid"]);
+
+        sales.BuyAction("1");
+        Assert.DoesNotContain("1_actions", sales._offers.Keys);
+        Assert.True(sales._actionsArchive["1"].buyed);
+    }
+
+    // Job 59: with no ad ready, asking for a rewarded video neither rewards nor counts a view.
+    [Fact]
+    public void NoRewardWithoutAnAd()
+    {
+        SystemSupport.StartIsland();
+        AdsManager ads = AdsManager.Instance;
+        bool? rewarded = null;
+        Assert.False(ads.IsReady());
+        ads.ShowAds("rewardedVideo", success => rewarded = success);
+        EngineLoop.Run(10);
+        Assert.Null(rewarded);
+        Assert.Equal(0, ads.WatchAddCounter);
+        Assert.False(ads.IsLimitRiched);
+    }
+
+    // Rule of job 59: five views a day are the limit; a new day starts the count again.
+    [Fact]
+    public void AdViewsAreLimitedPerDay()
+    {
+        SystemSupport.StartIsland(edit: save =>
+        {
+            PrefsManager.SetObj(PrefsTypes.WatchAddCounter, 5);
+            PrefsManager.SetObj(PrefsTypes.AdsTimeCheckPoint, 1);
+        });
+        Assert.Equal(0, AdsManager.Instance.WatchAddCounter);
+        AdsManager.Instance.WatchAddCounter = 4;
+        Assert.False(AdsManager.Instance.IsLimitRiched);
+        AdsManager.Instance.WatchAddCounter = 5;
+        Assert.True(AdsManager.Instance.IsLimitRiched);
+        Assert.Equal(5, PrefsManager.GetObj(PrefsTypes.WatchAddCounter));
+    }
+}

@@ -1,0 +1,255 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using LitJson;
+using SaveManagerNamespace;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class SocialTests
+{
+    static readonly string Me = SystemInfo.deviceUniqueIdentifier;
+
+    // Sends a request to the game server as the client does and returns its reply.
+    static JsonData Ask(Dictionary<string, string> request)
+    {
+        var reply = WebRequestPost.StartSocketWebRequest(request);
+        TestGame.RunUntil(() => reply.finish, 300);
+        return JsonMapper.ToObject(reply.resultString)["data"];
+    }
+
+    static void StoreSave(string uid, string save)
+    {
+        Ask(new Dictionary<string, string> { { "ctr", "sync" }, { "act", "push" }, { "uID", uid }, { "data", save } });
+    }
+
+    // Job 38: friends list
+    [Fact]
+    public void FriendsListHoldsMeryWhileNobodyIsSignedInAndKeepsHerGuestActions()
+    {
+        GoalsSupport.StartIsland(GoalsSupport.Save(), "FacebookManager");
+        EngineLoop.Step();
+
+        var friends = FriendsManager.GetFriendsData();
+        Assert.Equal(new[] { "1" }, friends.Keys);
+        Assert.Equal(Lang.GetTitle(139), friends["1"].aka);
+        Assert.False(FacebookManager.IsLoggedToFB);
+        FriendsManager.instance.SaveFriendData();
+        Assert.Equal(5, (int)JsonMapper.ToObject(PrefsManager.GetObj(PrefsTypes.friends).ToString())["1"]["freeGifts"]);
+    }
+
+    [Fact]
+    public void FriendsFromFacebookJoinTheListOnlyWhenTheServerKnowsTheirLevel()
+    {
+        GoalsSupport.StartIsland(GoalsSupport.Save(), "FacebookManager");
+        StoreSave("fb-friend-7", "{\"user\":{\"level\":7}}");
+        EngineLoop.Step();
+        bool read = false;
+        FriendsManager.instance.ReadFriendsFromServerFinished += () => read = true;
+        foreach (var id in new[] { "fb-friend-7", "fb-friend-none" })
+            FacebookManager.instance.facebookFriends[id] = new FacebookFriendData { uid = id, aka = id, photoLink = "" };
+
+        typeof(FriendsManager).GetMethod("ReadAppFriends", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(FriendsManager.instance, null);
+        TestGame.RunUntil(() => read, 300);
+
+        var friends = FriendsManager.GetFriendsData();
+        Assert.Equal(7, friends["fb-friend-7"].level);
+        Assert.False(friends.ContainsKey("fb-friend-none"));
+        Assert.True(friends.ContainsKey("1"));
+    }
+
+    static readonly string[] Visit = { "FacebookManager", "SocialNetworking", "SaveManager", "SyncManager", "TravelManager" };
+
+    // From the own island to Mery's through the transit scene, as a tap on her in the friends list does.
+    static void VisitMery()
+    {
+        GoalsSupport.StartIsland(GoalsSupport.Save(level: 3, stock: "{\"2\":500,\"5\":5}"), Visit);
+        // The friend panel's free-action counter holds its label.
+        GoalsSupport.RegisterIsland("277", () => GoalsSupport.Field<GameObject>(Object.FindObjectOfType<TopPanelFriends>(), "freeGuestsActions").AddComponent<UILabel>(),
+            "GuestBonusManager", "TopPanelFriends");
+        // The transit scene holds a NetworkManager too: the sync still running from the island sends on through it.
+        SceneManager.RegisterBuilder("LoadLevel", () => GoalsSupport.Build("LoadLevel", "NetworkManager", "LoadLevel"));
+        EngineLoop.Step();
+        TravelManager.instance.LoadFriendDataWebRequest("1", "1");
+        TestGame.RunUntil(() => SceneManager.GetActiveScene().name == "277" && WorldManager.instance != null, 300, false);
+        EngineLoop.Step();
+        Assert.Null(IslandLoad.Failure);
+    }
+
+    // Job 39: visit a friend's island
+    [Fact]
+    public void VisitingMeryLoadsHerIslandAsAFriendWorld()
+    {
+        VisitMery();
+
+        Assert.True(WorldManager.instance.IsFriendWorld);
+        Assert.Equal("1", FriendData.instance.fbId);
+        Assert.Equal("277", WorldManager.instance.currentWorldName);
+        Assert.Equal(4, WorldManager.instance.unitData["277"].Count);
+    }
+
+    // Job 40: guest actions
+    [Fact]
+    public void GuestActionsOnMerysIslandUseTheFreeOnesFirstAndPayAtTheTarget()
+    {
+        VisitMery();
+        Assert.Equal(5, Stock.instance.freeGuestAction);
+        int coins = Stock.instance.GetMaterialCount(2);
+
+        for (int i = 0; i < 6; i++)
+            Stock.instance.MakeGuestAction();
+
+        Assert.Equal(0, Stock.instance.freeGuestAction);
+        Assert.Equal(4, Stock.instance.GetMaterialCount(5));
+        Assert.Equal(coins + 5, Stock.instance.GetMaterialCount(2));
+        Assert.Equal(5, GoalsSupport.Queued(WindowUtility.getGuestRewardWindow)["madeAct"]);
+        Assert.Equal(UnixTime.instance.GetTommorowTime(), (int)PrefsManager.GetObj(PrefsTypes.GuestTimeCheckpoint));
+    }
+
+    // Job 41: friends bonus
+    [Fact]
+    public void FirstVisitOfTheDayGivesAFlaskPerFriendAndQueuesTheCalendar()
+    {
+        GoalsSupport.StartIsland(() => Object.FindObjectOfType<EverydayBonusManager>().gameObject.AddComponent<EverydayFriendsGifts>(),
+            GoalsSupport.Save(), "FriendsManager", "EverydayBonusManager");
+        GoalsSupport.UnitsLoaded();
+        GoalsSupport.Wait(2);
+
+        Assert.Equal(5, Stock.instance.GetMaterialCount(312));
+        Assert.Equal(5, GoalsSupport.Queued(WindowUtility.friendsBonusWindow)["count"]);
+        Assert.Equal(SuperBank.BankTabsList.CalendarXWindow, GoalsSupport.Queued(WindowUtility.superRatingWindow)["section"]);
+        Assert.Equal(UnixTime.instance.GetTommorowTime(), (int)PrefsManager.GetObj(PrefsTypes.TimeCheckpoint));
+    }
+
+
+    // Our save as the server holds it.
+    static JsonData ServerSave()
+    {
+        var reply = Ask(new Dictionary<string, string> { { "ctr", "sync" }, { "act", "pop" }, { "uID", Me } });
+        return reply.Keys.Contains("json") ? reply["json"] : null;
+    }
+
+    static void WaitForServerCoins(int coins)
+    {
+        TestGame.RunUntil(() => ServerSave() is JsonData save && save.Keys.Contains("stock") && (int)save["stock"]["2"] == coins, 100);
+    }
+
+    // Job 43: Facebook login
+    [Fact]
+    public void FacebookLoginThatIsCancelledLeavesNobodySignedInAndSyncsTheSave()
+    {
+        GoalsSupport.StartIsland(GoalsSupport.Save(level: 3, stock: "{\"2\":4301}"), Visit);
+
+        FacebookManager.instance.FacebookInitialization();
+        WaitForServerCoins(4301);
+
+        Assert.False(FacebookManager.IsLoggedToFB);
+        Assert.Equal(0, (int)PrefsManager.GetObj(PrefsTypes.NeedConnectFb));
+        Assert.True(string.IsNullOrEmpty(SocialNetworking.instance.userData.platformId));
+    }
+
+    // Job 44: prestige ranking
+    [Fact]
+    public void PrestigeCountsPlacedUnitsAndPrestigeItemsAndRanksThePlayerOnTheServer()
+    {
+        GoalsSupport.StartIsland(GoalsSupport.Save(level: 3, stock: "{\"2\":4402,\"1018\":7}"), "PrestigeManager", "FacebookManager", "SocialNetworking", "SaveManager", "SyncManager");
+        var prestige = PrestigeManager.instance;
+        int answers = 0;
+        bool success = false;
+        prestige.OnPrestigeResponse += (ok, e) => { answers++; success = (bool)ok; };
+        GoalsSupport.UnitsLoaded();
+        TestGame.RunUntil(() => answers == 1, 300);
+        int expected = GameData.GetModel<GameDataModel.PrestigeDataModel>().GetList()
+            .Sum(p => p.Value * WorldManager.instance.GetCountUnitsInAllWorlds().GetValueOrDefault(p.Key)) + 7;
+        Assert.Equal(expected, prestige.MyPrestige);
+        Assert.Equal(expected, (int)PrefsManager.GetObj(PrefsTypes.Prestige));
+
+        SocialNetworking.instance.SyncUserDataWebRequest();
+        WaitForServerCoins(4402);
+        prestige.AskPrestigeRating();
+        TestGame.RunUntil(() => answers == 2, 300);
+        Assert.True(success);
+
+        var me = PrestigeManager.PrestigeData.Values.Single(p => p.Id == Me);
+        Assert.Equal(expected, me.Rating);
+        Assert.Equal(me.Rank, prestige.MyRank);
+    }
+
+    // Job 45: rating competition
+    [Fact]
+    public void RatingAsksForAFacebookLoginWhileNobodyIsSignedIn()
+    {
+        GoalsSupport.StartIsland(GoalsSupport.Save(level: 3), "FacebookManager", "SocialNetworking");
+        GameRatingManager.instance.LoadGameData();
+
+        GameRatingManager.instance.OpenWindow();
+
+        Assert.NotNull(GoalsSupport.Queued(WindowUtility.loginNoticeWindow));
+        Assert.Null(GoalsSupport.Queued(WindowUtility.pointsWindow));
+    }
+
+    [Fact]
+    public void RatingPutsThePlayerInARoomAndItsPointsReachTheLeaderboard()
+    {
+        GoalsSupport.StartIsland(GoalsSupport.Save(level: 3), "FacebookManager", "SocialNetworking");
+        var rating = GameRatingManager.instance;
+        rating.LoadGameData();
+        rating.GetRoomByFkFromServer();
+        TestGame.RunUntil(() => !string.IsNullOrEmpty(rating.currentRoomId), 300);
+        Assert.Equal(1, rating.currentRoomLevel);
+        Assert.True(rating.playersCount >= 1);
+
+        var shown = rating.playersScore;
+        rating.OpenLeaderboardWindow();
+        TestGame.RunUntil(() => rating.playersScore != shown, 300);
+        Assert.NotNull(GoalsSupport.Queued(WindowUtility.leaderboardWindow));
+        shown = rating.playersScore;
+        int before = shown.Single(p => p.FK == Me).Score;
+        rating.RatingStockPushWebRequest(10);
+        EngineLoop.RealTime = true;
+        EngineLoop.Run(15); // the kick is sent without waiting for its answer
+        rating.OpenLeaderboardWindow();
+        TestGame.RunUntil(() => rating.playersScore != shown, 300);
+
+        Assert.Equal(before + 10, rating.playersScore.Single(p => p.FK == Me).Score);
+    }
+
+    // Job 46: Play Games achievements and leaderboards
+    [Fact]
+    public void PlayGamesScoresAreKeptAndSavedWhileTheSignInFails()
+    {
+        GoalsSupport.StartIsland(GoalsSupport.Save(level: 3, more: ",\"leaderboards\":{\"0\":0,\"1\":40,\"2\":0,\"3\":0,\"4\":0}"));
+        bool? signedIn = null;
+        Core.GameServices.GameServicesConnection.TryConnectToGameService(ok => signedIn = ok, true);
+
+        Stock.instance.Add(2, 30);
+
+        Assert.False(signedIn);
+        Assert.False(Core.GameServices.GameServicesConnection.IsConnected());
+        Assert.Equal((int)Core.GameServices.ConnectionState.Disconnected, (int)PrefsManager.GetObj(PrefsTypes.NeedConnectGameServices));
+        Assert.Equal(70, GameServicesManager.instance.GetLeaderboardScore()[(int)LeaderboardType.Gold]);
+    }
+
+    [Fact]
+    public void VisitAchievementCountsADayAfterADayAndStartsAgainAfterTwo()
+    {
+        GoalsSupport.StartIsland(GoalsSupport.Save(level: 3));
+        var services = GameServicesManager.instance;
+        int Visits() => ((Dictionary<int, int>)services.GetSaveData())[(int)AchievementType.PlayGameOne];
+        void VisitAfter(int hours)
+        {
+            PrefsManager.SetObj(PrefsTypes.LastTimeVisitGameForAchievement, UnixTime.instance.GetNowTime() - hours * 3600);
+            services.ReportAchievementProgress(AchievementType.PlayGameOne, "visit");
+        }
+
+        services.ReportAchievementProgress(AchievementType.PlayGameOne, "visit");
+        Assert.Equal(1, Visits());
+        VisitAfter(5);
+        Assert.Equal(1, Visits());
+        VisitAfter(30);
+        Assert.Equal(2, Visits());
+        VisitAfter(50);
+        Assert.Equal(1, Visits());
+    }
+}

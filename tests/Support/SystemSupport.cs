@@ -1,0 +1,132 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Text.Json.Nodes;
+using LitJson;
+using SaveManagerNamespace;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// What the system, travel and monetisation tests share: a returning player's island, a scene's
+/// managers added as the scene holds them, the data with the device's language, and requests to
+/// the game server stand-in.
+/// </summary>
+public static class SystemSupport
+{
+    public static T Add<T>() where T : Component
+    {
+        return new GameObject(typeof(T).Name).AddComponent<T>();
+    }
+
+    /// <summary>
+    /// The program's start to the island, for a player past the tutorial: the default save with
+    /// the tutorial done, the hero chosen and the given level, changed further by <paramref name="edit"/>.
+    /// </summary>
+    public static void StartIsland(int level = 5, Action<JsonData> edit = null)
+    {
+        TestGame.Reset();
+        var save = JsonMapper.ToObject(((TextAsset)Resources.Load("DefaultSaveData/Save", typeof(TextAsset))).text);
+        save["isTutorial"] = false;
+        save["heroView"] = 1;
+        save["levels"] = level;
+        edit?.Invoke(save);
+        PrefsManager.SetObj(PrefsTypes.User, save.ToJson());
+        // The one SocialNetworking of a run keeps itself through scene loads, and so does the
+        // MainThread that WebRequestPost makes once to hand replies on; Reset destroyed them.
+        SocialNetworking.isInitialized = false;
+        if (UnityEngine.Object.FindObjectOfType<MainThread>() == null)
+            new GameObject("MainThread").AddComponent<MainThread>().Init();
+        TestGame.StartIsland();
+        if (TopPanelBridge.UIPanel == null)
+        {
+            // The island scene holds the top panel with its purchase tip, and Treasures; host/Program.cs does not build them yet.
+            var panel = Wired<TopPanel>();
+            typeof(TopPanel).GetField("purchaseTip", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(panel, Wired<PurchaseTip>());
+            TopPanelBridge.SwitchPanel(WorldManager.instance.worldState);
+        }
+        if (Treasures.instance == null)
+        {
+            Wired<Treasures>();
+            EngineLoop.Step();
+        }
+    }
+
+    /// <summary>
+    /// A script with its serialized parts (labels, sprites, child objects) set as host/Program.cs
+    /// sets a scene's; an inactive one gets no OnEnable.
+    /// </summary>
+    public static T Wired<T>(bool active = true) where T : Component
+    {
+        var holder = new GameObject(typeof(T).Name);
+        holder.SetActive(active);
+        T script = holder.AddComponent<T>();
+        typeof(Program).GetMethod("Wire", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { script, 2 });
+        return script;
+    }
+
+    /// <summary>Loads the island scene again, as after a restore, and waits until its managers have loaded.</summary>
+    public static void ReloadIsland(string scene = "150")
+    {
+        bool loaded = false;
+        Action onLoad = () => loaded = true;
+        LoadManager.SceneLoad += onLoad;
+        try
+        {
+            SceneManager.LoadScene(scene);
+            TestGame.RunUntil(() => loaded, 300, false);
+        }
+        finally
+        {
+            LoadManager.SceneLoad -= onLoad;
+        }
+    }
+
+    /// <summary>The user record as the game last saved it in PlayerPrefs.</summary>
+    public static JsonData SavedUser()
+    {
+        return JsonMapper.ToObject(PrefsManager.GetObj(PrefsTypes.User).ToString());
+    }
+
+    /// <summary>The preloader's data step: the language is picked before the locales load.</summary>
+    public static void LoadDataWithLanguage()
+    {
+        new GameObject("AssetBundleLoader").AddComponent<AssetBundleLoader>();
+        Lang.PickLanguage();
+        TestGame.RunUntil(() => AssetBundleLoader.instance.IsBundlesLoaded, 300, false);
+    }
+
+    /// <summary>Sends a request as the game does (NetworkManager signs it) and waits for the answer.</summary>
+    public static JsonData Post(params string[] keysAndValues)
+    {
+        if (NetworkManager.instance == null)
+            Add<NetworkManager>();
+        var request = new Dictionary<string, string>();
+        for (int i = 0; i < keysAndValues.Length; i += 2)
+            request.Add(keysAndValues[i], keysAndValues[i + 1]);
+        WebRequestResult result = WebRequestPost.StartSocketWebRequest(request);
+        TestGame.RunUntil(() => result.finish, 300);
+        return JsonMapper.ToObject(result.resultString);
+    }
+
+    /// <summary>The save that the game server stand-in holds for a user id, or null.</summary>
+    public static JsonData ServerSave(string uid)
+    {
+        JsonData data = Post("ctr", "sync", "act", "pop", "uID", uid)["data"];
+        return data.Keys.Contains("json") ? data["json"] : null;
+    }
+
+    /// <summary>The game server stand-in's state file: users, reports, statistics, errors...</summary>
+    public static JsonNode ServerState()
+    {
+        string path = Path.Combine(TestGame.Folder, "server-state.json");
+        return File.Exists(path) ? JsonNode.Parse(File.ReadAllText(path)) : new JsonObject();
+    }
+
+    /// <summary>Runs frames (real time, so that server replies arrive) until the condition holds.</summary>
+    public static void WaitFor(Func<bool> condition, int seconds = 10)
+    {
+        TestGame.RunUntil(condition, seconds * 30);
+    }
+}

@@ -1,0 +1,339 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Security.Cryptography;
+using System.Text;
+using LitJson;
+using SaveManagerNamespace;
+using UnityEngine;
+using Xunit;
+using Notifications = Assets.SimpleAndroidNotifications.NotificationManager;
+
+public class SystemTests
+{
+    static string Call(string method, object argument)
+    {
+        var info = typeof(WebRequestPost).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Static);
+        return (string)info.Invoke(null, new[] { argument });
+    }
+
+    // Job 61 rule: settings keep their type; a world is kept under its scene's name.
+    [Fact]
+    public void SavePrefsKeepTypedValuesAndWorldsByName()
+    {
+        TestGame.Reset();
+        SystemSupport.Add<WorldManager>();
+        PrefsManager.SetObj(PrefsTypes.LastSceneName, "420");
+        PrefsManager.SetObj(PrefsTypes.vip, 1);
+        PrefsManager.SetObjWithCheckDataType(PrefsTypes.ServerTimeDifference, "-42");
+        PrefsManager.SetObjLoadFromSave(PrefsTypes.SceneName, "692", "{\"692\":{}}");
+
+        Assert.Equal("420", PrefsManager.GetObj(PrefsTypes.LastSceneName));
+        Assert.Equal(1, PrefsManager.GetObj(PrefsTypes.vip));
+        Assert.Equal(-42, PrefsManager.GetObj(PrefsTypes.ServerTimeDifference));
+        Assert.Equal("{\"692\":{}}", PrefsManager.GetWorld("692"));
+        Assert.Null(PrefsManager.GetWorld("277"));
+        Assert.Equal(string.Empty, PrefsManager.GetObj(PrefsTypes.User));
+        Assert.Throws<FormatException>(() => PrefsManager.SetObjWithCheckDataType(PrefsTypes.vip, "yes"));
+    }
+
+    // Rule of every request: crc = md5(crcString + values in order + seconds), lower-case hex.
+    [Fact]
+    public void RequestSignatureIsTheMd5OfSecretValuesAndTime()
+    {
+        var request = new Dictionary<string, string> { { "ctr", "user" }, { "act", "session" } };
+        string values = Call("ResultPacker", request);
+        Assert.Equal("usersession", values);
+        string expected = Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes("K" + values + "1000"))).ToLowerInvariant();
+        Assert.Equal(expected, Call("Md5Sum", "K" + values + "1000"));
+        Assert.Equal(32, Call("Md5Sum", "").Length);
+    }
+
+    // Rule of every request: one that fails before it is sent (here: no NetworkManager to sign it)
+    // leaves the later ones working.
+    [Fact]
+    public void RequestThatFailsToStartDoesNotStallTheNext()
+    {
+        TestGame.Reset();
+        var request = new Dictionary<string, string> { { "ctr", "user" }, { "act", "time" }, { "uID", "x" } };
+        Assert.Throws<NullReferenceException>(() => WebRequestPost.StartSocketWebRequest(request));
+        Assert.True((int)SystemSupport.Post("ctr", "user", "act", "time", "uID", "x")["data"]["__time"] > 0);
+    }
+
+    // Job 70 rule: a cloud save of a newer version asks for an update, an older or equal one loads.
+    [Fact]
+    public void VersionCheckComparesPartsInOrder()
+    {
+        string kept = Environment.GetEnvironmentVariable("APP_VERSION");
+        try
+        {
+            Environment.SetEnvironmentVariable("APP_VERSION", "2.1.0");
+            Assert.True(LoadManager.CheckVersion("2.1.0"));
+            Assert.True(LoadManager.CheckVersion("2.0.9"));
+            Assert.True(LoadManager.CheckVersion("1.1.5"));
+            Assert.True(LoadManager.CheckVersion("2.1"));
+            Assert.False(LoadManager.CheckVersion("2.1.1"));
+            Assert.False(LoadManager.CheckVersion("2.2.0"));
+            Assert.False(LoadManager.CheckVersion("3.0"));
+            Assert.Throws<FormatException>(() => LoadManager.CheckVersion("2.x"));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("APP_VERSION", kept);
+        }
+    }
+
+    // Locale rule: the plural form follows the last two digits of the number.
+    [Fact]
+    public void LocalePluralsFollowTheNumbersEnding()
+    {
+        TestGame.Reset();
+        SystemSupport.LoadDataWithLanguage();
+        const string apples = "[%d apple|%d apples A|%d apples B] left";
+        Assert.Equal("1 apple left", Locale.Concat(apples, "1"));
+        Assert.Equal("21 apple left", Locale.Concat(apples, "21"));
+        Assert.Equal("3 apples A left", Locale.Concat(apples, "3"));
+        Assert.Equal("12 apples B left", Locale.Concat(apples, "12"));
+        Assert.Equal("111 apples B left", Locale.Concat(apples, "111"));
+        Assert.Equal("5 apples B left", Locale.Concat(apples, "5"));
+        Assert.Equal("Bob has 7 coins", Locale.Concat("%s has %d coins", "Bob", "7"));
+    }
+
+    // Job 61: going to the background saves the island; the next load restores it.
+    [Fact]
+    public void SaveOnPauseAndRestoreOnLoad()
+    {
+        SystemSupport.StartIsland();
+        Stock.instance.Add(20, 7);
+        EngineLoop.Pause(true);
+        EngineLoop.Pause(false);
+        Assert.Equal(12, (int)SystemSupport.SavedUser()["stock"]["20"]);
+
+        Stock.instance.Take(20, 12);
+        SystemSupport.ReloadIsland();
+        Assert.Equal(12, Stock.instance.GetMaterialCount(20));
+        Assert.Equal(500, Stock.instance.GetMaterialCount(Stock.COINS));
+    }
+
+    // Job 62: a save pushed to the server is what a later restore from the server brings back.
+    [Fact]
+    public void CloudSyncRestoresThePushedSave()
+    {
+        SystemSupport.StartIsland();
+        string uid = User.instance.userID;
+        Stock.instance.Add(20, 7);
+        Assert.True(SaveManager.instance.SaveGame());
+        SystemSupport.WaitFor(() => (int?)SystemSupport.ServerSave(uid)?["stock"]["20"] == 12);
+
+        JsonData local = SystemSupport.SavedUser();
+        local["stock"]["20"] = 0;
+        PrefsManager.SetObj(PrefsTypes.User, local.ToJson());
+        Stock.instance.Take(20, 12);
+        bool loaded = false;
+        Action onLoad = () => loaded = true;
+        LoadManager.SceneLoad += onLoad;
+        try
+        {
+            SyncManager.instance.LoadLastSuccessSaveWithoutChoice();
+            SystemSupport.WaitFor(() => loaded);
+        }
+        finally
+        {
+            LoadManager.SceneLoad -= onLoad;
+        }
+        Assert.Equal(12, Stock.instance.GetMaterialCount(20));
+        Assert.Equal(12, (int)SystemSupport.SavedUser()["stock"]["20"]);
+    }
+
+    // Job 63: the device clock is checked against the server's within ±300 s; a jump counts once.
+    [Fact]
+    public void TimeCheckCountsAJumpOutsideTheWindowOnce()
+    {
+        SystemSupport.StartIsland();
+        TimeTraveler traveler = TimeTraveler.instance;
+        int points = traveler.PPoints;
+        Action check = () =>
+        {
+            bool done = false;
+            traveler.CheckServerTimeWebRequest(() => done = true);
+            SystemSupport.WaitFor(() => done);
+        };
+
+        PrefsManager.SetObj(PrefsTypes.ServerTimeDifference, 200);
+        check();
+        Assert.Equal(points, traveler.PPoints);
+        Assert.Equal(200, PrefsManager.GetObj(PrefsTypes.ServerTimeDifference));
+
+        PrefsManager.SetObj(PrefsTypes.ServerTimeDifference, -1000);
+        check();
+        Assert.Equal(points + 1, traveler.PPoints);
+        Assert.InRange((int)PrefsManager.GetObj(PrefsTypes.ServerTimeDifference), -5, 5);
+
+        check();
+        Assert.Equal(points + 1, traveler.PPoints);
+        Assert.StartsWith((points + 1) + ",", PrefsManager.GetObj(PrefsTypes.TimeTraveler).ToString());
+    }
+
+    // Job 63: a ban the server holds reaches the game, and a banned player's save is not pushed.
+    [Fact]
+    public void BannedPlayersSaveIsNotPushed()
+    {
+        string uid = SystemInfo.deviceUniqueIdentifier;
+        TestGame.Reset();
+        SystemSupport.Post("ctr", "admin", "act", "setban", "uID", uid, "ban", "TIME_REWIND_BAN");
+        try
+        {
+            SystemSupport.StartIsland();
+            SystemSupport.WaitFor(() => UnixTime.instance.IsTimeGet);
+            Assert.Equal(BanType.TIME_REWIND_BAN, UnixTime.instance.GetBanType());
+
+            string before = SystemSupport.ServerSave(uid)?.ToJson();
+            Stock.instance.Add(20, 7);
+            SaveManager.instance.SaveGame();
+            EngineLoop.RealTime = true;
+            EngineLoop.Run(30);
+            Assert.Equal(before, SystemSupport.ServerSave(uid)?.ToJson());
+        }
+        finally
+        {
+            SystemSupport.Post("ctr", "admin", "act", "setban", "uID", uid, "ban", "NO_BAN");
+        }
+    }
+
+    // Rule of job 63: a banned player whose server save is gone starts the game over.
+    [Fact]
+    public void BannedPlayerWithoutServerSaveStartsOver()
+    {
+        SystemSupport.StartIsland(edit: save => save["user"] = JsonMapper.ToObject("{\"ban\":1}"));
+        PrefsManager.SetObj(PrefsTypes.vip, 1);
+        bool loaded = false;
+        Action onLoad = () => loaded = true;
+        LoadManager.SceneLoad += onLoad;
+        try
+        {
+            SyncManager.instance.LoadAnotherSave("nobody-" + Guid.NewGuid());
+            SystemSupport.WaitFor(() => loaded);
+        }
+        finally
+        {
+            LoadManager.SceneLoad -= onLoad;
+        }
+        Assert.Equal(0, PrefsManager.GetObj(PrefsTypes.vip));
+        Assert.True(WorldManager.instance.IsTutorial);
+    }
+
+    // Job 64: the device's language is picked and saved on first run, and texts come from its locale.
+    [Fact]
+    public void LanguageIsPickedFromTheDeviceAndLoaded()
+    {
+        TestGame.Reset();
+        SystemSupport.LoadDataWithLanguage();
+        Assert.Equal("en", PrefsManager.GetObj(PrefsTypes.CurrentLanguage));
+        Assert.Equal("en", Lang.GetCurrLanguage());
+        Assert.Equal("Coins", Lang.GetTitle(Stock.COINS));
+    }
+
+    // Job 65: sound and music switched off stay off after the next load.
+    [Fact]
+    public void SoundTogglesAreKept()
+    {
+        SystemSupport.StartIsland();
+        Assert.True(SoundManager.Instance.IsPlaySoundEfx);
+        SoundManager.Instance.IsPlaySoundEfx = false;
+        SoundManager.Instance.IsPlaySoundMusic = false;
+        Assert.True(SoundManager.Instance.birdsSource.mute);
+
+        SystemSupport.ReloadIsland();
+        Assert.False(SoundManager.Instance.IsPlaySoundEfx);
+        Assert.False(SoundManager.Instance.IsPlaySoundMusic);
+        Assert.Equal(1, PrefsManager.GetObj(PrefsTypes.PlaySoundEfx));
+    }
+
+    // Job 66: a reminder switched off stays off; going to the background schedules the others.
+    [Fact]
+    public void RemindersFollowTheSettings()
+    {
+        SystemSupport.StartIsland();
+        LocalNotificationManager.instance.EnableNotifications();
+        LocalNotificationManager.instance.DisableNotification(NotificationEventType.EnergyRestored);
+        Assert.False(LocalNotificationObserver.instance.CheckNotificationEnabled(NotificationEventType.EnergyRestored));
+        Assert.True(LocalNotificationObserver.instance.CheckNotificationEnabled(NotificationEventType.ComeBack));
+
+        Notifications.CancelAll();
+        EngineLoop.Pause(true);
+        Assert.Contains(Notifications.Scheduled, n => (n.Id & 0xFFFF) == (int)NotificationEventType.ComeBack);
+        Assert.DoesNotContain(Notifications.Scheduled, n => (n.Id & 0xFFFF) == (int)NotificationEventType.EnergyRestored);
+        EngineLoop.Pause(false);
+    }
+
+    // Job 69: the rate prompt's "don't show again" choice is saved with the user and read back.
+    [Fact]
+    public void RatePromptChoiceIsKept()
+    {
+        SystemSupport.StartIsland(edit: save => save["showRateWind"] = "no");
+        Assert.False(NotificationManager.instance.showRate);
+        Assert.True(NotificationManager.instance.showFB);
+        SaveManager.instance.SaveGame();
+        Assert.Equal("no", (string)SystemSupport.SavedUser()["showRateWind"]);
+    }
+
+    // Job 70: without a connection the no-internet listeners are told.
+    [Fact]
+    public void NoInternetIsReported()
+    {
+        TestGame.Reset();
+        bool told = false;
+        Action onNoInternet = () => told = true;
+        NetworkManager.OnNoInternetFound += onNoInternet;
+        try
+        {
+            Assert.Equal(!NetworkManager.checkInternetQuick(), told);
+        }
+        finally
+        {
+            NetworkManager.OnNoInternetFound -= onNoInternet;
+        }
+    }
+
+    // Job 71: quitting the app saves the game.
+    [Fact]
+    public void QuitSavesTheGame()
+    {
+        SystemSupport.StartIsland();
+        Stock.instance.Add(20, 7);
+        SystemSupport.Add<QuitWindow>().Quit();
+        Assert.True(EngineLoop.HasQuit);
+        Assert.Equal(12, (int)SystemSupport.SavedUser()["stock"]["20"]);
+    }
+
+    // Job 73: a completed quest is reported to the server.
+    [Fact]
+    public void CompletedQuestReachesTheServer()
+    {
+        SystemSupport.StartIsland();
+        string uid = User.instance.userID;
+        int before = SystemSupport.ServerState()["quests"]?.AsArray().Count ?? 0;
+        QuestManager.instance.CheckAction("field", "plant", 60, 1, 0f);
+        SystemSupport.WaitFor(() => QuestManager.instance.IsComplete(1));
+        SystemSupport.WaitFor(() => (SystemSupport.ServerState()["quests"]?.AsArray().Count ?? 0) > before);
+        var sent = SystemSupport.ServerState()["quests"].AsArray().Last();
+        Assert.Equal(uid, (string)sent["uID"]);
+        Assert.Equal("1", (string)sent["qID"]);
+    }
+
+    // Job 74: the stock admin tool of the editor adds and removes items.
+    [Fact]
+    public void StockAdminToolAddsAndRemovesItems()
+    {
+        SystemSupport.StartIsland();
+        var tool = SystemSupport.Add<StockAdminHelper>();
+        tool.StockItemSid = 21;
+        tool.ItemsCount = 4;
+        int eggs = Stock.instance.GetMaterialCount(21);
+        tool.AddItemToStock();
+        Assert.Equal(eggs + 4, Stock.instance.GetMaterialCount(21));
+        tool.RemoveItemFromStock();
+        Assert.Equal(eggs, Stock.instance.GetMaterialCount(21));
+    }
+}

@@ -1,0 +1,134 @@
+using System;
+using LitJson;
+using SaveManagerNamespace;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class TravelEventsTests
+{
+    // Job 47: travelling to another own island saves, passes the transit scene and loads that island.
+    [Fact]
+    public void TravelLoadsTheOtherIsland()
+    {
+        SystemSupport.StartIsland();
+        Stock.instance.Add(20, 7);
+        bool loaded = false;
+        Action onLoad = () => loaded = true;
+        LoadManager.SceneLoad += onLoad;
+        try
+        {
+            TravelManager.instance.LoadTerritory("420");
+            SystemSupport.WaitFor(() => loaded);
+        }
+        finally
+        {
+            LoadManager.SceneLoad -= onLoad;
+        }
+        Assert.Equal("420", SceneManager.GetActiveScene().name);
+        Assert.Equal("420", WorldManager.instance.currentWorldName);
+        Assert.Equal("420", PrefsManager.GetObj(PrefsTypes.LastSceneName));
+        Assert.Equal(12, Stock.instance.GetMaterialCount(20));
+    }
+
+    // Job 48: on a treasure island materials go to the island's own stock; currencies stay shared.
+    [Fact]
+    public void TreasureIslandKeepsItsOwnStock()
+    {
+        SystemSupport.StartIsland();
+        WorldManager.instance.worldState = WorldState.TREASURE_WORLD;
+        int onIsland = Stock.instance.GetMaterialCount(20);
+        Stock.instance.Add(20, 3);
+        Stock.instance.Add(Stock.COINS, 10);
+        Assert.Equal(onIsland + 3, Stock.instance.GetMaterialCount(20));
+        Assert.True(Stock.instance.Take(20, onIsland + 3));
+        Assert.False(Stock.instance.CheckMaterial(20, 1));
+
+        WorldManager.instance.worldState = WorldState.MAIN_WORLD;
+        Assert.Equal(5, Stock.instance.GetMaterialCount(20));
+        Assert.Equal(510, Stock.instance.GetMaterialCount(Stock.COINS));
+    }
+
+    // Job 50: the character goes one route at a time, chest by chest; a chest pays once, when reached.
+    [Fact]
+    public void TreasureMapRouteIsTravelledChestByChest()
+    {
+        SystemSupport.StartIsland();
+        var map = (MapOfTreasuresEvent)GameEventManager.instance.currentEvent;
+        int coins = Stock.instance.GetMaterialCount(Stock.COINS);
+
+        Assert.False(map.CanTravel(0, 1));
+        Assert.True(map.CanTravel(0, 0));
+        map.StartTravel(0, 0, 3600);
+        Assert.False(map.CanTravel(0, 0));
+        Assert.False(map.CanGetReward(0, 0));
+
+        map.EndTravel(0, 0);
+        Assert.True(map.CanGetReward(0, 0));
+        map.GetReward(0, 0);
+        Assert.False(map.CanGetReward(0, 0));
+        Assert.Equal(coins + 10, Stock.instance.GetMaterialCount(Stock.COINS));
+
+        SaveManager.instance.SaveGame();
+        SystemSupport.ReloadIsland();
+        map = (MapOfTreasuresEvent)GameEventManager.instance.currentEvent;
+        Assert.Equal(0, map.eventSave[map.currentEventId].treasureRouteSave[0].needGetReward);
+        Assert.False(map.CanTravel(0, 0));
+    }
+
+    // Job 52: the fair's row progress is kept with the user.
+    [Fact]
+    public void FairProgressIsKept()
+    {
+        SystemSupport.StartIsland(edit: save => save["fair"] = JsonMapper.ToObject("{\"69\":{\"20\":{\"kicks\":2,\"receivedPrizes\":1}}}"));
+        FairBarSaveData row = FairManager.instance.GetBarSaveBySid(69, 20);
+        Assert.Equal(2, row.kicks);
+        row.kicks++;
+        FairManager.instance.GetBarSaveBySid(69, 21).receivedPrizes = 1;
+
+        SaveManager.instance.SaveGame();
+        SystemSupport.ReloadIsland();
+        Assert.Equal(3, FairManager.instance.GetBarSaveBySid(69, 20).kicks);
+        Assert.Equal(1, FairManager.instance.GetBarSaveBySid(69, 21).receivedPrizes);
+    }
+
+    // Job 53: the duck shooter spends start lives, earns rewards by score, and keeps both.
+    [Fact]
+    public void DuckShooterKeepsLivesScoreAndRewards()
+    {
+        SystemSupport.StartIsland();
+        var game = (DuckShooterMiniGame)MiniGameManager.instance.GetCurrentMiniGame;
+        Assert.Equal(3, game.miniGameSave.startLifes);
+        game.UseStartLife();
+        game.AddScores(60);
+        Assert.Equal(0, game.GetRewardsWin());
+        game.AddScores(60);
+        Assert.Equal(1, game.GetRewardWaitTaken());
+        game.TakeReward();
+        Assert.Equal(0, game.GetRewardWaitTaken());
+
+        SaveManager.instance.SaveGame();
+        SystemSupport.ReloadIsland();
+        game = (DuckShooterMiniGame)MiniGameManager.instance.GetCurrentMiniGame;
+        Assert.Equal(2, game.miniGameSave.startLifes);
+        Assert.Equal(120, game.miniGameSave.score);
+        Assert.Equal(0, game.GetRewardWaitTaken());
+    }
+
+    // Job 54: a trading-post order asks for a material of the player's level and pays by its count.
+    [Fact]
+    public void OrderAsksForAnUnlockedMaterial()
+    {
+        SystemSupport.StartIsland();
+        var orders = new OrdersModel { Sid = 102 };
+        for (int i = 0; i < 20; i++)
+        {
+            OrderItemVO order = orders.generateOrder();
+            OrderRequireVO need = Assert.Single(order.requireList);
+            Assert.Equal(20, need.sid);
+            Assert.InRange(need.count, 2, 5);
+            Assert.Equal(2 * need.count, order.coinsReward);
+            Assert.Equal(need.count, order.expReward);
+            Assert.Equal(need.count <= 5 ? OrderItemVO.Ready : OrderItemVO.InProgress, order.state);
+        }
+    }
+}
