@@ -16,10 +16,12 @@ public static class Program
     static readonly string[] PreloaderScripts = { "NetworkManager", "AssetBundleLoader", "UnixTime", "ApplicationLoader" };
 
     // Scripts that an island scene holds: the managers that LoadManager's steps call, those that
-    // start themselves, and LoadManager last, since its Awake runs every load step.
+    // start themselves, and LoadManager last, since its Awake runs every load step. Objects go in the
+    // order they were made when the scene unloads: UnitsManager comes after the scripts that leave its
+    // events in OnDisable/OnDestroy.
     static readonly string[] IslandScripts =
     {
-        "App", "Timer", "SpriteManager", "SceneGameData", "WorldManager", "User", "UserController", "UnitsManager",
+        "App", "Timer", "SpriteManager", "SceneGameData", "WorldManager", "User", "UserController",
         "QuestManager", "UpdateNewsManager", "FriendsManager", "EnergyManager", "GuestBonusManager",
         "SoundManager", "TipsController", "SalesManager", "GameEventManager", "MiniGameManager",
         "GameRatingManager", "FairManager", "WindowManager", "Island", "UnitPool", "PrefabsManager",
@@ -27,14 +29,39 @@ public static class Program
         "FacebookManager", "GameServicesManager", "NotificationManager", "StatisticsCollector", "GoogleStatistic",
         "AdsManager", "LocalNotificationManager", "EverydayBonusManager", "RetentionManager", "PrestigeManager",
         "CollectionManager", "CalendarWindowController", "OnlineStatistics", "NetworkManager", "InterfaceManager", "ButtonManager", "DailyQuestManager",
-        "LoadManager",
+        "MaterialManager", "Treasures", "UnitsManager", "LoadManager",
     };
 
-    static readonly string[] LoadLevelScripts = { "LoadLevel" };
+    static readonly string[] LoadLevelScripts = { "NetworkManager", "LoadLevel" };
 
     // Serialized fields of the game's own types that a scene sets to another of its objects; fields of
     // the engine's and the UI kit's types, and GameObjects, are always set.
-    static readonly string[] GameTypedFields = { "ApplicationLoader.loaderWindow" };
+    static readonly string[] GameTypedFields =
+    {
+        "ApplicationLoader.loaderWindow", "TopPanel.salesPresenter", "TopPanelFriends.salesPresenter",
+        "TopPanelFriends.guestActionTip", "TopPanelFriends.freeGuestActionTip",
+    };
+
+    // Components that the object of a GameObject field holds in the scene, where the start reads them.
+    static readonly Dictionary<string, string[]> FieldComponents = new Dictionary<string, string[]>
+    {
+        ["InterfaceManager.friendBtn"] = new[] { "TweenPosition" },
+        ["InterfaceManager.friendPanel"] = new[] { "TweenPosition" },
+        ["InterfaceManager.additionalPanel"] = new[] { "TweenPosition" },
+        ["TopPanelFriends.freeGuestsActions"] = new[] { "UILabel" },
+        ["PrefabsManager.dialogBox"] = new[] { "UnitTipWindow" },
+        ["PrefabsManager.buyedItem"] = new[] { "UI2DSprite", "CollectedItem" },
+    };
+
+    // The window prefabs that WindowManager.windowsPrefabs lists, by name, with their script: only those
+    // that the start itself opens or reads (the top panel shows the empty loader until the units have
+    // loaded; CalendarWindowController takes its view at start; the first start's cutscene talks in
+    // the tutorial window).
+    static readonly (string name, string script)[] Windows =
+    {
+        ("EmptyLoaderWindow", "EmptyPreloaderWindow"), ("CalendarWindow", "CalendarWindowView"),
+        ("TutorialWindow", "TutorialWindow"),
+    };
 
     static readonly Assembly Game = Assembly.Load("Game");
 
@@ -79,7 +106,6 @@ public static class Program
         SceneManager.RegisterBuilder("LoadLevel", () => Build(LoadLevelScripts));
     }
 
-    // The island object is named after its scene: its map, units and territories go by that name.
     static void BuildIsland(string scene)
     {
         var camera = new GameObject("Main Camera");
@@ -91,26 +117,67 @@ public static class Program
         var uiCamera = new GameObject("Camera");
         uiCamera.transform.SetParent(ui.transform);
         Build(new[] { "Camera", "UICamera" }, null, uiCamera);
+        var overDepth = new GameObject("OverDepthItems");
+        overDepth.transform.SetParent(ui.transform);
+        Build(new[] { "OverDepthItems" }, null, overDepth);
+        // The prefabs that the scene refers to are assets, not scene objects: they wait under an
+        // inactive holder, so none of their scripts runs until the code makes a copy.
+        prefabs = new GameObject("Prefabs");
+        prefabs.SetActive(false);
+        Build(new[] { scene == "277" ? "TopPanelFriends" : "TopPanel" }, null, null);
         Build(IslandScripts, scene);
+        var windowManager = (Component)UnityEngine.Object.FindObjectOfType(GameType("WindowManager"));
+        var list = (List<GameObject>)windowManager.GetType().GetField("windowsPrefabs").GetValue(windowManager);
+        foreach (var (name, script) in Windows)
+            list.Add(Prefab(name, script));
+        // The music the scene holds: the clips that the sound manager names, the first on the music source.
+        var sound = UnityEngine.Object.FindObjectOfType<SoundManager>();
+        sound.audioClipArray = new List<AudioClip> { Resources.Load<AudioClip>("MainMusic"), Resources.Load<AudioClip>("MainMusic2") };
+        sound.musicSource.clip = sound.audioClipArray[0];
     }
+
+    static GameObject prefabs;
+
+    static GameObject Prefab(string name, params string[] scripts)
+    {
+        var prefab = new GameObject(name);
+        prefab.transform.SetParent(prefabs.transform);
+        Build(scripts, null, prefab);
+        return prefab;
+    }
+
+    static Type GameType(string name) =>
+        Game.GetTypes().Concat(typeof(UIRoot).Assembly.GetTypes()).FirstOrDefault(x => x.Name == name);
 
     static void Build(IEnumerable<string> scripts, string islandName = null, GameObject holder = null)
     {
         foreach (var name in scripts)
         {
-            var type = Game.GetTypes().Concat(typeof(UIRoot).Assembly.GetTypes()).FirstOrDefault(x => x.Name == name);
+            var type = GameType(name);
             if (type == null)
             {
                 Debug.LogWarning("host: script " + name + " is not in the build");
                 continue;
             }
-            var go = holder ?? new GameObject(name == "Island" && islandName != null ? islandName : name);
+            var go = holder ?? (name == "Island" && islandName != null ? IslandObject(islandName) : new GameObject(name));
             Wire(go.AddComponent(type), 2);
         }
     }
 
+    // The island object is named after its scene (its map, units and territories go by that name), shows
+    // the island's sprite and sits in a root of its own, beside which the territory is placed.
+    static GameObject IslandObject(string scene)
+    {
+        var world = new GameObject("World");
+        var island = new GameObject(scene);
+        island.transform.SetParent(world.transform);
+        island.AddComponent<SpriteRenderer>();
+        return island;
+    }
+
     // Sets each serialized field that is still empty to a plain object of the type it names: a new
-    // GameObject, or a child object holding a component of that type (game types only where listed).
+    // GameObject, an object holding a component of that type (game types only where listed), or a blank
+    // piece of art (a material, sprite, texture, font), as the stand-in's Resources gives.
     static void Wire(Component component, int depth)
     {
         if (depth == 0 || component == null)
@@ -125,12 +192,34 @@ public static class Program
                     continue;
                 bool isComponent = typeof(Component).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract
                     && (field.FieldType.Assembly != Game || GameTypedFields.Contains(t.Name + "." + field.Name));
+                if (IsArt(field.FieldType))
+                {
+                    field.SetValue(component, Resources.Load(field.Name, field.FieldType));
+                    continue;
+                }
                 if (field.FieldType != typeof(GameObject) && !isComponent)
                     continue;
+                // The scene's PrefabsManager holds prefabs: the samples that units instantiate, from their
+                // files, and plain ones.
+                if (t.Name == "PrefabsManager")
+                {
+                    FieldComponents.TryGetValue(t.Name + "." + field.Name, out var scripts);
+                    field.SetValue(component, Resources.Load<GameObject>("Prefabs/Samples/" + field.Name)
+                        ?? Prefab(field.Name, scripts ?? Array.Empty<string>()));
+                    continue;
+                }
+                // Each object sits in a holder of its own: the code reaches a widget's parent (a counter's
+                // badge, which it hides), which must not be the script's own object.
+                var holder = new GameObject(field.Name);
+                holder.transform.SetParent(component.transform);
                 var child = new GameObject(field.Name);
-                child.transform.SetParent(component.transform);
+                child.transform.SetParent(holder.transform);
                 if (!isComponent)
+                {
                     field.SetValue(component, child);
+                    if (FieldComponents.TryGetValue(t.Name + "." + field.Name, out var parts))
+                        Build(parts, null, child);
+                }
                 else
                 {
                     var part = field.FieldType == typeof(Transform) ? child.transform : child.AddComponent(field.FieldType);
@@ -140,6 +229,10 @@ public static class Program
             }
         }
     }
+
+    static bool IsArt(Type type) =>
+        typeof(UnityEngine.Object).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type) && type != typeof(GameObject)
+        && !typeof(ScriptableObject).IsAssignableFrom(type) && type != typeof(TextAsset) && !type.IsAbstract;
 
     static int IntArg(string[] args, string name, int fallback)
     {

@@ -62,15 +62,23 @@ public class App : MonoBehaviour
 
     private void Start()
     {
-        UnitPool.OnAllUnitsLoad += RefreshOpenResources;
         Island.OnZoneOpened += OnZoneOpened;
         if (UnitsManager.instance != null)
-            UnitsManager.instance.OnAddUnit += RefreshOpenResources;
+            UnitsManager.instance.InvokedOnAllUnitsLoad += OnAllUnitsLoad;
+    }
+
+    /// <summary>
+    /// The islands know their open land once all units are placed (UnitPool.OnAllUnitsLoad), so the
+    /// list is made after that; units added later (bought, spawned) refresh it from then on.
+    /// </summary>
+    private void OnAllUnitsLoad()
+    {
+        UnitsManager.instance.OnAddUnit += RefreshOpenResources;
+        RefreshOpenResources();
     }
 
     private void OnDestroy()
     {
-        UnitPool.OnAllUnitsLoad -= RefreshOpenResources;
         Island.OnZoneOpened -= OnZoneOpened;
         if (UnitsManager.instance != null)
             UnitsManager.instance.OnAddUnit -= RefreshOpenResources;

@@ -170,7 +170,6 @@ public class GoalsTests
     public void TutorialCutSceneRunsItsActsAndCompletesItsQuest()
     {
         GoalsSupport.StartIsland(GoalsSupport.Save(level: 1));
-        new GameObject("Hero");
         var loader = new GameObject("LoadManager");
         loader.SetActive(false);
         typeof(LoadManager).GetMethod("StartCutscene", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)

@@ -1,6 +1,7 @@
 // Stand-in for NGUI's UIScrollView: moves a clipped panel's content by drag, momentum and spring, within the panel's bounds.
 using UnityEngine;
 
+[RequireComponent(typeof(UIPanel))]
 public class UIScrollView : MonoBehaviour
 {
     public enum Movement { Horizontal, Vertical, Unrestricted }
