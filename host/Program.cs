@@ -18,7 +18,7 @@ public static class Program
     // Scripts that an island scene holds: the managers that LoadManager's steps call, those that
     // start themselves, and LoadManager last, since its Awake runs every load step. Objects go in the
     // order they were made when the scene unloads: UnitsManager comes after the scripts that leave its
-    // events in OnDisable/OnDestroy.
+    // events in OnDisable/OnDestroy. "A+B" is one object holding both, where A reads B with GetComponent.
     static readonly string[] IslandScripts =
     {
         "App", "Timer", "SpriteManager", "SceneGameData", "WorldManager", "User", "UserController",
@@ -26,10 +26,11 @@ public static class Program
         "SoundManager", "TipsController", "SalesManager", "GameEventManager", "MiniGameManager",
         "GameRatingManager", "FairManager", "WindowManager", "Island", "UnitPool", "PrefabsManager",
         "SpawnManager", "SocialNetworking", "SyncManager", "TimeTraveler", "SaveManager", "TravelManager",
-        "FacebookManager", "GameServicesManager", "NotificationManager", "StatisticsCollector", "GoogleStatistic",
-        "AdsManager", "LocalNotificationManager", "EverydayBonusManager", "RetentionManager", "PrestigeManager",
-        "CollectionManager", "CalendarWindowController", "OnlineStatistics", "NetworkManager", "InterfaceManager", "ButtonManager", "DailyQuestManager",
-        "MaterialManager", "Treasures", "UnitsManager", "LoadManager",
+        "FacebookManager", "GameServicesManager", "NotificationManager", "StatisticsCollector+OnlineStatistics",
+        "AppsFlyerManager", "GoogleStatistic", "AdsManager", "LocalNotificationManager",
+        "EverydayBonusManager+EverydayFriendsGifts", "RetentionManager", "PrestigeManager", "CollectionManager",
+        "CalendarWindowController", "NetworkManager", "InterfaceManager", "ButtonManager", "DailyQuestManager",
+        "AnnuityManager", "FindUtil", "MaterialManager", "ParticleManager", "Treasures", "UnitsManager", "LoadManager",
     };
 
     static readonly string[] LoadLevelScripts = { "NetworkManager", "LoadLevel" };
@@ -39,7 +40,14 @@ public static class Program
     static readonly string[] GameTypedFields =
     {
         "ApplicationLoader.loaderWindow", "TopPanel.salesPresenter", "TopPanelFriends.salesPresenter",
-        "TopPanelFriends.guestActionTip", "TopPanelFriends.freeGuestActionTip",
+        "TopPanelFriends.guestActionTip", "TopPanelFriends.freeGuestActionTip", "TopPanel.purchaseTip",
+        "SuperBankWindow.pager",
+    };
+
+    // Prefab fields that the scene sets to a prefab file (other than Prefabs/Samples/<field>).
+    static readonly Dictionary<string, string> FieldPrefabs = new Dictionary<string, string>
+    {
+        ["Treasures.bonusItem"] = "Prefabs/Samples/bonusItemResource",
     };
 
     // Components that the object of a GameObject field holds in the scene, where the start reads them.
@@ -56,11 +64,11 @@ public static class Program
     // The window prefabs that WindowManager.windowsPrefabs lists, by name, with their script: only those
     // that the start itself opens or reads (the top panel shows the empty loader until the units have
     // loaded; CalendarWindowController takes its view at start; the first start's cutscene talks in
-    // the tutorial window).
+    // the tutorial window; a returning player is asked to rate the game and shown the sales).
     static readonly (string name, string script)[] Windows =
     {
         ("EmptyLoaderWindow", "EmptyPreloaderWindow"), ("CalendarWindow", "CalendarWindowView"),
-        ("TutorialWindow", "TutorialWindow"),
+        ("TutorialWindow", "TutorialWindow"), ("RateWindow", "RateWindow"), ("SuperBankWindow", "SuperBankWindow"),
     };
 
     static readonly Assembly Game = Assembly.Load("Game");
@@ -134,6 +142,11 @@ public static class Program
         var sound = UnityEngine.Object.FindObjectOfType<SoundManager>();
         sound.audioClipArray = new List<AudioClip> { Resources.Load<AudioClip>("MainMusic"), Resources.Load<AudioClip>("MainMusic2") };
         sound.musicSource.clip = sound.audioClipArray[0];
+        // The particles the scene holds: one prefab for each ParticleType, in that order.
+        var particles = UnityEngine.Object.FindObjectOfType<ParticleManager>();
+        var particle = Resources.Load<GameObject>("Prefabs/Particles/particle");
+        typeof(ParticleManager).GetField("particlesPrefabs", BindingFlags.Instance | BindingFlags.NonPublic)
+            .SetValue(particles, Enum.GetValues(typeof(ParticleType)).Cast<object>().Select(_ => particle).ToList());
     }
 
     static GameObject prefabs;
@@ -151,16 +164,18 @@ public static class Program
 
     static void Build(IEnumerable<string> scripts, string islandName = null, GameObject holder = null)
     {
-        foreach (var name in scripts)
+        foreach (var entry in scripts)
         {
-            var type = GameType(name);
-            if (type == null)
+            var names = entry.Split('+');
+            var go = holder ?? (entry == "Island" && islandName != null ? IslandObject(islandName) : new GameObject(names[0]));
+            foreach (var name in names)
             {
-                Debug.LogWarning("host: script " + name + " is not in the build");
-                continue;
+                var type = GameType(name);
+                if (type == null)
+                    Debug.LogWarning("host: script " + name + " is not in the build");
+                else
+                    Wire(go.AddComponent(type), 2);
             }
-            var go = holder ?? (name == "Island" && islandName != null ? IslandObject(islandName) : new GameObject(name));
-            Wire(go.AddComponent(type), 2);
         }
     }
 
@@ -201,6 +216,11 @@ public static class Program
                     continue;
                 // The scene's PrefabsManager holds prefabs: the samples that units instantiate, from their
                 // files, and plain ones.
+                if (FieldPrefabs.TryGetValue(t.Name + "." + field.Name, out var path))
+                {
+                    field.SetValue(component, Resources.Load<GameObject>(path));
+                    continue;
+                }
                 if (t.Name == "PrefabsManager")
                 {
                     FieldComponents.TryGetValue(t.Name + "." + field.Name, out var scripts);

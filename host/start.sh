@@ -10,4 +10,5 @@ dotnet stubs/GameServer/bin/Debug/net10.0/GameServer.dll "$port" &
 server=$!
 trap 'kill $server' EXIT
 for i in $(seq 100); do (exec 3<>"/dev/tcp/127.0.0.1/$port") 2>/dev/null && break; sleep 0.1; done
-GAME_SERVER_URL="http://127.0.0.1:$port/" dotnet host/bin/Debug/net10.0/Host.dll "$@"
+# The connection check looks up INTERNET_CHECK_HOST (the code's default host otherwise): this machine.
+GAME_SERVER_URL="http://127.0.0.1:$port/" INTERNET_CHECK_HOST=localhost dotnet host/bin/Debug/net10.0/Host.dll "$@"

@@ -56,11 +56,11 @@ public class NetworkManager : MonoBehaviour
     /// <returns></returns>
     public static bool checkInternetQuick()
     {
-        // Blocking DNS lookup on the calling thread. The host entry is discarded; only whether
+        // Blocking DNS lookup (of the INTERNET_CHECK_HOST setting, if set) on the calling thread. The host entry is discarded; only whether
         // resolution throws matters.
         try
         {
-            System.Net.IPHostEntry IPHost = System.Net.Dns.GetHostEntry("www.google.com");
+            System.Net.IPHostEntry IPHost = System.Net.Dns.GetHostEntry(Environment.GetEnvironmentVariable("INTERNET_CHECK_HOST") ?? "www.google.com");
             return true;
         }
         catch

@@ -50,14 +50,6 @@ public static class GoalsSupport
         TestGame.LoadData();
         Lang.LoadLanguage();
         PrefsManager.SetObj(PrefsTypes.User, userSave);
-        SocialNetworking.isInitialized = false;
-        typeof(SocialNetworking).GetField("adminGiftChecked", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-        FriendData.instance.ClearFriendData();
-        // What LoadLevel does between scenes: the static events of the last scene's objects go.
-        UnitPool.ResetListeners();
-        Timer.Reset();
-        // Stock is a plain singleton that lives as long as the program: a new start has a new one.
-        typeof(Stock).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 
         RegisterIsland(Island, inScene, scripts);
         SceneManager.LoadScene(Island);

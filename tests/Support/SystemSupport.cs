@@ -33,24 +33,7 @@ public static class SystemSupport
         save["levels"] = level;
         edit?.Invoke(save);
         PrefsManager.SetObj(PrefsTypes.User, save.ToJson());
-        // The one SocialNetworking of a run keeps itself through scene loads, and so does the
-        // MainThread that WebRequestPost makes once to hand replies on; Reset destroyed them.
-        SocialNetworking.isInitialized = false;
-        if (UnityEngine.Object.FindObjectOfType<MainThread>() == null)
-            new GameObject("MainThread").AddComponent<MainThread>().Init();
         TestGame.StartIsland();
-        if (TopPanelBridge.UIPanel == null)
-        {
-            // The island scene holds the top panel with its purchase tip, and Treasures; host/Program.cs does not build them yet.
-            var panel = Wired<TopPanel>();
-            typeof(TopPanel).GetField("purchaseTip", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(panel, Wired<PurchaseTip>());
-            TopPanelBridge.SwitchPanel(WorldManager.instance.worldState);
-        }
-        if (Treasures.instance == null)
-        {
-            Wired<Treasures>();
-            EngineLoop.Step();
-        }
     }
 
     /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -39,6 +40,7 @@ public static class TestGame
         }
         ServerUrl = line?.Substring("listening on ".Length);
         Environment.SetEnvironmentVariable("GAME_SERVER_URL", ServerUrl);
+        Environment.SetEnvironmentVariable("INTERNET_CHECK_HOST", "localhost");
         System.Threading.Tasks.Task.Run(() => server.StandardOutput.ReadToEnd());
         AppDomain.CurrentDomain.ProcessExit += (s, e) =>
         {
@@ -46,12 +48,23 @@ public static class TestGame
         };
     }
 
-    /// <summary>A fresh world: no objects, no prefs, time at zero.</summary>
+    /// <summary>
+    /// A fresh world as a new run of the program has it: no objects, no prefs, time at zero, and the
+    /// game's state that lives as long as the program (its static flags and singletons, the MainThread
+    /// object that WebRequestPost makes once to hand replies on) new again.
+    /// </summary>
     public static void Reset()
     {
         EngineLoop.Reset();
         EngineLoop.RealTime = false;
         PlayerPrefs.DeleteAll();
+        SocialNetworking.isInitialized = false;
+        typeof(SocialNetworking).GetField("adminGiftChecked", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        typeof(Stock).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        FriendData.instance.ClearFriendData();
+        UnitPool.ResetListeners();
+        Timer.Reset();
+        new GameObject("MainThread").AddComponent<MainThread>().Init();
     }
 
     /// <summary>Resets and runs frames until <paramref name="condition"/> holds; fails after maxFrames.</summary>
