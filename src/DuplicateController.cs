@@ -97,7 +97,7 @@ public class DuplicateController : MonoBehaviour
         GameObject go = Instantiate(prefab);
         prefab.SetActive(prefabActive);
 
-        Unit unit = go.GetComponentInChildren<Unit>();
+        Unit unit = go.GetComponentInChildren<Unit>(true);
         Replace replace = unit.replace;
 
         go.transform.parent = island.transform;

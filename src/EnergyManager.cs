@@ -64,7 +64,8 @@ public class EnergyManager : MonoBehaviour, IStartManager, ISaveManager
             }
         }
 
-        Restore();
+        // Energy that came back while away is added on the first tick: during the load, the quests
+        // that each change of the stock is reported to have not started yet.
         lastEnergy = Stock.instance.GetMaterialCount(Stock.ENERGY);
 
         // Removed before adding so a second load in the same scene never doubles the handlers.

@@ -12,7 +12,7 @@ public static class UnitsCreator {
 	private static void SetUnitOnIsland(int unitSid, Vector2 positionInGrid, System.Action<Unit> callback)
 	{
         GameObject newUnitForPlace = InstanctiateObject(unitSid);
-        Unit newUnit = newUnitForPlace.GetComponentInChildren<Unit>();
+        Unit newUnit = newUnitForPlace.GetComponentInChildren<Unit>(true);
         SetPositionSettings(newUnitForPlace, newUnit.replace, positionInGrid);
 
 	    // Marks the unit as created and fixed in place before it is registered through BuyUnit and

@@ -92,6 +92,8 @@ namespace UnityEngine
             finally { adding = prev; }
         }
 
+        private readonly HashSet<Type> requiring = new HashSet<Type>();
+
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
         public Component AddComponent(Type componentType)
@@ -102,9 +104,15 @@ namespace UnityEngine
                 Debug.LogError("AddComponent: can't add " + componentType.Name + " to " + objectName);
                 return null;
             }
-            foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (t != null && GetComponent(t) == null) AddComponent(t);
+            // Required components come first; one that requires the other back (a cycle) is being added already.
+            requiring.Add(componentType);
+            try
+            {
+                foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+                    foreach (var t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                        if (t != null && !requiring.Contains(t) && GetComponent(t) == null) AddComponent(t);
+            }
+            finally { requiring.Remove(componentType); }
             var c = AddComponentRaw(componentType);
             if (c is MonoBehaviour mb && activeInHierarchy) EngineLoop.Awaken(mb);
             return c;

@@ -1,0 +1,178 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>Building the island (JOBS.md §2 B): shop, placing, decor, zones, floors, hero, camera.</summary>
+public class BuildingTests : System.IDisposable
+{
+    public void Dispose() => EconomySupport.FreshStatics();
+
+    static int Count(int sid) => Stock.instance.GetMaterialCount(sid);
+
+    // A button of the tap menu (Confirm, Cancel, Delete, Rotate, BackToStock), pressed.
+    static void Press(string button)
+    {
+        var part = EconomySupport.Part<ConfirmReplace>();
+        part.name = button + "Button";
+        part.MouseUp();
+    }
+
+    static UnitData Saved(Unit unit) =>
+        WorldManager.instance.unitData["150"].TryGetValue(unit.replace.id.ToString(), out var data) ? data : null;
+
+    [Fact] // job 17
+    public void BuyDecorInTheShopAndPlaceIt()
+    {
+        EconomySupport.StartIsland();
+        var flowers = EconomySupport.Part<ShopItem>();
+        flowers.UpdateItem(65, ShopItemType.Decor);
+        int coins = Count(Stock.COINS);
+
+        flowers.OnClickBuyItem();
+        EconomySupport.Wait(0.1f);
+        var decor = EconomySupport.Unit<Decor>();
+        // Dragged to a free cell, then confirmed: the price (20 coins) is paid on placing.
+        decor.replace.SetToPosition(new Vector2(12, 3));
+        decor.replace.CheckPlace();
+        Assert.Equal(coins, Count(Stock.COINS));
+        Press("Confirm");
+        Assert.Equal(coins - 20, Count(Stock.COINS));
+        Assert.Equal(12, Saved(decor).x);
+        // The shop then offers another copy beside it (coins allow): declined.
+        Press("Cancel");
+        Assert.Single(UnitsManager.instance.FindAllBySid(65));
+        Assert.Equal(coins - 20, Count(Stock.COINS));
+    }
+
+    [Fact] // job 18
+    public void MoveRotateAndReturnPlacedUnitsToStock()
+    {
+        EconomySupport.StartIsland(units: units => EconomySupport.Put(units, 20, 65, 12, 3));
+        var bakery = EconomySupport.Unit<Building>();
+
+        // Picked up (what a long press does), dragged to (12, 6), turned, confirmed.
+        bakery.replace.PrepareForConstruction(false);
+        bakery.replace.SetToPosition(new Vector2(12, 6));
+        bakery.replace.CheckPlace();
+        Press("Rotate");
+        Press("Confirm");
+        Assert.Equal(new Vector2(12, 6), bakery.replace.positionInGrid);
+        Assert.Equal(12, Saved(bakery).x);
+        Assert.Equal(6, Saved(bakery).z);
+        Assert.Equal(-1, Saved(bakery).rotation);
+
+        var flowers = EconomySupport.Unit<Decor>();
+        int stocked = Count(65), id = flowers.replace.id;
+        flowers.replace.PrepareForConstruction(false);
+        Press("BackToStock");
+        EconomySupport.Wait(0.1f);
+        Assert.Equal(stocked + 1, Count(65));
+        Assert.False(WorldManager.instance.unitData["150"].ContainsKey(id.ToString()));
+        Assert.Null(EconomySupport.Unit<Decor>());
+    }
+
+    [Fact] // job 19
+    public void DecorRaisesPrestigeAndAStatueGivesItsReward()
+    {
+        EconomySupport.StartIsland(units: units => { EconomySupport.Put(units, 20, 65, 12, 3); EconomySupport.Put(units, 21, 66, 12, 6); });
+        int prestige = PrestigeManager.instance.MyPrestige;
+        var flowers = EconomySupport.Unit<Decor>();
+        flowers.replace.PrepareForConstruction(false);
+        Press("BackToStock");
+        // Flowers are worth 5 prestige on the island.
+        Assert.Equal(prestige - 5, PrestigeManager.instance.MyPrestige);
+
+        // The statue's one stage (no time) built and collected: 20 coins.
+        var statue = EconomySupport.Unit<Singledecor>();
+        int coins = Count(Stock.COINS);
+        statue.StartWork(UnixTime.instance.GetNowTime(), 0, "0");
+        EconomySupport.Wait(1.1f);
+        Assert.Equal(Unit.UnitState.NeedCollect, statue.unitState);
+        statue.Clicked();
+        Assert.Equal(coins + 20, Count(Stock.COINS));
+        Assert.Equal(statue.maxLevel, statue.unitLevel);
+    }
+
+    [Fact] // job 20
+    public void BuildTheGateToOpenZoneTwo()
+    {
+        EconomySupport.StartIsland();
+        var gate = EconomySupport.Unit<Zoner>();
+        Assert.False(Island.CurrentIsland.IsOpenZone(2));
+        // The cells past the gate (x 14 on) belong to zone 2: nothing can be placed there yet.
+        Assert.False(Island.CurrentIsland.IsThisGridIsOpen(15, 3));
+
+        // What the construct window does once the 100 coins are taken: a 60 s stage.
+        gate.StartWork(UnixTime.instance.GetNowTime() + 60, 0, "0");
+        EconomySupport.Wait(62);
+        Assert.Equal(Unit.UnitState.NeedCollect, gate.unitState);
+        gate.Clicked();
+        Assert.True(gate.IsBuilded);
+        Assert.True(Island.CurrentIsland.IsOpenZone(2));
+        Assert.True(Island.CurrentIsland.IsThisGridIsOpen(15, 3));
+        Assert.Contains(2, UserController.instance.openZones);
+    }
+
+    [Fact] // job 21
+    public void ATowerPastItsFloorsYieldsCoinsEachCycle()
+    {
+        // The tower's one floor is done (level past its floors): it is golden, saved long ago.
+        EconomySupport.StartIsland(units: units => { EconomySupport.Put(units, 20, 76, 12, 3); units["20"]["level"] = 2; });
+        var tower = EconomySupport.Unit<HFloors>();
+        EconomySupport.Wait(2.1f);
+        Assert.Equal(Unit.UnitState.NeedCollect, tower.unitState);
+        int coins = Count(Stock.COINS);
+
+        tower.Clicked();
+        Assert.Equal(coins + 10, Count(Stock.COINS));
+        Assert.Equal(Unit.UnitState.Product, tower.unitState);
+    }
+
+    [Fact] // job 22
+    public void AWalkerGoesAlongAPathToTheTappedCell()
+    {
+        // The hero's walk (PersonageView.MoveToPosition calls HeroWalkTo), on the chicken: the hero's
+        // own unit needs TechnoModel, TechnoView and TechnoController, which require each other.
+        EconomySupport.StartIsland();
+        var walk = EconomySupport.Unit<Animal>().GetComponent<Walk>();
+        var replace = walk.GetComponent<Replace>();
+        Assert.Equal(new Vector2(6, 3), replace.positionInGrid);
+
+        walk.HeroWalkTo(new Vector2(6, 6));
+        Assert.True(walk.IsWalked);
+        EconomySupport.Wait(5);
+        Assert.Equal(new Vector2(6, 6), replace.positionInGrid);
+        Assert.False(walk.IsWalked);
+    }
+
+    // Two fingers on the screen for one frame, each moved by delta toward the other.
+    static void Pinch(float distance, float delta)
+    {
+        Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(200 - distance / 2, 100), deltaPosition = new Vector2(delta, 0) },
+            new Touch { fingerId = 1, position = new Vector2(200 + distance / 2, 100), deltaPosition = new Vector2(-delta, 0) });
+        try { EngineLoop.Step(); } finally { Input.SetTouches(); }
+    }
+
+    [Fact] // job 23
+    public void PinchToZoomAndCentreTheCameraOnAUnit()
+    {
+        EconomySupport.StartIsland();
+        var camera = CameraScale.Instance.transform;
+        var control = CameraScale.Instance.cameraControl;
+        // The island scene's camera bounds.
+        control.clampTopLeft = new Vector2(-30, 30);
+        control.clampRightBottom = new Vector2(30, -30);
+        Assert.Equal(-4.5f, camera.position.z);
+
+        // Fingers closing by 2 px zoom out by 2; by 20 more, no further than -10.
+        Pinch(200, 1);
+        Assert.Equal(-6.5f, camera.position.z, 3);
+        Pinch(200, 10);
+        Assert.Equal(-10f, camera.position.z, 3);
+        Pinch(200, -1);
+        Assert.Equal(-8f, camera.position.z, 3);
+
+        var gate = EconomySupport.Unit<Zoner>().transform.position;
+        control.CenterToGameObject(EconomySupport.Unit<Zoner>().gameObject, false);
+        Assert.Equal(new Vector3(gate.x, gate.y, -8f), camera.position);
+    }
+}

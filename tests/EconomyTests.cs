@@ -1,0 +1,441 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The island economy (JOBS.md §2 A): units on the started island, the stock, the timers.</summary>
+public class EconomyTests : System.IDisposable
+{
+    public void Dispose() => EconomySupport.FreshStatics();
+
+    static int Count(int sid) => Stock.instance.GetMaterialCount(sid);
+
+    [Fact] // job 1
+    public void PlantGrowAndHarvestAField()
+    {
+        EconomySupport.StartIsland();
+        var field = EconomySupport.Unit<FieldTile>();
+        int coins = Count(Stock.COINS), wheat = Count(20);
+
+        field.Action("60");
+        Assert.Equal(Unit.UnitState.Product, field.unitState);
+        Assert.Equal(coins - 5, Count(Stock.COINS));
+
+        EconomySupport.Wait(61);
+        Assert.Equal(Unit.UnitState.NeedCollect, field.unitState);
+        field.Action("Gather");
+        Assert.Equal(wheat + 2, Count(20));
+        Assert.Equal(Unit.UnitState.None, field.unitState);
+    }
+
+    [Fact] // job 2
+    public void FeedAnAnimalAndCollectItsProduce()
+    {
+        // A chicken with three feeds left (the shipped world gives it none).
+        EconomySupport.StartIsland(units: units => units["3"]["capacity"] = 3);
+        var chicken = EconomySupport.Unit<Animal>();
+        int wheat = Count(20), eggs = Count(21);
+
+        chicken.Action("Feed");
+        Assert.Equal(Unit.UnitState.Product, chicken.unitState);
+        Assert.Equal(wheat - 1, Count(20));
+
+        EconomySupport.Wait(61);
+        Assert.Equal(Unit.UnitState.NeedCollect, chicken.unitState);
+        chicken.Action("Gather");
+        // The produce of the level and the level's treasure (t_egg): one egg each.
+        Assert.Equal(eggs + 2, Count(21));
+        Assert.Equal(2, chicken.capacity);
+    }
+
+    [Fact] // job 3
+    public void WaterAFruitTreeAndHarvestIt()
+    {
+        EconomySupport.StartIsland();
+        var tree = EconomySupport.Unit<FoodPlant>();
+        int water = Count(Stock.WATER), apples = Count(22);
+
+        tree.Action("Feed");
+        Assert.Equal(Unit.UnitState.Product, tree.unitState);
+        Assert.Equal(water - 1, Count(Stock.WATER));
+
+        EconomySupport.Wait(121);
+        Assert.Equal(Unit.UnitState.NeedCollect, tree.unitState);
+        tree.Action("Gather");
+        Assert.Equal(apples + 2, Count(22));
+        Assert.Equal(4, tree.capacity);
+    }
+
+    [Fact] // job 4
+    public void KickAResourceUntilItIsGoneForItsLoot()
+    {
+        EconomySupport.StartIsland();
+        var rock = EconomySupport.Unit<Resource>();
+        int energy = Count(Stock.ENERGY), stone = Count(23), coins = Count(Stock.COINS);
+
+        rock.MouseDown();
+        Assert.False(rock.Collect());
+        Assert.Equal(stone + 1, Count(23));
+        Assert.Equal(energy - 1, Count(Stock.ENERGY));
+        Assert.Equal(2, rock.capacity);
+
+        Assert.False(rock.Collect());
+        // The last kick removes the rock and gives its remove treasure.
+        Assert.True(rock.Collect());
+        Assert.Equal(stone + 3, Count(23));
+        Assert.Equal(coins + 5, Count(Stock.COINS));
+        Assert.Null(UnitsManager.instance.FindBySid(64, false, false));
+    }
+
+    [Fact] // job 5
+    public void SpawnerPutsARockBackWhenTheLastIsGone()
+    {
+        // The spawner of sid 64 keeps one rock on island 150 (no two alike), placed at cell (10, 10):
+        // the one cell its ten-cell margin leaves on a 20 x 20 map, so the hut beside it is moved away.
+        EconomySupport.StartIsland(units: units => units["7"]["z"] = 14);
+        var rock = EconomySupport.Unit<Resource>();
+        EconomySupport.Wait(3);
+        Assert.Single(UnitsManager.instance.FindAllBySid(64));
+        rock.MouseDown();
+        while (!rock.Collect()) { }
+        EconomySupport.Wait(3);
+
+        var rocks = UnitsManager.instance.FindAllBySid(64);
+        Assert.Single(rocks);
+        Assert.Equal(new Vector2(10, 10), rocks[0].replace.positionInGrid);
+        Assert.NotSame(rock, rocks[0]);
+    }
+
+    [Fact] // job 6
+    public void CraftInABuildingAndCollectTheGoods()
+    {
+        EconomySupport.StartIsland();
+        var bakery = EconomySupport.Unit<Building>();
+        int bread = Count(24);
+
+        // What the production window does for recipe 1 once its three wheat are taken: 60 s, one bread.
+        bakery.StartWork(0, UnixTime.instance.GetNowTime(), "1");
+        Assert.Equal(Unit.UnitState.Product, bakery.unitState);
+        EconomySupport.Wait(30);
+        Assert.Equal(Unit.UnitState.Product, bakery.unitState);
+        EconomySupport.Wait(31);
+        Assert.Equal(Unit.UnitState.NeedCollect, bakery.unitState);
+
+        bakery.Clicked();
+        Assert.Equal(bread + 1, Count(24));
+        Assert.Equal(Unit.UnitState.None, bakery.unitState);
+        Assert.Equal(0, bakery.formulaId.Count);
+    }
+
+    [Fact] // job 7
+    public void ConstructABuildingStageAndCollectItsReward()
+    {
+        // The bakery not built yet (level 0): its one stage takes 60 s and gives 10 experience.
+        EconomySupport.StartIsland(units: units => units["6"]["level"] = 0);
+        var bakery = EconomySupport.Unit<Building>();
+        int exp = Count(Stock.EXP);
+
+        // What the construct window does once the stage's materials are taken.
+        bakery.StartWork(UnixTime.instance.GetNowTime() + 60, 0, "0");
+        Assert.Equal(Unit.UnitState.Upgrade, bakery.unitState);
+        EconomySupport.Wait(61);
+        Assert.Equal(Unit.UnitState.NeedCollect, bakery.unitState);
+
+        bakery.Clicked();
+        Assert.Equal(1, bakery.unitLevel);
+        Assert.Equal(exp + 10, Count(Stock.EXP));
+        Assert.Equal(Unit.UnitState.None, bakery.unitState);
+    }
+
+    [Fact] // job 8
+    public void SpeedUpAGrowingFieldWithFertiliser()
+    {
+        EconomySupport.StartIsland(save => save["stock"]["259"] = 1);
+        var field = EconomySupport.Unit<FieldTile>();
+        field.Action("60");
+
+        field.Action(Stock.MANURE.ToString());
+        Assert.Equal(Unit.UnitState.NeedCollect, field.unitState);
+        Assert.Equal(0, Count(Stock.MANURE));
+
+        // Without fertiliser the crop keeps growing (the speed-up window is offered instead).
+        field.Action("Gather");
+        field.Action("60");
+        field.Action(Stock.MANURE.ToString());
+        Assert.Equal(Unit.UnitState.Product, field.unitState);
+    }
+
+    [Fact] // job 9
+    public void BuildTheHutAndImproveItForItsFirstWorker()
+    {
+        // The hut's one construction stage done and waiting to be collected.
+        EconomySupport.StartIsland(units: units => { units["7"]["level"] = 0; units["7"]["formulaId"] = LitJson.JsonMapper.ToObject("[\"0\"]"); });
+        var hut = EconomySupport.Unit<Hut>();
+        Assert.Equal(Unit.UnitState.NeedCollect, hut.unitState);
+        int exp = Count(Stock.EXP);
+
+        hut.Clicked();
+        EconomySupport.Wait(0.5f);
+        Assert.True(hut.IsBuilded);
+        Assert.Equal(exp + 5, Count(Stock.EXP));
+        // The first improvement of the hut hires its first worker (whose unit needs the worker
+        // prefab: TechnoModel, TechnoView and TechnoController require each other).
+        Assert.Equal(1, hut.Stage);
+    }
+
+    [Fact] // job 10
+    public void CollectCoinsFromAGoldenTreeAndItsNextCycle()
+    {
+        EconomySupport.StartIsland(units: units => EconomySupport.Put(units, 20, 71, 12, 3));
+        var golden = EconomySupport.Unit<Golden>();
+        // Saved long ago: the first cycle is over on the next tick.
+        EconomySupport.Wait(2);
+        Assert.Equal(Unit.UnitState.NeedCollect, golden.unitState);
+        int coins = Count(Stock.COINS);
+
+        golden.Clicked();
+        Assert.Equal(coins + 10, Count(Stock.COINS));
+        Assert.Equal(4, golden.capacity);
+        Assert.Equal(Unit.UnitState.Product, golden.unitState);
+        Assert.InRange(golden.crafted - UnixTime.instance.GetNowTime(), 3599, 3600);
+    }
+
+    [Fact] // job 11
+    public void FeedAnInvaderThroughItsStagesForTreasure()
+    {
+        EconomySupport.StartIsland(save => { save["stock"]["21"] = 1; save["stock"]["22"] = 1; },
+            units => EconomySupport.Put(units, 20, 78, 12, 3));
+        var bear = EconomySupport.Unit<Invader>();
+        int coins = Count(Stock.COINS), gems = Count(Stock.GEMS);
+
+        // Stage 1 eats an egg for t_coins; stage 2 an apple for t_gems, and the bear leaves.
+        bear.Action("");
+        Assert.Equal(1, bear.unitLevel);
+        Assert.Equal(0, Count(21));
+        Assert.Equal(coins + 10, Count(Stock.COINS));
+        bear.Action("");
+        Assert.Equal(0, Count(22));
+        Assert.Equal(gems + 1, Count(Stock.GEMS));
+        Assert.Null(UnitsManager.instance.FindBySid(78, false, false));
+    }
+
+    [Fact] // job 12
+    public void SellGoodsFromTheWarehouse()
+    {
+        EconomySupport.StartIsland();
+        var row = EconomySupport.Part<StockItem>();
+        int wheat = Count(20), coins = Count(Stock.COINS);
+
+        // A row of the stock window: wheat, sold one at a time for its cost of one coin.
+        // The sale is made before the coins fly from the stock window, which the engine stand-in
+        // can't create yet (StockWindow has no parameterless constructor).
+        row.UpdateItem(20, GameDataType.Material);
+        Record.Exception(row.SoldBtnEvent);
+        Assert.Equal(wheat - 1, Count(20));
+        Assert.Equal(coins + 1, Count(Stock.COINS));
+    }
+
+    [Fact] // job 13
+    public void UnloadTheShipHoldIntoTheStock()
+    {
+        EconomySupport.StartIsland(save => save["shipHold"]["20"] = 3);
+        Assert.Equal(3, SceneGameData.instance.shipSidAndCount.GetDictionary()[20]);
+        Assert.Equal(3, Stock.instance.backPackValue);
+        int wheat = Count(20);
+
+        // The ship window's lists are grids of item prefabs.
+        var ship = EconomySupport.Part<ShipWindow>();
+        ship.stockDropContainer.AddComponent<UIGrid>();
+        ship.shipDropContainer.AddComponent<UIGrid>();
+        ship.shipItemPrefab = EconomySupport.Part<ShipItem>().gameObject;
+        ship.AddToStockFromShipHold(20, 2);
+        Assert.Equal(wheat + 2, Count(20));
+        Assert.Equal(1, SceneGameData.instance.shipSidAndCount.GetDictionary()[20]);
+        Assert.Equal(1, Stock.instance.backPackValue);
+        // More than the hold has moves what it has.
+        ship.AddToStockFromShipHold(20, 5);
+        Assert.Equal(wheat + 3, Count(20));
+        Assert.True(ship.IsHoldEmpty());
+    }
+
+    [Fact] // job 14
+    public void ExperienceRaisesTheLevelWithItsBonusesAndEnergy()
+    {
+        EconomySupport.StartIsland(save => save["stock"]["4"] = 5);
+        int coins = Count(Stock.COINS), gems = Count(Stock.GEMS);
+        int raised = 0;
+        User.UserLvlUp += level => raised = level;
+
+        // Level 2 needs 20 experience and level 3 60: one gain of 65 passes both.
+        Stock.instance.Add(Stock.EXP, 65);
+        Assert.Equal(3, User.instance.userLevel);
+        Assert.Equal(3, raised);
+        Assert.Equal(120, User.instance.needExp);
+        Assert.Equal(coins + 10 + 20, Count(Stock.COINS));
+        Assert.Equal(gems + 2, Count(Stock.GEMS));
+        // A second later energy is filled to the new level's limit.
+        EconomySupport.Wait(1.1f);
+        Assert.Equal(23, Count(Stock.ENERGY));
+    }
+
+    [Fact] // job 15
+    public void EnergyComesBackWhileAwayUpToTheLimit()
+    {
+        // Saved three minutes and five seconds ago with 10 energy: one unit a minute comes back.
+        int saved = (int)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 185;
+        EconomySupport.StartIsland(save => { save["stock"]["4"] = 10; save["energy"] = saved; });
+        Assert.Equal(13, Count(Stock.ENERGY));
+        Assert.InRange(EnergyManager.instance.leftTime, 40, 55);
+
+        // Away for hours: filled to the level's limit (21), no further.
+        EconomySupport.StartIsland(save => { save["stock"]["4"] = 10; save["energy"] = saved - 3600; });
+        Assert.Equal(21, Count(Stock.ENERGY));
+        Assert.Equal(0, EnergyManager.instance.leftTime);
+    }
+
+    [Fact] // job 16
+    public void BuyAnEnergyPackOnTheSpotWithGems()
+    {
+        EconomySupport.StartIsland(save => save["stock"]["3"] = 3);
+        var pack = EconomySupport.Part<PurchaseItem>();
+        // Energy pack 68 of the purchase window: 10 energy for 2 gems.
+        pack.Initialization(GameData.GetModel<GameDataModel.EnergyDataModel>().GetEnergyData(68), new System.Collections.Hashtable());
+        int energy = Count(Stock.ENERGY);
+
+        pack.BuyItem();
+        Assert.Equal(1, Count(Stock.GEMS));
+        Assert.Equal(energy + 10, Count(Stock.ENERGY));
+        // One gem left: nothing is bought.
+        pack.BuyItem();
+        Assert.Equal(1, Count(Stock.GEMS));
+        Assert.Equal(energy + 10, Count(Stock.ENERGY));
+    }
+
+    // The rules the jobs rest on.
+
+    [Fact]
+    public void StockTakesAllOrNothingAndKeepsItsCountsEncoded()
+    {
+        EconomySupport.StartIsland();
+        int wheat = Count(20);
+
+        Assert.False(Stock.instance.Take(20, wheat + 1));
+        Assert.False(Stock.instance.TakeAll(new Dictionary<int, int> { { 20, 1 }, { 21, 99 } }));
+        Assert.Equal(wheat, Count(20));
+        Assert.True(Stock.instance.TakeAll(new Dictionary<int, int> { { 20, wheat } }));
+        // An emptied material leaves the stock; a currency counts as held even at 0.
+        Assert.False(Stock.instance.GetStock().ContainsKey(20));
+        Assert.False(Stock.instance.CheckMaterial(20, 0));
+        Assert.True(Stock.instance.CheckMaterial(Stock.EXP, 0));
+
+        Stock.instance.SetStockValue(21, -5);
+        Assert.Equal(0, Count(21));
+        Assert.True(Stock.instance.AddAll(new Dictionary<int, int> { { 21, 4 }, { 22, 2 } }));
+        // In memory every count is XORed with the session's key; the save holds plain counts.
+        Assert.NotEqual(4, Stock.instance.GetStock(true)[21]);
+        Assert.Equal(4, ((Dictionary<int, int>)Stock.instance.GetSaveData())[21]);
+    }
+
+    [Fact]
+    public void ATreasureIslandKeepsItsGoodsApartButSharesCurrencies()
+    {
+        EconomySupport.StartIsland();
+        int wheat = Count(20), coins = Count(Stock.COINS);
+
+        WorldManager.instance.worldState = WorldState.TREASURE_WORLD;
+        Assert.Equal(0, Count(20));
+        Stock.instance.Add(20, 3);
+        Stock.instance.Add(Stock.COINS, 7);
+        Assert.Equal(3, Count(20));
+        WorldManager.instance.worldState = WorldState.MAIN_WORLD;
+        Assert.Equal(wheat, Count(20));
+        Assert.Equal(coins + 7, Count(Stock.COINS));
+    }
+
+    [Fact]
+    public void TreasuresRollTheirTablesAndAddUp()
+    {
+        EconomySupport.StartIsland();
+        var bonus = new Dictionary<int, int>();
+
+        // The kick table of a rock, then its remove table, into one bonus.
+        var kick = Treasures.instance.Generate("resource_rock", false, ref bonus);
+        Assert.Single(kick);
+        Treasures.instance.Generate("resource_rock", false, ref bonus, Treasures.TreasureType.RESOURCE_REMOVE);
+        Treasures.instance.Generate("resource_rock", false, ref bonus);
+        Assert.Equal(new Dictionary<int, int> { { 23, 2 }, { Stock.COINS, 5 } }, bonus);
+
+        // A guest on a friend's island gets the guest table.
+        bonus.Clear();
+        WorldManager.instance.worldState = WorldState.FRIEND_WORLD;
+        Treasures.instance.Generate("t_egg", true, ref bonus);
+        WorldManager.instance.worldState = WorldState.MAIN_WORLD;
+        Assert.Equal(new Dictionary<int, int> { { Stock.COINS, 5 } }, bonus);
+
+        Assert.Throws<KeyNotFoundException>(() => Treasures.instance.Generate("no_such_treasure", false, ref bonus));
+    }
+
+    [Fact]
+    public void AFieldNeedsEnergyAndItsSeedPrice()
+    {
+        EconomySupport.StartIsland(save => { save["stock"]["4"] = 0; save["stock"]["2"] = 4; });
+        var field = EconomySupport.Unit<FieldTile>();
+
+        field.Action("60");
+        Assert.Equal(Unit.UnitState.None, field.unitState);
+        Stock.instance.Add(Stock.ENERGY, 1);
+        // Four coins for a five-coin seed.
+        field.Action("60");
+        Assert.Equal(Unit.UnitState.None, field.unitState);
+        Assert.Equal(4, Count(Stock.COINS));
+        Assert.Equal(1, Count(Stock.ENERGY));
+    }
+
+    [Fact]
+    public void ASavedCropGoesOnGrowingOrIsRipeOnLoad()
+    {
+        int now = (int)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        EconomySupport.StartIsland(units: units =>
+        {
+            units["1"]["formulaId"] = LitJson.JsonMapper.ToObject("[\"60\"]");
+            units["1"]["crafted"] = now + 30;
+            units["2"]["formulaId"] = LitJson.JsonMapper.ToObject("[\"60\"]");
+            units["2"]["crafted"] = now - 100;
+        });
+        var growing = (FieldTile)UnitPool.Instance.GetUnitByReplaceID(1);
+        var ripe = (FieldTile)UnitPool.Instance.GetUnitByReplaceID(2);
+
+        // The ripe one on the first tick.
+        EconomySupport.Wait(1);
+        Assert.Equal(Unit.UnitState.Product, growing.unitState);
+        Assert.Equal(Unit.UnitState.NeedCollect, ripe.unitState);
+        EconomySupport.Wait(30);
+        Assert.Equal(Unit.UnitState.NeedCollect, growing.unitState);
+    }
+
+    [Fact]
+    public void SkipPricesFollowTheTimeLeft()
+    {
+        TestGame.Reset();
+        TestGame.LoadData();
+        var crafting = GameData.GetModel<GameDataModel.CraftingDataModels>();
+        // Tiers (minutes, gems): (0, 1), (5, 3), (30, 10).
+        Assert.Equal(1, crafting.GetSkipPriceByTime(299));
+        Assert.Equal(3, crafting.GetSkipPriceByTime(300));
+        Assert.Equal(3, crafting.GetSkipPriceByTime(1799));
+        Assert.Equal(10, crafting.GetSkipPriceByTime(7200));
+    }
+
+    [Fact]
+    public void SavedUnitsReadTheirFormulasInEveryForm()
+    {
+        UnitData Parse(string formulas) => WorldManager.ParseUnitData(LitJson.JsonMapper.ToObject(
+            "{\"sid\": \"61\", \"id\": 1, \"x\": 3, \"z\": 5, \"rotation\": -1, \"level\": 0, \"upgrade\": 0, \"crafted\": 7, \"capacity\": 2, \"formulaId\": " + formulas + "}"));
+
+        Assert.Equal(new List<string> { "60", "61" }, Parse("[\"60\", \"\", \"61\"]").formulaId);
+        Assert.Equal(new List<string> { "5" }, Parse("{\"a\": 5, \"b\": \"x\"}").formulaId);
+        Assert.Equal(new List<string> { "9" }, Parse("9").formulaId);
+        Assert.Empty(Parse("\"x\"").formulaId);
+        var data = Parse("[]");
+        Assert.Equal((3, 5, -1, 7, 2), (data.x, data.z, data.rotation, data.crafted, data.capacity));
+    }
+}
