@@ -30,7 +30,8 @@ public static class Program
         "AppsFlyerManager", "GoogleStatistic", "AdsManager", "LocalNotificationManager",
         "EverydayBonusManager+EverydayFriendsGifts", "RetentionManager", "PrestigeManager", "CollectionManager",
         "CalendarWindowController", "NetworkManager", "InterfaceManager", "ButtonManager", "DailyQuestManager",
-        "AnnuityManager", "FindUtil", "MaterialManager", "ParticleManager", "Treasures", "UnitsManager", "LoadManager",
+        "AnnuityManager", "FindUtil", "MaterialManager", "ParticleManager", "Treasures", "Hand", "DuplicateController",
+        "ConfirmReplacePanel", "ResourceHighlight", "WorkersController", "ResourceHand+SpriteRenderer", "UnitsManager", "LoadManager",
     };
 
     static readonly string[] LoadLevelScripts = { "NetworkManager", "LoadLevel" };
@@ -41,7 +42,8 @@ public static class Program
     {
         "ApplicationLoader.loaderWindow", "TopPanel.salesPresenter", "TopPanelFriends.salesPresenter",
         "TopPanelFriends.guestActionTip", "TopPanelFriends.freeGuestActionTip", "TopPanel.purchaseTip",
-        "SuperBankWindow.pager",
+        "SuperBankWindow.pager", "ConfirmReplacePanel.confirm", "ConfirmReplacePanel.cancel", "ConfirmReplacePanel.delete",
+        "ConfirmReplacePanel.rotate", "ConfirmReplacePanel.backToStock",
     };
 
     // Prefab fields that the scene sets to a prefab file (other than Prefabs/Samples/<field>).
@@ -59,16 +61,26 @@ public static class Program
         ["TopPanelFriends.freeGuestsActions"] = new[] { "UILabel" },
         ["PrefabsManager.dialogBox"] = new[] { "UnitTipWindow" },
         ["PrefabsManager.buyedItem"] = new[] { "UI2DSprite", "CollectedItem" },
+        ["PrefabsManager.itemSubtrack"] = new[] { "PurchaseTip" },
     };
 
     // The window prefabs that WindowManager.windowsPrefabs lists, by name, with their script: only those
     // that the start itself opens or reads (the top panel shows the empty loader until the units have
     // loaded; CalendarWindowController takes its view at start; the first start's cutscene talks in
-    // the tutorial window; a returning player is asked to rate the game and shown the sales).
+    // the tutorial window; a returning player is asked to rate the game and shown the sales; a tower
+    // takes its window when it starts).
     static readonly (string name, string script)[] Windows =
     {
         ("EmptyLoaderWindow", "EmptyPreloaderWindow"), ("CalendarWindow", "CalendarWindowView"),
         ("TutorialWindow", "TutorialWindow"), ("RateWindow", "RateWindow"), ("SuperBankWindow", "SuperBankWindow"),
+        ("HFloorsWindow", "HFloorsWindow"),
+    };
+
+    // The zones that each island's Island object lists (zoneManager): a zone's sid (ZonesDataModel) and
+    // the value that the zone's cells hold in the island's map (GameData/Islands/<name>).
+    static readonly Dictionary<string, (int zoneSid, int mapId)[]> Zones = new Dictionary<string, (int, int)[]>
+    {
+        ["150"] = new[] { (1, 1), (2, 2) },
     };
 
     static readonly Assembly Game = Assembly.Load("Game");
@@ -134,6 +146,10 @@ public static class Program
         prefabs.SetActive(false);
         Build(new[] { scene == "277" ? "TopPanelFriends" : "TopPanel" }, null, null);
         Build(IslandScripts, scene);
+        if (Zones.TryGetValue(scene, out var zones))
+            typeof(IslandZoneManager).GetField("zoneStructure", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(
+                UnityEngine.Object.FindObjectOfType<Island>().zoneManager,
+                zones.Select(z => new IslandZoneManager.ZoneStructure { zoneSid = z.zoneSid, mapId = z.mapId }).ToArray());
         var windowManager = (Component)UnityEngine.Object.FindObjectOfType(GameType("WindowManager"));
         var list = (List<GameObject>)windowManager.GetType().GetField("windowsPrefabs").GetValue(windowManager);
         foreach (var (name, script) in Windows)

@@ -2,10 +2,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Building the island (JOBS.md §2 B): shop, placing, decor, zones, floors, hero, camera.</summary>
-public class BuildingTests : System.IDisposable
+public class BuildingTests
 {
-    public void Dispose() => EconomySupport.FreshStatics();
-
     static int Count(int sid) => Stock.instance.GetMaterialCount(sid);
 
     // A button of the tap menu (Confirm, Cancel, Delete, Rotate, BackToStock), pressed.

@@ -3,10 +3,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>The island economy (JOBS.md §2 A): units on the started island, the stock, the timers.</summary>
-public class EconomyTests : System.IDisposable
+public class EconomyTests
 {
-    public void Dispose() => EconomySupport.FreshStatics();
-
     static int Count(int sid) => Stock.instance.GetMaterialCount(sid);
 
     [Fact] // job 1

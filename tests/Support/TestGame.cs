@@ -64,7 +64,19 @@ public static class TestGame
         FriendData.instance.ClearFriendData();
         UnitPool.ResetListeners();
         Timer.Reset();
+        // Listeners of the tap menu, the first window and the server clock that the last world's
+        // units and fields left.
+        ClearEvents(typeof(ConfirmReplace));
+        ClearEvents(typeof(WindowManager), nameof(WindowManager.OnOpenFirstWindow));
+        ClearEvents(typeof(UnixTime), nameof(UnixTime.OnServerTimeSync));
         new GameObject("MainThread").AddComponent<MainThread>().Init();
+    }
+
+    static void ClearEvents(Type type, params string[] names)
+    {
+        foreach (var e in type.GetEvents(BindingFlags.Public | BindingFlags.Static))
+            if (names.Length == 0 || Array.IndexOf(names, e.Name) >= 0)
+                type.GetField(e.Name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
     }
 
     /// <summary>Resets and runs frames until <paramref name="condition"/> holds; fails after maxFrames.</summary>
