@@ -98,7 +98,7 @@ public class EverydayBonusWindow : Window
         windowTitle.text = Lang.localeDictionary["flash:1382952380042"];
         ribbonLabel.text = Lang.localeDictionary["flash:1397115227646"];
         takeButton.GetComponentInChildren<UILabel>().text = Lang.localeDictionary["flash:1382952379737"];
-        confirmButton.GetComponentInChildren<UILabel>().text = Lang.localeDictionary["flash:1382952380298"];
+        confirmButton.GetComponentInChildren<UILabel>(true).text = Lang.localeDictionary["flash:1382952380298"];
     }
     
     /// <summary>

@@ -1,0 +1,271 @@
+using System.Collections;
+using System.Linq;
+using LitJson;
+using SaveManagerNamespace;
+using UnityEngine;
+using Workers;
+using Xunit;
+
+public class GapsTests
+{
+    static int Count(int sid) => Stock.instance.GetMaterialCount(sid);
+
+    static T Opened<T>(string name) where T : Window => WindowManager.instance.GetWindow<T>(name);
+
+    #region Island economy and building
+
+    [Fact] // job 9
+    public void TheHutsFirstImprovementHiresAHungryWorkerWhoIsFedInTheHutsWindow()
+    {
+        // The hut's one construction stage done and waiting to be collected.
+        GapsSupport.StartIsland(save => save["stock"]["6"] = 2,
+            units => { units["7"]["level"] = 0; units["7"]["formulaId"] = JsonMapper.ToObject("[\"0\"]"); });
+        var hut = EconomySupport.Unit<Hut>();
+        hut.Clicked();
+        EconomySupport.Wait(0.5f);
+        var worker = EconomySupport.Unit<TechnoModel>().GetComponent<TechnoController>();
+        Assert.Equal(Stock.Worker, worker.Sid);
+        Assert.Equal(WorkerStatus.Hungry, worker.Status);
+        Assert.Equal(new[] { worker }, WorkersController.instance.GetAllWorkers());
+
+        // The hut's window lists its worker with a feed button: one food feeds it for ten minutes.
+        var window = GapsSupport.WindowPrefab<WorkerFeed.WorkerFeedWindow>(WindowUtility.workerFeedWindow);
+        GapsSupport.Part<ClickTipOnCollider>(window, "workersTip");
+        var row = GapsSupport.Prefab<WorkerFeed.WorkerFeedItem>();
+        var food = GapsSupport.Get<GameObject>(row, "flyingFood");
+        food.AddComponent<SpriteRenderer>();
+        food.AddComponent<MiracleMove>();
+        GapsSupport.Set(window, "workerItemPrefab", row.gameObject);
+        GapsSupport.Set(window, "emptyItemPrefab", GapsSupport.Prefab<WorkerFeed.EmptyWorkerItem>().gameObject);
+        hut.OpenWindow();
+        Opened<WorkerFeed.WorkerFeedWindow>(WindowUtility.workerFeedWindow).GetComponentInChildren<WorkerFeed.WorkerFeedItem>().OnFeedButtonClick();
+        Assert.Equal(1, Count(Stock.WorkersEnergy));
+        Assert.Equal(WorkerStatus.Ready, worker.Status);
+        Assert.Equal(600, worker.SatietyTimeLeft);
+        Assert.Equal(new[] { worker }, WorkersController.instance.GetFedWorkers());
+    }
+
+    [Fact] // job 22
+    public void TheHeroWalksToTheTappedCell()
+    {
+        GapsSupport.StartIsland(units: units => EconomySupport.Put(units, 20, Stock.MainHero, 12, 3));
+        var hero = EconomySupport.Unit<PersonageModel>();
+        Assert.Equal(new[] { hero.GetComponent<TechnoController>() }, WorkersController.instance.GetPersonages());
+
+        GapsSupport.TapGround(new Vector2(12, 6));
+        Assert.True(hero.GetComponent<Walk>().IsWalked);
+        EconomySupport.Wait(5);
+        Assert.Equal(new Vector2(12, 6), hero.replace.positionInGrid);
+    }
+
+    #endregion
+
+    #region Daily rewards
+
+    [Fact] // job 35
+    public void EverydayBonusCardPaysTheDaysCoinsOnceTheCardsAreDealt()
+    {
+        GapsSupport.StartIsland();
+        var window = GapsSupport.WindowPrefab<EverydayBonusWindow>(WindowUtility.everydayBonusWindow);
+        var card = GapsSupport.Prefab<EverydayBonusItem>();
+        // The prefab's card: a back sprite and the stars' inner particles; its buttons with their labels.
+        card.back.AddComponent<UISprite>();
+        new GameObject("star").AddComponent<ParticleSystem>().transform.SetParent(card._stars.transform);
+        GapsSupport.Set(window, "item", card.gameObject);
+        GapsSupport.Get<GameObject>(window, "takeButton").AddComponent<UIButton>();
+        foreach (var button in new[] { "takeButton", "confirmButton" })
+            GapsSupport.Get<GameObject>(window, button).AddComponent<UILabel>();
+        int coins = Count(Stock.COINS);
+
+        WindowManager.instance.AddWindowToQueue(WindowUtility.everydayBonusWindow, WindowPriority.Normal,
+            new Hashtable { { PrefsTypes.DayNumber.ToString(), 3 } });
+        var open = Opened<EverydayBonusWindow>(WindowUtility.everydayBonusWindow);
+        var take = GapsSupport.Get<GameObject>(open, "takeButton").GetComponent<UIButton>();
+        Assert.Equal(5, open.GetComponentsInChildren<EverydayBonusItem>().Length);
+        Assert.False(take.isEnabled);
+        EconomySupport.Wait(3.6f);
+        Assert.True(take.isEnabled);
+
+        open.TakeBonus();
+        Assert.Equal(coins + 60, Count(Stock.COINS));
+        Assert.Equal(UnixTime.instance.GetTommorowTime(), (int)PrefsManager.GetObj(PrefsTypes.TimeCheckpoint));
+    }
+
+    #endregion
+
+    #region Social
+
+    [Fact] // job 42
+    public void InvitingFromAFreeFriendSlotAsksToSignInWhileNobodyIsSignedIn()
+    {
+        GapsSupport.StartIsland();
+        GapsSupport.WindowPrefab<LoginNoticeWindow>(WindowUtility.loginNoticeWindow);
+        var slot = SystemSupport.Wired<FriendScrollItem>(false);
+        slot.gameObject.SetActive(true);
+
+        slot.SendMessage("OnClick");
+        Assert.False(FacebookManager.IsLoggedToFB);
+        Assert.True(WindowManager.instance.IsWindowInQueue(WindowUtility.loginNoticeWindow));
+    }
+
+    #endregion
+
+    #region Travel and events
+
+    [Fact] // job 49
+    public void CaveExpeditionTakesItsRequirementAndPaysItsRewardAfterItsTime()
+    {
+        GapsSupport.StartIsland(save => save["stock"]["20"] = 2, units => EconomySupport.Put(units, 20, 79, 12, 3));
+        var cave = EconomySupport.Unit<CavesUnit>();
+        // The window's rows and booster panel; a reward row's chance bars are art.
+        var prefab = GapsSupport.WindowPrefab<CavesWindow>(WindowUtility.cavesWindow);
+        GapsSupport.Set(prefab, "ItemPrefab", GapsSupport.Prefab<Caves.Item>());
+        var reward = GapsSupport.Prefab<Caves.Reward>();
+        foreach (var chance in new[] { "lowChance", "medChance", "highChance" })
+            GapsSupport.Set(reward, chance, new Texture2D(8, 8));
+        GapsSupport.Set(prefab, "RewardPrefab", reward);
+        GapsSupport.Part<Caves.Booster>(prefab, "booster");
+
+        cave.Clicked();
+        var window = Opened<CavesWindow>(WindowUtility.cavesWindow);
+        Assert.True(window.gameObject.activeSelf);
+        GapsSupport.Get<UIGrid>(window, "GridItems").GetComponentInChildren<Caves.Item>().OnGiveButtonClick();
+        Assert.Equal(0, Count(20));
+        window.CompleteWindow();
+        Assert.Equal(Unit.UnitState.Product, cave.unitState);
+
+        EconomySupport.Wait(601);
+        Assert.Equal(Unit.UnitState.NeedCollect, cave.unitState);
+        int coins = Count(Stock.COINS);
+        cave.Clicked();
+        Assert.Equal(coins + 50, Count(Stock.COINS));
+        Assert.Equal(2, cave.capacity);
+    }
+
+    [Fact] // job 51
+    public void EventShopSellsItsLanternForEventCurrencyUpToItsLimit()
+    {
+        GapsSupport.StartIsland(save => save["stock"]["828"] = 25);
+        var window = GapsSupport.WindowPrefab<EventShopWindow>(WindowUtility.eventShopWindow);
+        window.grid = GapsSupport.Get<UIGrid>(window, "shopGrid").gameObject;
+        GapsSupport.Part<NGUIScrollArrow>(window, "ScrollArrows");
+        // The shop's row: its labels each in a holder of their own, which the row shows or hides.
+        var row = GapsSupport.Prefab<EventShopItem>();
+        GapsSupport.Set(row, "clickTip", row.gameObject.AddComponent<ClickTipOnCollider>());
+        GapsSupport.Set(window, "eventShopItemPrefab", row.gameObject);
+
+        Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenEventShop);
+        var lantern = Opened<EventShopWindow>(WindowUtility.eventShopWindow).GetComponentsInChildren<EventShopItem>().Last();
+        lantern.BuyEventShopItem();
+        Assert.Equal(15, Count(Stock.WINTER_SPIRIT));
+        Assert.Equal(1, Count(101));
+        Assert.True(GapsSupport.Get<UILabel>(lantern, "soldOutLabel").transform.parent.gameObject.activeSelf);
+        Assert.False(GapsSupport.Get<UILabel>(lantern, "priceButtonLabel").transform.parent.gameObject.activeSelf);
+    }
+
+    [Fact] // job 55
+    public void BarterHutOpensItsWindowAndSwapsWheatForApples()
+    {
+        GapsSupport.StartIsland(save => save["stock"]["20"] = 6,
+            units => { EconomySupport.Put(units, 20, 93, 12, 3); units["20"]["level"] = 1; });
+        var hut = EconomySupport.Unit<Barter>();
+        GapsSupport.WindowPrefab<Window>(WindowUtility.barterWindow);
+        hut.OpenWindow();
+        var window = Opened<Window>(WindowUtility.barterWindow);
+        Assert.True(window.gameObject.activeSelf);
+
+        // BarterWindow is missing: a row of it, for the hut's offer.
+        var row = EconomySupport.Part<BarterItem>();
+        row.transform.SetParent(window.transform);
+        row.WantItem.itemSprite.gameObject.AddComponent<ClickTipOnCollider>();
+        row.OffersItem.itemSprite.gameObject.AddComponent<ClickTipOnCollider>();
+        int apples = Count(22);
+        row.Init(GameData.GetModel<GameDataModel.BarterDataModels>().GetBarter(1));
+        row.Exchange();
+        row.Exchange();
+        Assert.Equal(1, Count(20));
+        Assert.Equal(apples + 2, Count(22));
+    }
+
+    #endregion
+
+    #region Monetisation
+
+    [Fact] // job 60
+    public void CrossPromotionGivesItsGemsOnceWhenItsLinkIsFollowed()
+    {
+        GapsSupport.StartIsland(save => save["levels"] = 2);
+        SystemSupport.WaitFor(() => SalesManager.Instance._offers.ContainsKey("2_actions"));
+        GapsSupport.WindowPrefab<CrossSaleWindow>(WindowUtility.crossSaleWindow);
+        int gems = Count(Stock.GEMS);
+
+        WindowManager.instance.AddWindowToQueue(WindowUtility.crossSaleWindow, WindowPriority.Normal, new Hashtable { { "promoId", "2" } });
+        Opened<CrossSaleWindow>(WindowUtility.crossSaleWindow).MoveButton();
+        Assert.Equal(gems + 5, Count(Stock.GEMS));
+        Assert.True(SalesManager.Instance._actionsArchive["2"].buyed);
+        Assert.DoesNotContain("2_actions", SalesManager.Instance._offers.Keys);
+    }
+
+    #endregion
+
+    #region Settings
+
+    // The settings window as its prefab holds it (its sign-in buttons), opened from the top panel;
+    // the simple window shows its notices.
+    static SettingsWindow OpenSettings()
+    {
+        var prefab = GapsSupport.WindowPrefab<SettingsWindow>(WindowUtility.settingsWindow);
+        foreach (var button in new[] { "FBButton", "GSButton" })
+            GapsSupport.Get<GameObject>(prefab, button).AddComponent<UIButton>();
+        foreach (var input in new[] { "messageInput", "emailInput" })
+            GapsSupport.Get<UIInput>(prefab, input).label = GapsSupport.Get<UIInput>(prefab, input).gameObject.AddComponent<UILabel>();
+        var sections = Enumerable.Range(0, 3).Select(i => new GameObject("section" + i)).ToList();
+        sections.ForEach(section => section.transform.SetParent(prefab.transform));
+        GapsSupport.Set(prefab.GetComponent<SettingsScrollController>(), "sectionWindow", sections);
+        GapsSupport.Set(prefab.GetComponent<SettingsScrollController>(), "buttons", sections.Select(s => s.AddComponent<UIButton>()).ToList());
+        GapsSupport.WindowPrefab<SimpleWindow>(WindowUtility.simpleWindow);
+        Object.FindObjectOfType<ButtonManager>().OpenCloseSettingsWindow();
+        return Opened<SettingsWindow>(WindowUtility.settingsWindow);
+    }
+
+    [Fact] // job 67
+    public void ClearingTheCacheForgetsTheBundlesAndAsksForAReload()
+    {
+        GapsSupport.StartIsland();
+        PrefsManager.SetObj(PrefsTypes.BundleVersionData, "{\"units\":3}");
+        GapsSupport.WindowPrefab<WaitToLoadWindow>(WindowUtility.waitToLoadWindow);
+
+        OpenSettings().OnClearCacheClick();
+        Assert.Equal(string.Empty, PrefsManager.GetObj(PrefsTypes.BundleVersionData));
+        EconomySupport.Wait(2.1f);
+        var notice = Opened<SimpleWindow>(WindowUtility.simpleWindow);
+        Assert.True(notice.gameObject.activeSelf);
+        notice.CloseWindow();
+        EconomySupport.Wait(0.1f);
+        Assert.True(WindowManager.instance.IsWindowInQueue(WindowUtility.simpleWindow));
+    }
+
+    [Fact] // job 68
+    public void SupportReportReachesTheServerOnceInFiveMinutes()
+    {
+        GapsSupport.StartIsland();
+        var settings = OpenSettings();
+        int Reports() => SystemSupport.ServerState()["reports"]?.AsArray().Count ?? 0;
+        int sent = Reports();
+
+        settings.SendToServer("The Bakery Is Stuck", "Me@Example.com");
+        SystemSupport.WaitFor(() => Reports() == sent + 1);
+        var report = SystemSupport.ServerState()["reports"].AsArray().Last();
+        Assert.Equal(User.instance.userID, (string)report["uID"]);
+        Assert.Equal("the bakery is stuck", (string)report["msg"]);
+        Assert.Equal("me@example.com", (string)report["email"]);
+
+        // The server's answer is shown; a second report within five minutes is not sent.
+        SystemSupport.WaitFor(() => WindowManager.instance.IsWindowInQueue(WindowUtility.simpleWindow));
+        settings.SendToServer("Again", "me@example.com");
+        EconomySupport.Wait(1);
+        Assert.Equal(sent + 1, Reports());
+    }
+
+    #endregion
+}
