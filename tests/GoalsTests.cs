@@ -6,13 +6,12 @@ using Xunit;
 
 public class GoalsTests
 {
-    const string PlantQuestOpen = "{\"1\":{\"finish\":0,\"missionAndCount\":{\"1\":0}}}";
-
-    // Job 24: story quests
+    // Job 24: story quests (the default save holds quest 1 open: plant sid 60)
     [Fact]
     public void StoryQuestCompletesOnItsActionPaysAndOpensTheNext()
     {
-        GoalsSupport.StartIsland(GoalsSupport.Save(quests: PlantQuestOpen));
+        SystemSupport.StartIsland();
+        GoalsSupport.Windows(WindowUtility.questRewardWindow);
         var quests = QuestManager.instance;
         Assert.True(quests.openQuests.ContainsKey(1));
 
@@ -29,7 +28,7 @@ public class GoalsTests
     [Fact]
     public void QuestProgressComesOnlyFromItsOwnEventAndTargetAndNeverFallsBelowZero()
     {
-        GoalsSupport.StartIsland(GoalsSupport.Save(quests: PlantQuestOpen));
+        SystemSupport.StartIsland();
         var quests = QuestManager.instance;
 
         quests.CheckAction("field", "plant", 61);
@@ -45,7 +44,7 @@ public class GoalsTests
     [Fact]
     public void AQuestCompletedTwicePaysOnce()
     {
-        GoalsSupport.StartIsland(GoalsSupport.Save(quests: PlantQuestOpen));
+        SystemSupport.StartIsland();
 
         QuestManager.instance.CompleteQuest(1);
         QuestManager.instance.CompleteQuest(1);
@@ -56,12 +55,12 @@ public class GoalsTests
     [Fact]
     public void FinishedAndOpenQuestsComeBackFromTheSave()
     {
-        GoalsSupport.StartIsland(GoalsSupport.Save(quests: PlantQuestOpen));
+        SystemSupport.StartIsland();
         QuestManager.instance.CheckAction("field", "plant", 60);
         GoalsSupport.Wait(2);
-        string saved = JsonMapper.ToJson(QuestManager.instance.PushUserQuests());
+        SaveManager.instance.SaveGame();
 
-        GoalsSupport.StartIsland(GoalsSupport.Save(quests: saved));
+        SystemSupport.ReloadIsland();
 
         Assert.True(QuestManager.instance.IsComplete(1));
         Assert.True(QuestManager.instance.openQuests.ContainsKey(2));
@@ -72,7 +71,8 @@ public class GoalsTests
     [Fact]
     public void FinishingAChaptersLastQuestOpensTheNextChapterAndItsDialog()
     {
-        GoalsSupport.StartIsland(GoalsSupport.Save(quests: "{\"4\":{\"finish\":0,\"missionAndCount\":{\"1\":0}}}"));
+        SystemSupport.StartIsland(edit: save => save["quests"] = JsonMapper.ToObject("{\"4\":{\"finish\":0,\"missionAndCount\":{\"1\":0}}}"));
+        GoalsSupport.Windows(WindowUtility.questWindowChapter, WindowUtility.questDialogWindow);
 
         QuestManager.instance.CheckAction("building", "crafting", 24);
         GoalsSupport.Wait(2);
@@ -88,7 +88,8 @@ public class GoalsTests
     [Fact]
     public void DailyStageCountsItsMissionsPaysThemAndMovesOn()
     {
-        GoalsSupport.StartIsland(GoalsSupport.Save(), "DailyQuestManager");
+        SystemSupport.StartIsland();
+        GoalsSupport.Windows(WindowUtility.dailyQuestWindow);
         var daily = DailyQuestManager.instance;
         daily.LoadQuests();
         Assert.Equal(1, daily.Stage);
@@ -109,14 +110,15 @@ public class GoalsTests
     [Fact]
     public void DailyProgressSavedOnPauseComesBackUntilTheCheckpointPasses()
     {
-        GoalsSupport.StartIsland(GoalsSupport.Save(), "DailyQuestManager");
+        SystemSupport.StartIsland();
         PrefsManager.SetObj(PrefsTypes.TimeCheckpoint, UnixTime.instance.GetNowTime() + 3600);
         DailyQuestManager.instance.LoadQuests();
         DailyQuestManager.instance.CheckAction("field", "plant", "60");
         EngineLoop.Pause(true);
+        EngineLoop.Pause(false);
 
-        Object.DestroyImmediate(DailyQuestManager.instance.gameObject);
-        var daily = GoalsSupport.Make<DailyQuestManager>();
+        SystemSupport.ReloadIsland();
+        var daily = DailyQuestManager.instance;
         daily.LoadQuests();
         Assert.Equal(1, daily.Stage);
         Assert.Equal(1, daily.GetQuestProgress("1"));
@@ -129,7 +131,7 @@ public class GoalsTests
     [Fact]
     public void DailyQuestsStopAfterTheLastStage()
     {
-        GoalsSupport.StartIsland(GoalsSupport.Save(), "DailyQuestManager");
+        SystemSupport.StartIsland();
         var daily = DailyQuestManager.instance;
         daily.LoadQuests();
         for (int stage = 1; stage <= 3; stage++)
@@ -151,9 +153,9 @@ public class GoalsTests
     [Fact]
     public void SkippingAQuestTakesItsPriceGivesTheMissingItemsAndCompletesIt()
     {
-        GoalsSupport.StartIsland(GoalsSupport.Save(quests: PlantQuestOpen), "StatisticsCollector");
-        var window = GoalsSupport.Make<QuestSkipWindow>();
-        window.ItemPrefab = GoalsSupport.Make<QuestUniversalItem>().gameObject;
+        SystemSupport.StartIsland();
+        var window = SystemSupport.Wired<QuestSkipWindow>();
+        window.ItemPrefab = GoalsSupport.Prefab<QuestUniversalItem>().gameObject;
         window.btnLabel.gameObject.AddComponent<UIButton>(); // the label sits on the skip button
         window.OpenWindow(1, new System.Collections.Hashtable { { "id", 1 } });
         Assert.Equal("1", window.priceSkipLabel.text);
@@ -165,15 +167,12 @@ public class GoalsTests
         Assert.True(QuestManager.instance.IsComplete(1));
     }
 
-    // Job 28: tutorial cut scenes
+    // Job 28: tutorial cut scenes (a first start with the hero chosen: the cut scene starts once the units are placed)
     [Fact]
     public void TutorialCutSceneRunsItsActsAndCompletesItsQuest()
     {
-        GoalsSupport.StartIsland(GoalsSupport.Save(level: 1));
-        var loader = new GameObject("LoadManager");
-        loader.SetActive(false);
-        typeof(LoadManager).GetMethod("StartCutscene", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-            .Invoke(loader.AddComponent<LoadManager>(), null);
+        SystemSupport.StartIsland(level: 1, edit: save => save["isTutorial"] = true);
+        GoalsSupport.UnitsLoaded();
         Assert.True(WorldManager.instance.IsTeachPhase);
 
         GoalsSupport.Wait(4);
@@ -187,7 +186,8 @@ public class GoalsTests
     [Fact]
     public void UpdateNewsShowsOnceForTheNewUpdateAndMarksItsQuest()
     {
-        GoalsSupport.StartIsland(GoalsSupport.Save());
+        SystemSupport.StartIsland();
+        GoalsSupport.Windows(WindowUtility.updateNewsWindow);
         GoalsSupport.Wait(2.5f);
 
         Assert.Equal("u1", GoalsSupport.Queued(WindowUtility.updateNewsWindow)["updateId"]);
@@ -198,7 +198,8 @@ public class GoalsTests
     [Fact]
     public void UpdateNewsWaitsForLevelFour()
     {
-        GoalsSupport.StartIsland(GoalsSupport.Save(level: 3));
+        SystemSupport.StartIsland(level: 3);
+        GoalsSupport.Windows(WindowUtility.updateNewsWindow);
         GoalsSupport.Wait(2.5f);
 
         Assert.Null(GoalsSupport.Queued(WindowUtility.updateNewsWindow));
@@ -209,12 +210,14 @@ public class GoalsTests
     [Fact]
     public void FindingAnItemLeadsToTheStockWhenItIsThereElseExplainsWhereItComesFrom()
     {
-        GoalsSupport.StartIsland(GoalsSupport.Save(), "FindUtil");
+        SystemSupport.StartIsland();
+        GoalsSupport.Windows(WindowUtility.simpleWindow);
         Assert.True(Others.FindUtil.Find(259));
         GoalsSupport.Wait(1);
         Assert.Equal(Lang.localeDictionary["storage:259:find"], GoalsSupport.Queued(WindowUtility.simpleWindow)["message"]);
 
-        GoalsSupport.StartIsland(GoalsSupport.Save(stock: "{\"2\":500,\"259\":2}"), "FindUtil");
+        SystemSupport.StartIsland(edit: save => save["stock"]["259"] = 2);
+        GoalsSupport.Windows(WindowUtility.stockWindow);
         Assert.True(Others.FindUtil.Find(259));
         GoalsSupport.Wait(1);
         Assert.NotNull(GoalsSupport.Queued(WindowUtility.stockWindow));
@@ -225,8 +228,7 @@ public class GoalsTests
     [Fact]
     public void AchievementStageIsClaimedOnlyOnceItsTargetIsReached()
     {
-        GoalsSupport.StartIsland(GoalsSupport.Save());
-        IngameAchievementManager.Initialization();
+        SystemSupport.StartIsland();
 
         IngameAchievementManager.SetIngameAchievementProgress("field", "harvest", 20, 9);
         Assert.False(IngameAchievementManager.IsCanTakeReward(2, 0));
@@ -244,19 +246,16 @@ public class GoalsTests
     [Fact]
     public void AchievementProgressComesBackFromTheSaveAndABrokenEntryStartsOver()
     {
-        GoalsSupport.StartIsland(GoalsSupport.Save());
-        IngameAchievementManager.Initialization();
+        SystemSupport.StartIsland();
         IngameAchievementManager.SetIngameAchievementProgress("field", "harvest", 20, 12);
         IngameAchievementManager.SaveTakeReward(2);
-        string saved = Newtonsoft.Json.JsonConvert.SerializeObject(IngameAchievementManager.GetSaveData());
+        SaveManager.instance.SaveGame();
 
-        GoalsSupport.StartIsland(GoalsSupport.Save(more: ",\"IngameAchievement\":" + saved));
-        IngameAchievementManager.Initialization();
+        SystemSupport.ReloadIsland();
         Assert.Equal(12, IngameAchievementManager.IngameAchievementSave[2].CurrentScore);
         Assert.Equal(1, IngameAchievementManager.IngameAchievementSave[2].CurrentIndex);
 
-        GoalsSupport.StartIsland(GoalsSupport.Save(more: ",\"IngameAchievement\":{\"2\":{\"CurrentIndex\":1,\"CurrentScore\":12,\"TakeLastReward\":[1]}}"));
-        IngameAchievementManager.Initialization();
+        SystemSupport.StartIsland(edit: save => save["IngameAchievement"] = JsonMapper.ToObject("{\"2\":{\"CurrentIndex\":1,\"CurrentScore\":12,\"TakeLastReward\":[1]}}"));
         Assert.Equal(0, IngameAchievementManager.IngameAchievementSave[2].CurrentScore);
     }
 
@@ -264,9 +263,9 @@ public class GoalsTests
     [Fact]
     public void ACompleteCollectionIsExchangedForItsReward()
     {
-        GoalsSupport.StartIsland(GoalsSupport.Save(stock: "{\"2\":500,\"30\":1,\"31\":2}"), "StatisticsCollector");
-        var collection = GoalsSupport.Make<CollectionItem>();
-        collection.collectionElementPrefab = GoalsSupport.Make<CollectionItemElment>().gameObject;
+        SystemSupport.StartIsland(edit: save => { save["stock"]["30"] = 1; save["stock"]["31"] = 2; });
+        var collection = SystemSupport.Wired<CollectionItem>();
+        collection.collectionElementPrefab = GoalsSupport.Prefab<CollectionItemElment>().gameObject;
         collection.Initialization(40, new Dictionary<int, int> { { 30, 40 }, { 31, 40 } }, false);
         Assert.True(collection.IsCollected);
 

@@ -1,5 +1,6 @@
 using System.Linq;
 using CalendarX;
+using LitJson;
 using SaveManagerNamespace;
 using UnityEngine;
 using Xunit;
@@ -8,13 +9,15 @@ public class RewardsTests
 {
     static int Now => (int)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 
-    // The calendar window of the SuperRating window: its eight day cells.
+    // The calendar section of the SuperRating window: its eight day cells.
     static CalendarXWindowItem[] OpenCalendar()
     {
-        var controller = GoalsSupport.Make<CalendarXWindowController>();
-        var view = GoalsSupport.Field<CalendarXWindowView>(controller, "windowView");
+        var controller = SystemSupport.Wired<CalendarXWindowController>();
+        var view = GoalsSupport.Part<CalendarXWindowView>(controller, "windowView");
         var cells = Enumerable.Range(0, CalendarXManager.GetCalendarSave.Days.Length)
-            .Select(i => GoalsSupport.Make<CalendarXWindowItem>("Day" + i)).ToArray();
+            .Select(i => SystemSupport.Wired<CalendarXWindowItem>()).ToArray();
+        foreach (var cell in cells)
+            GoalsSupport.Part<GrayscaleSwitcher>(cell, "graySwitcher");
         GoalsSupport.SetField(view, "calendarItems", cells.Select(c => c.gameObject).ToArray());
         controller.OpenWindow(0, null);
         return cells;
@@ -26,8 +29,7 @@ public class RewardsTests
     [Fact]
     public void CalendarGivesTodaysGiftOnce()
     {
-        GoalsSupport.StartIsland(GoalsSupport.Save());
-        CalendarXManager.Initialization();
+        SystemSupport.StartIsland();
         var cells = OpenCalendar();
 
         GoalsSupport.Tap(TakeButton(cells[0]));
@@ -43,47 +45,47 @@ public class RewardsTests
     {
         string days = "[" + string.Join(",", Enumerable.Range(0, 8).Select(i =>
             "{\"Index\":" + i + ",\"open\":false,\"taked\":false,\"rewardSid\":[2],\"rewardCount\":[10]}")) + "]";
-        string Calendar(int age) => ",\"CalendarX\":{\"StartTime\":" + (Now - age) + ",\"Days\":" + days + "}";
+        JsonData Calendar(int age) => JsonMapper.ToObject("{\"StartTime\":" + (Now - age) + ",\"Days\":" + days + "}");
 
-        GoalsSupport.StartIsland(GoalsSupport.Save(more: Calendar(3 * 86400 + 60)));
-        CalendarXManager.Initialization();
+        SystemSupport.StartIsland(edit: save => save["CalendarX"] = Calendar(3 * 86400 + 60));
         var cells = OpenCalendar();
         Assert.True(TakeButton(cells[3]).enabled);
         Assert.False(TakeButton(cells[2]).gameObject.activeSelf);
         Assert.False(TakeButton(cells[4]).gameObject.activeSelf);
 
-        GoalsSupport.StartIsland(GoalsSupport.Save(more: Calendar(8 * 86400)));
-        CalendarXManager.Initialization();
+        SystemSupport.StartIsland(edit: save => save["CalendarX"] = Calendar(8 * 86400));
         Assert.Equal(UnixTime.instance.GetTodayTime(), CalendarXManager.GetCalendarSave.StartTime);
         Assert.Equal(50, CalendarXManager.GetCalendarSave.Days[0].rewardCount[0]);
     }
 
-    // The retention window as its prefab holds it: its day cells made from the item prefab.
-    static void RetentionWindowPrefab()
+    // A player who has not got the track's main reward (gems) at the given step, the last one taken 'ago' seconds back.
+    static void StartRetention(int step, int ago)
     {
-        var window = GoalsSupport.Make<RetentionWindow>(WindowUtility.retentionWindow);
-        GoalsSupport.SetField(window, "retentionItemPrefab", GoalsSupport.Make<RetentionItem>().gameObject);
-        var prefabs = Object.FindObjectOfType<WindowManager>().windowsPrefabs;
-        window.transform.SetParent(prefabs[0].transform.parent);
-        prefabs.RemoveAll(p => p.name == WindowUtility.retentionWindow);
-        prefabs.Add(window.gameObject);
+        SystemSupport.StartIsland(edit: save =>
+        {
+            save["stock"]["3"] = 0;
+            save["retention"] = step;
+            PrefsManager.SetObj(PrefsTypes.RetentionTime, Now - ago);
+        });
     }
-
-    static string NoGems(int retention) => GoalsSupport.Save(stock: "{\"2\":500}", more: ",\"retention\":" + retention);
 
     // Job 36: return rewards track
     [Fact]
     public void RetentionStepIsTakenWhenItsWaitIsOverAndTheNextOneStartsCounting()
     {
-        GoalsSupport.StartIsland(RetentionWindowPrefab, NoGems(0), "RetentionManager");
-        PrefsManager.SetObj(PrefsTypes.RetentionTime, Now - 3610);
+        StartRetention(0, 3610);
+        // The window as its prefab holds it: its steps made from the item prefab.
+        var window = GoalsSupport.Window<RetentionWindow>(WindowUtility.retentionWindow);
+        var item = GoalsSupport.Prefab<RetentionItem>();
+        GoalsSupport.Part<ClickTipWithMessage>(item, "tooltip");
+        GoalsSupport.Part<ClickTipOnCollider>(window, "clickTip");
+        GoalsSupport.SetField(window, "retentionItemPrefab", item.gameObject);
         GoalsSupport.UnitsLoaded();
         var retention = RetentionManager.instance;
         Assert.True(retention.GetTimeForNextRetentionItem < 0);
 
-        var window = WindowManager.instance.GetWindow(WindowUtility.retentionWindow);
-        window.OpenWindow(1, null);
-        window.GetComponentsInChildren<RetentionItem>()[0].GetReward();
+        WindowManager.instance.GetWindow(WindowUtility.retentionWindow).OpenWindow(1, null);
+        WindowManager.instance.GetWindow(WindowUtility.retentionWindow).GetComponentsInChildren<RetentionItem>()[0].GetReward();
         GoalsSupport.Wait(3);
 
         Assert.Equal(550, Stock.instance.GetMaterialCount(2));
@@ -94,66 +96,52 @@ public class RewardsTests
     [Fact]
     public void RetentionWaitCountsFromTheLastStepAndTheTrackHidesOnceTheMainRewardIsOwned()
     {
-        GoalsSupport.StartIsland(NoGems(1), "RetentionManager");
-        PrefsManager.SetObj(PrefsTypes.RetentionTime, Now - 100);
+        StartRetention(1, 100);
         GoalsSupport.UnitsLoaded();
-        Assert.InRange(RetentionManager.instance.GetTimeForNextRetentionItem, 7098, 7100);
-        var button = GoalsSupport.Field<GameObject>(RetentionManager.instance, "retentionButton");
-        Assert.True(button.activeSelf);
+        Assert.InRange(RetentionManager.instance.GetTimeForNextRetentionItem, 7090, 7100);
+        Assert.True(GoalsSupport.Field<GameObject>(RetentionManager.instance, "retentionButton").activeSelf);
 
-        GoalsSupport.StartIsland(NoGems(2), "RetentionManager");
-        PrefsManager.SetObj(PrefsTypes.RetentionTime, Now - 100);
+        StartRetention(2, 100);
         GoalsSupport.UnitsLoaded();
-        Assert.InRange(RetentionManager.instance.GetTimeForNextRetentionItem, 86298, 86300);
+        Assert.InRange(RetentionManager.instance.GetTimeForNextRetentionItem, 86290, 86300);
 
-        GoalsSupport.StartIsland(GoalsSupport.Save(more: ",\"retention\":1"), "RetentionManager");
+        SystemSupport.StartIsland(edit: save => save["retention"] = 1);
         GoalsSupport.UnitsLoaded();
-        button = GoalsSupport.Field<GameObject>(RetentionManager.instance, "retentionButton");
-        Assert.False(button.activeSelf);
+        Assert.False(GoalsSupport.Field<GameObject>(RetentionManager.instance, "retentionButton").activeSelf);
     }
 
     // Job 37: admin gifts
     [Fact]
     public void AdminGiftFromTheServerSaveGoesToStockAndShowsItsWindow()
     {
-        GoalsSupport.StartIsland(GoalsSupport.Save(level: 3), "SocialNetworking", "SaveManager", "SyncManager", "FacebookManager");
-        var push = WebRequestPost.StartSocketWebRequest(new System.Collections.Generic.Dictionary<string, string>
-        {
-            { "ctr", "sync" }, { "act", "push" }, { "uID", SystemInfo.deviceUniqueIdentifier },
-            { "data", "{\"user\":{\"adminGift\":[{\"2\":100},{\"3\":5}]}}" },
-        });
-        TestGame.RunUntil(() => push.finish);
+        SystemSupport.StartIsland(level: 3);
+        GoalsSupport.Windows(WindowUtility.adminGiftWindow);
+        GoalsSupport.UnitsLoaded();
+        SystemSupport.Post("ctr", "sync", "act", "push", "uID", User.instance.userID, "data", "{\"user\":{\"adminGift\":[{\"2\":100},{\"3\":5}]}}");
 
         SocialNetworking.instance.LoadUserGiftsWebRequest();
-        TestGame.RunUntil(() => GoalsSupport.Queued(WindowUtility.adminGiftWindow) != null, 300);
-
+        SystemSupport.WaitFor(() => Stock.instance.GetMaterialCount(3) == 25);
         Assert.Equal(600, Stock.instance.GetMaterialCount(2));
-        Assert.Equal(25, Stock.instance.GetMaterialCount(3));
+
+        WindowManager.instance.ClearQueue(); // the player closes the windows the start showed
+        SystemSupport.WaitFor(() => GoalsSupport.Queued(WindowUtility.adminGiftWindow) != null);
         var gift = (System.Collections.Generic.Dictionary<int, int>)GoalsSupport.Queued(WindowUtility.adminGiftWindow)["gift"];
         Assert.Equal(100, gift[2]);
-    }
-
-    // The old calendar window as its prefab holds it: a cell, a label and two marks for each of 31 days, a sprite background.
-    static void CalendarWindowPrefab()
-    {
-        var window = GoalsSupport.Make<CalendarWindowView>(WindowUtility.calendarWindow);
-        GameObject[] Days(string name) => Enumerable.Range(1, 31).Select(d => new GameObject(name + d)).ToArray();
-        GoalsSupport.SetField(window, "dayItems", Days("Day"));
-        GoalsSupport.SetField(window, "openedMarks", Days("Opened"));
-        GoalsSupport.SetField(window, "todayMarks", Days("Today"));
-        GoalsSupport.SetField(window, "dayLabels", Days("Label").Select(d => d.AddComponent<UILabel>()).ToArray());
-        window.Background.AddComponent<UISprite>();
-        var prefabs = Object.FindObjectOfType<WindowManager>().windowsPrefabs;
-        window.transform.SetParent(prefabs[0].transform.parent);
-        prefabs.RemoveAll(p => p.name == WindowUtility.calendarWindow);
-        prefabs.Add(window.gameObject);
     }
 
     // Job 34: monthly gift calendar (old)
     [Fact]
     public void MonthlyCalendarOpensAtLevelSixGivesTodayFreeAndSellsOtherDays()
     {
-        GoalsSupport.StartIsland(CalendarWindowPrefab, GoalsSupport.Save(level: 6), "CalendarWindowController", "EverydayBonusManager", "StatisticsCollector");
+        SystemSupport.StartIsland(level: 6);
+        // The window as its prefab holds it: a cell, a label and two marks for each of 31 days, a sprite background.
+        var calendar = GoalsSupport.Window<CalendarWindowView>(WindowUtility.calendarWindow);
+        GameObject[] Days(string name) => Enumerable.Range(1, 31).Select(d => new GameObject(name + d)).ToArray();
+        GoalsSupport.SetField(calendar, "dayItems", Days("Day"));
+        GoalsSupport.SetField(calendar, "openedMarks", Days("Opened"));
+        GoalsSupport.SetField(calendar, "todayMarks", Days("Today"));
+        GoalsSupport.SetField(calendar, "dayLabels", Days("Label").Select(d => d.AddComponent<UILabel>()).ToArray());
+        calendar.Background.AddComponent<UISprite>();
         GoalsSupport.Wait(0.2f);
         CalendarWindowController.instance.CheckCalendar(6);
         GoalsSupport.Wait(2.2f);

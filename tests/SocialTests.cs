@@ -9,26 +9,13 @@ using Xunit;
 
 public class SocialTests
 {
-    static readonly string Me = SystemInfo.deviceUniqueIdentifier;
-
-    // Sends a request to the game server as the client does and returns its reply.
-    static JsonData Ask(Dictionary<string, string> request)
-    {
-        var reply = WebRequestPost.StartSocketWebRequest(request);
-        TestGame.RunUntil(() => reply.finish, 300);
-        return JsonMapper.ToObject(reply.resultString)["data"];
-    }
-
-    static void StoreSave(string uid, string save)
-    {
-        Ask(new Dictionary<string, string> { { "ctr", "sync" }, { "act", "push" }, { "uID", uid }, { "data", save } });
-    }
+    static string Me => SystemInfo.deviceUniqueIdentifier;
 
     // Job 38: friends list
     [Fact]
     public void FriendsListHoldsMeryWhileNobodyIsSignedInAndKeepsHerGuestActions()
     {
-        GoalsSupport.StartIsland(GoalsSupport.Save(), "FacebookManager");
+        SystemSupport.StartIsland();
         EngineLoop.Step();
 
         var friends = FriendsManager.GetFriendsData();
@@ -42,8 +29,8 @@ public class SocialTests
     [Fact]
     public void FriendsFromFacebookJoinTheListOnlyWhenTheServerKnowsTheirLevel()
     {
-        GoalsSupport.StartIsland(GoalsSupport.Save(), "FacebookManager");
-        StoreSave("fb-friend-7", "{\"user\":{\"level\":7}}");
+        SystemSupport.StartIsland();
+        SystemSupport.Post("ctr", "sync", "act", "push", "uID", "fb-friend-7", "data", "{\"user\":{\"level\":7}}");
         EngineLoop.Step();
         bool read = false;
         FriendsManager.instance.ReadFriendsFromServerFinished += () => read = true;
@@ -59,22 +46,22 @@ public class SocialTests
         Assert.True(friends.ContainsKey("1"));
     }
 
-    static readonly string[] Visit = { "FacebookManager", "SocialNetworking", "SaveManager", "SyncManager", "TravelManager" };
-
     // From the own island to Mery's through the transit scene, as a tap on her in the friends list does.
     static void VisitMery()
     {
-        GoalsSupport.StartIsland(GoalsSupport.Save(level: 3, stock: "{\"2\":500,\"5\":5}"), Visit);
-        // The friend panel's free-action counter holds its label.
-        GoalsSupport.RegisterIsland("277", () => GoalsSupport.Field<GameObject>(Object.FindObjectOfType<TopPanelFriends>(), "freeGuestsActions").AddComponent<UILabel>(),
-            "GuestBonusManager", "TopPanelFriends");
-        // The transit scene holds a NetworkManager too: the sync still running from the island sends on through it.
-        SceneManager.RegisterBuilder("LoadLevel", () => GoalsSupport.Build("LoadLevel", "NetworkManager", "LoadLevel"));
-        EngineLoop.Step();
-        TravelManager.instance.LoadFriendDataWebRequest("1", "1");
-        TestGame.RunUntil(() => SceneManager.GetActiveScene().name == "277" && WorldManager.instance != null, 300, false);
-        EngineLoop.Step();
-        Assert.Null(IslandLoad.Failure);
+        SystemSupport.StartIsland(level: 3);
+        bool loaded = false;
+        System.Action onLoad = () => loaded = true;
+        LoadManager.SceneLoad += onLoad;
+        try
+        {
+            TravelManager.instance.LoadFriendDataWebRequest("1", "1");
+            SystemSupport.WaitFor(() => loaded);
+        }
+        finally
+        {
+            LoadManager.SceneLoad -= onLoad;
+        }
     }
 
     // Job 39: visit a friend's island
@@ -83,6 +70,7 @@ public class SocialTests
     {
         VisitMery();
 
+        Assert.Equal("277", SceneManager.GetActiveScene().name);
         Assert.True(WorldManager.instance.IsFriendWorld);
         Assert.Equal("1", FriendData.instance.fbId);
         Assert.Equal("277", WorldManager.instance.currentWorldName);
@@ -94,6 +82,7 @@ public class SocialTests
     public void GuestActionsOnMerysIslandUseTheFreeOnesFirstAndPayAtTheTarget()
     {
         VisitMery();
+        GoalsSupport.Windows(WindowUtility.getGuestRewardWindow);
         Assert.Equal(5, Stock.instance.freeGuestAction);
         int coins = Stock.instance.GetMaterialCount(2);
 
@@ -111,8 +100,8 @@ public class SocialTests
     [Fact]
     public void FirstVisitOfTheDayGivesAFlaskPerFriendAndQueuesTheCalendar()
     {
-        GoalsSupport.StartIsland(() => Object.FindObjectOfType<EverydayBonusManager>().gameObject.AddComponent<EverydayFriendsGifts>(),
-            GoalsSupport.Save(), "FriendsManager", "EverydayBonusManager");
+        SystemSupport.StartIsland();
+        GoalsSupport.Windows(WindowUtility.friendsBonusWindow, WindowUtility.superRatingWindow);
         GoalsSupport.UnitsLoaded();
         GoalsSupport.Wait(2);
 
@@ -122,24 +111,16 @@ public class SocialTests
         Assert.Equal(UnixTime.instance.GetTommorowTime(), (int)PrefsManager.GetObj(PrefsTypes.TimeCheckpoint));
     }
 
-
-    // Our save as the server holds it.
-    static JsonData ServerSave()
-    {
-        var reply = Ask(new Dictionary<string, string> { { "ctr", "sync" }, { "act", "pop" }, { "uID", Me } });
-        return reply.Keys.Contains("json") ? reply["json"] : null;
-    }
-
     static void WaitForServerCoins(int coins)
     {
-        TestGame.RunUntil(() => ServerSave() is JsonData save && save.Keys.Contains("stock") && (int)save["stock"]["2"] == coins, 100);
+        SystemSupport.WaitFor(() => SystemSupport.ServerSave(Me) is JsonData save && save.Keys.Contains("stock") && (int)save["stock"]["2"] == coins);
     }
 
     // Job 43: Facebook login
     [Fact]
     public void FacebookLoginThatIsCancelledLeavesNobodySignedInAndSyncsTheSave()
     {
-        GoalsSupport.StartIsland(GoalsSupport.Save(level: 3, stock: "{\"2\":4301}"), Visit);
+        SystemSupport.StartIsland(level: 3, edit: save => save["stock"]["2"] = 4301);
 
         FacebookManager.instance.FacebookInitialization();
         WaitForServerCoins(4301);
@@ -153,7 +134,7 @@ public class SocialTests
     [Fact]
     public void PrestigeCountsPlacedUnitsAndPrestigeItemsAndRanksThePlayerOnTheServer()
     {
-        GoalsSupport.StartIsland(GoalsSupport.Save(level: 3, stock: "{\"2\":4402,\"1018\":7}"), "PrestigeManager", "FacebookManager", "SocialNetworking", "SaveManager", "SyncManager");
+        SystemSupport.StartIsland(level: 3, edit: save => { save["stock"]["2"] = 4402; save["stock"]["1018"] = 7; });
         var prestige = PrestigeManager.instance;
         int answers = 0;
         bool success = false;
@@ -180,8 +161,8 @@ public class SocialTests
     [Fact]
     public void RatingAsksForAFacebookLoginWhileNobodyIsSignedIn()
     {
-        GoalsSupport.StartIsland(GoalsSupport.Save(level: 3), "FacebookManager", "SocialNetworking");
-        GameRatingManager.instance.LoadGameData();
+        SystemSupport.StartIsland(level: 3);
+        GoalsSupport.Windows(WindowUtility.loginNoticeWindow, WindowUtility.pointsWindow);
 
         GameRatingManager.instance.OpenWindow();
 
@@ -192,9 +173,10 @@ public class SocialTests
     [Fact]
     public void RatingPutsThePlayerInARoomAndItsPointsReachTheLeaderboard()
     {
-        GoalsSupport.StartIsland(GoalsSupport.Save(level: 3), "FacebookManager", "SocialNetworking");
+        SystemSupport.StartIsland(level: 3);
+        GoalsSupport.Windows(WindowUtility.leaderboardWindow);
+        GoalsSupport.Window<WaitToLoadWindow>(WindowUtility.waitToLoadWindow);
         var rating = GameRatingManager.instance;
-        rating.LoadGameData();
         rating.GetRoomByFkFromServer();
         TestGame.RunUntil(() => !string.IsNullOrEmpty(rating.currentRoomId), 300);
         Assert.Equal(1, rating.currentRoomLevel);
@@ -219,7 +201,7 @@ public class SocialTests
     [Fact]
     public void PlayGamesScoresAreKeptAndSavedWhileTheSignInFails()
     {
-        GoalsSupport.StartIsland(GoalsSupport.Save(level: 3, more: ",\"leaderboards\":{\"0\":0,\"1\":40,\"2\":0,\"3\":0,\"4\":0}"));
+        SystemSupport.StartIsland(level: 3, edit: save => save["leaderboards"] = JsonMapper.ToObject("{\"0\":0,\"1\":40,\"2\":0,\"3\":0,\"4\":0}"));
         bool? signedIn = null;
         Core.GameServices.GameServicesConnection.TryConnectToGameService(ok => signedIn = ok, true);
 
@@ -234,7 +216,7 @@ public class SocialTests
     [Fact]
     public void VisitAchievementCountsADayAfterADayAndStartsAgainAfterTwo()
     {
-        GoalsSupport.StartIsland(GoalsSupport.Save(level: 3));
+        SystemSupport.StartIsland(level: 3);
         var services = GameServicesManager.instance;
         int Visits() => ((Dictionary<int, int>)services.GetSaveData())[(int)AchievementType.PlayGameOne];
         void VisitAfter(int hours)

@@ -179,14 +179,14 @@ public class SystemTests
     [Fact]
     public void BannedPlayersSaveIsNotPushed()
     {
+        SystemSupport.StartIsland();
         string uid = SystemInfo.deviceUniqueIdentifier;
-        TestGame.Reset();
         SystemSupport.Post("ctr", "admin", "act", "setban", "uID", uid, "ban", "TIME_REWIND_BAN");
         try
         {
-            SystemSupport.StartIsland();
-            SystemSupport.WaitFor(() => UnixTime.instance.IsTimeGet);
-            Assert.Equal(BanType.TIME_REWIND_BAN, UnixTime.instance.GetBanType());
+            // The ban comes with the server time, which the game asks for again.
+            UnixTime.instance.CheckServerTimeWebRequest();
+            SystemSupport.WaitFor(() => UnixTime.instance.GetBanType() == BanType.TIME_REWIND_BAN);
 
             string before = SystemSupport.ServerSave(uid)?.ToJson();
             Stock.instance.Add(20, 7);

@@ -1,206 +1,79 @@
 using System;
-using System.Collections.Generic;
+using System.Collections;
 using System.Linq;
 using System.Reflection;
-using SaveManagerNamespace;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
 /// <summary>
-/// An island scene holding only the managers a job calls, their serialized fields wired as the host wires
-/// a scene's, with the load steps of LoadManager that the jobs rest on run from Awake in LoadManager's
-/// order. Window prefabs that nothing holds are inert placeholders named as WindowUtility names them (a
-/// plain Window), so the queue shows what a job asked to open.
+/// What the goals, rewards and social jobs need beside the island that the program starts
+/// (SystemSupport.StartIsland): the window prefabs that a job opens, which the scene's WindowManager
+/// doesn't list (host/Program.cs lists only those of the start itself), and the queue they join.
 /// </summary>
 public static class GoalsSupport
 {
-    public const string Island = "150";
+    static GameObject prefabs;
 
-    // Managers most jobs call into, besides the ones a test names.
-    static readonly string[] BaseScripts =
+    /// <summary>Plain window prefabs under the given names in the scene's WindowManager: the queue then shows what a job opened.</summary>
+    public static void Windows(params string[] names)
     {
-        "App", "SpriteManager", "SceneGameData", "WorldManager", "User", "UserController", "UnixTime", "Timer", "UnitsManager",
-        "InterfaceManager", "WindowManager", "SalesManager", "OverDepthItems", "Treasures", "PrefabsManager",
-        "SoundManager", "UpdateNewsManager", "QuestManager", "NetworkManager", "GameServicesManager", "TopPanel", "GameRatingManager", "ParticleManager", "FriendsManager",
-    };
-
-    static readonly Assembly Game = typeof(Stock).Assembly;
-
-    // Parts of the game's own types that the scene's scripts hold (the rest stay empty, as the host leaves them).
-    static readonly string[] GameTypedParts = { "TopPanel.purchaseTip" };
-
-    /// <summary>A player past the tutorial, on island 150.</summary>
-    public static string Save(int level = 5, string stock = "{\"1\":0,\"2\":500,\"3\":20}", string quests = "{}", string more = "")
-    {
-        return "{\"levels\":" + level + ",\"stock\":" + stock + ",\"shop\":[],\"shipHold\":{},\"holdLevel\":0,\"openZones\":[1],"
-            + "\"quests\":" + quests + ",\"isTutorial\":false,\"heroView\":1" + more + "}";
+        foreach (var name in names)
+            Window<Window>(name);
     }
 
-    /// <summary>Fresh world, data and locale loaded, the save stored, the island built and its first frame run.</summary>
-    public static void StartIsland(string userSave, params string[] scripts)
+    /// <summary>A window prefab with its script in the scene's WindowManager.</summary>
+    public static T Window<T>(string name) where T : Window
     {
-        StartIsland(null, userSave, scripts);
+        T window = Prefab<T>(name);
+        WindowManager.instance.windows[name] = window.gameObject;
+        return window;
     }
 
-    /// <summary>As above; inScene runs in the scene's build, before any Awake.</summary>
-    public static void StartIsland(Action inScene, string userSave, params string[] scripts)
+    /// <summary>
+    /// A prefab that the scene refers to, with its script wired as the host wires a scene's: kept active
+    /// under an inactive holder, as host/Program.cs keeps the scene's, so that only its copies run.
+    /// </summary>
+    public static T Prefab<T>(string name = null) where T : Component
     {
-        TestGame.Reset();
-        PrefsManager.SetObj(PrefsTypes.CurrentLanguage, "en");
-        TestGame.LoadData();
-        Lang.LoadLanguage();
-        PrefsManager.SetObj(PrefsTypes.User, userSave);
-
-        RegisterIsland(Island, inScene, scripts);
-        SceneManager.LoadScene(Island);
-        EngineLoop.Step();
-        if (IslandLoad.Failure != null)
-            throw new InvalidOperationException("the island's load failed", IslandLoad.Failure);
-    }
-
-    /// <summary>The island scene's build: the base managers and the given ones; inScene runs before any Awake.</summary>
-    public static void RegisterIsland(string scene, Action inScene, params string[] scripts)
-    {
-        SceneManager.RegisterBuilder(scene, () =>
+        if (prefabs == null)
         {
-            new GameObject("UI Root").AddComponent<UIRoot>();
-            var camera = new GameObject("Main Camera");
-            camera.tag = "MainCamera";
-            camera.AddComponent<Camera>();
-            Wire(camera.AddComponent<CameraControl>(), 1, false);
-            Build(scene, BaseScripts.Concat(scripts).Distinct().ToArray());
-            foreach (var behaviour in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
-                EmptyLists(behaviour);
-            // Prefabs are kept active under an inactive holder: they don't run, their copies do.
-            var holder = new GameObject("Prefabs");
-            holder.SetActive(false);
-            GameObject Prefab(GameObject prefab) { prefab.transform.SetParent(holder.transform); return prefab; }
-            UnityEngine.Object.FindObjectOfType<WindowManager>().windowsPrefabs = WindowPlaceholders().Select(Prefab).ToList();
-            var prefabs = UnityEngine.Object.FindObjectOfType<PrefabsManager>();
-            prefabs.buyedItem = Prefab(Make<CollectedItem>().gameObject);
-            prefabs.itemSubtrack = Prefab(Make<PurchaseTip>("ItemSubtrack").gameObject);
-            prefabs.dialogBox = Prefab(Make<UnitTipWindow>("DialogBox").gameObject);
-            // Particles are art: blank systems, one a ParticleType, in the order the manager reads them.
-            SetField(UnityEngine.Object.FindObjectOfType<ParticleManager>(), "particlesPrefabs",
-                Enum.GetNames(typeof(ParticleType)).Select(n => Prefab(Particle(n))).ToList());
-            inScene?.Invoke();
-            new GameObject("Load").AddComponent<IslandLoad>();
-        });
-    }
-
-    // A scene's lists of objects that the host leaves unset are empty, as in a scene saved with none.
-    static void EmptyLists(MonoBehaviour behaviour)
-    {
-        for (var t = behaviour.GetType(); t != null && t.Assembly == Game; t = t.BaseType)
-        {
-            foreach (var field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                if ((!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null) || field.GetValue(behaviour) != null)
-                    continue;
-                if (field.FieldType.IsArray && field.FieldType.GetArrayRank() == 1)
-                    field.SetValue(behaviour, Array.CreateInstance(field.FieldType.GetElementType(), 0));
-                else if (field.FieldType.IsGenericType && field.FieldType.GetGenericTypeDefinition() == typeof(List<>))
-                    field.SetValue(behaviour, Activator.CreateInstance(field.FieldType));
-            }
+            prefabs = new GameObject("Prefabs");
+            prefabs.SetActive(false);
         }
+        T prefab = Child<T>(prefabs.transform);
+        prefab.name = name ?? typeof(T).Name;
+        return prefab;
     }
 
-    static GameObject Particle(string name)
+    /// <summary>A part of the game's own type that a prefab's field holds (the host wires only the engine's and the UI kit's).</summary>
+    public static T Part<T>(Component owner, string field) where T : Component
     {
-        var particle = new GameObject(name);
-        particle.AddComponent<ParticleSystem>();
-        particle.AddComponent<ParticleSystemRenderer>();
-        return particle;
+        T part = Child<T>(owner.transform);
+        SetField(owner, field, part);
+        return part;
     }
 
-    static List<GameObject> WindowPlaceholders()
+    static T Child<T>(Transform parent) where T : Component
     {
-        var prefabs = new List<GameObject>();
-        foreach (var field in typeof(WindowUtility).GetFields(BindingFlags.Public | BindingFlags.Static))
-        {
-            if (field.GetValue(null) is string name && prefabs.All(p => p.name != name))
-            {
-                var prefab = new GameObject(name);
-                prefab.AddComponent<Window>();
-                prefabs.Add(prefab);
-            }
-        }
-        return prefabs;
+        T child = SystemSupport.Wired<T>(false);
+        child.transform.SetParent(parent);
+        child.gameObject.SetActive(true);
+        return child;
     }
 
-    /// <summary>The scripts of a scene, one object each (the island object named after its scene), their fields wired.</summary>
-    public static void Build(string scene, params string[] scripts)
+    /// <summary>The content that the job handed to the window it queued; null when it queued none.</summary>
+    public static Hashtable Queued(string window)
     {
-        foreach (var name in scripts)
-        {
-            var type = Game.GetTypes().Single(t => t.Name == name && typeof(MonoBehaviour).IsAssignableFrom(t));
-            Wire(new GameObject(name == "Island" ? scene : name).AddComponent(type), 2, false);
-        }
+        var entry = WindowManager.instance.WindowsQueue.FirstOrDefault(w => w.Name == window);
+        return entry == null ? null : entry.ContentParams ?? new Hashtable();
     }
 
-    // As the host wires a scene's scripts: each empty serialized GameObject or component field gets a child
-    // object; fields of the game's own component types only in the parts of a prefab (withGameTypes).
-    static void Wire(Component component, int depth, bool withGameTypes)
-    {
-        if (depth == 0)
-            return;
-        for (var t = component.GetType(); t != null && t.Assembly == Game; t = t.BaseType)
-        {
-            foreach (var field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                if ((!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null)
-                    || (field.GetValue(component) is UnityEngine.Object existing && existing != null))
-                    continue;
-                bool isComponent = typeof(Component).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract
-                    && (withGameTypes || field.FieldType.Assembly != Game || GameTypedParts.Contains(t.Name + "." + field.Name));
-                if (field.FieldType != typeof(GameObject) && !isComponent)
-                    continue;
-                var child = new GameObject(field.Name);
-                child.transform.SetParent(component.transform);
-                if (!isComponent)
-                    field.SetValue(component, child);
-                else
-                {
-                    var part = field.FieldType == typeof(Transform) ? child.transform : child.AddComponent(field.FieldType);
-                    field.SetValue(component, part);
-                    Wire(part, depth - 1, withGameTypes);
-                }
-            }
-        }
-    }
-
-    /// <summary>A prefab-like object with the component and the parts its serialized fields name.</summary>
-    public static T Make<T>(string name = null) where T : Component
-    {
-        var component = new GameObject(name ?? typeof(T).Name).AddComponent<T>();
-        Wire(component, 2, true);
-        foreach (var behaviour in component.GetComponentsInChildren<MonoBehaviour>(true))
-            EmptyLists(behaviour);
-        return component;
-    }
-
-    /// <summary>A private serialized field of a scene object, as the scene would have set it.</summary>
-    public static T Field<T>(object owner, string name)
-    {
-        return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
-    }
-
-    public static void SetField(object owner, string name, object value)
-    {
-        owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(owner, value);
-    }
-
-    /// <summary>A tap on the object: what the UI camera sends to the collider under the finger.</summary>
-    public static void Tap(Component button)
-    {
-        button.gameObject.SendMessage("OnClick");
-    }
-
-    /// <summary>The islands have placed their units (none here): UnitPool raises OnAllUnitsLoad.</summary>
+    /// <summary>Runs frames until the island's units are placed (UnitPool.OnAllUnitsLoad), and the 0.1 s after.</summary>
     public static void UnitsLoaded()
     {
-        UnitPool.Instance.RegistrateLoadUnits(0);
-        EngineLoop.Step();
+        bool loaded = false;
+        UnitPool.OnAllUnitsLoad += () => loaded = true;
+        TestGame.RunUntil(() => loaded, 300, false);
+        Wait(0.2f);
     }
 
     /// <summary>Runs frames for the given seconds of game time.</summary>
@@ -209,51 +82,25 @@ public static class GoalsSupport
         EngineLoop.Run((int)Math.Ceiling(seconds / EngineLoop.FrameStep) + 1);
     }
 
-    /// <summary>The content that the job handed to the window it queued; null when it queued none.</summary>
-    public static System.Collections.Hashtable Queued(string window)
+    /// <summary>A tap on the object: what the UI camera sends to the collider under the finger.</summary>
+    public static void Tap(Component button)
     {
-        var entry = WindowManager.instance.WindowsQueue.FirstOrDefault(w => w.Name == window);
-        return entry == null ? null : entry.ContentParams ?? new System.Collections.Hashtable();
-    }
-}
-
-/// <summary>LoadManager's load steps that the jobs rest on, in its order.</summary>
-public class IslandLoad : MonoBehaviour
-{
-    /// <summary>What stopped the last load, as LoadManager would have logged it; null when it ran through.</summary>
-    public static Exception Failure;
-
-    void Awake()
-    {
-        Failure = null;
-        try
-        {
-            Load();
-        }
-        catch (Exception e)
-        {
-            Failure = e;
-            throw;
-        }
+        button.gameObject.SendMessage("OnClick");
     }
 
-    void Load()
+    /// <summary>A serialized field of a prefab's part, as its prefab file would set it.</summary>
+    public static T Field<T>(object owner, string name)
     {
-        SpriteManager.instance.LoadGameData();
-        SceneGameData.instance.ParseSceneData();
-        SceneGameData.instance.LoadShop();
-        SceneGameData.instance.LoadShip();
-        WorldManager.instance.ReadWorldName();
-        Stock.instance.LoadGameData();
-        User.instance.LoadGameData();
-        WorldManager.instance.LoadWorld();
-        TopPanelBridge.SwitchPanel(WorldManager.instance.worldState);
-        QuestManager.instance.CheckUpdatesInSave();
-        UpdateNewsManager.instance.CheckUpdatesInQuests();
-        QuestManager.instance.LoadQuests();
-        if (FriendsManager.instance != null)
-            FriendsManager.instance.LoadGameData();
-        if (GuestBonusManager.instance != null)
-            GuestBonusManager.instance.LoadGameData();
+        return (T)FieldOf(owner, name).GetValue(owner);
+    }
+
+    public static void SetField(object owner, string name, object value)
+    {
+        FieldOf(owner, name).SetValue(owner, value);
+    }
+
+    static FieldInfo FieldOf(object owner, string name)
+    {
+        return owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
     }
 }

@@ -17,6 +17,7 @@ using Xunit;
 public static class TestGame
 {
     static Process server;
+    static int devices;
     public static string ServerUrl { get; private set; }
     public static readonly string Folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
 
@@ -57,6 +58,8 @@ public static class TestGame
     {
         EngineLoop.Reset();
         EngineLoop.RealTime = false;
+        // A new device too: each test is a new user of the one game server stand-in of the run.
+        Environment.SetEnvironmentVariable("DEVICE_ID", "test-device-" + ++devices);
         PlayerPrefs.DeleteAll();
         SocialNetworking.isInitialized = false;
         typeof(SocialNetworking).GetField("adminGiftChecked", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
