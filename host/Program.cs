@@ -88,7 +88,7 @@ public static class Program
     public static int Main(string[] args)
     {
         int maxFrames = IntArg(args, "--frames", 6000);
-        float after = IntArg(args, "--after", 5);
+        float after = IntArg(args, "--after", 10);
         EngineLoop.RealTime = true;
 
         int errors = 0;
