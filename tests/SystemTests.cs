@@ -307,6 +307,26 @@ public class SystemTests
         Assert.Equal(12, (int)SystemSupport.SavedUser()["stock"]["20"]);
     }
 
+    // Job 72: the first launch on a device asks for the home-screen icon in the device's language; the next does not.
+    [Fact]
+    public void FirstLaunchAsksForTheHomeScreenIconOnce()
+    {
+        int Prompts() => AndroidJavaClass.Calls.Count(c => c.methodName == "preCreateShortcut");
+        TestGame.Reset();
+        AndroidJavaClass.Calls.Clear();
+        for (int launch = 0; launch < 2; launch++)
+        {
+            if (launch > 0)
+                EngineLoop.Reset();
+            Program.RegisterScenes();
+            UnityEngine.SceneManagement.SceneManager.LoadScene(Program.Preloader);
+            TestGame.RunUntil(() => AndroidJavaClass.Calls.Count(c => c.methodName == "test") > launch, 10, false);
+            Assert.Equal(1, Prompts());
+        }
+        var prompt = AndroidJavaClass.Calls.Single(c => c.methodName == "preCreateShortcut");
+        Assert.Equal(new object[] { "Creating an Icon on the Main Screen", "Are you sure you want to create an icon on the Main screen?" }, prompt.args);
+    }
+
     // Job 73: a completed quest is reported to the server.
     [Fact]
     public void CompletedQuestReachesTheServer()

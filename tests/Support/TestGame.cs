@@ -66,6 +66,7 @@ public static class TestGame
         typeof(Stock).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         FriendData.instance.ClearFriendData();
         UnitPool.ResetListeners();
+        Shortcut.onFirstRun = null;
         Timer.Reset();
         // Listeners of the tap menu, the first window and the server clock that the last world's
         // units and fields left.
