@@ -374,8 +374,8 @@ public class WindowManagerHelper {
             return;
         }
 
-        if (SalesManager.Instance.StringToActionType(saleItem.type) == ActionType.Premium) {
-            WindowManager.instance.AddWindowToQueue(WindowUtility.premiumSaleWindow, WindowPriority.High, table);
+        if (SalesManager.Instance.GetPromo(saleItem.sid).type == ActionType.Premium) {
+            WindowManager.instance.AddWindowToQueue(WindowUtility.premiumSaleWindow, WindowPriority.High, new Hashtable { { "promoId", saleItem.sid }, { "type", saleItem.type } });
             return;
         }
 

@@ -71,6 +71,28 @@ public class MonetisationTests
         Assert.True(sales._actionsArchive["1"].buyed);
     }
 
+    // Rule of job 58: an action opens the window of its kind; the premium window counts down its offer's time.
+    [Fact]
+    public void AnActionOpensTheWindowOfItsKind()
+    {
+        SystemSupport.StartIsland();
+        SystemSupport.WaitFor(() => ActionsFromServer.IsReady);
+        EngineLoop.Step();
+        GoalsSupport.Windows(WindowUtility.promoWindow);
+        var premium = GoalsSupport.Window<PremiumSaleWindow>(WindowUtility.premiumSaleWindow);
+        premium.grid.AddComponent<UIGrid>();
+        GoalsSupport.UnitsLoaded();
+        WindowManager.instance.ClearQueue();
+
+        WindowManager.instance.helper.OpenActionWindow("1");
+        Assert.Equal("1", GoalsSupport.Queued(WindowUtility.promoWindow)["saleId"]);
+        WindowManager.instance.ClearQueue();
+        WindowManager.instance.helper.OpenActionWindow("3");
+        var opened = WindowManager.instance.GetWindow<PremiumSaleWindow>(WindowUtility.premiumSaleWindow);
+        Assert.True(WindowManager.instance.IsWindowOpen(WindowUtility.premiumSaleWindow));
+        Assert.StartsWith("23:59:", opened.leftTimeLabel.text);
+    }
+
     // Job 59: with no ad ready, asking for a rewarded video neither rewards nor counts a view.
     [Fact]
     public void NoRewardWithoutAnAd()
