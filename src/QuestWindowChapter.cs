@@ -38,10 +38,10 @@ public class QuestWindowChapter : Window
 	public override void OpenWindow(int id, Hashtable contentParams = null)
 	{
 		base.OpenWindow(id, null);
-		// contentParams must be non-null and hold string ids; an unknown id makes the JSON lookup
+		// contentParams must be non-null and hold both ids; an unknown id makes the JSON lookup
 		// throw.
 		chapterId = contentParams["chapterId"] as String;
-		questId = contentParams["questId"] as String;
+		questId = contentParams["questId"].ToString();
 		chapterData = GameData.instance.jsonData["chapters"][chapterId];
 		questData = GameData.instance.jsonData["quests"][questId];
 	

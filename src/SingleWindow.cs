@@ -31,7 +31,7 @@ public class SingleWindow : Window
     public UILabel upgradeTimeLabel;
 
 
-    private void Initialization(JsonData data)
+    private void Initialization(GameDataModel.DevelData data)
     {
         var unit = RaycastThrow.Instance.pickedUnit.GetComponent<Unit>();
         enoughToProduct = true;
@@ -39,11 +39,11 @@ public class SingleWindow : Window
         var curLevel = unit.unitLevel;
         levelLabel.text = Lang.localeDictionary["flash:1449051588959"];
 
-        // A missing level entry or an unparsable time falls back to zero, so the upgrade then
-        // finishes at the moment it starts.
+        // A missing level entry falls back to zero, so the upgrade then finishes at the moment it
+        // starts.
         try
         {
-            upgradeTime = Convert.ToInt32(data["req"][curLevel]["t"].ToJson());
+            upgradeTime = data.Req[curLevel].t;
         }
         catch
         {
@@ -52,9 +52,8 @@ public class SingleWindow : Window
 
         upgradeTimeLabel.text = TimeConverter.timeToCuts(upgradeTime);
 
-        // From here on data holds only the next level's material map (sid to count); "req" is
-        // indexed by the current level, "obj" by current level plus one.
-        data = data["obj"][(curLevel + 1).ToString()];
+        // The next level's material map (sid to count) and time are both at the current level's
+        // step.
         need = new Dictionary<int, int>();
 
         upgradeBttnActive = true;
@@ -66,10 +65,10 @@ public class SingleWindow : Window
 
         grid.GetComponent<UIGrid>().Reposition();
 
-        foreach (string key in data.Keys)
+        foreach (var material in data.Obj[curLevel])
         {
-            int tempsid = int.Parse(key.ToString());
-            int count = int.Parse(data[key].ToString());
+            int tempsid = material.Key;
+            int count = material.Value;
             // Dictionary.Add throws on a repeated key, so each material sid may appear only once
             // per level.
             need.Add(tempsid, count);
@@ -183,7 +182,7 @@ public class SingleWindow : Window
         // The parameters are not passed to the base class; only "data" is read here.
         base.OpenWindow(id, null);
 
-        Initialization(contentParams["data"] as JsonData);
+        Initialization(contentParams["data"] as GameDataModel.DevelData);
         gameObject.transform.localScale = Vector3.one;
         iTween.ScaleFrom(gameObject, iTween.Hash("scale", Vector3.zero, "time", 0.5f));
     }

@@ -73,7 +73,7 @@ public class TravelWindow : Window {
             var contentParams = new Hashtable();
             // Needs a unit currently picked; pickedUnit being null would throw here.
             var json = GameData.instance.jsonData["storage"][RaycastThrow.Instance.pickedUnit.GetComponent<Unit>().sid];
-            contentParams.Add("data", json["devel"]);
+            contentParams.Add("data", new BuildingJsonParserHelper(json).GetDevelFromJson());
             WindowManager.instance.AddWindowToQueue(WindowUtility.constructWindow, WindowPriority.Normal, contentParams);
             CloseWindow();
         }

@@ -127,13 +127,28 @@ public class EconomyTests
     [Fact] // job 7
     public void ConstructABuildingStageAndCollectItsReward()
     {
-        // The bakery not built yet (level 0): its one stage takes 60 s and gives 10 experience.
-        EconomySupport.StartIsland(units: units => units["6"]["level"] = 0);
+        // The bakery not built yet (level 0): its one stage takes 2 of material 23 and 60 s, and gives 10 experience.
+        EconomySupport.StartIsland(save => save["stock"]["23"] = 3, units => units["6"]["level"] = 0);
         var bakery = EconomySupport.Unit<Building>();
         int exp = Count(Stock.EXP);
+        // The construct window as its prefab holds it: a scrolled grid of material rows and the upgrade button.
+        var window = GoalsSupport.Window<SingleWindow>(WindowUtility.constructWindow);
+        var scroll = new GameObject("Scroll", typeof(UIPanel), typeof(UIScrollView));
+        scroll.transform.SetParent(window.transform);
+        window.grid.transform.SetParent(scroll.transform);
+        window.grid.AddComponent<UIGrid>();
+        window.upgradeButton.AddComponent<UIButton>();
+        for (int i = 0; i < 4; i++)
+            new GameObject("part" + i, typeof(UISprite)).transform.SetParent(window.upgradeButton.transform);
+        window.constructionItem = GoalsSupport.Prefab<ConstructionItem>().gameObject;
+        WindowManager.instance.ClearQueue();
 
-        // What the construct window does once the stage's materials are taken.
-        bakery.StartWork(UnixTime.instance.GetNowTime() + 60, 0, "0");
+        // A tap picks the bakery, and the end of the camera's pan (ProdwindowShift.finish) opens its window;
+        // the engine stand-in's physics hits nothing, so the test makes that call. The button starts the stage.
+        RaycastThrow.Instance.pickedUnit = bakery.gameObject;
+        bakery.OpenWindow();
+        WindowManager.instance.GetWindow<SingleWindow>(WindowUtility.constructWindow).Click();
+        Assert.Equal(1, Count(23));
         Assert.Equal(Unit.UnitState.Upgrade, bakery.unitState);
         EconomySupport.Wait(61);
         Assert.Equal(Unit.UnitState.NeedCollect, bakery.unitState);

@@ -72,10 +72,14 @@ public class GoalsTests
     public void FinishingAChaptersLastQuestOpensTheNextChapterAndItsDialog()
     {
         SystemSupport.StartIsland(edit: save => save["quests"] = JsonMapper.ToObject("{\"4\":{\"finish\":0,\"missionAndCount\":{\"1\":0}}}"));
-        GoalsSupport.Windows(WindowUtility.questWindowChapter, WindowUtility.questDialogWindow);
+        GoalsSupport.Window<QuestWindowChapter>(WindowUtility.questWindowChapter);
+        GoalsSupport.Windows(WindowUtility.questDialogWindow);
+        GoalsSupport.UnitsLoaded();
+        WindowManager.instance.ClearQueue();
 
         QuestManager.instance.CheckAction("building", "crafting", 24);
         GoalsSupport.Wait(2);
+        Assert.Equal("Chapter 2", GoalsSupport.Field<UILabel>(WindowManager.instance.GetWindow(WindowUtility.questWindowChapter), "titleLabel").text);
 
         var chapter = GoalsSupport.Queued(WindowUtility.questWindowChapter);
         Assert.Equal("start", chapter["status"]);
