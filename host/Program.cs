@@ -52,6 +52,14 @@ public static class Program
         ["Treasures.bonusItem"] = "Prefabs/Samples/bonusItemResource",
     };
 
+    // Names of the objects that the code tells apart by name (the tap menu's buttons).
+    static readonly Dictionary<string, string> FieldNames = new Dictionary<string, string>
+    {
+        ["ConfirmReplacePanel.confirm"] = "ConfirmButton", ["ConfirmReplacePanel.cancel"] = "CancelButton",
+        ["ConfirmReplacePanel.delete"] = "DeleteButton", ["ConfirmReplacePanel.rotate"] = "RotateButton",
+        ["ConfirmReplacePanel.backToStock"] = "BackToStockButton",
+    };
+
     // Components that the object of a GameObject field holds in the scene, where the start reads them.
     static readonly Dictionary<string, string[]> FieldComponents = new Dictionary<string, string[]>
     {
@@ -248,7 +256,7 @@ public static class Program
                 // badge, which it hides), which must not be the script's own object.
                 var holder = new GameObject(field.Name);
                 holder.transform.SetParent(component.transform);
-                var child = new GameObject(field.Name);
+                var child = new GameObject(FieldNames.TryGetValue(t.Name + "." + field.Name, out var name) ? name : field.Name);
                 child.transform.SetParent(holder.transform);
                 if (!isComponent)
                 {

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -6,13 +7,9 @@ public class BuildingTests
 {
     static int Count(int sid) => Stock.instance.GetMaterialCount(sid);
 
-    // A button of the tap menu (Confirm, Cancel, Delete, Rotate, BackToStock), pressed.
-    static void Press(string button)
-    {
-        var part = EconomySupport.Part<ConfirmReplace>();
-        part.name = button + "Button";
-        part.MouseUp();
-    }
+    // A button of the scene's tap menu (Confirm, Cancel, Delete, Rotate, BackToStock), pressed.
+    static void Press(string button) =>
+        ConfirmReplacePanel.Instance.GetComponentsInChildren<ConfirmReplace>(true).Single(b => b.name == button + "Button").MouseUp();
 
     static UnitData Saved(Unit unit) =>
         WorldManager.instance.unitData["150"].TryGetValue(unit.replace.id.ToString(), out var data) ? data : null;
