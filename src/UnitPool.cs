@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -104,26 +103,10 @@ public class UnitPool : MonoBehaviour
         }
     }
 
-    /// <summary>
-    /// Listeners usually unsubscribe themselves; each runs on its own so that one that throws does
-    /// not stop the others.
-    /// </summary>
     private static void RaiseAllUnitsLoad()
     {
-        if (OnAllUnitsLoad == null)
-            return;
-
-        foreach (Delegate listener in OnAllUnitsLoad.GetInvocationList())
-        {
-            try
-            {
-                ((unitPoolDelegate)listener)();
-            }
-            catch (Exception e)
-            {
-                NetworkManager.LogErrorToServer(e, "UnitPool.OnAllUnitsLoad");
-            }
-        }
+        if (OnAllUnitsLoad != null)
+            OnAllUnitsLoad();
     }
 
     private void OnDestroy()
