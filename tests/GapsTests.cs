@@ -29,14 +29,14 @@ public class GapsTests
         Assert.Equal(new[] { worker }, WorkersController.instance.GetAllWorkers());
 
         // The hut's window lists its worker with a feed button: one food feeds it for ten minutes.
-        var window = GapsSupport.WindowPrefab<WorkerFeed.WorkerFeedWindow>(WindowUtility.workerFeedWindow);
-        GapsSupport.Part<ClickTipOnCollider>(window, "workersTip");
-        var row = GapsSupport.Prefab<WorkerFeed.WorkerFeedItem>();
-        var food = GapsSupport.Get<GameObject>(row, "flyingFood");
+        var window = GoalsSupport.Window<WorkerFeed.WorkerFeedWindow>(WindowUtility.workerFeedWindow);
+        GoalsSupport.Part<ClickTipOnCollider>(window, "workersTip");
+        var row = GoalsSupport.Prefab<WorkerFeed.WorkerFeedItem>();
+        var food = GoalsSupport.Field<GameObject>(row, "flyingFood");
         food.AddComponent<SpriteRenderer>();
         food.AddComponent<MiracleMove>();
-        GapsSupport.Set(window, "workerItemPrefab", row.gameObject);
-        GapsSupport.Set(window, "emptyItemPrefab", GapsSupport.Prefab<WorkerFeed.EmptyWorkerItem>().gameObject);
+        GoalsSupport.SetField(window, "workerItemPrefab", row.gameObject);
+        GoalsSupport.SetField(window, "emptyItemPrefab", GoalsSupport.Prefab<WorkerFeed.EmptyWorkerItem>().gameObject);
         hut.OpenWindow();
         Opened<WorkerFeed.WorkerFeedWindow>(WindowUtility.workerFeedWindow).GetComponentInChildren<WorkerFeed.WorkerFeedItem>().OnFeedButtonClick();
         Assert.Equal(1, Count(Stock.WorkersEnergy));
@@ -66,21 +66,21 @@ public class GapsTests
     public void EverydayBonusCardPaysTheDaysCoinsOnceTheCardsAreDealt()
     {
         GapsSupport.StartIsland();
-        var window = GapsSupport.WindowPrefab<EverydayBonusWindow>(WindowUtility.everydayBonusWindow);
-        var card = GapsSupport.Prefab<EverydayBonusItem>();
+        var window = GoalsSupport.Window<EverydayBonusWindow>(WindowUtility.everydayBonusWindow);
+        var card = GoalsSupport.Prefab<EverydayBonusItem>();
         // The prefab's card: a back sprite and the stars' inner particles; its buttons with their labels.
         card.back.AddComponent<UISprite>();
         new GameObject("star").AddComponent<ParticleSystem>().transform.SetParent(card._stars.transform);
-        GapsSupport.Set(window, "item", card.gameObject);
-        GapsSupport.Get<GameObject>(window, "takeButton").AddComponent<UIButton>();
+        GoalsSupport.SetField(window, "item", card.gameObject);
+        GoalsSupport.Field<GameObject>(window, "takeButton").AddComponent<UIButton>();
         foreach (var button in new[] { "takeButton", "confirmButton" })
-            GapsSupport.Get<GameObject>(window, button).AddComponent<UILabel>();
+            GoalsSupport.Field<GameObject>(window, button).AddComponent<UILabel>();
         int coins = Count(Stock.COINS);
 
         WindowManager.instance.AddWindowToQueue(WindowUtility.everydayBonusWindow, WindowPriority.Normal,
             new Hashtable { { PrefsTypes.DayNumber.ToString(), 3 } });
         var open = Opened<EverydayBonusWindow>(WindowUtility.everydayBonusWindow);
-        var take = GapsSupport.Get<GameObject>(open, "takeButton").GetComponent<UIButton>();
+        var take = GoalsSupport.Field<GameObject>(open, "takeButton").GetComponent<UIButton>();
         Assert.Equal(5, open.GetComponentsInChildren<EverydayBonusItem>().Length);
         Assert.False(take.isEnabled);
         EconomySupport.Wait(3.6f);
@@ -99,7 +99,7 @@ public class GapsTests
     public void InvitingFromAFreeFriendSlotAsksToSignInWhileNobodyIsSignedIn()
     {
         GapsSupport.StartIsland();
-        GapsSupport.WindowPrefab<LoginNoticeWindow>(WindowUtility.loginNoticeWindow);
+        GoalsSupport.Window<LoginNoticeWindow>(WindowUtility.loginNoticeWindow);
         var slot = SystemSupport.Wired<FriendScrollItem>(false);
         slot.gameObject.SetActive(true);
 
@@ -118,18 +118,18 @@ public class GapsTests
         GapsSupport.StartIsland(save => save["stock"]["20"] = 2, units => EconomySupport.Put(units, 20, 79, 12, 3));
         var cave = EconomySupport.Unit<CavesUnit>();
         // The window's rows and booster panel; a reward row's chance bars are art.
-        var prefab = GapsSupport.WindowPrefab<CavesWindow>(WindowUtility.cavesWindow);
-        GapsSupport.Set(prefab, "ItemPrefab", GapsSupport.Prefab<Caves.Item>());
-        var reward = GapsSupport.Prefab<Caves.Reward>();
+        var prefab = GoalsSupport.Window<CavesWindow>(WindowUtility.cavesWindow);
+        GoalsSupport.SetField(prefab, "ItemPrefab", GoalsSupport.Prefab<Caves.Item>());
+        var reward = GoalsSupport.Prefab<Caves.Reward>();
         foreach (var chance in new[] { "lowChance", "medChance", "highChance" })
-            GapsSupport.Set(reward, chance, new Texture2D(8, 8));
-        GapsSupport.Set(prefab, "RewardPrefab", reward);
-        GapsSupport.Part<Caves.Booster>(prefab, "booster");
+            GoalsSupport.SetField(reward, chance, new Texture2D(8, 8));
+        GoalsSupport.SetField(prefab, "RewardPrefab", reward);
+        GoalsSupport.Part<Caves.Booster>(prefab, "booster");
 
         cave.Clicked();
         var window = Opened<CavesWindow>(WindowUtility.cavesWindow);
         Assert.True(window.gameObject.activeSelf);
-        GapsSupport.Get<UIGrid>(window, "GridItems").GetComponentInChildren<Caves.Item>().OnGiveButtonClick();
+        GoalsSupport.Field<UIGrid>(window, "GridItems").GetComponentInChildren<Caves.Item>().OnGiveButtonClick();
         Assert.Equal(0, Count(20));
         window.CompleteWindow();
         Assert.Equal(Unit.UnitState.Product, cave.unitState);
@@ -146,21 +146,21 @@ public class GapsTests
     public void EventShopSellsItsLanternForEventCurrencyUpToItsLimit()
     {
         GapsSupport.StartIsland(save => save["stock"]["828"] = 25);
-        var window = GapsSupport.WindowPrefab<EventShopWindow>(WindowUtility.eventShopWindow);
-        window.grid = GapsSupport.Get<UIGrid>(window, "shopGrid").gameObject;
-        GapsSupport.Part<NGUIScrollArrow>(window, "ScrollArrows");
+        var window = GoalsSupport.Window<EventShopWindow>(WindowUtility.eventShopWindow);
+        window.grid = GoalsSupport.Field<UIGrid>(window, "shopGrid").gameObject;
+        GoalsSupport.Part<NGUIScrollArrow>(window, "ScrollArrows");
         // The shop's row: its labels each in a holder of their own, which the row shows or hides.
-        var row = GapsSupport.Prefab<EventShopItem>();
-        GapsSupport.Set(row, "clickTip", row.gameObject.AddComponent<ClickTipOnCollider>());
-        GapsSupport.Set(window, "eventShopItemPrefab", row.gameObject);
+        var row = GoalsSupport.Prefab<EventShopItem>();
+        GoalsSupport.SetField(row, "clickTip", row.gameObject.AddComponent<ClickTipOnCollider>());
+        GoalsSupport.SetField(window, "eventShopItemPrefab", row.gameObject);
 
         Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenEventShop);
         var lantern = Opened<EventShopWindow>(WindowUtility.eventShopWindow).GetComponentsInChildren<EventShopItem>().Last();
         lantern.BuyEventShopItem();
         Assert.Equal(15, Count(Stock.WINTER_SPIRIT));
         Assert.Equal(1, Count(101));
-        Assert.True(GapsSupport.Get<UILabel>(lantern, "soldOutLabel").transform.parent.gameObject.activeSelf);
-        Assert.False(GapsSupport.Get<UILabel>(lantern, "priceButtonLabel").transform.parent.gameObject.activeSelf);
+        Assert.True(GoalsSupport.Field<UILabel>(lantern, "soldOutLabel").transform.parent.gameObject.activeSelf);
+        Assert.False(GoalsSupport.Field<UILabel>(lantern, "priceButtonLabel").transform.parent.gameObject.activeSelf);
     }
 
     [Fact] // job 55
@@ -169,7 +169,7 @@ public class GapsTests
         GapsSupport.StartIsland(save => save["stock"]["20"] = 6,
             units => { EconomySupport.Put(units, 20, 93, 12, 3); units["20"]["level"] = 1; });
         var hut = EconomySupport.Unit<Barter>();
-        GapsSupport.WindowPrefab<Window>(WindowUtility.barterWindow);
+        GoalsSupport.Window<Window>(WindowUtility.barterWindow);
         hut.OpenWindow();
         var window = Opened<Window>(WindowUtility.barterWindow);
         Assert.True(window.gameObject.activeSelf);
@@ -196,7 +196,7 @@ public class GapsTests
     {
         GapsSupport.StartIsland(save => save["levels"] = 2);
         SystemSupport.WaitFor(() => SalesManager.Instance._offers.ContainsKey("2_actions"));
-        GapsSupport.WindowPrefab<CrossSaleWindow>(WindowUtility.crossSaleWindow);
+        GoalsSupport.Window<CrossSaleWindow>(WindowUtility.crossSaleWindow);
         int gems = Count(Stock.GEMS);
 
         WindowManager.instance.AddWindowToQueue(WindowUtility.crossSaleWindow, WindowPriority.Normal, new Hashtable { { "promoId", "2" } });
@@ -214,16 +214,16 @@ public class GapsTests
     // the simple window shows its notices.
     static SettingsWindow OpenSettings()
     {
-        var prefab = GapsSupport.WindowPrefab<SettingsWindow>(WindowUtility.settingsWindow);
+        var prefab = GoalsSupport.Window<SettingsWindow>(WindowUtility.settingsWindow);
         foreach (var button in new[] { "FBButton", "GSButton" })
-            GapsSupport.Get<GameObject>(prefab, button).AddComponent<UIButton>();
+            GoalsSupport.Field<GameObject>(prefab, button).AddComponent<UIButton>();
         foreach (var input in new[] { "messageInput", "emailInput" })
-            GapsSupport.Get<UIInput>(prefab, input).label = GapsSupport.Get<UIInput>(prefab, input).gameObject.AddComponent<UILabel>();
+            GoalsSupport.Field<UIInput>(prefab, input).label = GoalsSupport.Field<UIInput>(prefab, input).gameObject.AddComponent<UILabel>();
         var sections = Enumerable.Range(0, 3).Select(i => new GameObject("section" + i)).ToList();
         sections.ForEach(section => section.transform.SetParent(prefab.transform));
-        GapsSupport.Set(prefab.GetComponent<SettingsScrollController>(), "sectionWindow", sections);
-        GapsSupport.Set(prefab.GetComponent<SettingsScrollController>(), "buttons", sections.Select(s => s.AddComponent<UIButton>()).ToList());
-        GapsSupport.WindowPrefab<SimpleWindow>(WindowUtility.simpleWindow);
+        GoalsSupport.SetField(prefab.GetComponent<SettingsScrollController>(), "sectionWindow", sections);
+        GoalsSupport.SetField(prefab.GetComponent<SettingsScrollController>(), "buttons", sections.Select(s => s.AddComponent<UIButton>()).ToList());
+        GoalsSupport.Window<SimpleWindow>(WindowUtility.simpleWindow);
         Object.FindObjectOfType<ButtonManager>().OpenCloseSettingsWindow();
         return Opened<SettingsWindow>(WindowUtility.settingsWindow);
     }
@@ -233,7 +233,7 @@ public class GapsTests
     {
         GapsSupport.StartIsland();
         PrefsManager.SetObj(PrefsTypes.BundleVersionData, "{\"units\":3}");
-        GapsSupport.WindowPrefab<WaitToLoadWindow>(WindowUtility.waitToLoadWindow);
+        GoalsSupport.Window<WaitToLoadWindow>(WindowUtility.waitToLoadWindow);
 
         OpenSettings().OnClearCacheClick();
         Assert.Equal(string.Empty, PrefsManager.GetObj(PrefsTypes.BundleVersionData));

@@ -16,7 +16,7 @@ public class GoalsTests
         Assert.True(quests.openQuests.ContainsKey(1));
 
         quests.CheckAction("field", "plant", 60);
-        GoalsSupport.Wait(2);
+        EconomySupport.Wait(2);
 
         Assert.True(quests.IsComplete(1));
         Assert.Equal(520, Stock.instance.GetMaterialCount(2));
@@ -34,7 +34,7 @@ public class GoalsTests
         quests.CheckAction("field", "plant", 61);
         quests.CheckAction("field", "harvest", 60);
         quests.CheckAction("field", "plant", 60, -5);
-        GoalsSupport.Wait(2);
+        EconomySupport.Wait(2);
 
         Assert.Equal(0, quests.openQuests[1].missionAndCount[1]);
         Assert.False(quests.IsComplete(1));
@@ -57,7 +57,7 @@ public class GoalsTests
     {
         SystemSupport.StartIsland();
         QuestManager.instance.CheckAction("field", "plant", 60);
-        GoalsSupport.Wait(2);
+        EconomySupport.Wait(2);
         SaveManager.instance.SaveGame();
 
         SystemSupport.ReloadIsland();
@@ -78,7 +78,7 @@ public class GoalsTests
         WindowManager.instance.ClearQueue();
 
         QuestManager.instance.CheckAction("building", "crafting", 24);
-        GoalsSupport.Wait(2);
+        EconomySupport.Wait(2);
         Assert.Equal("Chapter 2", GoalsSupport.Field<UILabel>(WindowManager.instance.GetWindow(WindowUtility.questWindowChapter), "titleLabel").text);
 
         var chapter = GoalsSupport.Queued(WindowUtility.questWindowChapter);
@@ -179,7 +179,7 @@ public class GoalsTests
         GoalsSupport.UnitsLoaded();
         Assert.True(WorldManager.instance.IsTeachPhase);
 
-        GoalsSupport.Wait(4);
+        EconomySupport.Wait(4);
 
         Assert.True(QuestManager.instance.IsComplete(3));
         Assert.Equal(1, Stock.instance.GetMaterialCount(1));
@@ -192,7 +192,7 @@ public class GoalsTests
     {
         SystemSupport.StartIsland();
         GoalsSupport.Windows(WindowUtility.updateNewsWindow);
-        GoalsSupport.Wait(2.5f);
+        EconomySupport.Wait(2.5f);
 
         Assert.Equal("u1", GoalsSupport.Queued(WindowUtility.updateNewsWindow)["updateId"]);
         Assert.Equal(1577836800, (int)PrefsManager.GetObj(PrefsTypes.LastUpdateTime));
@@ -204,7 +204,7 @@ public class GoalsTests
     {
         SystemSupport.StartIsland(level: 3);
         GoalsSupport.Windows(WindowUtility.updateNewsWindow);
-        GoalsSupport.Wait(2.5f);
+        EconomySupport.Wait(2.5f);
 
         Assert.Null(GoalsSupport.Queued(WindowUtility.updateNewsWindow));
         Assert.Equal(0, (int)PrefsManager.GetObj(PrefsTypes.LastUpdateTime));
@@ -217,13 +217,13 @@ public class GoalsTests
         SystemSupport.StartIsland();
         GoalsSupport.Windows(WindowUtility.simpleWindow);
         Assert.True(Others.FindUtil.Find(259));
-        GoalsSupport.Wait(1);
+        EconomySupport.Wait(1);
         Assert.Equal(Lang.localeDictionary["storage:259:find"], GoalsSupport.Queued(WindowUtility.simpleWindow)["message"]);
 
         SystemSupport.StartIsland(edit: save => save["stock"]["259"] = 2);
         GoalsSupport.Windows(WindowUtility.stockWindow);
         Assert.True(Others.FindUtil.Find(259));
-        GoalsSupport.Wait(1);
+        EconomySupport.Wait(1);
         Assert.NotNull(GoalsSupport.Queued(WindowUtility.stockWindow));
         Assert.False(Others.FindUtil.Find(20));
     }

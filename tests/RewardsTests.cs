@@ -86,7 +86,7 @@ public class RewardsTests
 
         WindowManager.instance.GetWindow(WindowUtility.retentionWindow).OpenWindow(1, null);
         WindowManager.instance.GetWindow(WindowUtility.retentionWindow).GetComponentsInChildren<RetentionItem>()[0].GetReward();
-        GoalsSupport.Wait(3);
+        EconomySupport.Wait(3);
 
         Assert.Equal(550, Stock.instance.GetMaterialCount(2));
         Assert.Equal(1, retention.GetSaveData());
@@ -142,9 +142,9 @@ public class RewardsTests
         GoalsSupport.SetField(calendar, "todayMarks", Days("Today"));
         GoalsSupport.SetField(calendar, "dayLabels", Days("Label").Select(d => d.AddComponent<UILabel>()).ToArray());
         calendar.Background.AddComponent<UISprite>();
-        GoalsSupport.Wait(0.2f);
+        EconomySupport.Wait(0.2f);
         CalendarWindowController.instance.CheckCalendar(6);
-        GoalsSupport.Wait(2.2f);
+        EconomySupport.Wait(2.2f);
         Assert.NotNull(GoalsSupport.Queued(WindowUtility.calendarWindow));
 
         var view = WindowManager.instance.GetWindow<CalendarWindowView>(WindowUtility.calendarWindow);

@@ -103,7 +103,7 @@ public class SocialTests
         SystemSupport.StartIsland();
         GoalsSupport.Windows(WindowUtility.friendsBonusWindow, WindowUtility.superRatingWindow);
         GoalsSupport.UnitsLoaded();
-        GoalsSupport.Wait(2);
+        EconomySupport.Wait(2);
 
         Assert.Equal(5, Stock.instance.GetMaterialCount(312));
         Assert.Equal(5, GoalsSupport.Queued(WindowUtility.friendsBonusWindow)["count"]);

@@ -1,4 +1,3 @@
-using System;
 using System.Collections;
 using System.Linq;
 using System.Reflection;
@@ -73,13 +72,7 @@ public static class GoalsSupport
         bool loaded = false;
         UnitPool.OnAllUnitsLoad += () => loaded = true;
         TestGame.RunUntil(() => loaded, 300, false);
-        Wait(0.2f);
-    }
-
-    /// <summary>Runs frames for the given seconds of game time.</summary>
-    public static void Wait(float seconds)
-    {
-        EngineLoop.Run((int)Math.Ceiling(seconds / EngineLoop.FrameStep) + 1);
+        EconomySupport.Wait(0.2f);
     }
 
     /// <summary>A tap on the object: what the UI camera sends to the collider under the finger.</summary>
