@@ -72,8 +72,8 @@ public static class Program
         ["PrefabsManager.itemSubtrack"] = new[] { "PurchaseTip" },
     };
 
-    // The window prefabs that WindowManager.windowsPrefabs lists, by name, with their script: only those
-    // that the start itself opens or reads (the top panel shows the empty loader until the units have
+    // The window prefabs that WindowManager.windowsPrefabs lists, by name, with their script alone (the others
+    // are files under Prefabs/Windows/): those that the start itself opens or reads (the top panel shows the empty loader until the units have
     // loaded; CalendarWindowController takes its view at start; the first start's cutscene talks in
     // the tutorial window; a returning player is asked to rate the game and shown the sales; a tower
     // takes its window when it starts).
@@ -162,6 +162,16 @@ public static class Program
         var list = (List<GameObject>)windowManager.GetType().GetField("windowsPrefabs").GetValue(windowManager);
         foreach (var (name, script) in Windows)
             list.Add(Prefab(name, script));
+        // The windows of the prefab files (Prefabs/Windows/<WindowUtility name>): a copy under the holder, whose
+        // root scripts' empty fields are wired as the scene's are; their parts and rows are in the files.
+        foreach (var window in Resources.LoadAll<GameObject>("Prefabs/Windows"))
+        {
+            var copy = UnityEngine.Object.Instantiate(window, prefabs.transform);
+            copy.name = window.name;
+            foreach (var script in copy.GetComponents<Component>())
+                Wire(script, 2);
+            list.Add(copy);
+        }
         // The music the scene holds: the clips that the sound manager names, the first on the music source.
         var sound = UnityEngine.Object.FindObjectOfType<SoundManager>();
         sound.audioClipArray = new List<AudioClip> { Resources.Load<AudioClip>("MainMusic"), Resources.Load<AudioClip>("MainMusic2") };

@@ -302,7 +302,9 @@ public class SystemTests
     {
         SystemSupport.StartIsland();
         Stock.instance.Add(20, 7);
-        SystemSupport.Add<QuitWindow>().Quit();
+        SystemSupport.CloseWindows();
+        WindowManager.instance.AddWindowToQueue(WindowUtility.quitWindow);
+        SystemSupport.Opened<QuitWindow>(WindowUtility.quitWindow).Quit();
         Assert.True(EngineLoop.HasQuit);
         Assert.Equal(12, (int)SystemSupport.SavedUser()["stock"]["20"]);
     }

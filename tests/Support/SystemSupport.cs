@@ -107,6 +107,24 @@ public static class SystemSupport
         return File.Exists(path) ? JsonNode.Parse(File.ReadAllText(path)) : new JsonObject();
     }
 
+    /// <summary>As a player would, closes each window that the start left on screen (the rate prompt, the sales) until the queue is empty.</summary>
+    public static void CloseWindows()
+    {
+        for (int i = 0; i < 20 && !WindowManager.instance.IsQueueEmpty(); i++)
+        {
+            WindowManager.instance.WindowsQueue[0].Window.CloseWindow();
+            TestGame.RunUntil(() => true, 30);
+        }
+        Xunit.Assert.True(WindowManager.instance.IsQueueEmpty(), "windows left open");
+    }
+
+    /// <summary>Waits until the scene's window of that name, which its caller queued, is open, and gives its script.</summary>
+    public static T Opened<T>(string name) where T : Window
+    {
+        WaitFor(() => WindowManager.instance.IsWindowOpen(name));
+        return WindowManager.instance.GetWindow<T>(name);
+    }
+
     /// <summary>Runs frames (real time, so that server replies arrive) until the condition holds.</summary>
     public static void WaitFor(Func<bool> condition, int seconds = 10)
     {
