@@ -71,6 +71,26 @@ public class MonetisationTests
         Assert.True(sales._actionsArchive["1"].buyed);
     }
 
+    // Rule of job 58: actions set on the server reach the offers through user/actions.
+    [Fact]
+    public void ActionsSetOnTheServerAreOffered()
+    {
+        SystemSupport.Admin("act", "setactions", "actions",
+            "{\"actions\":{\"4\":{\"enabled\":\"1\",\"order\":4,\"time\":0,\"duration\":24,\"picture\":\"promo_1\",\"items\":{\"2\":300},"
+            + "\"price\":{\"Android\":2},\"type\":0,\"unlock\":{\"quest\":\"\",\"level\":1,\"lto\":99}}}}");
+        try
+        {
+            SystemSupport.StartIsland();
+            SystemSupport.WaitFor(() => ActionsFromServer.IsReady);
+            EngineLoop.Step();
+            Assert.Contains("4_actions", SalesManager.Instance._offers.Keys);
+        }
+        finally
+        {
+            SystemSupport.Admin("act", "setactions", "actions", "{}");
+        }
+    }
+
     // Rule of job 58: an action opens the window of its kind; the premium window counts down its offer's time.
     [Fact]
     public void AnActionOpensTheWindowOfItsKind()

@@ -110,23 +110,34 @@ public class RewardsTests
         Assert.False(GoalsSupport.Field<GameObject>(RetentionManager.instance, "retentionButton").activeSelf);
     }
 
-    // Job 37: admin gifts
+    // Job 37: admin gifts: a gift set on the server before the start is given on the start-up pop, once.
     [Fact]
-    public void AdminGiftFromTheServerSaveGoesToStockAndShowsItsWindow()
+    public void AdminGiftSetBeforeTheStartIsGivenOnce()
     {
-        SystemSupport.StartIsland(level: 3);
-        GoalsSupport.Windows(WindowUtility.adminGiftWindow);
-        GoalsSupport.UnitsLoaded();
-        SystemSupport.Post("ctr", "sync", "act", "push", "uID", User.instance.userID, "data", "{\"user\":{\"adminGift\":[{\"2\":100},{\"3\":5}]}}");
+        var asked = new System.Collections.Generic.List<string>();
+        System.Action<LogType, string> log = (type, line) => { if (line.Contains(WindowUtility.adminGiftWindow)) asked.Add(line); };
+        Debug.Logged += log;
+        try
+        {
+            SystemSupport.StartIsland(level: 3, edit: save => SystemSupport.Admin("act", "setgift", "uID", SystemInfo.deviceUniqueIdentifier, "gift", "{\"2\":100,\"3\":5}"));
+            SystemSupport.WaitFor(() => Stock.instance.GetMaterialCount(3) == 25);
+            Assert.Equal(600, Stock.instance.GetMaterialCount(2));
+            WindowManager.instance.ClearQueue(); // the player closes the windows the start showed
+            SystemSupport.WaitFor(() => asked.Count > 0); // AdminGiftWindow queued with the gift
 
-        SocialNetworking.instance.LoadUserGiftsWebRequest();
-        SystemSupport.WaitFor(() => Stock.instance.GetMaterialCount(3) == 25);
-        Assert.Equal(600, Stock.instance.GetMaterialCount(2));
-
-        WindowManager.instance.ClearQueue(); // the player closes the windows the start showed
-        SystemSupport.WaitFor(() => GoalsSupport.Queued(WindowUtility.adminGiftWindow) != null);
-        var gift = (System.Collections.Generic.Dictionary<int, int>)GoalsSupport.Queued(WindowUtility.adminGiftWindow)["gift"];
-        Assert.Equal(100, gift[2]);
+            TestGame.Reset(nextStart: true);
+            TestGame.StartIsland();
+            SystemSupport.WaitFor(() => (bool)typeof(SocialNetworking).GetField("adminGiftChecked", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null));
+            WindowManager.instance.ClearQueue();
+            EconomySupport.Wait(2f);
+            Assert.Equal(25, Stock.instance.GetMaterialCount(3));
+            Assert.Equal(600, Stock.instance.GetMaterialCount(2));
+            Assert.Single(asked);
+        }
+        finally
+        {
+            Debug.Logged -= log;
+        }
     }
 
     // Job 34: monthly gift calendar (old)

@@ -57,6 +57,16 @@ public sealed class Server
                     data = SetBan(uid, Program.Get(q, "ban"));
                     note = "ban " + data["ban"];
                     break;
+                case "admin/setgift":
+                    data = SetGift(uid, Program.Get(q, "gift"));
+                    note = "gift " + Str(data["adminGift"]);
+                    break;
+                case "admin/setactions":
+                    state["actions"] = JsonNode.Parse(Program.Get(q, "actions") ?? "") as JsonObject ?? throw new ArgumentException("actions is not a JSON object");
+                    state["actionsTime"] = Now;
+                    data = new JsonObject { ["__time"] = Now };
+                    note = "actions " + string.Join(",", ((JsonObject)state["actions"]).Select(p => p.Key));
+                    break;
                 case "user/campaign":
                     note = AddTo(User(uid), "campaigns", new JsonObject { ["link"] = DecodeLink(Program.Get(q, "link")), ["at"] = Now });
                     data = new JsonObject();
@@ -201,6 +211,19 @@ public sealed class Server
     }
 
     /// <summary>
+    /// The gift {sid:count,...} is held beside the user's save, which a push does not touch, in the list
+    /// of {sid:count} that the client reads from user.adminGift; the next pop of the save hands it over once.
+    /// </summary>
+    private JsonObject SetGift(string uid, string gift)
+    {
+        if (string.IsNullOrEmpty(uid) || JsonNode.Parse(gift ?? "") is not JsonObject items || items.Count == 0)
+            throw new ArgumentException("uID and gift {\"sid\":count,...} are needed");
+        var list = new JsonArray(items.Select(p => (JsonNode)new JsonObject { [p.Key] = (int)Int(p.Value) }).ToArray());
+        User(uid)["adminGift"] = list;
+        return new JsonObject { ["uID"] = uid, ["adminGift"] = list.DeepClone() };
+    }
+
+    /// <summary>
     /// Top-level keys of the pushed save replace the stored ones, so a push of one part (the tutorial's
     /// quests) keeps the rest; "worlds" is merged per world, since each push carries only the world the
     /// player is on. The save as it stood before is kept as "&lt;uID&gt;backup", which TimeTraveler.Punish pops.
@@ -238,8 +261,9 @@ public sealed class Server
 
     /// <summary>
     /// {"json":save} for a stored save (by uID, else by the fk that a friend visit sends), with the ban
-    /// that the server holds for its owner in save.user.ban; {} when there is none, so the reply holds no
-    /// "json". With "field", only that field of the save's user record (or of the save) comes back.
+    /// that the server holds for its owner in save.user.ban and, when the owner pops it by uID, the admin gift
+    /// not yet delivered in save.user.adminGift (a pushed one is dropped); {} when there is none, so the reply
+    /// holds no "json". With "field", only that field of the save's user record (or of the save) comes back.
     /// </summary>
     private JsonObject Pop(string uid, string fk, string field, out string note)
     {
@@ -267,9 +291,19 @@ public sealed class Server
         }
 
         JsonObject copy = save.DeepClone().AsObject();
-        if (copy["user"] is JsonObject user)
-            user["ban"] = BanOf(owner);
         note = "save of " + owner;
+        if (copy["user"] is JsonObject user)
+        {
+            user["ban"] = BanOf(owner);
+            user.Remove("adminGift");
+            if (owner == uid && string.IsNullOrEmpty(fk) && FindUser(owner)?["adminGift"] is JsonNode gift)
+            {
+                FindUser(owner).Remove("adminGift");
+                user["adminGift"] = gift.DeepClone();
+                note += ", gift " + Str(gift) + " delivered";
+                Save();
+            }
+        }
         return new JsonObject { ["json"] = copy };
     }
 
@@ -364,7 +398,7 @@ public sealed class Server
 
     private JsonNode Actions(string lastChange)
     {
-        // The actions come from the "actions" section of the state file, changed at "actionsTime";
+        // The actions come from the "actions" section of the state, which admin/setactions sets at "actionsTime";
         // they are sent to a client whose last fetch (lastChange, the __time of its last reply) is older.
         long.TryParse(lastChange, out long since);
         JsonNode actions = Int(state["actionsTime"]) > since ? state["actions"]?.DeepClone() : null;

@@ -93,6 +93,17 @@ public static class SystemSupport
         return JsonMapper.ToObject(result.resultString);
     }
 
+    /// <summary>An admin call to the game server stand-in (ctr=admin), made from outside the game, as before its start.</summary>
+    public static void Admin(params string[] keysAndValues)
+    {
+        var data = new JsonObject { ["ctr"] = "admin" };
+        for (int i = 0; i < keysAndValues.Length; i += 2)
+            data[keysAndValues[i]] = keysAndValues[i + 1];
+        using var http = new System.Net.Http.HttpClient();
+        var reply = http.PostAsync(TestGame.ServerUrl, new System.Net.Http.StringContent("data=" + data.ToJsonString())).Result;
+        Xunit.Assert.True(reply.IsSuccessStatusCode, reply.Content.ReadAsStringAsync().Result);
+    }
+
     /// <summary>The save that the game server stand-in holds for a user id, or null.</summary>
     public static JsonData ServerSave(string uid)
     {

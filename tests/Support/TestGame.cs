@@ -52,17 +52,24 @@ public static class TestGame
     /// <summary>
     /// A fresh world as a new run of the program has it: no objects, no prefs, time at zero, and the
     /// game's state that lives as long as the program (its static flags and singletons, the MainThread
-    /// object that WebRequestPost makes once to hand replies on) new again.
+    /// object that WebRequestPost makes once to hand replies on) new again. <paramref name="nextStart"/>
+    /// quits the running game first and keeps its device and prefs, as the player's next start.
     /// </summary>
-    public static void Reset()
+    public static void Reset(bool nextStart = false)
     {
+        if (nextStart)
+            EngineLoop.Quit();
         EngineLoop.Reset();
         EngineLoop.RealTime = false;
         // A new device too: each test is a new user of the one game server stand-in of the run.
-        Environment.SetEnvironmentVariable("DEVICE_ID", "test-device-" + ++devices);
-        PlayerPrefs.DeleteAll();
+        if (!nextStart)
+        {
+            Environment.SetEnvironmentVariable("DEVICE_ID", "test-device-" + ++devices);
+            PlayerPrefs.DeleteAll();
+        }
         SocialNetworking.isInitialized = false;
         typeof(SocialNetworking).GetField("adminGiftChecked", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        typeof(ActionsFromServer).GetField("isReady", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         typeof(Stock).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         FriendData.instance.ClearFriendData();
         UnitPool.ResetListeners();
