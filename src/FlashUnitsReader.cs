@@ -89,6 +89,7 @@ public class FlashUnitsReader : MonoBehaviour
 
 
         var exportJson = JsonMapper.ToJson(resultData);
+        Debug.Log(exportJson);
         
         
     }

@@ -43,8 +43,10 @@ public class MapContainer : MonoBehaviour {
             }
         }
 
-        // Cells is sized from the map's current dimensions, not from width and height. The map
-        // must already have at least that size, or the loop below throws.
+        // A new map of the given size; mapOld's values are replayed into it below.
+        map = new Map();
+        map.MapBlockSetEvent += mapIdSetHandler;
+        map.CreateMap(width, height);
         Cells = new CellEdit[map.MapHeight, map.MapWidth];
 
         Vector2 pos = Vector2.zero;

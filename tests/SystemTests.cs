@@ -344,6 +344,20 @@ public class SystemTests
         Assert.Equal("1", (string)sent["qID"]);
     }
 
+    // Job 74: the map editor, run by the editor tools example: a painted map is saved and loaded back.
+    [Fact]
+    public void MapEditorSavesAPaintedMapAndLoadsItBack()
+    {
+        var output = new System.IO.DirectoryInfo(AppContext.BaseDirectory.TrimEnd(System.IO.Path.DirectorySeparatorChar));
+        string dll = System.IO.Path.Combine(output.Parent.Parent.Parent.Parent.FullName, "examples", "EditorTools", "bin", output.Parent.Name, output.Name, "EditorTools.dll");
+        var run = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("dotnet", $"\"{dll}\" MapEditor 3 2 5 1 2,1") { RedirectStandardOutput = true });
+        string text = run.StandardOutput.ReadToEnd();
+        run.WaitForExit();
+        Assert.Equal(0, run.ExitCode);
+        Assert.Contains("\"mapArray\":[0,0,0,0,0,5]", text);
+        Assert.Contains("LoadMap 3x2:\n  0 0 0\n  0 0 5\n", text);
+    }
+
     // Job 74: the stock admin tool of the editor adds and removes items.
     [Fact]
     public void StockAdminToolAddsAndRemovesItems()

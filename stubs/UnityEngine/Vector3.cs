@@ -4,13 +4,15 @@ using System.Globalization;
 
 namespace UnityEngine
 {
+    // Json.NET writes x, y and z only, as the engine's Json.NET converters do (normalized would loop).
+    [System.Runtime.Serialization.DataContract]
     public struct Vector3 : IEquatable<Vector3>
     {
         public const float kEpsilon = 1e-5f;
 
-        public float x;
-        public float y;
-        public float z;
+        [System.Runtime.Serialization.DataMember] public float x;
+        [System.Runtime.Serialization.DataMember] public float y;
+        [System.Runtime.Serialization.DataMember] public float z;
 
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
         public Vector3(float x, float y) { this.x = x; this.y = y; z = 0f; }
