@@ -57,7 +57,7 @@ public class Stock : IStartManager, ISaveManager
 
 	public int stockValue = 0;
 	public int backPackValue = 0;
-	public int backPackLimit = 0;
+	public int backPackLimit = 50;
 
 	public int stockLimit = 99999;
 	public int guestActionsLimit = 5;

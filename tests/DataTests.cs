@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -33,5 +34,28 @@ public class DataTests
         tree.Action("Gather");
         Assert.Equal(gems + 1, Count(Stock.GEMS));
         Assert.Null(UnitsManager.instance.FindBySid(63, false, false));
+    }
+
+    [Fact] // job 14
+    public void ExperienceReachesTheLastLevelWithTheTradingPostsOrders()
+    {
+        EconomySupport.StartIsland();
+        var post = EconomySupport.Unit<Trade>();
+
+        // Each gain raises one level: the trading post adds an order a level (src/Trade.cs).
+        for (int level = 2; level <= 10; level++)
+            Stock.instance.Add(Stock.EXP, GameData.GetModel<GameDataModel.LevelsDataModels>().GetLevel(level).Experience - Count(Stock.EXP));
+        Assert.Equal(10, User.instance.userLevel);
+        Assert.Equal(9, GoalsSupport.Field<OrdersModel>(post, "Model").OrderItemsVOs.Count);
+        Stock.instance.Add(20, 1);
+    }
+
+    [Fact] // job 15
+    public void TheEnergySectionsDataListsThePack()
+    {
+        EconomySupport.StartIsland();
+        // SectionEnergy lists the visible energy items of view "energy".
+        var energy = GameData.GetModel<GameDataModel.EnergyDataModel>().GetAllEnergyData();
+        Assert.Contains(68, energy.Keys.Where(sid => energy[sid].View == "energy" && energy[sid].Visible));
     }
 }
