@@ -58,4 +58,22 @@ public class DataTests
         var energy = GameData.GetModel<GameDataModel.EnergyDataModel>().GetAllEnergyData();
         Assert.Contains(68, energy.Keys.Where(sid => energy[sid].View == "energy" && energy[sid].Visible));
     }
+
+    [Fact] // job 28
+    public void AFirstStartRunsTheTutorialToItsEndAndTheNextStartIsPastIt()
+    {
+        TestGame.Reset();
+        TestGame.StartIsland();
+        Assert.True(WorldManager.instance.IsTutorial);
+        SystemSupport.WaitFor(() => QuestManager.instance.IsComplete(3));
+        Assert.Equal(WorldState.MAIN_WORLD, WorldManager.instance.worldState);
+        Assert.False((bool)SystemSupport.SavedUser()["isTutorial"]);
+
+        // Quitting saves; the next start loads the island past the tutorial, with no cut scene.
+        SaveManager.instance.SaveGame();
+        TestGame.StartIsland();
+        EconomySupport.Wait(5);
+        Assert.Equal(WorldState.MAIN_WORLD, WorldManager.instance.worldState);
+        Assert.Null(CutSceneNew.CurrentScene);
+    }
 }
