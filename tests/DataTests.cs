@@ -76,4 +76,65 @@ public class DataTests
         Assert.Equal(WorldState.MAIN_WORLD, WorldManager.instance.worldState);
         Assert.Null(CutSceneNew.CurrentScene);
     }
+
+    [Fact] // issue 24: the unit kinds that island 692 holds
+    public void EachUnitKindStandsOnTheIslandAndReactsToAClick()
+    {
+        // A player past the tutorial whose last island was 692.
+        TestGame.Reset();
+        var save = LitJson.JsonMapper.ToObject(((TextAsset)Resources.Load("DefaultSaveData/Save", typeof(TextAsset))).text);
+        save["isTutorial"] = false;
+        save["heroView"] = 11;
+        SaveManagerNamespace.PrefsManager.SetObj(SaveManagerNamespace.PrefsTypes.User, save.ToJson());
+        SaveManagerNamespace.PrefsManager.SetObj(SaveManagerNamespace.PrefsTypes.LastSceneName, "692");
+        TestGame.StartIsland();
+        GoalsSupport.UnitsLoaded();
+        EconomySupport.Wait(3);
+        Unit Of(int sid) => UnitsManager.instance.FindBySid(sid, false, false);
+        Assert.All(new[] { 72, 73, 77, 81, 82, 69, 98, 765, 766, 999 }, sid => Assert.NotNull(Of(sid)));
+        int coins = Count(Stock.COINS), gems = Count(Stock.GEMS);
+
+        // The goat's first cycle is over (saved long ago), the chest is full, and the spawner flies lanterns.
+        Of(72).Clicked();
+        Of(98).Clicked();
+        Object.FindObjectOfType<Lantern>().Clicked();
+        Assert.Equal(coins + 20, Count(Stock.COINS));
+        Assert.Equal(gems + 1, Count(Stock.GEMS));
+
+        // The others ask for their window on the click or, for those that pass it on, when the camera has panned to them.
+        Assert.Equal("ShipWindow", Requested(Of(765).Clicked));
+        Assert.Equal("DailyQuestWindow", Requested(Of(999).Clicked));
+        Assert.Equal("PromotionWindow", Requested(Of(766).OpenWindow));
+        Assert.Equal("ConstructWindow", Requested(Of(73).OpenWindow));
+        Assert.Equal("ConstructWindow", Requested(Of(77).OpenWindow));
+        Assert.Equal("SimpleWindow", Requested(Of(69).OpenWindow));
+        // A cinema passes the click on; it offers a video only when an ad is ready, and the ads stand-in has none.
+        bool passed = false;
+        Of(81).ClickEvent += (sender, e) => passed = true;
+        Of(81).Clicked();
+        Assert.True(passed);
+        Assert.Null(Requested(Of(82).OpenWindow));
+    }
+
+    // The window that the call asks the window manager for (it logs each request, held by the scene or not).
+    static string Requested(System.Action call)
+    {
+        string name = null;
+        System.Action<LogType, string> onLog = (type, text) =>
+        {
+            var m = System.Text.RegularExpressions.Regex.Match(text, @"\[WindowManager\]\s+(\w+) \w+");
+            if (m.Success)
+                name = m.Groups[1].Value;
+        };
+        Debug.Logged += onLog;
+        try
+        {
+            call();
+        }
+        finally
+        {
+            Debug.Logged -= onLog;
+        }
+        return name;
+    }
 }

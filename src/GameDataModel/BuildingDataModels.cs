@@ -4,7 +4,7 @@ using UnityEngine;
 namespace GameDataModel
 {
     /// <summary>
-    /// One production building from an enabled "Building" storage item.
+    /// One production building or builder from an enabled "Building" or "Builder" storage item.
     /// </summary>
     [Serializable]
     public class BuildingData : UnitDataObj
@@ -48,7 +48,7 @@ namespace GameDataModel
             foreach (string key in storage.Keys)
             {
                 LitJson.JsonData itemData = storage[key];
-                if (itemData["enabled"].ToString() != "1" || itemData["type"].ToString() != "Building")
+                if (itemData["enabled"].ToString() != "1" || (itemData["type"].ToString() != "Building" && itemData["type"].ToString() != "Builder"))
                     continue;
 
                 var parser = new BuildingJsonParserHelper(itemData);
