@@ -36,6 +36,21 @@ public class DataTests
         Assert.Null(UnitsManager.instance.FindBySid(63, false, false));
     }
 
+    [Fact] // job 5
+    public void ARemovedRockComesBackOnTheShippedIsland()
+    {
+        EconomySupport.StartIsland();
+        var rock = EconomySupport.Unit<Resource>();
+        rock.MouseDown();
+        while (!rock.Collect()) { }
+        EconomySupport.Wait(3);
+
+        // The spawner's ten-cell margin leaves the 20 x 20 map one cell, (10, 10).
+        var rocks = UnitsManager.instance.FindAllBySid(64);
+        Assert.Single(rocks);
+        Assert.NotSame(rock, rocks[0]);
+    }
+
     [Fact] // job 14
     public void ExperienceReachesTheLastLevelWithTheTradingPostsOrders()
     {
