@@ -138,7 +138,7 @@ public class DataTests
         System.Action<LogType, string> onLog = (type, text) =>
         {
             var m = System.Text.RegularExpressions.Regex.Match(text, @"\[WindowManager\]\s+(\w+) \w+");
-            if (m.Success)
+            if (m.Success && name == null)
                 name = m.Groups[1].Value;
         };
         Debug.Logged += onLog;
