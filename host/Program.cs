@@ -30,7 +30,7 @@ public static class Program
         "AppsFlyerManager", "GoogleStatistic", "AdsManager", "LocalNotificationManager",
         "EverydayBonusManager+EverydayFriendsGifts", "RetentionManager", "PrestigeManager", "CollectionManager",
         "CalendarWindowController", "NetworkManager", "InterfaceManager", "ButtonManager", "DailyQuestManager",
-        "AnnuityManager", "FindUtil", "MaterialManager", "ParticleManager", "Treasures", "Hand", "DuplicateController",
+        "AnnuityManager", "FindUtil", "MaterialManager", "ParticleManager", "Treasures", "Hand", "FilledCircle", "DuplicateController",
         "ConfirmReplacePanel", "ResourceHighlight", "WorkersController", "ResourceHand+SpriteRenderer", "UnitsManager", "LoadManager",
     };
 
@@ -44,6 +44,12 @@ public static class Program
         "TopPanelFriends.guestActionTip", "TopPanelFriends.freeGuestActionTip", "TopPanel.purchaseTip",
         "SuperBankWindow.pager", "ConfirmReplacePanel.confirm", "ConfirmReplacePanel.cancel", "ConfirmReplacePanel.delete",
         "ConfirmReplacePanel.rotate", "ConfirmReplacePanel.backToStock",
+    };
+
+    // Fields that the scene leaves empty: the code sets them to the unit that a tap picks or calls.
+    static readonly string[] EmptyFields =
+    {
+        "RaycastThrow.pickedUnit", "RaycastThrow.activeUnitForReplace", "RaycastThrow.clickObject", "Hand.CalledUnit",
     };
 
     // Prefab fields that the scene sets to a prefab file (other than Prefabs/Samples/<field>).
@@ -140,6 +146,11 @@ public static class Program
         camera.tag = "MainCamera";
         camera.AddComponent<Camera>();
         Build(new[] { "CameraControl", "CameraScale", "RaycastThrow" }, null, camera);
+        // The camera starts over the middle of the island's ground and pans within bounds around it.
+        var control = camera.GetComponent<CameraControl>();
+        control.cameraPositionOnLoadLand = IslandCentre;
+        control.clampTopLeft = new Vector2(IslandCentre.x - 11f, IslandCentre.y + 6.5f);
+        control.clampRightBottom = new Vector2(IslandCentre.x + 11f, IslandCentre.y - 6.5f);
         var ui = new GameObject("UI Root");
         Build(new[] { "UIRoot", "UIPanel" }, null, ui);
         var uiCamera = new GameObject("Camera");
@@ -196,31 +207,46 @@ public static class Program
     static Type GameType(string name) =>
         Game.GetTypes().Concat(typeof(UIRoot).Assembly.GetTypes()).FirstOrDefault(x => x.Name == name);
 
+    // A script whose object a prefab file holds (Prefabs/Scene/<script>, with the parts that its code reads) is on a copy of that file.
     static void Build(IEnumerable<string> scripts, string islandName = null, GameObject holder = null)
     {
         foreach (var entry in scripts)
         {
             var names = entry.Split('+');
-            var go = holder ?? (entry == "Island" && islandName != null ? IslandObject(islandName) : new GameObject(names[0]));
+            var piece = holder == null ? Resources.Load<GameObject>("Prefabs/Scene/" + names[0]) : null;
+            var go = holder ?? (piece != null ? UnityEngine.Object.Instantiate(piece)
+                : entry == "Island" && islandName != null ? IslandObject(islandName) : new GameObject(names[0]));
+            if (piece != null)
+                go.name = names[0];
             foreach (var name in names)
             {
                 var type = GameType(name);
                 if (type == null)
                     Debug.LogWarning("host: script " + name + " is not in the build");
                 else
-                    Wire(go.AddComponent(type), 2);
+                    Wire(go.GetComponent(type) ?? go.AddComponent(type), 2);
             }
         }
     }
 
+    // Where the middle of the island's ground is: there the first start's cutscene points the camera (CutScene.camStartPosition).
+    static readonly Vector3 IslandCentre = new Vector3(16.1f, 8.3f, 0f);
+
     // The island object is named after its scene (its map, units and territories go by that name), shows
-    // the island's sprite and sits in a root of its own, beside which the territory is placed.
+    // the island's sprite and sits in a root of its own, beside which the territory is placed. The root is
+    // the sea and ground that a tap meets (the World layer); the island's ground, where its 20x20 cells lie
+    // from its top corner down, is the Ground layer's.
     static GameObject IslandObject(string scene)
     {
-        var world = new GameObject("World");
-        var island = new GameObject(scene);
-        island.transform.SetParent(world.transform);
+        var world = new GameObject("World") { layer = LayerMask.NameToLayer("World") };
+        world.transform.position = IslandCentre + new Vector3(0f, 2.42f, 0f);
+        world.AddComponent<BoxCollider>().size = new Vector3(100f, 100f, 0f);
+        var island = new GameObject(scene) { layer = LayerMask.NameToLayer("Ground") };
+        island.transform.SetParent(world.transform, false);
         island.AddComponent<SpriteRenderer>();
+        var ground = island.AddComponent<BoxCollider2D>();
+        ground.offset = new Vector2(0f, -2.42f);
+        ground.size = new Vector2(8.84f, 4.85f);
         return island;
     }
 
@@ -235,7 +261,7 @@ public static class Program
         {
             foreach (var field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
-                if (!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null)
+                if (!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null || EmptyFields.Contains(t.Name + "." + field.Name))
                     continue;
                 if (field.GetValue(component) is UnityEngine.Object existing && existing != null)
                     continue;

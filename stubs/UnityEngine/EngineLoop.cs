@@ -212,7 +212,7 @@ namespace UnityEngine
 
         // ---- frames ----
 
-        /// <summary>Runs one frame: clocks, scene loads, Start, FixedUpdate, Update, Invokes, coroutines, LateUpdate, end-of-frame waits, Destroys.</summary>
+        /// <summary>Runs one frame: clocks, scene loads, Start, FixedUpdate, triggers, Update, Invokes, coroutines, LateUpdate, end-of-frame waits, Destroys.</summary>
         public static void Step()
         {
             if (HasQuit) return;
@@ -238,6 +238,7 @@ namespace UnityEngine
                 RunStarts();
                 Broadcast("FixedUpdate", true);
                 Coroutines.Resume(Coroutines.Phase.Fixed);
+                Physics.Step();
                 Broadcast("Update", true);
                 Invokes.RunDue();
                 Coroutines.Resume(Coroutines.Phase.Normal);
@@ -323,6 +324,8 @@ namespace UnityEngine
             SceneManager.Reset();
             PlayerPrefs.Reset();
             Resources.Reset();
+            Physics.Reset();
+            Input.Reset();
             suspendAwake = 0;
             Time.time = Time.deltaTime = Time.unscaledTime = Time.unscaledDeltaTime = Time.realtimeSinceStartup = 0f;
             Time.levelLoadTime = 0f;
