@@ -38,31 +38,63 @@ public class BuildingTests
         Assert.Equal(coins - 20, Count(Stock.COINS));
     }
 
+    // A tap menu button of the scene, where it shows on the screen.
+    static Vector3 Button(string name) =>
+        EconomySupport.OnScreen(ConfirmReplacePanel.Instance.GetComponentsInChildren<ConfirmReplace>().Single(b => b.name == name + "Button"));
+
+    // A screen point on the ground of the island's cell (x, y), a little below its top corner.
+    static Vector3 Cell(int x, int y) => Camera.main.WorldToScreenPoint(
+        Island.CurrentIsland.transform.TransformPoint(Island.ConvertToUnityDimention(new Vector2(x, y))) + new Vector3(0, -0.17f, 0));
+
     [Fact] // job 18
     public void MoveRotateAndReturnPlacedUnitsToStock()
     {
         EconomySupport.StartIsland(units: units => EconomySupport.Put(units, 20, 65, 12, 3));
+        SystemSupport.CloseWindows();
         var bakery = EconomySupport.Unit<Building>();
 
-        // Picked up (what a long press does), dragged to (12, 6), turned, confirmed.
-        bakery.replace.PrepareForConstruction(false);
-        bakery.replace.SetToPosition(new Vector2(12, 6));
-        bakery.replace.CheckPlace();
-        Press("Rotate");
-        Press("Confirm");
-        Assert.Equal(new Vector2(12, 6), bakery.replace.positionInGrid);
-        Assert.Equal(12, Saved(bakery).x);
-        Assert.Equal(6, Saved(bakery).z);
-        Assert.Equal(-1, Saved(bakery).rotation);
+        // Held until it lifts, dragged by six cells along x and two back along y, confirmed. A unit is
+        // carried ahead of the finger (Replace.CalculateNewOffset), so it lands at (9, 4).
+        var at = EconomySupport.OnScreen(bakery);
+        EconomySupport.Drag(at, at + Cell(12, 6) - Cell(6, 8), 0.8f);
+        Assert.True(ConfirmReplacePanel.Instance.grid.gameObject.activeSelf);
+        EconomySupport.Touch(Button("Confirm"));
+        Assert.Equal(new Vector2(9, 4), bakery.replace.positionInGrid);
+        Assert.Equal(9, Saved(bakery).x);
+        Assert.Equal(4, Saved(bakery).z);
+        Assert.False(ConfirmReplacePanel.Instance.grid.gameObject.activeSelf);
 
+        // The flowers turned and confirmed, then lifted again and sent back to the stock.
         var flowers = EconomySupport.Unit<Decor>();
         int stocked = Count(65), id = flowers.replace.id;
-        flowers.replace.PrepareForConstruction(false);
-        Press("BackToStock");
+        EconomySupport.Touch(EconomySupport.OnScreen(flowers), 0.8f);
+        EconomySupport.Touch(Button("Rotate"));
+        EconomySupport.Touch(Button("Confirm"));
+        Assert.Equal(-1, Saved(flowers).rotation);
+        EconomySupport.Touch(EconomySupport.OnScreen(flowers), 0.8f);
+        EconomySupport.Touch(Button("BackToStock"));
         EconomySupport.Wait(0.1f);
         Assert.Equal(stocked + 1, Count(65));
         Assert.False(WorldManager.instance.unitData["150"].ContainsKey(id.ToString()));
         Assert.Null(EconomySupport.Unit<Decor>());
+    }
+
+    [Fact] // job 18
+    public void ABuildingIsDeletedOnlyOnceTheWarningIsAnswered()
+    {
+        EconomySupport.StartIsland();
+        SystemSupport.CloseWindows();
+        var bakery = EconomySupport.Unit<Building>();
+        int id = bakery.replace.id;
+        EconomySupport.Touch(EconomySupport.OnScreen(bakery), 0.8f);
+        EconomySupport.Touch(Button("Delete"));
+        var warning = SystemSupport.Opened<WarningDeleteWindow>(WindowUtility.warningDeleteWindow);
+        Assert.NotNull(EconomySupport.Unit<Building>());
+
+        warning.DeleteUnit();
+        EconomySupport.Wait(0.1f);
+        Assert.Null(EconomySupport.Unit<Building>());
+        Assert.False(WorldManager.instance.unitData["150"].ContainsKey(id.ToString()));
     }
 
     [Fact] // job 19
@@ -123,40 +155,45 @@ public class BuildingTests
     }
 
     [Fact] // job 22
-    public void AWalkerGoesAlongAPathToTheTappedCell()
+    public void ATouchOnOpenGroundWalksTheHeroThere()
     {
-        // The hero's walk (PersonageView.MoveToPosition calls HeroWalkTo), on the chicken: the hero's
-        // own unit needs TechnoModel, TechnoView and TechnoController, which require each other.
-        EconomySupport.StartIsland();
-        var walk = EconomySupport.Unit<Animal>().GetComponent<Walk>();
-        var replace = walk.GetComponent<Replace>();
-        Assert.Equal(new Vector2(6, 3), replace.positionInGrid);
+        EconomySupport.StartIsland(units: units => EconomySupport.Put(units, 20, 11, 12, 6));
+        SystemSupport.CloseWindows();
+        var hero = EconomySupport.Unit<PersonageModel>();
 
-        walk.HeroWalkTo(new Vector2(6, 6));
-        Assert.True(walk.IsWalked);
+        EconomySupport.Touch(Cell(12, 3));
+        Assert.True(hero.GetComponent<Walk>().IsWalked);
         EconomySupport.Wait(5);
-        Assert.Equal(new Vector2(6, 6), replace.positionInGrid);
-        Assert.False(walk.IsWalked);
+        Assert.Equal(new Vector2(12, 3), hero.replace.positionInGrid);
+        Assert.False(hero.GetComponent<Walk>().IsWalked);
     }
 
-    // Two fingers on the screen for one frame, each moved by delta toward the other.
+    // Two fingers on the screen for one frame, each moved by delta toward the other, then lifted.
     static void Pinch(float distance, float delta)
     {
         Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(200 - distance / 2, 100), deltaPosition = new Vector2(delta, 0) },
             new Touch { fingerId = 1, position = new Vector2(200 + distance / 2, 100), deltaPosition = new Vector2(-delta, 0) });
         try { EngineLoop.Step(); } finally { Input.SetTouches(); }
+        EngineLoop.Step();
     }
 
     [Fact] // job 23
-    public void PinchToZoomAndCentreTheCameraOnAUnit()
+    public void DragPinchAndTapMoveTheCameraWithinTheIslandsBounds()
     {
-        EconomySupport.StartIsland();
+        EconomySupport.StartIsland(units: units => EconomySupport.Put(units, 20, 76, 12, 3));
+        SystemSupport.CloseWindows();
         var camera = CameraScale.Instance.transform;
         var control = CameraScale.Instance.cameraControl;
-        // The island scene's camera bounds.
-        control.clampTopLeft = new Vector2(-30, 30);
-        control.clampRightBottom = new Vector2(30, -30);
-        Assert.Equal(-4.5f, camera.position.z);
+        var start = camera.position;
+        Assert.Equal(-4.5f, start.z);
+
+        // A finger dragged 128 px to the left over the sea (a tenth of the screen, 1.78 world units at
+        // this view) moves the camera as far the other way; a long drag stops at the bounds.
+        EconomySupport.Drag(new Vector3(300, 600), new Vector3(172, 600));
+        Assert.Equal(start.x + 1.778f, camera.position.x, 2);
+        Assert.Equal(start.y, camera.position.y, 3);
+        EconomySupport.Drag(new Vector3(900, 600), new Vector3(100, 600));
+        Assert.Equal(control.clampRightBottom.x - control.CameraWidth, camera.position.x, 3);
 
         // Fingers closing by 2 px zoom out by 2; by 20 more, no further than -10.
         Pinch(200, 1);
@@ -166,8 +203,34 @@ public class BuildingTests
         Pinch(200, -1);
         Assert.Equal(-8f, camera.position.z, 3);
 
-        var gate = EconomySupport.Unit<Zoner>().transform.position;
-        control.CenterToGameObject(EconomySupport.Unit<Zoner>().gameObject, false);
-        Assert.Equal(new Vector3(gate.x, gate.y, -8f), camera.position);
+        // A tap on the tower glides the camera onto it, then opens the tower's window.
+        var tower = EconomySupport.Unit<HFloors>();
+        EconomySupport.Touch(EconomySupport.OnScreen(tower));
+        SystemSupport.Opened<HFloorsWindow>(WindowUtility.hFloorsWindow);
+        Assert.Equal(tower.transform.position.x, camera.position.x, 3);
+        Assert.Equal(tower.transform.position.y, camera.position.y, 3);
+    }
+
+    // A ripe field is the field of the second saved unit, sown long ago.
+    [Fact] // jobs 1-4 start with a tap on the unit
+    public void ATapOnARipeFieldGivesTheHandThatHarvestsIt()
+    {
+        int now = (int)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        EconomySupport.StartIsland(units: units =>
+        {
+            units["2"]["formulaId"] = LitJson.JsonMapper.ToObject("[\"60\"]");
+            units["2"]["crafted"] = now - 100;
+        });
+        SystemSupport.CloseWindows();
+        var field = (FieldTile)UnitPool.Instance.GetUnitByReplaceID(2);
+        EconomySupport.Wait(1);
+        int wheat = Count(20);
+
+        // The tap reaches the field's Clicked, which puts the hand beside it; the hand dragged onto it harvests.
+        EconomySupport.Touch(EconomySupport.OnScreen(field));
+        Assert.Equal(field.gameObject, Hand.instance.CalledUnit);
+        EconomySupport.Drag(EconomySupport.OnScreen(Hand.instance), EconomySupport.OnScreen(field));
+        Assert.Equal(wheat + 2, Count(20));
+        Assert.Equal(Unit.UnitState.None, field.unitState);
     }
 }

@@ -38,6 +38,26 @@ public static class EconomySupport
 
     public static T Unit<T>() where T : Unit => UnityEngine.Object.FindObjectOfType<T>();
 
+    /// <summary>Where an object of the island is on the screen: the middle of its collider.</summary>
+    public static Vector3 OnScreen(Component unit) => Camera.main.WorldToScreenPoint(unit.GetComponent<Collider>().bounds.center);
+
+    /// <summary>A finger on the screen at the point for a frame (or held for the given seconds), then lifted.</summary>
+    public static void Touch(Vector3 point, float seconds = 0f) => Drag(point, point, seconds);
+
+    /// <summary>A finger put down at one point, held there, moved to another over half a second, then lifted.</summary>
+    public static void Drag(Vector3 from, Vector3 to, float hold = 0f)
+    {
+        Input.SetTouches(new Touch { position = from });
+        Wait(hold);
+        for (int i = 1; i <= 15 && from != to; i++)
+        {
+            Input.SetTouches(new Touch { position = Vector3.Lerp(from, to, i / 15f), deltaPosition = (to - from) / 15f });
+            EngineLoop.Step();
+        }
+        Input.SetTouches();
+        EngineLoop.Step();
+    }
+
     /// <summary>Runs frames until the game time has moved on by the given seconds.</summary>
     public static void Wait(float seconds) => EngineLoop.Run((int)Math.Ceiling(seconds / EngineLoop.FrameStep) + 1);
 
