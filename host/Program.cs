@@ -80,7 +80,7 @@ public static class Program
     static readonly (string name, string script)[] Windows =
     {
         ("EmptyLoaderWindow", "EmptyPreloaderWindow"), ("CalendarWindow", "CalendarWindowView"),
-        ("TutorialWindow", "TutorialWindow"), ("RateWindow", "RateWindow"), ("SuperBankWindow", "SuperBankWindow"),
+        ("TutorialWindow", "TutorialWindow"), ("RateWindow", "RateWindow"),
         ("HFloorsWindow", "HFloorsWindow"),
     };
 

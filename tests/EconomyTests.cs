@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -303,6 +304,32 @@ public class EconomyTests
         EconomySupport.StartIsland(save => { save["stock"]["4"] = 10; save["energy"] = saved - 3600; });
         Assert.Equal(21, Count(Stock.ENERGY));
         Assert.Equal(0, EnergyManager.instance.leftTime);
+    }
+
+    [Fact] // job 15
+    public void BuyEnergyInTheBanksEnergySection()
+    {
+        // Past the level of the start's gem sale, which opens the bank's other section.
+        EconomySupport.StartIsland(save => { save["stock"]["3"] = 3; save["levels"] = 6; });
+        SystemSupport.CloseWindows();
+        var errors = EconomySupport.Errors();
+        Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenEnergyPurchase);
+        var bank = SystemSupport.Opened<SuperBank.SuperBankWindow>(WindowUtility.superBankWindow);
+        var tabs = bank.GetComponentsInChildren<SuperBank.SuperBankTab>(true);
+        Assert.Equal(new[] { "Energy" }, tabs.Where(t => GoalsSupport.Field<GameObject>(t, "activeSkin").activeSelf).Select(t => t.tabId.ToString()));
+        var section = bank.GetComponentInChildren<SectionEnergy>();
+        int energy = Count(Stock.ENERGY);
+
+        // Energy pack 68: 10 energy for 2 gems; with one gem left nothing is bought.
+        Assert.Equal("2", section.items[0].priceLabel.text);
+        section.items[0].BuyItem();
+        Assert.Equal(1, Count(Stock.GEMS));
+        Assert.Equal(energy + 10, Count(Stock.ENERGY));
+        Assert.Empty(errors);
+        // Short of gems: nothing is bought (the bank turns to its gem section).
+        section.items[0].BuyItem();
+        Assert.Equal(energy + 10, Count(Stock.ENERGY));
+        Assert.Equal(1, Count(Stock.GEMS));
     }
 
     [Fact] // job 16

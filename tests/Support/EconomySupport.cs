@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using LitJson;
 using UnityEngine;
@@ -40,6 +41,14 @@ public static class EconomySupport
 
     /// <summary>Runs frames until the game time has moved on by the given seconds.</summary>
     public static void Wait(float seconds) => EngineLoop.Run((int)Math.Ceiling(seconds / EngineLoop.FrameStep) + 1);
+
+    /// <summary>The errors and exceptions that the game logs from now on.</summary>
+    public static List<string> Errors()
+    {
+        var errors = new List<string>();
+        Debug.Logged += (type, text) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(text); };
+        return errors;
+    }
 
     /// <summary>A blank UI piece (a window's row, a window prefab): the script and the objects its fields name.</summary>
     public static T Part<T>() where T : Component => (T)Wired(new GameObject(typeof(T).Name).AddComponent<T>(), 2);
