@@ -70,6 +70,7 @@ public static class Program
         ["PrefabsManager.dialogBox"] = new[] { "UnitTipWindow" },
         ["PrefabsManager.buyedItem"] = new[] { "UI2DSprite", "CollectedItem" },
         ["PrefabsManager.itemSubtrack"] = new[] { "PurchaseTip" },
+        ["Hand.text"] = new[] { "TextMesh", "FontOutline" }, ["Hand.itemSprite"] = new[] { "TweenAlpha" },
     };
 
     // The window prefabs that WindowManager.windowsPrefabs lists, by name, with their script alone (the others
@@ -278,6 +279,8 @@ public static class Program
                 {
                     var part = field.FieldType == typeof(Transform) ? child.transform : child.AddComponent(field.FieldType);
                     field.SetValue(component, part);
+                    if (FieldComponents.TryGetValue(t.Name + "." + field.Name, out var more))
+                        Build(more, null, child);
                     Wire(part, depth - 1);
                 }
             }

@@ -11,19 +11,46 @@ public class EconomyTests
     [Fact] // job 1
     public void PlantGrowAndHarvestAField()
     {
-        EconomySupport.StartIsland();
+        EconomySupport.StartIsland(save => save["stock"]["3"] = 5);
+        SystemSupport.CloseWindows();
+        var errors = EconomySupport.Errors();
         var field = EconomySupport.Unit<FieldTile>();
         int coins = Count(Stock.COINS), wheat = Count(20);
 
-        field.Action("60");
+        // A tap picks the empty field and the end of the camera's pan opens its window (the engine
+        // stand-in's physics hits nothing yet, so the test makes that call).
+        RaycastThrow.Instance.pickedUnit = field.gameObject;
+        field.OpenWindow();
+        var window = SystemSupport.Opened<ProductFieldWindow>(WindowUtility.productFieldWindow);
+        var seeds = window.prodItems.Single(row => row.sid == 60);
+        Assert.Equal("Wheat seeds", seeds.titleLabel.text);
+        // A short press on the seeds' row gives the planting hand, which passes over the field.
+        seeds.SendMessage("OnPress", true);
+        seeds.SendMessage("OnPress", false);
+        Assert.False(window.gameObject.activeSelf);
+        Hand.instance.SendMessage("OnTriggerEnter", field.GetComponent<Collider>());
         Assert.Equal(Unit.UnitState.Product, field.unitState);
         Assert.Equal(coins - 5, Count(Stock.COINS));
 
-        EconomySupport.Wait(61);
+        // The growing field's window buys fertiliser (ten for five gems) and hands it over.
+        field.Clicked();
+        var speed = SystemSupport.Opened<SpeedWindowField>(WindowUtility.speedWindowField);
+        speed.ClickBuy();
+        Assert.Equal(10, Count(Stock.MANURE));
+        Assert.Equal(0, Count(Stock.GEMS));
+        speed.fertilizeButton.GetComponent<FertilizeButton>().FertilizeOnDrag();
+        Hand.instance.SendMessage("OnTriggerEnter", field.GetComponent<Collider>());
         Assert.Equal(Unit.UnitState.NeedCollect, field.unitState);
-        field.Action("Gather");
+        Assert.Equal(9, Count(Stock.MANURE));
+
+        // The ripe field gives the harvest hand, which the player presses and drags over it.
+        field.Clicked();
+        Hand.instance.MouseDown();
+        Hand.instance.SendMessage("OnTriggerEnter", field.GetComponent<Collider>());
+        Hand.instance.MouseUp();
         Assert.Equal(wheat + 2, Count(20));
         Assert.Equal(Unit.UnitState.None, field.unitState);
+        Assert.Empty(errors);
     }
 
     [Fact] // job 2
