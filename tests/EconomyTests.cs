@@ -54,23 +54,40 @@ public class EconomyTests
     }
 
     [Fact] // job 2
-    public void FeedAnAnimalAndCollectItsProduce()
+    public void FeedAnAnimalSpeedItUpAndCollectItsProduce()
     {
         // A chicken with three feeds left (the shipped world gives it none).
-        EconomySupport.StartIsland(units: units => units["3"]["capacity"] = 3);
+        EconomySupport.StartIsland(save => save["stock"]["3"] = 1, units => units["3"]["capacity"] = 3);
+        SystemSupport.CloseWindows();
+        var errors = EconomySupport.Errors();
         var chicken = EconomySupport.Unit<Animal>();
         int wheat = Count(20), eggs = Count(21);
 
-        chicken.Action("Feed");
+        // A tap on the hungry chicken gives the feeding hand, which passes over it.
+        chicken.Clicked();
+        Hand.instance.SendMessage("OnTriggerEnter", chicken.GetComponent<Collider>());
         Assert.Equal(Unit.UnitState.Product, chicken.unitState);
         Assert.Equal(wheat - 1, Count(20));
 
-        EconomySupport.Wait(61);
+        // The eating chicken's window (after the camera's pan) speeds it up for a gem.
+        RaycastThrow.Instance.pickedUnit = chicken.gameObject;
+        chicken.OpenWindow();
+        var window = SystemSupport.Opened<SpeedWindowAnimal>(WindowUtility.speedWindowAnimal);
+        Assert.Equal("1", window.speedPrice.text);
+        window.Click();
+        EconomySupport.Wait(1);
+        Assert.Equal(0, Count(Stock.GEMS));
         Assert.Equal(Unit.UnitState.NeedCollect, chicken.unitState);
-        chicken.Action("Gather");
+        Assert.False(window.gameObject.activeSelf);
+
+        chicken.Clicked();
+        Hand.instance.MouseDown();
+        Hand.instance.SendMessage("OnTriggerEnter", chicken.GetComponent<Collider>());
+        Hand.instance.MouseUp();
         // The produce of the level and the level's treasure (t_egg): one egg each.
         Assert.Equal(eggs + 2, Count(21));
         Assert.Equal(2, chicken.capacity);
+        Assert.Empty(errors);
     }
 
     [Fact] // job 3
