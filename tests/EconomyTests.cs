@@ -91,21 +91,39 @@ public class EconomyTests
     }
 
     [Fact] // job 3
-    public void WaterAFruitTreeAndHarvestIt()
+    public void WaterAFruitTreeSpeedItUpAndHarvestIt()
     {
-        EconomySupport.StartIsland();
+        EconomySupport.StartIsland(save => save["stock"]["3"] = 1);
+        SystemSupport.CloseWindows();
+        var errors = EconomySupport.Errors();
         var tree = EconomySupport.Unit<FoodPlant>();
         int water = Count(Stock.WATER), apples = Count(22);
 
-        tree.Action("Feed");
+        RaycastThrow.Instance.pickedUnit = tree.gameObject;
+        tree.Clicked();
+        Hand.instance.SendMessage("OnTriggerEnter", tree.GetComponent<Collider>());
         Assert.Equal(Unit.UnitState.Product, tree.unitState);
         Assert.Equal(water - 1, Count(Stock.WATER));
 
-        EconomySupport.Wait(121);
+        // The growing tree's window: no ad is ready, so its button stays hidden and a press gives nothing;
+        // the premium speed-up takes a gem.
+        tree.OpenWindow();
+        var window = SystemSupport.Opened<SpeedWindowExtended>(WindowUtility.speedWindowExtended);
+        Assert.False(window.adButton.activeSelf);
+        window.ClickOnWatchAddButton();
+        Assert.Equal(Unit.UnitState.Product, tree.unitState);
+        window.Click();
+        EconomySupport.Wait(1);
+        Assert.Equal(0, Count(Stock.GEMS));
         Assert.Equal(Unit.UnitState.NeedCollect, tree.unitState);
-        tree.Action("Gather");
+
+        tree.Clicked();
+        Hand.instance.MouseDown();
+        Hand.instance.SendMessage("OnTriggerEnter", tree.GetComponent<Collider>());
+        Hand.instance.MouseUp();
         Assert.Equal(apples + 2, Count(22));
         Assert.Equal(4, tree.capacity);
+        Assert.Empty(errors);
     }
 
     [Fact] // job 4
