@@ -31,7 +31,7 @@ public static class Program
         "EverydayBonusManager+EverydayFriendsGifts", "RetentionManager", "PrestigeManager", "CollectionManager",
         "CalendarWindowController", "NetworkManager", "InterfaceManager", "ButtonManager", "DailyQuestManager",
         "AnnuityManager", "FindUtil", "MaterialManager", "ParticleManager", "Treasures", "Hand", "DuplicateController",
-        "ConfirmReplacePanel", "ResourceHighlight", "WorkersController", "ResourceHand+SpriteRenderer", "UnitsManager", "LoadManager",
+        "ConfirmReplacePanel", "ResourceHighlight", "WorkersController", "ResourceHand+SpriteRenderer", "ToolTipManager", "UnitsManager", "LoadManager",
     };
 
     static readonly string[] LoadLevelScripts = { "NetworkManager", "LoadLevel" };

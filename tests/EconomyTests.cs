@@ -295,19 +295,37 @@ public class EconomyTests
     }
 
     [Fact] // job 12
-    public void SellGoodsFromTheWarehouse()
+    public void SellGoodsAndPlaceAStoredBuildingFromTheWarehouse()
     {
-        EconomySupport.StartIsland();
-        var row = EconomySupport.Part<StockItem>();
+        EconomySupport.StartIsland(save => save["stock"]["65"] = 1);
+        SystemSupport.CloseWindows();
+        var errors = EconomySupport.Errors();
         int wheat = Count(20), coins = Count(Stock.COINS);
 
-        // A row of the stock window: wheat, sold one at a time for its cost of one coin.
-        // The sale is made before the coins fly from the stock window, which the engine stand-in
-        // can't create yet (StockWindow has no parameterless constructor).
-        row.UpdateItem(20, GameDataType.Material);
-        Record.Exception(row.SoldBtnEvent);
+        Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenStock);
+        var window = SystemSupport.Opened<StockWindow>(WindowUtility.stockWindow);
+        EconomySupport.Wait(0.2f);
+        StockItem Row(int sid) => window.GetComponentsInChildren<StockItem>().FirstOrDefault(row => row.ItemData?.ItemSid == sid);
+        // The material type's button lists wheat, sold one at a time for its cost of one coin, but not the flowers.
+        window.GetComponentsInChildren<StockChooseItemTypeBtn>().Single(b => b.StockItemType == GameDataType.FoodPlants).OnClick();
+        Assert.Null(Row(65));
+        Assert.Equal("1", Row(20).PriceCountLabel.text);
+        EventDelegate.Execute(Row(20).Button.onClick);
         Assert.Equal(wheat - 1, Count(20));
         Assert.Equal(coins + 1, Count(Stock.COINS));
+        Assert.Equal("x" + (wheat - 1), Row(20).CountInStock.text);
+
+        // The stored flowers are placed on the island from the list of all.
+        window.GetComponentsInChildren<StockChooseItemTypeBtn>().Single(b => b.StockItemType == GameDataType.All).OnClick();
+        Assert.Empty(errors);
+        EventDelegate.Execute(Row(65).Button.onClick);
+        EconomySupport.Wait(0.1f);
+        var placed = RaycastThrow.Instance.activeUnitForReplace.GetComponent<Replace>();
+        placed.SetToPosition(new Vector2(12, 3));
+        placed.CheckPlace();
+        ConfirmReplacePanel.Instance.GetComponentsInChildren<ConfirmReplace>(true).Single(b => b.name == "ConfirmButton").MouseUp();
+        Assert.Single(UnitsManager.instance.FindAllBySid(65));
+        Assert.Equal(0, Count(65));
     }
 
     [Fact] // job 13
