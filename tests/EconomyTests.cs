@@ -169,22 +169,41 @@ public class EconomyTests
     [Fact] // job 6
     public void CraftInABuildingAndCollectTheGoods()
     {
-        EconomySupport.StartIsland();
+        EconomySupport.StartIsland(save => { save["stock"]["3"] = 1; save["stock"]["20"] = 6; });
+        SystemSupport.CloseWindows();
+        var errors = EconomySupport.Errors();
         var bakery = EconomySupport.Unit<Building>();
         int bread = Count(24);
 
-        // What the production window does for recipe 1 once its three wheat are taken: 60 s, one bread.
-        bakery.StartWork(0, UnixTime.instance.GetNowTime(), "1");
+        // The bakery's window (after the camera's pan) lists recipe 1; its panel crafts it from three wheat.
+        RaycastThrow.Instance.pickedUnit = bakery.gameObject;
+        bakery.OpenWindow();
+        var window = SystemSupport.Opened<ProductionWindow>(WindowUtility.productionWindow);
+        EconomySupport.Wait(0.1f);
+        window.prodItems.Single(row => row.GetFid() == 1).RecipeButtonClick();
+        Assert.Equal("6/3", window.recipePanel.grid.GetComponentInChildren<RecipeItem>().haveNeedCountLabel.text);
+        window.recipePanel.Create();
+        Assert.Equal(3, Count(20));
         Assert.Equal(Unit.UnitState.Product, bakery.unitState);
+        // A gem speeds it up and the bread is taken.
+        window.SpeedUpProduct();
+        EconomySupport.Wait(1);
+        Assert.Equal(0, Count(Stock.GEMS));
+        Assert.Equal(bread + 1, Count(24));
+        Assert.Equal(Unit.UnitState.None, bakery.unitState);
+
+        // Crafted again, it waits its 60 s, and a tap on the bakery collects.
+        window.prodItems.Single(row => row.GetFid() == 1).RecipeButtonClick();
+        window.recipePanel.Create();
         EconomySupport.Wait(30);
         Assert.Equal(Unit.UnitState.Product, bakery.unitState);
         EconomySupport.Wait(31);
         Assert.Equal(Unit.UnitState.NeedCollect, bakery.unitState);
-
+        window.CloseWindow();
         bakery.Clicked();
-        Assert.Equal(bread + 1, Count(24));
-        Assert.Equal(Unit.UnitState.None, bakery.unitState);
+        Assert.Equal(bread + 2, Count(24));
         Assert.Equal(0, bakery.formulaId.Count);
+        Assert.Empty(errors);
     }
 
     [Fact] // job 7
