@@ -31,7 +31,7 @@ public static class Program
         "EverydayBonusManager+EverydayFriendsGifts", "RetentionManager", "PrestigeManager", "CollectionManager",
         "CalendarWindowController", "NetworkManager", "InterfaceManager", "ButtonManager", "DailyQuestManager",
         "AnnuityManager", "FindUtil", "MaterialManager", "ParticleManager", "Treasures", "Hand", "FilledCircle", "DuplicateController",
-        "ConfirmReplacePanel", "ResourceHighlight", "WorkersController", "ResourceHand+SpriteRenderer", "UnitsManager", "LoadManager",
+        "ConfirmReplacePanel", "ResourceHighlight", "WorkersController", "ResourceHand+SpriteRenderer", "ToolTipManager", "UnitsManager", "LoadManager",
     };
 
     static readonly string[] LoadLevelScripts = { "NetworkManager", "LoadLevel" };
@@ -76,6 +76,7 @@ public static class Program
         ["PrefabsManager.dialogBox"] = new[] { "UnitTipWindow" },
         ["PrefabsManager.buyedItem"] = new[] { "UI2DSprite", "CollectedItem" },
         ["PrefabsManager.itemSubtrack"] = new[] { "PurchaseTip" },
+        ["Hand.text"] = new[] { "TextMesh", "FontOutline" }, ["Hand.itemSprite"] = new[] { "TweenAlpha" },
     };
 
     // The window prefabs that WindowManager.windowsPrefabs lists, by name, with their script alone (the others
@@ -86,7 +87,7 @@ public static class Program
     static readonly (string name, string script)[] Windows =
     {
         ("EmptyLoaderWindow", "EmptyPreloaderWindow"), ("CalendarWindow", "CalendarWindowView"),
-        ("TutorialWindow", "TutorialWindow"), ("RateWindow", "RateWindow"), ("SuperBankWindow", "SuperBankWindow"),
+        ("TutorialWindow", "TutorialWindow"), ("RateWindow", "RateWindow"),
         ("HFloorsWindow", "HFloorsWindow"),
     };
 
@@ -304,6 +305,8 @@ public static class Program
                 {
                     var part = field.FieldType == typeof(Transform) ? child.transform : child.AddComponent(field.FieldType);
                     field.SetValue(component, part);
+                    if (FieldComponents.TryGetValue(t.Name + "." + field.Name, out var more))
+                        Build(more, null, child);
                     Wire(part, depth - 1);
                 }
             }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -10,57 +11,119 @@ public class EconomyTests
     [Fact] // job 1
     public void PlantGrowAndHarvestAField()
     {
-        EconomySupport.StartIsland();
+        EconomySupport.StartIsland(save => save["stock"]["3"] = 5);
+        SystemSupport.CloseWindows();
+        var errors = EconomySupport.Errors();
         var field = EconomySupport.Unit<FieldTile>();
         int coins = Count(Stock.COINS), wheat = Count(20);
 
-        field.Action("60");
+        // A tap picks the empty field and the end of the camera's pan opens its window (the engine
+        // stand-in's physics hits nothing yet, so the test makes that call).
+        RaycastThrow.Instance.pickedUnit = field.gameObject;
+        field.OpenWindow();
+        var window = SystemSupport.Opened<ProductFieldWindow>(WindowUtility.productFieldWindow);
+        var seeds = window.prodItems.Single(row => row.sid == 60);
+        Assert.Equal("Wheat seeds", seeds.titleLabel.text);
+        // A short press on the seeds' row gives the planting hand, which passes over the field.
+        seeds.SendMessage("OnPress", true);
+        seeds.SendMessage("OnPress", false);
+        Assert.False(window.gameObject.activeSelf);
+        Hand.instance.SendMessage("OnTriggerEnter", field.GetComponent<Collider>());
         Assert.Equal(Unit.UnitState.Product, field.unitState);
         Assert.Equal(coins - 5, Count(Stock.COINS));
 
-        EconomySupport.Wait(61);
+        // The growing field's window buys fertiliser (ten for five gems) and hands it over.
+        field.Clicked();
+        var speed = SystemSupport.Opened<SpeedWindowField>(WindowUtility.speedWindowField);
+        speed.ClickBuy();
+        Assert.Equal(10, Count(Stock.MANURE));
+        Assert.Equal(0, Count(Stock.GEMS));
+        speed.fertilizeButton.GetComponent<FertilizeButton>().FertilizeOnDrag();
+        Hand.instance.SendMessage("OnTriggerEnter", field.GetComponent<Collider>());
         Assert.Equal(Unit.UnitState.NeedCollect, field.unitState);
-        field.Action("Gather");
+        Assert.Equal(9, Count(Stock.MANURE));
+
+        // The ripe field gives the harvest hand, which the player presses and drags over it.
+        field.Clicked();
+        Hand.instance.MouseDown();
+        Hand.instance.SendMessage("OnTriggerEnter", field.GetComponent<Collider>());
+        Hand.instance.MouseUp();
         Assert.Equal(wheat + 2, Count(20));
         Assert.Equal(Unit.UnitState.None, field.unitState);
+        Assert.Empty(errors);
     }
 
     [Fact] // job 2
-    public void FeedAnAnimalAndCollectItsProduce()
+    public void FeedAnAnimalSpeedItUpAndCollectItsProduce()
     {
         // A chicken with three feeds left (the shipped world gives it none).
-        EconomySupport.StartIsland(units: units => units["3"]["capacity"] = 3);
+        EconomySupport.StartIsland(save => save["stock"]["3"] = 1, units => units["3"]["capacity"] = 3);
+        SystemSupport.CloseWindows();
+        var errors = EconomySupport.Errors();
         var chicken = EconomySupport.Unit<Animal>();
         int wheat = Count(20), eggs = Count(21);
 
-        chicken.Action("Feed");
+        // A tap on the hungry chicken gives the feeding hand, which passes over it.
+        chicken.Clicked();
+        Hand.instance.SendMessage("OnTriggerEnter", chicken.GetComponent<Collider>());
         Assert.Equal(Unit.UnitState.Product, chicken.unitState);
         Assert.Equal(wheat - 1, Count(20));
 
-        EconomySupport.Wait(61);
+        // The eating chicken's window (after the camera's pan) speeds it up for a gem.
+        RaycastThrow.Instance.pickedUnit = chicken.gameObject;
+        chicken.OpenWindow();
+        var window = SystemSupport.Opened<SpeedWindowAnimal>(WindowUtility.speedWindowAnimal);
+        Assert.Equal("1", window.speedPrice.text);
+        window.Click();
+        EconomySupport.Wait(1);
+        Assert.Equal(0, Count(Stock.GEMS));
         Assert.Equal(Unit.UnitState.NeedCollect, chicken.unitState);
-        chicken.Action("Gather");
+        Assert.False(window.gameObject.activeSelf);
+
+        chicken.Clicked();
+        Hand.instance.MouseDown();
+        Hand.instance.SendMessage("OnTriggerEnter", chicken.GetComponent<Collider>());
+        Hand.instance.MouseUp();
         // The produce of the level and the level's treasure (t_egg): one egg each.
         Assert.Equal(eggs + 2, Count(21));
         Assert.Equal(2, chicken.capacity);
+        Assert.Empty(errors);
     }
 
     [Fact] // job 3
-    public void WaterAFruitTreeAndHarvestIt()
+    public void WaterAFruitTreeSpeedItUpAndHarvestIt()
     {
-        EconomySupport.StartIsland();
+        EconomySupport.StartIsland(save => save["stock"]["3"] = 1);
+        SystemSupport.CloseWindows();
+        var errors = EconomySupport.Errors();
         var tree = EconomySupport.Unit<FoodPlant>();
         int water = Count(Stock.WATER), apples = Count(22);
 
-        tree.Action("Feed");
+        RaycastThrow.Instance.pickedUnit = tree.gameObject;
+        tree.Clicked();
+        Hand.instance.SendMessage("OnTriggerEnter", tree.GetComponent<Collider>());
         Assert.Equal(Unit.UnitState.Product, tree.unitState);
         Assert.Equal(water - 1, Count(Stock.WATER));
 
-        EconomySupport.Wait(121);
+        // The growing tree's window: no ad is ready, so its button stays hidden and a press gives nothing;
+        // the premium speed-up takes a gem.
+        tree.OpenWindow();
+        var window = SystemSupport.Opened<SpeedWindowExtended>(WindowUtility.speedWindowExtended);
+        Assert.False(window.adButton.activeSelf);
+        window.ClickOnWatchAddButton();
+        Assert.Equal(Unit.UnitState.Product, tree.unitState);
+        window.Click();
+        EconomySupport.Wait(1);
+        Assert.Equal(0, Count(Stock.GEMS));
         Assert.Equal(Unit.UnitState.NeedCollect, tree.unitState);
-        tree.Action("Gather");
+
+        tree.Clicked();
+        Hand.instance.MouseDown();
+        Hand.instance.SendMessage("OnTriggerEnter", tree.GetComponent<Collider>());
+        Hand.instance.MouseUp();
         Assert.Equal(apples + 2, Count(22));
         Assert.Equal(4, tree.capacity);
+        Assert.Empty(errors);
     }
 
     [Fact] // job 4
@@ -106,22 +169,41 @@ public class EconomyTests
     [Fact] // job 6
     public void CraftInABuildingAndCollectTheGoods()
     {
-        EconomySupport.StartIsland();
+        EconomySupport.StartIsland(save => { save["stock"]["3"] = 1; save["stock"]["20"] = 6; });
+        SystemSupport.CloseWindows();
+        var errors = EconomySupport.Errors();
         var bakery = EconomySupport.Unit<Building>();
         int bread = Count(24);
 
-        // What the production window does for recipe 1 once its three wheat are taken: 60 s, one bread.
-        bakery.StartWork(0, UnixTime.instance.GetNowTime(), "1");
+        // The bakery's window (after the camera's pan) lists recipe 1; its panel crafts it from three wheat.
+        RaycastThrow.Instance.pickedUnit = bakery.gameObject;
+        bakery.OpenWindow();
+        var window = SystemSupport.Opened<ProductionWindow>(WindowUtility.productionWindow);
+        EconomySupport.Wait(0.1f);
+        window.prodItems.Single(row => row.GetFid() == 1).RecipeButtonClick();
+        Assert.Equal("6/3", window.recipePanel.grid.GetComponentInChildren<RecipeItem>().haveNeedCountLabel.text);
+        window.recipePanel.Create();
+        Assert.Equal(3, Count(20));
         Assert.Equal(Unit.UnitState.Product, bakery.unitState);
+        // A gem speeds it up and the bread is taken.
+        window.SpeedUpProduct();
+        EconomySupport.Wait(1);
+        Assert.Equal(0, Count(Stock.GEMS));
+        Assert.Equal(bread + 1, Count(24));
+        Assert.Equal(Unit.UnitState.None, bakery.unitState);
+
+        // Crafted again, it waits its 60 s, and a tap on the bakery collects.
+        window.prodItems.Single(row => row.GetFid() == 1).RecipeButtonClick();
+        window.recipePanel.Create();
         EconomySupport.Wait(30);
         Assert.Equal(Unit.UnitState.Product, bakery.unitState);
         EconomySupport.Wait(31);
         Assert.Equal(Unit.UnitState.NeedCollect, bakery.unitState);
-
+        window.CloseWindow();
         bakery.Clicked();
-        Assert.Equal(bread + 1, Count(24));
-        Assert.Equal(Unit.UnitState.None, bakery.unitState);
+        Assert.Equal(bread + 2, Count(24));
         Assert.Equal(0, bakery.formulaId.Count);
+        Assert.Empty(errors);
     }
 
     [Fact] // job 7
@@ -232,19 +314,37 @@ public class EconomyTests
     }
 
     [Fact] // job 12
-    public void SellGoodsFromTheWarehouse()
+    public void SellGoodsAndPlaceAStoredBuildingFromTheWarehouse()
     {
-        EconomySupport.StartIsland();
-        var row = EconomySupport.Part<StockItem>();
+        EconomySupport.StartIsland(save => save["stock"]["65"] = 1);
+        SystemSupport.CloseWindows();
+        var errors = EconomySupport.Errors();
         int wheat = Count(20), coins = Count(Stock.COINS);
 
-        // A row of the stock window: wheat, sold one at a time for its cost of one coin.
-        // The sale is made before the coins fly from the stock window, which the engine stand-in
-        // can't create yet (StockWindow has no parameterless constructor).
-        row.UpdateItem(20, GameDataType.Material);
-        Record.Exception(row.SoldBtnEvent);
+        Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenStock);
+        var window = SystemSupport.Opened<StockWindow>(WindowUtility.stockWindow);
+        EconomySupport.Wait(0.2f);
+        StockItem Row(int sid) => window.GetComponentsInChildren<StockItem>().FirstOrDefault(row => row.ItemData?.ItemSid == sid);
+        // The material type's button lists wheat, sold one at a time for its cost of one coin, but not the flowers.
+        window.GetComponentsInChildren<StockChooseItemTypeBtn>().Single(b => b.StockItemType == GameDataType.FoodPlants).OnClick();
+        Assert.Null(Row(65));
+        Assert.Equal("1", Row(20).PriceCountLabel.text);
+        EventDelegate.Execute(Row(20).Button.onClick);
         Assert.Equal(wheat - 1, Count(20));
         Assert.Equal(coins + 1, Count(Stock.COINS));
+        Assert.Equal("x" + (wheat - 1), Row(20).CountInStock.text);
+
+        // The stored flowers are placed on the island from the list of all.
+        window.GetComponentsInChildren<StockChooseItemTypeBtn>().Single(b => b.StockItemType == GameDataType.All).OnClick();
+        Assert.Empty(errors);
+        EventDelegate.Execute(Row(65).Button.onClick);
+        EconomySupport.Wait(0.1f);
+        var placed = RaycastThrow.Instance.activeUnitForReplace.GetComponent<Replace>();
+        placed.SetToPosition(new Vector2(12, 3));
+        placed.CheckPlace();
+        ConfirmReplacePanel.Instance.GetComponentsInChildren<ConfirmReplace>(true).Single(b => b.name == "ConfirmButton").MouseUp();
+        Assert.Single(UnitsManager.instance.FindAllBySid(65));
+        Assert.Equal(0, Count(65));
     }
 
     [Fact] // job 13
@@ -303,6 +403,32 @@ public class EconomyTests
         EconomySupport.StartIsland(save => { save["stock"]["4"] = 10; save["energy"] = saved - 3600; });
         Assert.Equal(21, Count(Stock.ENERGY));
         Assert.Equal(0, EnergyManager.instance.leftTime);
+    }
+
+    [Fact] // job 15
+    public void BuyEnergyInTheBanksEnergySection()
+    {
+        // Past the level of the start's gem sale, which opens the bank's other section.
+        EconomySupport.StartIsland(save => { save["stock"]["3"] = 3; save["levels"] = 6; });
+        SystemSupport.CloseWindows();
+        var errors = EconomySupport.Errors();
+        Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenEnergyPurchase);
+        var bank = SystemSupport.Opened<SuperBank.SuperBankWindow>(WindowUtility.superBankWindow);
+        var tabs = bank.GetComponentsInChildren<SuperBank.SuperBankTab>(true);
+        Assert.Equal(new[] { "Energy" }, tabs.Where(t => GoalsSupport.Field<GameObject>(t, "activeSkin").activeSelf).Select(t => t.tabId.ToString()));
+        var section = bank.GetComponentInChildren<SectionEnergy>();
+        int energy = Count(Stock.ENERGY);
+
+        // Energy pack 68: 10 energy for 2 gems; with one gem left nothing is bought.
+        Assert.Equal("2", section.items[0].priceLabel.text);
+        section.items[0].BuyItem();
+        Assert.Equal(1, Count(Stock.GEMS));
+        Assert.Equal(energy + 10, Count(Stock.ENERGY));
+        Assert.Empty(errors);
+        // Short of gems: nothing is bought (the bank turns to its gem section).
+        section.items[0].BuyItem();
+        Assert.Equal(energy + 10, Count(Stock.ENERGY));
+        Assert.Equal(1, Count(Stock.GEMS));
     }
 
     [Fact] // job 16
