@@ -11,18 +11,23 @@ public class GoalsTests
     public void StoryQuestCompletesOnItsActionPaysAndOpensTheNext()
     {
         SystemSupport.StartIsland();
-        GoalsSupport.Windows(WindowUtility.questRewardWindow);
+        SystemSupport.CloseWindows();
         var quests = QuestManager.instance;
-        Assert.True(quests.openQuests.ContainsKey(1));
+        Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenQuest);
+        var list = SystemSupport.Opened<QuestWindowController>(WindowUtility.questWindow);
+        var mission = list.GetComponentInChildren<MissionTargetItem>();
+        Assert.Equal("0/1", GoalsSupport.Field<UILabel>(mission, "missionProgressLabel").text);
+        Assert.True(GoalsSupport.Field<GameObject>(mission, "searchButton").activeSelf);
 
         quests.CheckAction("field", "plant", 60);
-        EconomySupport.Wait(2);
+        var reward = SystemSupport.Opened<QuestRewardWindow>(WindowUtility.questRewardWindow);
+        Assert.Equal("20", reward.rewardGrid.GetComponentsInChildren<UILabel>()[0].text);
+        reward.CloseWindow();
 
         Assert.True(quests.IsComplete(1));
         Assert.Equal(520, Stock.instance.GetMaterialCount(2));
         Assert.Equal(5, Stock.instance.GetMaterialCount(1));
         Assert.True(quests.openQuests.ContainsKey(2));
-        Assert.Equal(1, GoalsSupport.Queued(WindowUtility.questRewardWindow)["id"]);
     }
 
     [Fact]
