@@ -13,6 +13,7 @@ public class QuestDialogWindow : Window
     private Sprite _loadedSprite;
 
     private int qid;
+    private List<int> dialogQuests;
 
     /// <summary>
     /// The quest's title and description must be locale keys, or the lookup throws.
@@ -46,8 +47,9 @@ public class QuestDialogWindow : Window
     public override void OpenWindow(int id, Hashtable contentParams)
     {
         base.OpenWindow(id);
-        // "questId" must be a boxed int.
-        Initialization((int)contentParams["questId"]);
+        // QuestManager hands the dialog quests that opened together as "dialogQuests", a single one as a boxed int "questId".
+        dialogQuests = contentParams["dialogQuests"] as List<int> ?? new List<int> { (int)contentParams["questId"] };
+        Initialization(dialogQuests[0]);
         iTween.ScaleFrom(gameObject, iTween.Hash("scale", Vector3.zero, "time", .5f));
     }
 
@@ -64,6 +66,9 @@ public class QuestDialogWindow : Window
         // Every close counts as finishing: the close event is raised, then the quest is completed.
         QuestManager.instance.CallNoneMissionsQuestCloseEvent(this, new QuestEventArgs() { QuestID = qid, });
         QuestManager.instance.CompleteQuest(qid);
+        if (dialogQuests.Count > 1)
+            WindowManager.instance.AddWindowToQueue(WindowUtility.questDialogWindow, WindowPriority.High,
+                new Hashtable { { "dialogQuests", dialogQuests.GetRange(1, dialogQuests.Count - 1) } });
     }
 
     private IEnumerator ShowButtonWithDelay()

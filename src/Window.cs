@@ -118,7 +118,7 @@ public class Window : MonoBehaviour
     {
         SoundManager.Instance.PlaySingle("WindowClose");
         //АНИМАЦИОННЫЙ КОНТРОЛЛЕР
-        GetComponentInChildren<UIFadeController>().DisableManualy();
+        GetComponentInChildren<UIFadeController>(true).DisableManualy();
         if (OnCloseWindow != null)
         {
             OnCloseWindow(this, CascadeClose);

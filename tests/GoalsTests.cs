@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using LitJson;
 using SaveManagerNamespace;
 using UnityEngine;
@@ -72,25 +73,40 @@ public class GoalsTests
         Assert.False(QuestManager.instance.openQuests.ContainsKey(1));
     }
 
-    // Job 25: quest chapters and story dialogues
+    // Job 25: quest chapters and story dialogues (the save holds quest 2 open: its dialog 6 follows; quest 4 ends chapter 1)
     [Fact]
-    public void FinishingAChaptersLastQuestOpensTheNextChapterAndItsDialog()
+    public void ADialogIsReadThroughAndTheChaptersLastQuestPaysTheChapterAndStartsTheNext()
     {
-        SystemSupport.StartIsland(edit: save => save["quests"] = JsonMapper.ToObject("{\"4\":{\"finish\":0,\"missionAndCount\":{\"1\":0}}}"));
-        GoalsSupport.Window<QuestWindowChapter>(WindowUtility.questWindowChapter);
-        GoalsSupport.Windows(WindowUtility.questDialogWindow);
+        SystemSupport.StartIsland(edit: save => save["quests"] = JsonMapper.ToObject("{\"2\":{\"finish\":0,\"missionAndCount\":{\"1\":0}}}"));
         GoalsSupport.UnitsLoaded();
-        WindowManager.instance.ClearQueue();
+        SystemSupport.CloseWindows();
+        QuestManager.instance.CheckAction("animal", "feed", 62);
+        SystemSupport.Opened<QuestRewardWindow>(WindowUtility.questRewardWindow).CloseWindow();
+        var dialog = SystemSupport.Opened<QuestDialogWindow>(WindowUtility.questDialogWindow);
+        Assert.Equal(Lang.localeDictionary["quests:6:description"], dialog.messageLabel.text);
+        dialog.CloseWindow();
+        Assert.True(QuestManager.instance.IsComplete(6));
+        SystemSupport.CloseWindows();
+        int coins = Stock.instance.GetMaterialCount(2), gems = Stock.instance.GetMaterialCount(3);
 
         QuestManager.instance.CheckAction("building", "crafting", 24);
-        EconomySupport.Wait(2);
-        Assert.Equal("Chapter 2", GoalsSupport.Field<UILabel>(WindowManager.instance.GetWindow(WindowUtility.questWindowChapter), "titleLabel").text);
+        SystemSupport.Opened<QuestRewardWindow>(WindowUtility.questRewardWindow).CloseWindow();
+        var titles = new List<string>();
+        while (!WindowManager.instance.IsQueueEmpty())
+        {
+            var chapter = SystemSupport.Opened<QuestWindowChapter>(WindowUtility.questWindowChapter);
+            titles.Add(GoalsSupport.Field<UILabel>(chapter, "titleLabel").text);
+            if (GoalsSupport.Field<GameObject>(chapter, "chapterFinish").activeSelf)
+                chapter.GetReward();
+            else
+                chapter.BeginChapter();
+            EconomySupport.Wait(0.1f);
+        }
 
-        var chapter = GoalsSupport.Queued(WindowUtility.questWindowChapter);
-        Assert.Equal("start", chapter["status"]);
-        Assert.Equal("2", chapter["chapterId"]);
+        Assert.Equal(new[] { "Chapter 2", "quests:7:title", "quests:8:title" }, titles);
         Assert.Equal(2, QuestManager.instance.GetChapterDataToSave());
-        Assert.Equal(new List<int> { 6 }, GoalsSupport.Queued(WindowUtility.questDialogWindow)["dialogQuests"]);
+        Assert.Equal(coins + 10 + 50, Stock.instance.GetMaterialCount(2));
+        Assert.Equal(gems + 2 + 1, Stock.instance.GetMaterialCount(3));
     }
 
     // Job 27: daily quests
