@@ -179,11 +179,11 @@ public class GoalsTests
     public void SkippingAQuestTakesItsPriceGivesTheMissingItemsAndCompletesIt()
     {
         SystemSupport.StartIsland();
-        var window = SystemSupport.Wired<QuestSkipWindow>();
-        window.ItemPrefab = GoalsSupport.Prefab<QuestUniversalItem>().gameObject;
-        window.btnLabel.gameObject.AddComponent<UIButton>(); // the label sits on the skip button
-        window.OpenWindow(1, new System.Collections.Hashtable { { "id", 1 } });
+        SystemSupport.CloseWindows();
+        WindowManager.instance.AddWindowToQueue(WindowUtility.questSkipWindow, WindowPriority.Normal, new System.Collections.Hashtable { { "id", 1 } });
+        var window = SystemSupport.Opened<QuestSkipWindow>(WindowUtility.questSkipWindow);
         Assert.Equal("1", window.priceSkipLabel.text);
+        Assert.Single(window.Grid.GetComponentsInChildren<QuestUniversalItem>());
 
         window.BuyMaterial();
 
