@@ -42,6 +42,7 @@ public class LoadManager : MonoBehaviour
 			SafeRun(IngameAchievementManager.Initialization);
 			SafeRun(CalendarXManager.Initialization);
 			QuestManager.instance.LoadQuests();
+			SafeRun(DailyQuestManager.instance.LoadQuests);
 			SafeRun(FriendsManager.instance.LoadGameData);
 			EnergyManager.instance.LoadGameData();
 			SafeRun(GuestBonusManager.instance.LoadGameData);

@@ -97,6 +97,7 @@ public class QuestManager : MonoBehaviour
 
   public void CheckAction(string controller, string _event, int sID, int count = 1, float delay = 0.5f)
   {
+    DailyQuestManager.instance.CheckAction(controller, _event, sID.ToString(), count);
     // Only quests indexed for this controller and event that are also currently open are
     // considered. Quests still waiting on a timer are not in openQuests, so they gain no progress.
     List<int> openQuestsFixed = new List<int>();

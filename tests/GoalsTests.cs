@@ -109,27 +109,33 @@ public class GoalsTests
         Assert.Equal(gems + 2 + 1, Stock.instance.GetMaterialCount(3));
     }
 
-    // Job 27: daily quests
+    // Job 27: daily quests (the save holds only quest 4 open, so the story quests take none of these actions)
     [Fact]
-    public void DailyStageCountsItsMissionsPaysThemAndMovesOn()
+    public void DailyStageCountsTheGamesActionsPaysThemAndMovesOn()
     {
-        SystemSupport.StartIsland();
-        GoalsSupport.Windows(WindowUtility.dailyQuestWindow);
+        SystemSupport.StartIsland(edit: save => save["quests"] = JsonMapper.ToObject("{\"4\":{\"finish\":0,\"missionAndCount\":{\"1\":0}}}"));
+        SystemSupport.CloseWindows();
         var daily = DailyQuestManager.instance;
-        daily.LoadQuests();
+        var quests = QuestManager.instance;
         Assert.Equal(1, daily.Stage);
 
-        daily.CheckAction("field", "plant", "60");
-        daily.CheckAction("field", "plant", "60");
+        quests.CheckAction("field", "plant", 60);
+        quests.CheckAction("field", "plant", 60);
         Assert.Equal(510, Stock.instance.GetMaterialCount(2));
-        daily.CheckAction("animal", "feed", "62");
-        daily.CheckAction("field", "harvest", "20");
+        quests.CheckAction("animal", "feed", 62);
+        quests.CheckAction("field", "harvest", 20);
 
         Assert.Equal(2, daily.Stage);
         Assert.Equal(580, Stock.instance.GetMaterialCount(2));
         Assert.Equal(0, daily.GetQuestProgress(daily.GetQuestIdByNumber(0)));
         daily.OpenDailyWindow();
-        Assert.NotNull(GoalsSupport.Queued(WindowUtility.dailyQuestWindow));
+        var window = SystemSupport.Opened<DailyQuestWindow>(WindowUtility.dailyQuestWindow);
+        Assert.Equal(3, window.missionGrid.GetComponentsInChildren<DailyQuestItem>().Length);
+        Assert.True(window.stageArrows[1].activeSelf);
+        Assert.Equal("100", window.rewardGrid.GetComponentInChildren<UILabel>().text);
+        window.OpenKingShopWindow();
+        window.CloseWindow();
+        SystemSupport.Opened<ValuablesShopWindow>(WindowUtility.valuablesShopWindow);
     }
 
     [Fact]
