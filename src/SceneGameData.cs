@@ -63,9 +63,8 @@ public class SceneGameData : MonoBehaviour
             HeroView = (HeroView)int.Parse(userJsonFile["heroView"].ToString());
         }
 
-        // A missing or Default heroView means a new player: it defaults to Female and starts the
-        // tutorial.
-        if (HeroView == HeroView.Default)
+        // A None heroView means a new player: it defaults to Female and starts the tutorial.
+        if (HeroView == HeroView.None)
         {
             HeroView = HeroView.Female;
             WorldManager.instance.worldState = WorldState.TUTORIAL;

@@ -23,7 +23,7 @@ public class GapsTests
         var hut = EconomySupport.Unit<Hut>();
         hut.Clicked();
         EconomySupport.Wait(0.5f);
-        var worker = EconomySupport.Unit<TechnoModel>().GetComponent<TechnoController>();
+        var worker = Object.FindObjectsOfType<TechnoModel>().Single(m => !(m is PersonageModel)).GetComponent<TechnoController>();
         Assert.Equal(Stock.Worker, worker.Sid);
         Assert.Equal(WorkerStatus.Hungry, worker.Status);
         Assert.Equal(new[] { worker }, WorkersController.instance.GetAllWorkers());
@@ -48,7 +48,7 @@ public class GapsTests
     [Fact] // job 22
     public void TheHeroWalksToTheTappedCell()
     {
-        GapsSupport.StartIsland(units: units => EconomySupport.Put(units, 20, Stock.MainHero, 12, 3));
+        GapsSupport.StartIsland(units: units => EconomySupport.Put(units, 10, Stock.MainHero, 12, 3));
         var hero = EconomySupport.Unit<PersonageModel>();
         Assert.Equal(new[] { hero.GetComponent<TechnoController>() }, WorkersController.instance.GetPersonages());
 

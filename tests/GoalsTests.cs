@@ -109,11 +109,11 @@ public class GoalsTests
         Assert.Equal(gems + 2 + 1, Stock.instance.GetMaterialCount(3));
     }
 
-    // Job 27: daily quests (the save holds only quest 4 open, so the story quests take none of these actions)
+    // Job 27: daily quests, past level 5 (the save holds only quest 4 open, so the story quests take none of these actions)
     [Fact]
     public void DailyStageCountsTheGamesActionsPaysThemAndMovesOn()
     {
-        SystemSupport.StartIsland(edit: save => save["quests"] = JsonMapper.ToObject("{\"4\":{\"finish\":0,\"missionAndCount\":{\"1\":0}}}"));
+        SystemSupport.StartIsland(level: 6, edit: save => save["quests"] = JsonMapper.ToObject("{\"4\":{\"finish\":0,\"missionAndCount\":{\"1\":0}}}"));
         SystemSupport.CloseWindows();
         var daily = DailyQuestManager.instance;
         var quests = QuestManager.instance;
@@ -141,7 +141,7 @@ public class GoalsTests
     [Fact]
     public void DailyProgressSavedOnPauseComesBackUntilTheCheckpointPasses()
     {
-        SystemSupport.StartIsland();
+        SystemSupport.StartIsland(level: 6);
         PrefsManager.SetObj(PrefsTypes.TimeCheckpoint, UnixTime.instance.GetNowTime() + 3600);
         DailyQuestManager.instance.LoadQuests();
         DailyQuestManager.instance.CheckAction("field", "plant", "60");
@@ -162,7 +162,7 @@ public class GoalsTests
     [Fact]
     public void DailyQuestsStopAfterTheLastStage()
     {
-        SystemSupport.StartIsland();
+        SystemSupport.StartIsland(level: 6);
         var daily = DailyQuestManager.instance;
         daily.LoadQuests();
         for (int stage = 1; stage <= 3; stage++)
@@ -211,6 +211,23 @@ public class GoalsTests
         Assert.True(QuestManager.instance.IsComplete(3));
         Assert.Equal(1, Stock.instance.GetMaterialCount(1));
         Assert.False(WorldManager.instance.IsTeachPhase);
+    }
+
+    // Job 28: a new player's first start waits for the hero's choice, then the tutorial's cut scene starts
+    [Fact]
+    public void ANewPlayerChoosesTheHeroBeforeTheTutorialStarts()
+    {
+        TestGame.Reset();
+        TestGame.StartIsland();
+        GoalsSupport.UnitsLoaded();
+        var choose = SystemSupport.Opened<ChoosePersonageWindow>(WindowUtility.choosePersonageWindow);
+        Assert.False(GoalsSupport.Field<GameObject>(choose, "closeButton").activeSelf);
+        Assert.False(QuestManager.instance.questDataDictionary.ContainsKey(3));
+
+        choose.ChooseMale();
+
+        Assert.Equal(HeroView.Male, SceneGameData.instance.HeroView);
+        Assert.True(QuestManager.instance.questDataDictionary.ContainsKey(3));
     }
 
     // Job 32: update news

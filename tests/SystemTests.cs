@@ -220,7 +220,7 @@ public class SystemTests
             LoadManager.SceneLoad -= onLoad;
         }
         Assert.Equal(0, PrefsManager.GetObj(PrefsTypes.vip));
-        Assert.True(WorldManager.instance.IsTutorial);
+        SystemSupport.WaitFor(() => WorldManager.instance.IsTutorial); // a new player's tutorial waits for the units and the hero's choice
     }
 
     // Job 64: the device's language is picked and saved on first run, and texts come from its locale.
