@@ -232,22 +232,30 @@ public class GoalsTests
 
     // Job 32: update news
     [Fact]
-    public void UpdateNewsShowsOnceForTheNewUpdateAndMarksItsQuest()
+    public void UpdateNewsShowsOnceForTheNewUpdateWithItsItemsAndMarksItsQuest()
     {
         SystemSupport.StartIsland();
-        GoalsSupport.Windows(WindowUtility.updateNewsWindow);
-        EconomySupport.Wait(2.5f);
+        GoalsSupport.UnitsLoaded();
+        SystemSupport.WaitFor(() => WindowManager.instance.IsWindowInQueue(WindowUtility.updateNewsWindow));
+        while (!WindowManager.instance.IsWindowOpen(WindowUtility.updateNewsWindow)) // the player closes what the start showed before
+            WindowManager.instance.WindowsQueue[0].Window.CloseWindow();
 
-        Assert.Equal("u1", GoalsSupport.Queued(WindowUtility.updateNewsWindow)["updateId"]);
+        var news = SystemSupport.Opened<UpdateNewsWindow>(WindowUtility.updateNewsWindow);
+        Assert.Equal(Lang.localeDictionary["updates:u1:title"], news.titleLabel.text);
+        Assert.Equal(new[] { 97, 63 }, news.grid.GetComponentsInChildren<UpdateWindowItem>().Select(i => i.sid));
         Assert.Equal(1577836800, (int)PrefsManager.GetObj(PrefsTypes.LastUpdateTime));
         Assert.True(QuestManager.instance.CheckIfNew("4"));
+        news.CloseWindow();
+
+        SystemSupport.ReloadIsland();
+        EconomySupport.Wait(2.5f);
+        Assert.False(WindowManager.instance.IsWindowInQueue(WindowUtility.updateNewsWindow));
     }
 
     [Fact]
     public void UpdateNewsWaitsForLevelFour()
     {
         SystemSupport.StartIsland(level: 3);
-        GoalsSupport.Windows(WindowUtility.updateNewsWindow);
         EconomySupport.Wait(2.5f);
 
         Assert.Null(GoalsSupport.Queued(WindowUtility.updateNewsWindow));
