@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using LitJson;
 using SaveManagerNamespace;
 using UnityEngine;
@@ -11,18 +12,23 @@ public class GoalsTests
     public void StoryQuestCompletesOnItsActionPaysAndOpensTheNext()
     {
         SystemSupport.StartIsland();
-        GoalsSupport.Windows(WindowUtility.questRewardWindow);
+        SystemSupport.CloseWindows();
         var quests = QuestManager.instance;
-        Assert.True(quests.openQuests.ContainsKey(1));
+        Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenQuest);
+        var list = SystemSupport.Opened<QuestWindowController>(WindowUtility.questWindow);
+        var mission = list.GetComponentInChildren<MissionTargetItem>();
+        Assert.Equal("0/1", GoalsSupport.Field<UILabel>(mission, "missionProgressLabel").text);
+        Assert.True(GoalsSupport.Field<GameObject>(mission, "searchButton").activeSelf);
 
         quests.CheckAction("field", "plant", 60);
-        EconomySupport.Wait(2);
+        var reward = SystemSupport.Opened<QuestRewardWindow>(WindowUtility.questRewardWindow);
+        Assert.Equal("20", reward.rewardGrid.GetComponentsInChildren<UILabel>()[0].text);
+        reward.CloseWindow();
 
         Assert.True(quests.IsComplete(1));
         Assert.Equal(520, Stock.instance.GetMaterialCount(2));
         Assert.Equal(5, Stock.instance.GetMaterialCount(1));
         Assert.True(quests.openQuests.ContainsKey(2));
-        Assert.Equal(1, GoalsSupport.Queued(WindowUtility.questRewardWindow)["id"]);
     }
 
     [Fact]
@@ -67,54 +73,75 @@ public class GoalsTests
         Assert.False(QuestManager.instance.openQuests.ContainsKey(1));
     }
 
-    // Job 25: quest chapters and story dialogues
+    // Job 25: quest chapters and story dialogues (the save holds quest 2 open: its dialog 6 follows; quest 4 ends chapter 1)
     [Fact]
-    public void FinishingAChaptersLastQuestOpensTheNextChapterAndItsDialog()
+    public void ADialogIsReadThroughAndTheChaptersLastQuestPaysTheChapterAndStartsTheNext()
     {
-        SystemSupport.StartIsland(edit: save => save["quests"] = JsonMapper.ToObject("{\"4\":{\"finish\":0,\"missionAndCount\":{\"1\":0}}}"));
-        GoalsSupport.Window<QuestWindowChapter>(WindowUtility.questWindowChapter);
-        GoalsSupport.Windows(WindowUtility.questDialogWindow);
+        SystemSupport.StartIsland(edit: save => save["quests"] = JsonMapper.ToObject("{\"2\":{\"finish\":0,\"missionAndCount\":{\"1\":0}}}"));
         GoalsSupport.UnitsLoaded();
-        WindowManager.instance.ClearQueue();
+        SystemSupport.CloseWindows();
+        QuestManager.instance.CheckAction("animal", "feed", 62);
+        SystemSupport.Opened<QuestRewardWindow>(WindowUtility.questRewardWindow).CloseWindow();
+        var dialog = SystemSupport.Opened<QuestDialogWindow>(WindowUtility.questDialogWindow);
+        Assert.Equal(Lang.localeDictionary["quests:6:description"], dialog.messageLabel.text);
+        dialog.CloseWindow();
+        Assert.True(QuestManager.instance.IsComplete(6));
+        SystemSupport.CloseWindows();
+        int coins = Stock.instance.GetMaterialCount(2), gems = Stock.instance.GetMaterialCount(3);
 
         QuestManager.instance.CheckAction("building", "crafting", 24);
-        EconomySupport.Wait(2);
-        Assert.Equal("Chapter 2", GoalsSupport.Field<UILabel>(WindowManager.instance.GetWindow(WindowUtility.questWindowChapter), "titleLabel").text);
+        SystemSupport.Opened<QuestRewardWindow>(WindowUtility.questRewardWindow).CloseWindow();
+        var titles = new List<string>();
+        while (!WindowManager.instance.IsQueueEmpty())
+        {
+            var chapter = SystemSupport.Opened<QuestWindowChapter>(WindowUtility.questWindowChapter);
+            titles.Add(GoalsSupport.Field<UILabel>(chapter, "titleLabel").text);
+            if (GoalsSupport.Field<GameObject>(chapter, "chapterFinish").activeSelf)
+                chapter.GetReward();
+            else
+                chapter.BeginChapter();
+            EconomySupport.Wait(0.1f);
+        }
 
-        var chapter = GoalsSupport.Queued(WindowUtility.questWindowChapter);
-        Assert.Equal("start", chapter["status"]);
-        Assert.Equal("2", chapter["chapterId"]);
+        Assert.Equal(new[] { "Chapter 2", "quests:7:title", "quests:8:title" }, titles);
         Assert.Equal(2, QuestManager.instance.GetChapterDataToSave());
-        Assert.Equal(new List<int> { 6 }, GoalsSupport.Queued(WindowUtility.questDialogWindow)["dialogQuests"]);
+        Assert.Equal(coins + 10 + 50, Stock.instance.GetMaterialCount(2));
+        Assert.Equal(gems + 2 + 1, Stock.instance.GetMaterialCount(3));
     }
 
-    // Job 27: daily quests
+    // Job 27: daily quests, past level 5 (the save holds only quest 4 open, so the story quests take none of these actions)
     [Fact]
-    public void DailyStageCountsItsMissionsPaysThemAndMovesOn()
+    public void DailyStageCountsTheGamesActionsPaysThemAndMovesOn()
     {
-        SystemSupport.StartIsland();
-        GoalsSupport.Windows(WindowUtility.dailyQuestWindow);
+        SystemSupport.StartIsland(level: 6, edit: save => save["quests"] = JsonMapper.ToObject("{\"4\":{\"finish\":0,\"missionAndCount\":{\"1\":0}}}"));
+        SystemSupport.CloseWindows();
         var daily = DailyQuestManager.instance;
-        daily.LoadQuests();
+        var quests = QuestManager.instance;
         Assert.Equal(1, daily.Stage);
 
-        daily.CheckAction("field", "plant", "60");
-        daily.CheckAction("field", "plant", "60");
+        quests.CheckAction("field", "plant", 60);
+        quests.CheckAction("field", "plant", 60);
         Assert.Equal(510, Stock.instance.GetMaterialCount(2));
-        daily.CheckAction("animal", "feed", "62");
-        daily.CheckAction("field", "harvest", "20");
+        quests.CheckAction("animal", "feed", 62);
+        quests.CheckAction("field", "harvest", 20);
 
         Assert.Equal(2, daily.Stage);
         Assert.Equal(580, Stock.instance.GetMaterialCount(2));
         Assert.Equal(0, daily.GetQuestProgress(daily.GetQuestIdByNumber(0)));
         daily.OpenDailyWindow();
-        Assert.NotNull(GoalsSupport.Queued(WindowUtility.dailyQuestWindow));
+        var window = SystemSupport.Opened<DailyQuestWindow>(WindowUtility.dailyQuestWindow);
+        Assert.Equal(3, window.missionGrid.GetComponentsInChildren<DailyQuestItem>().Length);
+        Assert.True(window.stageArrows[1].activeSelf);
+        Assert.Equal("100", window.rewardGrid.GetComponentInChildren<UILabel>().text);
+        window.OpenKingShopWindow();
+        window.CloseWindow();
+        SystemSupport.Opened<ValuablesShopWindow>(WindowUtility.valuablesShopWindow);
     }
 
     [Fact]
     public void DailyProgressSavedOnPauseComesBackUntilTheCheckpointPasses()
     {
-        SystemSupport.StartIsland();
+        SystemSupport.StartIsland(level: 6);
         PrefsManager.SetObj(PrefsTypes.TimeCheckpoint, UnixTime.instance.GetNowTime() + 3600);
         DailyQuestManager.instance.LoadQuests();
         DailyQuestManager.instance.CheckAction("field", "plant", "60");
@@ -135,7 +162,7 @@ public class GoalsTests
     [Fact]
     public void DailyQuestsStopAfterTheLastStage()
     {
-        SystemSupport.StartIsland();
+        SystemSupport.StartIsland(level: 6);
         var daily = DailyQuestManager.instance;
         daily.LoadQuests();
         for (int stage = 1; stage <= 3; stage++)
@@ -158,11 +185,11 @@ public class GoalsTests
     public void SkippingAQuestTakesItsPriceGivesTheMissingItemsAndCompletesIt()
     {
         SystemSupport.StartIsland();
-        var window = SystemSupport.Wired<QuestSkipWindow>();
-        window.ItemPrefab = GoalsSupport.Prefab<QuestUniversalItem>().gameObject;
-        window.btnLabel.gameObject.AddComponent<UIButton>(); // the label sits on the skip button
-        window.OpenWindow(1, new System.Collections.Hashtable { { "id", 1 } });
+        SystemSupport.CloseWindows();
+        WindowManager.instance.AddWindowToQueue(WindowUtility.questSkipWindow, WindowPriority.Normal, new System.Collections.Hashtable { { "id", 1 } });
+        var window = SystemSupport.Opened<QuestSkipWindow>(WindowUtility.questSkipWindow);
         Assert.Equal("1", window.priceSkipLabel.text);
+        Assert.Single(window.Grid.GetComponentsInChildren<QuestUniversalItem>());
 
         window.BuyMaterial();
 
@@ -186,24 +213,49 @@ public class GoalsTests
         Assert.False(WorldManager.instance.IsTeachPhase);
     }
 
+    // Job 28: a new player's first start waits for the hero's choice, then the tutorial's cut scene starts
+    [Fact]
+    public void ANewPlayerChoosesTheHeroBeforeTheTutorialStarts()
+    {
+        TestGame.Reset();
+        TestGame.StartIsland();
+        GoalsSupport.UnitsLoaded();
+        var choose = SystemSupport.Opened<ChoosePersonageWindow>(WindowUtility.choosePersonageWindow);
+        Assert.False(GoalsSupport.Field<GameObject>(choose, "closeButton").activeSelf);
+        Assert.False(QuestManager.instance.questDataDictionary.ContainsKey(3));
+
+        choose.ChooseMale();
+
+        Assert.Equal(HeroView.Male, SceneGameData.instance.HeroView);
+        Assert.True(QuestManager.instance.questDataDictionary.ContainsKey(3));
+    }
+
     // Job 32: update news
     [Fact]
-    public void UpdateNewsShowsOnceForTheNewUpdateAndMarksItsQuest()
+    public void UpdateNewsShowsOnceForTheNewUpdateWithItsItemsAndMarksItsQuest()
     {
         SystemSupport.StartIsland();
-        GoalsSupport.Windows(WindowUtility.updateNewsWindow);
-        EconomySupport.Wait(2.5f);
+        GoalsSupport.UnitsLoaded();
+        SystemSupport.WaitFor(() => WindowManager.instance.IsWindowInQueue(WindowUtility.updateNewsWindow));
+        while (!WindowManager.instance.IsWindowOpen(WindowUtility.updateNewsWindow)) // the player closes what the start showed before
+            WindowManager.instance.WindowsQueue[0].Window.CloseWindow();
 
-        Assert.Equal("u1", GoalsSupport.Queued(WindowUtility.updateNewsWindow)["updateId"]);
+        var news = SystemSupport.Opened<UpdateNewsWindow>(WindowUtility.updateNewsWindow);
+        Assert.Equal(Lang.localeDictionary["updates:u1:title"], news.titleLabel.text);
+        Assert.Equal(new[] { 97, 63 }, news.grid.GetComponentsInChildren<UpdateWindowItem>().Select(i => i.sid));
         Assert.Equal(1577836800, (int)PrefsManager.GetObj(PrefsTypes.LastUpdateTime));
         Assert.True(QuestManager.instance.CheckIfNew("4"));
+        news.CloseWindow();
+
+        SystemSupport.ReloadIsland();
+        EconomySupport.Wait(2.5f);
+        Assert.False(WindowManager.instance.IsWindowInQueue(WindowUtility.updateNewsWindow));
     }
 
     [Fact]
     public void UpdateNewsWaitsForLevelFour()
     {
         SystemSupport.StartIsland(level: 3);
-        GoalsSupport.Windows(WindowUtility.updateNewsWindow);
         EconomySupport.Wait(2.5f);
 
         Assert.Null(GoalsSupport.Queued(WindowUtility.updateNewsWindow));
@@ -226,6 +278,37 @@ public class GoalsTests
         EconomySupport.Wait(1);
         Assert.NotNull(GoalsSupport.Queued(WindowUtility.stockWindow));
         Assert.False(Others.FindUtil.Find(20));
+    }
+
+    // Job 29: a mission's find button, the help pages and an item's tip
+    [Fact]
+    public void AMissionsFindButtonSaysWhenNothingLeadsToItsItemAndHelpAndTipWindowsShowTheirPages()
+    {
+        SystemSupport.StartIsland();
+        SystemSupport.CloseWindows();
+        Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenQuest);
+        SystemSupport.Opened<QuestWindowController>(WindowUtility.questWindow).GetComponentInChildren<MissionTargetItem>().Search();
+        var notFound = SystemSupport.Opened<NotFindWindow>(WindowUtility.notFindWindow);
+        EconomySupport.Wait(0.1f);
+        Assert.Equal(Lang.localeDictionary["flash:1543998125017"], notFound.description.text);
+        notFound.CloseWindow();
+
+        // What the hut's help button and the mini game's help hand their windows.
+        WindowManager.instance.AddWindowToQueue(WindowUtility.helpWindow, WindowPriority.OverOtherWindows, new System.Collections.Hashtable
+            { { "description", "How" }, { "description1", "One" }, { "description2", "Two" }, { "description3", "Three" }, { "image1", "HelpPic4" }, { "image2", "HelpPic5" }, { "image3", "HelpPic6" } });
+        var help = SystemSupport.Opened<HelpWindow>(WindowUtility.helpWindow);
+        Assert.Equal(new[] { "How", "One", "Three" }, new[] { help.description.text, help.helpLabel1.text, help.helpLabel3.text });
+        help.CloseWindow();
+        var steps = new List<HelpInfoItemData> { new HelpInfoItemData("helpInfoStep_1", "Aim", "help_info_pic_1", "item_back_1"), new HelpInfoItemData("helpInfoStep_2", "Shoot", "help_info_pic_2", "item_back_2") };
+        WindowManager.instance.AddWindowToQueue(WindowUtility.helpInfoWindow, WindowPriority.OverOtherWindows,
+            new System.Collections.Hashtable { { "windowData", new HelpInfoWindowModel(steps, "Ducks") } });
+        var info = SystemSupport.Opened<HelpInfoWindowController>(WindowUtility.helpInfoWindow);
+        Assert.Equal(new[] { "Aim", "Shoot" }, info.GetComponentsInChildren<HelpInfoItemView>().Select(i => GoalsSupport.Field<UILabel>(i, "stepsDescription").text));
+        info.CloseWindow();
+
+        WindowManager.instance.AddWindowToQueue(WindowUtility.tipsWindow, WindowPriority.Normal, new System.Collections.Hashtable { { "sid", 259 } });
+        var tip = SystemSupport.Opened<TipsWindow>(WindowUtility.tipsWindow);
+        Assert.Equal(GameData.GetModel<GameDataModel.StorageDataModel>().GetData(259).Title, tip.title.text);
     }
 
     // Job 30: in-game achievements
