@@ -30,7 +30,7 @@ public static class Program
         "AppsFlyerManager", "GoogleStatistic", "AdsManager", "LocalNotificationManager",
         "EverydayBonusManager+EverydayFriendsGifts", "RetentionManager", "PrestigeManager", "CollectionManager",
         "CalendarWindowController", "NetworkManager", "InterfaceManager", "ButtonManager", "DailyQuestManager",
-        "AnnuityManager", "FindUtil", "MaterialManager", "ParticleManager", "Treasures", "Hand", "DuplicateController",
+        "AnnuityManager", "FindUtil", "ToolTipManager", "MaterialManager", "ParticleManager", "Treasures", "Hand", "DuplicateController",
         "ConfirmReplacePanel", "ResourceHighlight", "WorkersController", "ResourceHand+SpriteRenderer", "UnitsManager", "LoadManager",
     };
 
@@ -80,8 +80,7 @@ public static class Program
     static readonly (string name, string script)[] Windows =
     {
         ("EmptyLoaderWindow", "EmptyPreloaderWindow"), ("CalendarWindow", "CalendarWindowView"),
-        ("TutorialWindow", "TutorialWindow"), ("RateWindow", "RateWindow"), ("SuperBankWindow", "SuperBankWindow"),
-        ("HFloorsWindow", "HFloorsWindow"),
+        ("TutorialWindow", "TutorialWindow"), ("RateWindow", "RateWindow"),
     };
 
     // The zones that each island's Island object lists (zoneManager): a zone's sid (ZonesDataModel) and

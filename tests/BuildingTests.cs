@@ -14,12 +14,22 @@ public class BuildingTests
     static UnitData Saved(Unit unit) =>
         WorldManager.instance.unitData["150"].TryGetValue(unit.replace.id.ToString(), out var data) ? data : null;
 
+    // The shop entry of the top panel, and the shop section's tile of that sid.
+    static ShopItem ShopTile(int sid)
+    {
+        SystemSupport.CloseWindows();
+        Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenShop);
+        var shop = SystemSupport.Opened<SuperBank.SuperBankWindow>(WindowUtility.superBankWindow).GetComponentInChildren<ShopWindow>();
+        var tab = shop.GetComponentsInChildren<ChooseItemTypeButton>().SingleOrDefault(t => t.ShopItemType == ShopItemType.Decor);
+        tab?.OnClick();
+        return shop.GetComponentsInChildren<ShopItem>().Single(i => i.ItemData != null && i.ItemData.ItemSid == sid);
+    }
+
     [Fact] // job 17
     public void BuyDecorInTheShopAndPlaceIt()
     {
         EconomySupport.StartIsland();
-        var flowers = EconomySupport.Part<ShopItem>();
-        flowers.UpdateItem(65, ShopItemType.Decor);
+        var flowers = ShopTile(65);
         int coins = Count(Stock.COINS);
 
         flowers.OnClickBuyItem();
