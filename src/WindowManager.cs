@@ -67,7 +67,7 @@ public class WindowManager : MonoBehaviour {
                 if(!(del is openFirstWindow))
                     continue;
 
-                if(del == searchDel)
+                if(del.Equals(searchDel))
                     return true;
             }
         }

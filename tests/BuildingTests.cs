@@ -14,14 +14,14 @@ public class BuildingTests
     static UnitData Saved(Unit unit) =>
         WorldManager.instance.unitData["150"].TryGetValue(unit.replace.id.ToString(), out var data) ? data : null;
 
-    // The shop entry of the top panel, and the shop section's tile of that sid.
-    static ShopItem ShopTile(int sid)
+    // The shop entry of the top panel, the tab of the group, and its tile of that sid.
+    static ShopItem ShopTile(int sid, ShopItemType group)
     {
         SystemSupport.CloseWindows();
         Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenShop);
         var shop = SystemSupport.Opened<SuperBank.SuperBankWindow>(WindowUtility.superBankWindow).GetComponentInChildren<ShopWindow>();
-        var tab = shop.GetComponentsInChildren<ChooseItemTypeButton>().SingleOrDefault(t => t.ShopItemType == ShopItemType.Decor);
-        tab?.OnClick();
+        var tab = shop.GetComponentsInChildren<ChooseItemTypeButton>().Single(t => t.ShopItemType == group);
+        tab.OnClick();
         return shop.GetComponentsInChildren<ShopItem>().Single(i => i.ItemData != null && i.ItemData.ItemSid == sid);
     }
 
@@ -29,7 +29,7 @@ public class BuildingTests
     public void BuyDecorInTheShopAndPlaceIt()
     {
         EconomySupport.StartIsland();
-        var flowers = ShopTile(65);
+        var flowers = ShopTile(65, ShopItemType.Decor);
         int coins = Count(Stock.COINS);
 
         flowers.OnClickBuyItem();
@@ -46,6 +46,27 @@ public class BuildingTests
         Press("Cancel");
         Assert.Single(UnitsManager.instance.FindAllBySid(65));
         Assert.Equal(coins - 20, Count(Stock.COINS));
+        // The shop opens again (the placing's close handler is gone) and counts the placed flowers.
+        Assert.Equal(1, ShopTile(65, ShopItemType.Decor).ItemData.ItemsCount);
+    }
+
+    [Fact] // job 17
+    public void UnlockAnItemAndBuyEnergyToTheStockInTheShop()
+    {
+        EconomySupport.StartIsland();
+        int gems = Count(Stock.GEMS), energy = Count(4);
+        // A level-1 player: the statue (level 2) is locked, its unlock costs 2 gems.
+        var statue = ShopTile(66, ShopItemType.Important);
+        Assert.True(statue.ItemData.NeedOpenItem);
+        statue.OnClickOpenItem();
+        Assert.Equal(gems - 2, Count(Stock.GEMS));
+        Assert.Contains(66, SceneGameData.instance.ShopItemsData);
+        Assert.False(statue.ItemData.NeedOpenItem);
+
+        // The energy pack goes straight to the stock: 10 energy for 2 gems.
+        statue.GetComponentInParent<ShopWindow>().GetComponentsInChildren<ShopItem>().Single(i => i.ItemData?.ItemSid == 68).OnClickBuyItemToStock();
+        Assert.Equal(gems - 4, Count(Stock.GEMS));
+        Assert.Equal(energy + 10, Count(4));
     }
 
     [Fact] // job 18
@@ -115,6 +136,34 @@ public class BuildingTests
         Assert.True(Island.CurrentIsland.IsOpenZone(2));
         Assert.True(Island.CurrentIsland.IsThisGridIsOpen(15, 3));
         Assert.Contains(2, UserController.instance.openZones);
+    }
+
+    [Fact] // job 21
+    public void FillATowersFloorThroughItsWindowAndTakeTheReward()
+    {
+        EconomySupport.StartIsland(units: units => EconomySupport.Put(units, 20, 76, 12, 3));
+        SystemSupport.CloseWindows();
+        var tower = EconomySupport.Unit<HFloors>();
+        tower.OpenWindow();
+        var window = SystemSupport.Opened<HFloorsWindow>(WindowUtility.hFloorsWindow);
+        var flour = window.GetComponentInChildren<HFloorsItem>();
+        var reward = window.GetComponentInChildren<HFloorsRewardItem>();
+        int stocked = Count(20), coins = Count(Stock.COINS);
+
+        // The floor takes 3 kicks of one flour each, from the stock; each kick rolls its coin bonus.
+        for (int i = 0; i < 3; i++)
+            flour.AddButton();
+        Assert.Equal(stocked - 3, Count(20));
+        Assert.Equal(3, tower.capacity);
+        Assert.True(Count(Stock.COINS) > coins);
+        // The floor's reward (50 coins) chosen and taken: the tower's one floor is done, it turns golden.
+        coins = Count(Stock.COINS);
+        reward.ChooseRewardButton();
+        reward.TakeRewardButton();
+        Assert.Equal(coins + 50, Count(Stock.COINS));
+        Assert.Equal(2, tower.unitLevel);
+        Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.hFloorsWindow));
+        Assert.Equal(2, WorldManager.instance.unitData["150"]["20"].level);
     }
 
     [Fact] // job 21
