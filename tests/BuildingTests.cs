@@ -113,9 +113,16 @@ public class BuildingTests
         statue.StartWork(UnixTime.instance.GetNowTime(), 0, "0");
         EconomySupport.Wait(1.1f);
         Assert.Equal(Unit.UnitState.NeedCollect, statue.unitState);
+        SystemSupport.CloseWindows();
         statue.Clicked();
         Assert.Equal(coins + 20, Count(Stock.COINS));
         Assert.Equal(statue.maxLevel, statue.unitLevel);
+        // Its last stage shows the reward in the reward window, which the player closes.
+        var window = SystemSupport.Opened<SingledecorRewardWindow>(WindowUtility.singledecorRewardWindow);
+        var row = window.GetComponentInChildren<SingledecorRewardItem>();
+        Assert.Contains(row.GetComponentsInChildren<UILabel>(), l => l.text == "20");
+        window.CloseWindow();
+        Assert.True(WindowManager.instance.IsQueueEmpty());
     }
 
     [Fact] // job 20
@@ -164,6 +171,42 @@ public class BuildingTests
         Assert.Equal(2, tower.unitLevel);
         Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.hFloorsWindow));
         Assert.Equal(2, WorldManager.instance.unitData["150"]["20"].level);
+    }
+
+    [Fact] // job 21
+    public void FillAHousesFloorsWithMaterialsAndGemsThroughItsWindow()
+    {
+        // The house is built (level 1); its one floor takes 3 fillings.
+        EconomySupport.StartIsland(units: units => { EconomySupport.Put(units, 20, 77, 12, 3); units["20"]["level"] = 1; });
+        SystemSupport.CloseWindows();
+        var house = EconomySupport.Unit<BFloors>();
+        house.OpenWindow();
+        var window = SystemSupport.Opened<BFloorsWindow>(WindowUtility.bFloorsWindow);
+        var rows = window.GetComponentsInChildren<BFloorsItem>();
+        int flour = Count(20), eggs = Count(22), gems = Count(Stock.GEMS);
+
+        // Flour from the stock; eggs, which the stock lacks, bought for 4 gems, then added: the exchange fills once.
+        rows[0].AddButton();
+        rows[1].BuyButton();
+        Assert.Equal(gems - 4, Count(Stock.GEMS));
+        rows[1].AddButton();
+        window.ExchangeButton();
+        Assert.Equal(flour - 1, Count(20));
+        Assert.Equal(eggs, Count(22));
+        Assert.Equal(1, house.capacity);
+        Assert.Empty(house.formulaId);
+
+        // The other two fillings skipped for 5 gems each: the house turns golden, its floor's reward (1 gem) is paid
+        // and its window opens.
+        window.BuyButton();
+        Assert.Equal(gems - 9, Count(Stock.GEMS));
+        window.BuyButton();
+        Assert.Equal(gems - 13, Count(Stock.GEMS));
+        Assert.Equal(3, house.capacity);
+        Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.bFloorsWindow));
+        var reward = SystemSupport.Opened<SingledecorRewardWindow>(WindowUtility.singledecorRewardWindow);
+        Assert.NotEmpty(reward.GetComponentsInChildren<SingledecorRewardItem>());
+        Assert.Equal(3, WorldManager.instance.unitData["150"]["20"].capacity);
     }
 
     [Fact] // job 21
