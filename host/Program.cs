@@ -84,7 +84,7 @@ public static class Program
     };
 
     // The zones that each island's Island object lists (zoneManager): a zone's sid (ZonesDataModel) and
-    // the value that the zone's cells hold in the island's map (GameData/Islands/<name>).
+    // the value that the zone's cells hold in the island's map (GameData/Islands/<name>); each has its fog (ZoneView), which goes when it opens.
     static readonly Dictionary<string, (int zoneSid, int mapId)[]> Zones = new Dictionary<string, (int, int)[]>
     {
         ["150"] = new[] { (1, 1), (2, 2) },
@@ -156,7 +156,8 @@ public static class Program
         if (Zones.TryGetValue(scene, out var zones))
             typeof(IslandZoneManager).GetField("zoneStructure", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(
                 UnityEngine.Object.FindObjectOfType<Island>().zoneManager,
-                zones.Select(z => new IslandZoneManager.ZoneStructure { zoneSid = z.zoneSid, mapId = z.mapId }).ToArray());
+                zones.Select(z => new IslandZoneManager.ZoneStructure { zoneSid = z.zoneSid, mapId = z.mapId,
+                    ZoneView = new GameObject("Fog " + z.zoneSid).AddComponent<CSHighlighterController>() }).ToArray());
         var windowManager = (Component)UnityEngine.Object.FindObjectOfType(GameType("WindowManager"));
         var list = (List<GameObject>)windowManager.GetType().GetField("windowsPrefabs").GetValue(windowManager);
         foreach (var (name, script) in Windows)

@@ -80,11 +80,11 @@ public class Island : MonoBehaviour
     /// </summary>
     public void OpenIslandZone(int zoneId, bool openAdjacentIslands = true)
     {
-        // The user's list and the change record hold zone sids; only new zones reach the change
+        // The saved list and the change record hold zone sids; only new zones reach the change
         // record, so repeated opens are not recorded twice.
-        if(!UserController.instance.openZones.Contains(zoneId))
+        if(!WorldManager.instance.openZones.Contains(zoneId))
         {
-            UserController.instance.openZones.Add(zoneId);
+            WorldManager.instance.openZones.Add(zoneId);
             WorldManager.instance.helper.AddZoneToCurrentChanges(zoneId, islandName);
         }
 

@@ -471,7 +471,7 @@ public class Zoner : Unit {
         // The level rises only when the upgrade is collected, so IsBuilded can change here.
         unitLevel++;
 
-        GetComponentInChildren<ConstructConfirm>().MouseUp();
+        ConstructConfirm.GetReward(gameObject, UnitInfo.Devel, unitLevel);
         Destroy(GetComponentInChildren<ConstructConfirm>().gameObject);
 
         _animator.SetInteger("Level", unitLevel);

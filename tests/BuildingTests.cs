@@ -138,11 +138,60 @@ public class BuildingTests
         gate.StartWork(UnixTime.instance.GetNowTime() + 60, 0, "0");
         EconomySupport.Wait(62);
         Assert.Equal(Unit.UnitState.NeedCollect, gate.unitState);
+        int experience = Count(1);
         gate.Clicked();
         Assert.True(gate.IsBuilded);
+        // The stage's reward: 10 experience.
+        Assert.Equal(experience + 10, Count(1));
         Assert.True(Island.CurrentIsland.IsOpenZone(2));
         Assert.True(Island.CurrentIsland.IsThisGridIsOpen(15, 3));
-        Assert.Contains(2, UserController.instance.openZones);
+        SaveManager.instance.SaveGame();
+        Assert.Contains(2, SystemSupport.SavedUser()["openZones"].Cast<LitJson.JsonData>().Select(z => (int)z));
+    }
+
+    [Fact] // job 20
+    public void PayForZoneTwoInTheZoneWindowAndTheFogClears()
+    {
+        EconomySupport.StartIsland();
+        SystemSupport.CloseWindows();
+        var fog = Object.FindObjectOfType<CSHighlighterController>();
+        Assert.NotNull(fog);
+        int coins = Count(Stock.COINS);
+
+        // The gate picked, the zone's window asked for: zone 2 costs 100 coins.
+        RaycastThrow.Instance.pickedUnit = EconomySupport.Unit<Zoner>().gameObject;
+        WindowManager.instance.helper.OpenZoneWindow(2);
+        var window = SystemSupport.Opened<OpenZoneWindow>(WindowUtility.openZoneWindow);
+        Assert.Equal(100, window.priceCount);
+        window.ConfirmedOpenForGems();
+        EconomySupport.Wait(0.1f);
+
+        Assert.Equal(coins - 100, Count(Stock.COINS));
+        Assert.True(Island.CurrentIsland.IsThisGridIsOpen(15, 3));
+        Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.openZoneWindow));
+        Assert.True(fog == null);
+        SaveManager.instance.SaveGame();
+        Assert.Contains(2, SystemSupport.SavedUser()["openZones"].Cast<LitJson.JsonData>().Select(z => (int)z));
+    }
+
+    [Fact] // job 20
+    public void FiveQuickTapsOnACloudShowTheTerritoryHelp()
+    {
+        // A cloud over zone 2, past the gate.
+        EconomySupport.StartIsland(units: units => EconomySupport.Put(units, 20, 771, 15, 3));
+        SystemSupport.CloseWindows();
+        var cloud = EconomySupport.Unit<IslandCloudUnit>();
+        for (int i = 0; i < 4; i++)
+            cloud.Clicked();
+        // Taps a second apart start the count again.
+        EconomySupport.Wait(1.1f);
+        cloud.Clicked();
+        Assert.True(WindowManager.instance.IsQueueEmpty());
+        for (int i = 0; i < 4; i++)
+            cloud.Clicked();
+        var help = SystemSupport.Opened<TerritoryHelpWindow>(WindowUtility.territoryHelpWindow);
+        help.CloseWindow();
+        Assert.True(WindowManager.instance.IsQueueEmpty());
     }
 
     [Fact] // job 21

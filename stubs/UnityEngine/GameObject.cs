@@ -82,7 +82,7 @@ namespace UnityEngine
             adding = this;
             try
             {
-                var c = (Component)Cloner.New(type);   // a script with no parameterless constructor is made without one
+                var c = (Component)Activator.CreateInstance(type, true);
                 Cloner.InitSerialized(c);
                 c.gameObjectRef = this;
                 components.Add(c);
