@@ -14,12 +14,22 @@ public class BuildingTests
     static UnitData Saved(Unit unit) =>
         WorldManager.instance.unitData["150"].TryGetValue(unit.replace.id.ToString(), out var data) ? data : null;
 
+    // The shop entry of the top panel, the tab of the group, and its tile of that sid.
+    static ShopItem ShopTile(int sid, ShopItemType group)
+    {
+        SystemSupport.CloseWindows();
+        Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenShop);
+        var shop = SystemSupport.Opened<SuperBank.SuperBankWindow>(WindowUtility.superBankWindow).GetComponentInChildren<ShopWindow>();
+        var tab = shop.GetComponentsInChildren<ChooseItemTypeButton>().Single(t => t.ShopItemType == group);
+        tab.OnClick();
+        return shop.GetComponentsInChildren<ShopItem>().Single(i => i.ItemData != null && i.ItemData.ItemSid == sid);
+    }
+
     [Fact] // job 17
     public void BuyDecorInTheShopAndPlaceIt()
     {
         EconomySupport.StartIsland();
-        var flowers = EconomySupport.Part<ShopItem>();
-        flowers.UpdateItem(65, ShopItemType.Decor);
+        var flowers = ShopTile(65, ShopItemType.Decor);
         int coins = Count(Stock.COINS);
 
         flowers.OnClickBuyItem();
@@ -36,6 +46,27 @@ public class BuildingTests
         Press("Cancel");
         Assert.Single(UnitsManager.instance.FindAllBySid(65));
         Assert.Equal(coins - 20, Count(Stock.COINS));
+        // The shop opens again (the placing's close handler is gone) and counts the placed flowers.
+        Assert.Equal(1, ShopTile(65, ShopItemType.Decor).ItemData.ItemsCount);
+    }
+
+    [Fact] // job 17
+    public void UnlockAnItemAndBuyEnergyToTheStockInTheShop()
+    {
+        EconomySupport.StartIsland();
+        int gems = Count(Stock.GEMS), energy = Count(4);
+        // A level-1 player: the statue (level 2) is locked, its unlock costs 2 gems.
+        var statue = ShopTile(66, ShopItemType.Important);
+        Assert.True(statue.ItemData.NeedOpenItem);
+        statue.OnClickOpenItem();
+        Assert.Equal(gems - 2, Count(Stock.GEMS));
+        Assert.Contains(66, SceneGameData.instance.ShopItemsData);
+        Assert.False(statue.ItemData.NeedOpenItem);
+
+        // The energy pack goes straight to the stock: 10 energy for 2 gems.
+        statue.GetComponentInParent<ShopWindow>().GetComponentsInChildren<ShopItem>().Single(i => i.ItemData?.ItemSid == 68).OnClickBuyItemToStock();
+        Assert.Equal(gems - 4, Count(Stock.GEMS));
+        Assert.Equal(energy + 10, Count(4));
     }
 
     // A tap menu button of the scene, where it shows on the screen.
@@ -114,9 +145,16 @@ public class BuildingTests
         statue.StartWork(UnixTime.instance.GetNowTime(), 0, "0");
         EconomySupport.Wait(1.1f);
         Assert.Equal(Unit.UnitState.NeedCollect, statue.unitState);
+        SystemSupport.CloseWindows();
         statue.Clicked();
         Assert.Equal(coins + 20, Count(Stock.COINS));
         Assert.Equal(statue.maxLevel, statue.unitLevel);
+        // Its last stage shows the reward in the reward window, which the player closes.
+        var window = SystemSupport.Opened<SingledecorRewardWindow>(WindowUtility.singledecorRewardWindow);
+        var row = window.GetComponentInChildren<SingledecorRewardItem>();
+        Assert.Contains(row.GetComponentsInChildren<UILabel>(), l => l.text == "20");
+        window.CloseWindow();
+        Assert.True(WindowManager.instance.IsQueueEmpty());
     }
 
     [Fact] // job 20
@@ -132,11 +170,124 @@ public class BuildingTests
         gate.StartWork(UnixTime.instance.GetNowTime() + 60, 0, "0");
         EconomySupport.Wait(62);
         Assert.Equal(Unit.UnitState.NeedCollect, gate.unitState);
+        int experience = Count(1);
         gate.Clicked();
         Assert.True(gate.IsBuilded);
+        // The stage's reward: 10 experience.
+        Assert.Equal(experience + 10, Count(1));
         Assert.True(Island.CurrentIsland.IsOpenZone(2));
         Assert.True(Island.CurrentIsland.IsThisGridIsOpen(15, 3));
-        Assert.Contains(2, UserController.instance.openZones);
+        SaveManager.instance.SaveGame();
+        Assert.Contains(2, SystemSupport.SavedUser()["openZones"].Cast<LitJson.JsonData>().Select(z => (int)z));
+    }
+
+    [Fact] // job 20
+    public void PayForZoneTwoInTheZoneWindowAndTheFogClears()
+    {
+        EconomySupport.StartIsland();
+        SystemSupport.CloseWindows();
+        var fog = Object.FindObjectOfType<CSHighlighterController>();
+        Assert.NotNull(fog);
+        int coins = Count(Stock.COINS);
+
+        // The gate picked, the zone's window asked for: zone 2 costs 100 coins.
+        RaycastThrow.Instance.pickedUnit = EconomySupport.Unit<Zoner>().gameObject;
+        WindowManager.instance.helper.OpenZoneWindow(2);
+        var window = SystemSupport.Opened<OpenZoneWindow>(WindowUtility.openZoneWindow);
+        Assert.Equal(100, window.priceCount);
+        window.ConfirmedOpenForGems();
+        EconomySupport.Wait(0.1f);
+
+        Assert.Equal(coins - 100, Count(Stock.COINS));
+        Assert.True(Island.CurrentIsland.IsThisGridIsOpen(15, 3));
+        Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.openZoneWindow));
+        Assert.True(fog == null);
+        SaveManager.instance.SaveGame();
+        Assert.Contains(2, SystemSupport.SavedUser()["openZones"].Cast<LitJson.JsonData>().Select(z => (int)z));
+    }
+
+    [Fact] // job 20
+    public void FiveQuickTapsOnACloudShowTheTerritoryHelp()
+    {
+        // A cloud over zone 2, past the gate.
+        EconomySupport.StartIsland(units: units => EconomySupport.Put(units, 20, 771, 15, 3));
+        SystemSupport.CloseWindows();
+        var cloud = EconomySupport.Unit<IslandCloudUnit>();
+        for (int i = 0; i < 4; i++)
+            cloud.Clicked();
+        // Taps a second apart start the count again.
+        EconomySupport.Wait(1.1f);
+        cloud.Clicked();
+        Assert.True(WindowManager.instance.IsQueueEmpty());
+        for (int i = 0; i < 4; i++)
+            cloud.Clicked();
+        var help = SystemSupport.Opened<TerritoryHelpWindow>(WindowUtility.territoryHelpWindow);
+        help.CloseWindow();
+        Assert.True(WindowManager.instance.IsQueueEmpty());
+    }
+
+    [Fact] // job 21
+    public void FillATowersFloorThroughItsWindowAndTakeTheReward()
+    {
+        EconomySupport.StartIsland(units: units => EconomySupport.Put(units, 20, 76, 12, 3));
+        SystemSupport.CloseWindows();
+        var tower = EconomySupport.Unit<HFloors>();
+        tower.OpenWindow();
+        var window = SystemSupport.Opened<HFloorsWindow>(WindowUtility.hFloorsWindow);
+        var flour = window.GetComponentInChildren<HFloorsItem>();
+        var reward = window.GetComponentInChildren<HFloorsRewardItem>();
+        int stocked = Count(20), coins = Count(Stock.COINS);
+
+        // The floor takes 3 kicks of one flour each, from the stock; each kick rolls its coin bonus.
+        for (int i = 0; i < 3; i++)
+            flour.AddButton();
+        Assert.Equal(stocked - 3, Count(20));
+        Assert.Equal(3, tower.capacity);
+        Assert.True(Count(Stock.COINS) > coins);
+        // The floor's reward (50 coins) chosen and taken: the tower's one floor is done, it turns golden.
+        coins = Count(Stock.COINS);
+        reward.ChooseRewardButton();
+        reward.TakeRewardButton();
+        Assert.Equal(coins + 50, Count(Stock.COINS));
+        Assert.Equal(2, tower.unitLevel);
+        Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.hFloorsWindow));
+        Assert.Equal(2, WorldManager.instance.unitData["150"]["20"].level);
+    }
+
+    [Fact] // job 21
+    public void FillAHousesFloorsWithMaterialsAndGemsThroughItsWindow()
+    {
+        // The house is built (level 1); its one floor takes 3 fillings.
+        EconomySupport.StartIsland(units: units => { EconomySupport.Put(units, 20, 77, 12, 3); units["20"]["level"] = 1; });
+        SystemSupport.CloseWindows();
+        var house = EconomySupport.Unit<BFloors>();
+        house.OpenWindow();
+        var window = SystemSupport.Opened<BFloorsWindow>(WindowUtility.bFloorsWindow);
+        var rows = window.GetComponentsInChildren<BFloorsItem>();
+        int flour = Count(20), eggs = Count(22), gems = Count(Stock.GEMS);
+
+        // Flour from the stock; eggs, which the stock lacks, bought for 4 gems, then added: the exchange fills once.
+        rows[0].AddButton();
+        rows[1].BuyButton();
+        Assert.Equal(gems - 4, Count(Stock.GEMS));
+        rows[1].AddButton();
+        window.ExchangeButton();
+        Assert.Equal(flour - 1, Count(20));
+        Assert.Equal(eggs, Count(22));
+        Assert.Equal(1, house.capacity);
+        Assert.Empty(house.formulaId);
+
+        // The other two fillings skipped for 5 gems each: the house turns golden, its floor's reward (1 gem) is paid
+        // and its window opens.
+        window.BuyButton();
+        Assert.Equal(gems - 9, Count(Stock.GEMS));
+        window.BuyButton();
+        Assert.Equal(gems - 13, Count(Stock.GEMS));
+        Assert.Equal(3, house.capacity);
+        Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.bFloorsWindow));
+        var reward = SystemSupport.Opened<SingledecorRewardWindow>(WindowUtility.singledecorRewardWindow);
+        Assert.NotEmpty(reward.GetComponentsInChildren<SingledecorRewardItem>());
+        Assert.Equal(3, WorldManager.instance.unitData["150"]["20"].capacity);
     }
 
     [Fact] // job 21
