@@ -30,7 +30,7 @@ public static class Program
         "AppsFlyerManager", "GoogleStatistic", "AdsManager", "LocalNotificationManager",
         "EverydayBonusManager+EverydayFriendsGifts", "RetentionManager", "PrestigeManager", "CollectionManager",
         "CalendarWindowController", "NetworkManager", "InterfaceManager", "ButtonManager", "DailyQuestManager",
-        "AnnuityManager", "FindUtil", "MaterialManager", "ParticleManager", "Treasures", "Hand", "DuplicateController",
+        "AnnuityManager", "FindUtil", "ToolTipManager", "MaterialManager", "ParticleManager", "Treasures", "Hand", "DuplicateController",
         "ConfirmReplacePanel", "ResourceHighlight", "WorkersController", "ResourceHand+SpriteRenderer", "UnitsManager", "LoadManager",
     };
 
@@ -52,6 +52,12 @@ public static class Program
         ["Treasures.bonusItem"] = "Prefabs/Samples/bonusItemResource",
     };
 
+    // Objects of the scene that a prefab file holds (Prefabs/Panels/...): a copy under the script's object.
+    static readonly Dictionary<string, string> ScenePrefabs = new Dictionary<string, string>
+    {
+        ["InterfaceManager.friendPanel"] = "Prefabs/Panels/FriendPanel",
+    };
+
     // Names of the objects that the code tells apart by name (the tap menu's buttons).
     static readonly Dictionary<string, string> FieldNames = new Dictionary<string, string>
     {
@@ -64,7 +70,6 @@ public static class Program
     static readonly Dictionary<string, string[]> FieldComponents = new Dictionary<string, string[]>
     {
         ["InterfaceManager.friendBtn"] = new[] { "TweenPosition" },
-        ["InterfaceManager.friendPanel"] = new[] { "TweenPosition" },
         ["InterfaceManager.additionalPanel"] = new[] { "TweenPosition" },
         ["TopPanelFriends.freeGuestsActions"] = new[] { "UILabel" },
         ["PrefabsManager.dialogBox"] = new[] { "UnitTipWindow" },
@@ -250,6 +255,11 @@ public static class Program
                     continue;
                 // The scene's PrefabsManager holds prefabs: the samples that units instantiate, from their
                 // files, and plain ones.
+                if (ScenePrefabs.TryGetValue(t.Name + "." + field.Name, out var scenePath))
+                {
+                    field.SetValue(component, UnityEngine.Object.Instantiate(Resources.Load<GameObject>(scenePath), component.transform));
+                    continue;
+                }
                 if (FieldPrefabs.TryGetValue(t.Name + "." + field.Name, out var path))
                 {
                     field.SetValue(component, Resources.Load<GameObject>(path));

@@ -11,6 +11,51 @@ public class SocialTests
 {
     static string Me => SystemInfo.deviceUniqueIdentifier;
 
+    // Runs the scene change that the action starts (through the transit scene) until the new island has loaded.
+    static void Travel(System.Action go)
+    {
+        bool loaded = false;
+        System.Action onLoad = () => loaded = true;
+        LoadManager.SceneLoad += onLoad;
+        try
+        {
+            go();
+            SystemSupport.WaitFor(() => loaded);
+        }
+        finally
+        {
+            LoadManager.SceneLoad -= onLoad;
+        }
+    }
+
+    // Jobs 38, 39: the top panel's friends entry slides out the panel with Mery's row; her row visits her island, the map brings the player home.
+    [Fact]
+    public void FriendPanelListsMeryAndHerRowVisitsHerIslandAndTheMapBringsThePlayerHome()
+    {
+        SystemSupport.StartIsland(level: 3);
+        GoalsSupport.UnitsLoaded();
+        SystemSupport.CloseWindows();
+        Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.SwitchFriendPanel);
+        Assert.True(InterfaceManager.instance.friendPanelOn);
+        var rows = InterfaceManager.instance.friendPanel.GetComponentsInChildren<FriendScrollItem>();
+        var mery = rows.Single(r => r.Id != null);
+        Assert.Equal("1", mery.Id);
+        Assert.Equal(Lang.GetTitle(139), mery.nameLabel.text);
+
+        Travel(() => mery.SendMessage("OnClick"));
+        Assert.Equal("277", SceneManager.GetActiveScene().name);
+        Assert.True(WorldManager.instance.IsFriendWorld);
+        Assert.Equal("1", FriendData.instance.fbId);
+        Assert.Equal(4, WorldManager.instance.unitData["277"].Count);
+
+        SystemSupport.CloseWindows();
+        Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenMap);
+        var map = SystemSupport.Opened<TravelWindow>(WindowUtility.travelWindow);
+        Travel(() => map.territories.Single(t => t.name == "HomeButton").SendMessage("OnClick"));
+        Assert.Equal("150", SceneManager.GetActiveScene().name);
+        Assert.False(WorldManager.instance.IsFriendWorld);
+    }
+
     // Job 38: friends list
     [Fact]
     public void FriendsListHoldsMeryWhileNobodyIsSignedInAndKeepsHerGuestActions()
