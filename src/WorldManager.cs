@@ -142,6 +142,13 @@ public class WorldManager : MonoBehaviour
                 d = JsonMapper.ToObject(ReadNewWorld(worldKey));
                 d = d[worldKey];
             }
+
+            // The world that the game pushes holds the units of its own territory without the territory level.
+            if (d["units"].Count > 0 && d["units"][0].Keys.Contains("sid")) {
+                JsonData units = new JsonData();
+                units[currentWorldName] = d["units"];
+                d["units"] = units;
+            }
         }
         else {
             d = SceneGameData.instance.userCurrentWorldFile[currentWorldName];

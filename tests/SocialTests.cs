@@ -56,6 +56,25 @@ public class SocialTests
         Assert.False(WorldManager.instance.IsFriendWorld);
     }
 
+    // Job 39: a friend's island is the world that the friend's game pushed, with its units.
+    [Fact]
+    public void VisitingAFriendLoadsTheWorldThatTheFriendsGamePushed()
+    {
+        SystemSupport.StartIsland(level: 3);
+        string friend = Me;
+        int units = WorldManager.instance.unitData["150"].Count;
+        SocialNetworking.instance.SyncUserDataWebRequest();
+        SystemSupport.WaitFor(() => SystemSupport.ServerSave(friend) is JsonData save && save.Keys.Contains("worlds"));
+
+        SystemSupport.StartIsland(level: 3);
+        GoalsSupport.UnitsLoaded();
+        Travel(() => TravelManager.instance.LoadFriendDataWebRequest(friend, friend));
+
+        Assert.Equal("277", SceneManager.GetActiveScene().name);
+        Assert.True(WorldManager.instance.IsFriendWorld);
+        Assert.Equal(units, WorldManager.instance.unitData["277"].Count);
+    }
+
     // Job 38: friends list
     [Fact]
     public void FriendsListHoldsMeryWhileNobodyIsSignedInAndKeepsHerGuestActions()
@@ -107,19 +126,6 @@ public class SocialTests
         {
             LoadManager.SceneLoad -= onLoad;
         }
-    }
-
-    // Job 39: visit a friend's island
-    [Fact]
-    public void VisitingMeryLoadsHerIslandAsAFriendWorld()
-    {
-        VisitMery();
-
-        Assert.Equal("277", SceneManager.GetActiveScene().name);
-        Assert.True(WorldManager.instance.IsFriendWorld);
-        Assert.Equal("1", FriendData.instance.fbId);
-        Assert.Equal("277", WorldManager.instance.currentWorldName);
-        Assert.Equal(4, WorldManager.instance.unitData["277"].Count);
     }
 
     // Job 40: guest actions
