@@ -1,33 +1,55 @@
 using System;
+using System.Linq;
 using LitJson;
 using SaveManagerNamespace;
 using UnityEngine.SceneManagement;
+using UnityEngine;
 using Xunit;
 
 public class TravelEventsTests
 {
-    // Job 47: travelling to another own island saves, passes the transit scene and loads that island.
-    [Fact]
-    public void TravelLoadsTheOtherIsland()
+    // Runs the scene change that the action starts (through the transit scene) until the new island has loaded.
+    static void Travel(Action go)
     {
-        SystemSupport.StartIsland();
-        Stock.instance.Add(20, 7);
         bool loaded = false;
         Action onLoad = () => loaded = true;
         LoadManager.SceneLoad += onLoad;
         try
         {
-            TravelManager.instance.LoadTerritory("420");
+            go();
             SystemSupport.WaitFor(() => loaded);
         }
         finally
         {
             LoadManager.SceneLoad -= onLoad;
         }
+    }
+
+    static TerritoryItem Island(string name) =>
+        SystemSupport.Opened<TravelWindow>(WindowUtility.travelWindow).territories.Single(t => t.name == name);
+
+    // Job 47: the map's island flies there under the travel load window (saving, through the transit scene); its home button flies back.
+    [Fact]
+    public void TravelMapFliesToTheOtherIslandAndBack()
+    {
+        SystemSupport.StartIsland();
+        SystemSupport.CloseWindows();
+        Stock.instance.Add(20, 7);
+        var panel = UnityEngine.Object.FindObjectOfType<ButtonManager>();
+        panel.OpenWindow(OpenWindowFromPanel.OpenMap);
+        Travel(() => Island("420").SendMessage("OnClick"));
         Assert.Equal("420", SceneManager.GetActiveScene().name);
         Assert.Equal("420", WorldManager.instance.currentWorldName);
         Assert.Equal("420", PrefsManager.GetObj(PrefsTypes.LastSceneName));
         Assert.Equal(12, Stock.instance.GetMaterialCount(20));
+        Assert.Null(GameObject.Find("TravelLoadWindow_clone"));
+
+        SystemSupport.CloseWindows();
+        panel = UnityEngine.Object.FindObjectOfType<ButtonManager>();
+        panel.OpenWindow(OpenWindowFromPanel.OpenMap);
+        Travel(() => Island("150").SendMessage("OnClick"));
+        Assert.Equal("150", SceneManager.GetActiveScene().name);
+        Assert.Equal("150", PrefsManager.GetObj(PrefsTypes.LastSceneName));
     }
 
     // Job 48: on a treasure island materials go to the island's own stock; currencies stay shared.
