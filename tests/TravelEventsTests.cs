@@ -136,6 +136,29 @@ public class TravelEventsTests
         Assert.Equal(0, game.GetRewardWaitTaken());
     }
 
+    // Job 54: the trading post's window lists its orders; delivering the selected one takes its materials and pays its reward.
+    [Fact]
+    public void TradingPostOrderIsDelivered()
+    {
+        SystemSupport.StartIsland();
+        GoalsSupport.UnitsLoaded();
+        SystemSupport.CloseWindows();
+        Stock.instance.Add(20, 10);
+        EconomySupport.Unit<Trade>().OpenWindow();
+        var window = SystemSupport.Opened<OrdersWindow>(WindowUtility.ordersWindow);
+        EconomySupport.Wait(0.5f);
+        OrderItemVO order = window.GetComponentsInChildren<OrderItem>()[0].OrderVO;
+        Assert.Equal(OrderItemVO.Ready, order.state);
+        var need = order.getRequireList().Single();
+        int coins = Stock.instance.GetMaterialCount(Stock.COINS), has = Stock.instance.GetMaterialCount(need.Key);
+
+        window.OnOrderCompleteClick();
+
+        Assert.Equal(has - need.Value, Stock.instance.GetMaterialCount(need.Key));
+        Assert.Equal(coins + order.coinsReward, Stock.instance.GetMaterialCount(Stock.COINS));
+        Assert.NotSame(order, window.GetComponentsInChildren<OrderItem>()[0].OrderVO);
+    }
+
     // Job 54: a trading-post order asks for a material of the player's level and pays by its count.
     [Fact]
     public void OrderAsksForAnUnlockedMaterial()
