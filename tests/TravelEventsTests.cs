@@ -176,4 +176,23 @@ public class TravelEventsTests
             Assert.Equal(need.count <= 5 ? OrderItemVO.Ready : OrderItemVO.InProgress, order.state);
         }
     }
+
+    // Job 55: the barter hut's window lists its offers; a row swaps the wanted material for the offered one.
+    [Fact]
+    public void BarterHutSwapsMaterials()
+    {
+        EconomySupport.StartIsland(units: units => { EconomySupport.Put(units, 20, 93, 12, 3); units["20"]["level"] = 1; });
+        SystemSupport.CloseWindows();
+        Stock.instance.Add(20, 10);
+        int wanted = Stock.instance.GetMaterialCount(20), offered = Stock.instance.GetMaterialCount(22);
+        EconomySupport.Unit<Barter>().OpenWindow();
+        var row = Assert.Single(SystemSupport.Opened<BarterWindow>(WindowUtility.barterWindow).GetComponentsInChildren<BarterItem>());
+        Assert.Equal(wanted + "/5", row.WantItem.countLabel.text);
+
+        row.Exchange();
+
+        Assert.Equal(wanted - 5, Stock.instance.GetMaterialCount(20));
+        Assert.Equal(offered + 2, Stock.instance.GetMaterialCount(22));
+        Assert.Equal(wanted - 5 + "/5", row.WantItem.countLabel.text);
+    }
 }
