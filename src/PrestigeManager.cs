@@ -143,11 +143,11 @@ public class PrestigeManager : MonoBehaviour
     private void OnStockUpdate()
     {
         int additional = Stock.instance.GetMaterialCount(1018);
-        // Raises the event only on a real change. The new total is not saved here; it is stored on
-        // the next unit add or remove.
+        // Saves and raises the event only on a real change.
         if (additional != additionalPrestige)
         {
             additionalPrestige = additional;
+            Save();
             if (OnPrestigeUpdate != null)
             {
                 OnPrestigeUpdate(this, EventArgs.Empty);

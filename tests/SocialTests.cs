@@ -196,6 +196,8 @@ public class SocialTests
             .Sum(p => p.Value * WorldManager.instance.GetCountUnitsInAllWorlds().GetValueOrDefault(p.Key)) + 7;
         Assert.Equal(expected, prestige.MyPrestige);
         Assert.Equal(expected, (int)PrefsManager.GetObj(PrefsTypes.Prestige));
+        Stock.instance.Add(1018, 3);
+        expected += 3;
 
         SocialNetworking.instance.SyncUserDataWebRequest();
         WaitForServerCoins(4402);
@@ -206,6 +208,31 @@ public class SocialTests
         var me = PrestigeManager.PrestigeData.Values.Single(p => p.Id == Me);
         Assert.Equal(expected, me.Rating);
         Assert.Equal(me.Rank, prestige.MyRank);
+    }
+
+    // Jobs 44, 43: the top panel's prestige entry opens the rating window at its prestige section with its two tabs;
+    // while nobody is signed in it asks for a Facebook login, whose cancel leaves the player signed out.
+    [Fact]
+    public void PrestigeSectionShowsItsTabsAndAsksForALogin()
+    {
+        SystemSupport.StartIsland(level: 3);
+        GoalsSupport.UnitsLoaded();
+        SystemSupport.CloseWindows();
+        Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenPrestigeWindow);
+        var login = SystemSupport.Opened<LoginNoticeWindow>(WindowUtility.loginNoticeWindow);
+        EngineLoop.Step();
+        var section = WindowManager.instance.GetWindow(WindowUtility.superRatingWindow)
+            .GetComponentInChildren<UI.Windows.SuperRatingWindow.PrestigeWindow.PrestigeWindow>(true);
+        var tabs = section.GetComponentsInChildren<UI.Windows.SuperRatingWindow.PrestigeWindow.PrestigeWindowTab>(true);
+        Assert.Equal(new[] { Lang.localeDictionary["flash:1544020166809"], Lang.localeDictionary["flash:1521539470553"] },
+            tabs.Select(t => GoalsSupport.Field<UILabel>(t, "title").text));
+        Assert.Equal(Lang.localeDictionary["flash:1477491163779"], login.messageLabel.text);
+
+        login.Login();
+
+        Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.loginNoticeWindow));
+        Assert.False(FacebookManager.IsLoggedToFB);
+        Assert.Equal(0, (int)PrefsManager.GetObj(PrefsTypes.NeedConnectFb));
     }
 
     // Job 45: rating competition
