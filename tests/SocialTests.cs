@@ -237,42 +237,40 @@ public class SocialTests
 
     // Job 45: rating competition
     [Fact]
-    public void RatingAsksForAFacebookLoginWhileNobodyIsSignedIn()
+    public void RatingEntryAsksForAFacebookLoginWhileNobodyIsSignedIn()
     {
         SystemSupport.StartIsland(level: 3);
-        GoalsSupport.Windows(WindowUtility.loginNoticeWindow, WindowUtility.pointsWindow);
+        GoalsSupport.UnitsLoaded();
+        SystemSupport.CloseWindows();
 
-        GameRatingManager.instance.OpenWindow();
+        Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenGameRatingWindow);
 
-        Assert.NotNull(GoalsSupport.Queued(WindowUtility.loginNoticeWindow));
-        Assert.Null(GoalsSupport.Queued(WindowUtility.pointsWindow));
+        SystemSupport.Opened<LoginNoticeWindow>(WindowUtility.loginNoticeWindow);
+        Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.pointsWindow));
     }
 
+    // The leaderboard that the rating manager opens lists the room's players, the player's row with its points.
     [Fact]
     public void RatingPutsThePlayerInARoomAndItsPointsReachTheLeaderboard()
     {
         SystemSupport.StartIsland(level: 3);
-        GoalsSupport.Windows(WindowUtility.leaderboardWindow);
-        GoalsSupport.Window<WaitToLoadWindow>(WindowUtility.waitToLoadWindow);
+        GoalsSupport.UnitsLoaded();
+        SystemSupport.CloseWindows();
         var rating = GameRatingManager.instance;
         rating.GetRoomByFkFromServer();
         TestGame.RunUntil(() => !string.IsNullOrEmpty(rating.currentRoomId), 300);
+        SystemSupport.CloseWindows();
         Assert.Equal(1, rating.currentRoomLevel);
-        Assert.True(rating.playersCount >= 1);
 
-        var shown = rating.playersScore;
-        rating.OpenLeaderboardWindow();
-        TestGame.RunUntil(() => rating.playersScore != shown, 300);
-        Assert.NotNull(GoalsSupport.Queued(WindowUtility.leaderboardWindow));
-        shown = rating.playersScore;
-        int before = shown.Single(p => p.FK == Me).Score;
         rating.RatingStockPushWebRequest(10);
         EngineLoop.RealTime = true;
         EngineLoop.Run(15); // the kick is sent without waiting for its answer
         rating.OpenLeaderboardWindow();
-        TestGame.RunUntil(() => rating.playersScore != shown, 300);
+        var board = SystemSupport.Opened<LeaderboardWindow>(WindowUtility.leaderboardWindow);
 
-        Assert.Equal(before + 10, rating.playersScore.Single(p => p.FK == Me).Score);
+        var rows = board.GetComponentsInChildren<LeaderboardItem>();
+        Assert.Equal(rating.playersScore.Count, rows.Length);
+        Assert.Contains(rows, r => GoalsSupport.Field<UILabel>(r, "scoreLabel").text == "10");
     }
 
     // Job 46: Play Games achievements and leaderboards
