@@ -30,8 +30,8 @@ public static class Program
         "AppsFlyerManager", "GoogleStatistic", "AdsManager", "LocalNotificationManager",
         "EverydayBonusManager+EverydayFriendsGifts", "RetentionManager", "PrestigeManager", "CollectionManager",
         "CalendarWindowController", "NetworkManager", "InterfaceManager", "ButtonManager", "DailyQuestManager",
-        "AnnuityManager", "FindUtil", "ToolTipManager", "MaterialManager", "ParticleManager", "Treasures", "Hand", "DuplicateController",
-        "ConfirmReplacePanel", "ResourceHighlight", "WorkersController", "ResourceHand+SpriteRenderer", "UnitsManager", "LoadManager",
+        "AnnuityManager", "FindUtil", "MaterialManager", "ParticleManager", "Treasures", "Hand", "DuplicateController",
+        "ConfirmReplacePanel", "ResourceHighlight", "WorkersController", "ResourceHand+SpriteRenderer", "ToolTipManager", "UnitsManager", "LoadManager",
     };
 
     static readonly string[] LoadLevelScripts = { "NetworkManager", "LoadLevel" };

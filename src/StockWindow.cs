@@ -84,10 +84,6 @@ public class StockWindow : Window
 	private static Dictionary<int, string> _sidTitleDictionary;
 	private string _paginatorSeparator;
 	
-	public StockWindow()
-	{
-	}
-
 	public StockWindow(Collider backgroundCloseCollider)
 	{
 		BackgroundCloseCollider = backgroundCloseCollider;

@@ -1,6 +1,8 @@
 // Stand-in for the engine's UnityEngine.GameObject: components, active state, hierarchy search, tags, SendMessage.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -82,7 +84,9 @@ namespace UnityEngine
             adding = this;
             try
             {
-                var c = (Component)Activator.CreateInstance(type, true);
+                // A script with no parameterless constructor is made without one, as the engine makes it.
+                var c = (Component)(type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null
+                    ? Activator.CreateInstance(type, true) : RuntimeHelpers.GetUninitializedObject(type));
                 Cloner.InitSerialized(c);
                 c.gameObjectRef = this;
                 components.Add(c);
