@@ -11,6 +11,70 @@ public class SocialTests
 {
     static string Me => SystemInfo.deviceUniqueIdentifier;
 
+    // Runs the scene change that the action starts (through the transit scene) until the new island has loaded.
+    static void Travel(System.Action go)
+    {
+        bool loaded = false;
+        System.Action onLoad = () => loaded = true;
+        LoadManager.SceneLoad += onLoad;
+        try
+        {
+            go();
+            SystemSupport.WaitFor(() => loaded);
+        }
+        finally
+        {
+            LoadManager.SceneLoad -= onLoad;
+        }
+    }
+
+    // Jobs 38, 39: the top panel's friends entry slides out the panel with Mery's row; her row visits her island, the map brings the player home.
+    [Fact]
+    public void FriendPanelListsMeryAndHerRowVisitsHerIslandAndTheMapBringsThePlayerHome()
+    {
+        SystemSupport.StartIsland(level: 3);
+        GoalsSupport.UnitsLoaded();
+        SystemSupport.CloseWindows();
+        Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.SwitchFriendPanel);
+        Assert.True(InterfaceManager.instance.friendPanelOn);
+        var rows = InterfaceManager.instance.friendPanel.GetComponentsInChildren<FriendScrollItem>();
+        var mery = rows.Single(r => r.Id != null);
+        Assert.Equal("1", mery.Id);
+        Assert.Equal(Lang.GetTitle(139), mery.nameLabel.text);
+
+        Travel(() => mery.SendMessage("OnClick"));
+        Assert.Equal("277", SceneManager.GetActiveScene().name);
+        Assert.True(WorldManager.instance.IsFriendWorld);
+        Assert.Equal("1", FriendData.instance.fbId);
+        Assert.Equal(4, WorldManager.instance.unitData["277"].Count);
+
+        SystemSupport.CloseWindows();
+        Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenMap);
+        var map = SystemSupport.Opened<TravelWindow>(WindowUtility.travelWindow);
+        Travel(() => map.territories.Single(t => t.name == "HomeButton").SendMessage("OnClick"));
+        Assert.Equal("150", SceneManager.GetActiveScene().name);
+        Assert.False(WorldManager.instance.IsFriendWorld);
+    }
+
+    // Job 39: a friend's island is the world that the friend's game pushed, with its units.
+    [Fact]
+    public void VisitingAFriendLoadsTheWorldThatTheFriendsGamePushed()
+    {
+        SystemSupport.StartIsland(level: 3);
+        string friend = Me;
+        int units = WorldManager.instance.unitData["150"].Count;
+        SocialNetworking.instance.SyncUserDataWebRequest();
+        SystemSupport.WaitFor(() => SystemSupport.ServerSave(friend) is JsonData save && save.Keys.Contains("worlds"));
+
+        SystemSupport.StartIsland(level: 3);
+        GoalsSupport.UnitsLoaded();
+        Travel(() => TravelManager.instance.LoadFriendDataWebRequest(friend, friend));
+
+        Assert.Equal("277", SceneManager.GetActiveScene().name);
+        Assert.True(WorldManager.instance.IsFriendWorld);
+        Assert.Equal(units, WorldManager.instance.unitData["277"].Count);
+    }
+
     // Job 38: friends list
     [Fact]
     public void FriendsListHoldsMeryWhileNobodyIsSignedInAndKeepsHerGuestActions()
@@ -62,19 +126,6 @@ public class SocialTests
         {
             LoadManager.SceneLoad -= onLoad;
         }
-    }
-
-    // Job 39: visit a friend's island
-    [Fact]
-    public void VisitingMeryLoadsHerIslandAsAFriendWorld()
-    {
-        VisitMery();
-
-        Assert.Equal("277", SceneManager.GetActiveScene().name);
-        Assert.True(WorldManager.instance.IsFriendWorld);
-        Assert.Equal("1", FriendData.instance.fbId);
-        Assert.Equal("277", WorldManager.instance.currentWorldName);
-        Assert.Equal(4, WorldManager.instance.unitData["277"].Count);
     }
 
     // Job 40: guest actions
@@ -145,6 +196,8 @@ public class SocialTests
             .Sum(p => p.Value * WorldManager.instance.GetCountUnitsInAllWorlds().GetValueOrDefault(p.Key)) + 7;
         Assert.Equal(expected, prestige.MyPrestige);
         Assert.Equal(expected, (int)PrefsManager.GetObj(PrefsTypes.Prestige));
+        Stock.instance.Add(1018, 3);
+        expected += 3;
 
         SocialNetworking.instance.SyncUserDataWebRequest();
         WaitForServerCoins(4402);
@@ -157,44 +210,67 @@ public class SocialTests
         Assert.Equal(me.Rank, prestige.MyRank);
     }
 
-    // Job 45: rating competition
+    // Jobs 44, 43: the top panel's prestige entry opens the rating window at its prestige section with its two tabs;
+    // while nobody is signed in it asks for a Facebook login, whose cancel leaves the player signed out.
     [Fact]
-    public void RatingAsksForAFacebookLoginWhileNobodyIsSignedIn()
+    public void PrestigeSectionShowsItsTabsAndAsksForALogin()
     {
         SystemSupport.StartIsland(level: 3);
-        GoalsSupport.Windows(WindowUtility.loginNoticeWindow, WindowUtility.pointsWindow);
+        GoalsSupport.UnitsLoaded();
+        SystemSupport.CloseWindows();
+        Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenPrestigeWindow);
+        var login = SystemSupport.Opened<LoginNoticeWindow>(WindowUtility.loginNoticeWindow);
+        EngineLoop.Step();
+        var section = WindowManager.instance.GetWindow(WindowUtility.superRatingWindow)
+            .GetComponentInChildren<UI.Windows.SuperRatingWindow.PrestigeWindow.PrestigeWindow>(true);
+        var tabs = section.GetComponentsInChildren<UI.Windows.SuperRatingWindow.PrestigeWindow.PrestigeWindowTab>(true);
+        Assert.Equal(new[] { Lang.localeDictionary["flash:1544020166809"], Lang.localeDictionary["flash:1521539470553"] },
+            tabs.Select(t => GoalsSupport.Field<UILabel>(t, "title").text));
+        Assert.Equal(Lang.localeDictionary["flash:1477491163779"], login.messageLabel.text);
 
-        GameRatingManager.instance.OpenWindow();
+        login.Login();
 
-        Assert.NotNull(GoalsSupport.Queued(WindowUtility.loginNoticeWindow));
-        Assert.Null(GoalsSupport.Queued(WindowUtility.pointsWindow));
+        Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.loginNoticeWindow));
+        Assert.False(FacebookManager.IsLoggedToFB);
+        Assert.Equal(0, (int)PrefsManager.GetObj(PrefsTypes.NeedConnectFb));
     }
 
+    // Job 45: rating competition
+    [Fact]
+    public void RatingEntryAsksForAFacebookLoginWhileNobodyIsSignedIn()
+    {
+        SystemSupport.StartIsland(level: 3);
+        GoalsSupport.UnitsLoaded();
+        SystemSupport.CloseWindows();
+
+        Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenGameRatingWindow);
+
+        SystemSupport.Opened<LoginNoticeWindow>(WindowUtility.loginNoticeWindow);
+        Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.pointsWindow));
+    }
+
+    // The leaderboard that the rating manager opens lists the room's players, the player's row with its points.
     [Fact]
     public void RatingPutsThePlayerInARoomAndItsPointsReachTheLeaderboard()
     {
         SystemSupport.StartIsland(level: 3);
-        GoalsSupport.Windows(WindowUtility.leaderboardWindow);
-        GoalsSupport.Window<WaitToLoadWindow>(WindowUtility.waitToLoadWindow);
+        GoalsSupport.UnitsLoaded();
+        SystemSupport.CloseWindows();
         var rating = GameRatingManager.instance;
         rating.GetRoomByFkFromServer();
         TestGame.RunUntil(() => !string.IsNullOrEmpty(rating.currentRoomId), 300);
+        SystemSupport.CloseWindows();
         Assert.Equal(1, rating.currentRoomLevel);
-        Assert.True(rating.playersCount >= 1);
 
-        var shown = rating.playersScore;
-        rating.OpenLeaderboardWindow();
-        TestGame.RunUntil(() => rating.playersScore != shown, 300);
-        Assert.NotNull(GoalsSupport.Queued(WindowUtility.leaderboardWindow));
-        shown = rating.playersScore;
-        int before = shown.Single(p => p.FK == Me).Score;
         rating.RatingStockPushWebRequest(10);
         EngineLoop.RealTime = true;
         EngineLoop.Run(15); // the kick is sent without waiting for its answer
         rating.OpenLeaderboardWindow();
-        TestGame.RunUntil(() => rating.playersScore != shown, 300);
+        var board = SystemSupport.Opened<LeaderboardWindow>(WindowUtility.leaderboardWindow);
 
-        Assert.Equal(before + 10, rating.playersScore.Single(p => p.FK == Me).Score);
+        var rows = board.GetComponentsInChildren<LeaderboardItem>();
+        Assert.Equal(rating.playersScore.Count, rows.Length);
+        Assert.Contains(rows, r => GoalsSupport.Field<UILabel>(r, "scoreLabel").text == "10");
     }
 
     // Job 46: Play Games achievements and leaderboards

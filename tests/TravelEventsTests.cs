@@ -1,33 +1,55 @@
 using System;
+using System.Linq;
 using LitJson;
 using SaveManagerNamespace;
 using UnityEngine.SceneManagement;
+using UnityEngine;
 using Xunit;
 
 public class TravelEventsTests
 {
-    // Job 47: travelling to another own island saves, passes the transit scene and loads that island.
-    [Fact]
-    public void TravelLoadsTheOtherIsland()
+    // Runs the scene change that the action starts (through the transit scene) until the new island has loaded.
+    static void Travel(Action go)
     {
-        SystemSupport.StartIsland();
-        Stock.instance.Add(20, 7);
         bool loaded = false;
         Action onLoad = () => loaded = true;
         LoadManager.SceneLoad += onLoad;
         try
         {
-            TravelManager.instance.LoadTerritory("420");
+            go();
             SystemSupport.WaitFor(() => loaded);
         }
         finally
         {
             LoadManager.SceneLoad -= onLoad;
         }
+    }
+
+    static TerritoryItem Island(string name) =>
+        SystemSupport.Opened<TravelWindow>(WindowUtility.travelWindow).territories.Single(t => t.name == name);
+
+    // Job 47: the map's island flies there under the travel load window (saving, through the transit scene); its home button flies back.
+    [Fact]
+    public void TravelMapFliesToTheOtherIslandAndBack()
+    {
+        SystemSupport.StartIsland();
+        SystemSupport.CloseWindows();
+        Stock.instance.Add(20, 7);
+        var panel = UnityEngine.Object.FindObjectOfType<ButtonManager>();
+        panel.OpenWindow(OpenWindowFromPanel.OpenMap);
+        Travel(() => Island("420").SendMessage("OnClick"));
         Assert.Equal("420", SceneManager.GetActiveScene().name);
         Assert.Equal("420", WorldManager.instance.currentWorldName);
         Assert.Equal("420", PrefsManager.GetObj(PrefsTypes.LastSceneName));
         Assert.Equal(12, Stock.instance.GetMaterialCount(20));
+        Assert.Null(GameObject.Find("TravelLoadWindow_clone"));
+
+        SystemSupport.CloseWindows();
+        panel = UnityEngine.Object.FindObjectOfType<ButtonManager>();
+        panel.OpenWindow(OpenWindowFromPanel.OpenMap);
+        Travel(() => Island("150").SendMessage("OnClick"));
+        Assert.Equal("150", SceneManager.GetActiveScene().name);
+        Assert.Equal("150", PrefsManager.GetObj(PrefsTypes.LastSceneName));
     }
 
     // Job 48: on a treasure island materials go to the island's own stock; currencies stay shared.
@@ -114,6 +136,29 @@ public class TravelEventsTests
         Assert.Equal(0, game.GetRewardWaitTaken());
     }
 
+    // Job 54: the trading post's window lists its orders; delivering the selected one takes its materials and pays its reward.
+    [Fact]
+    public void TradingPostOrderIsDelivered()
+    {
+        SystemSupport.StartIsland();
+        GoalsSupport.UnitsLoaded();
+        SystemSupport.CloseWindows();
+        Stock.instance.Add(20, 10);
+        EconomySupport.Unit<Trade>().OpenWindow();
+        var window = SystemSupport.Opened<OrdersWindow>(WindowUtility.ordersWindow);
+        EconomySupport.Wait(0.5f);
+        OrderItemVO order = window.GetComponentsInChildren<OrderItem>()[0].OrderVO;
+        Assert.Equal(OrderItemVO.Ready, order.state);
+        var need = order.getRequireList().Single();
+        int coins = Stock.instance.GetMaterialCount(Stock.COINS), has = Stock.instance.GetMaterialCount(need.Key);
+
+        window.OnOrderCompleteClick();
+
+        Assert.Equal(has - need.Value, Stock.instance.GetMaterialCount(need.Key));
+        Assert.Equal(coins + order.coinsReward, Stock.instance.GetMaterialCount(Stock.COINS));
+        Assert.NotSame(order, window.GetComponentsInChildren<OrderItem>()[0].OrderVO);
+    }
+
     // Job 54: a trading-post order asks for a material of the player's level and pays by its count.
     [Fact]
     public void OrderAsksForAnUnlockedMaterial()
@@ -130,5 +175,24 @@ public class TravelEventsTests
             Assert.Equal(need.count, order.expReward);
             Assert.Equal(need.count <= 5 ? OrderItemVO.Ready : OrderItemVO.InProgress, order.state);
         }
+    }
+
+    // Job 55: the barter hut's window lists its offers; a row swaps the wanted material for the offered one.
+    [Fact]
+    public void BarterHutSwapsMaterials()
+    {
+        EconomySupport.StartIsland(units: units => { EconomySupport.Put(units, 20, 93, 12, 3); units["20"]["level"] = 1; });
+        SystemSupport.CloseWindows();
+        Stock.instance.Add(20, 10);
+        int wanted = Stock.instance.GetMaterialCount(20), offered = Stock.instance.GetMaterialCount(22);
+        EconomySupport.Unit<Barter>().OpenWindow();
+        var row = Assert.Single(SystemSupport.Opened<BarterWindow>(WindowUtility.barterWindow).GetComponentsInChildren<BarterItem>());
+        Assert.Equal(wanted + "/5", row.WantItem.countLabel.text);
+
+        row.Exchange();
+
+        Assert.Equal(wanted - 5, Stock.instance.GetMaterialCount(20));
+        Assert.Equal(offered + 2, Stock.instance.GetMaterialCount(22));
+        Assert.Equal(wanted - 5 + "/5", row.WantItem.countLabel.text);
     }
 }
