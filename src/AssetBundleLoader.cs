@@ -9,7 +9,7 @@ using UnityEngine;
 
 /// <summary>
 /// Loads the game's data before the first scene: the path model, every data model it lists and
-/// the locale of the current language, all from the data shipped in Resources, then raises the
+/// the locales of every language, all from the data shipped in Resources, then raises the
 /// events the start waits for. Unit and territory prefabs are taken from Resources on demand.
 /// </summary>
 public class AssetBundleLoader : MonoBehaviour
@@ -154,22 +154,20 @@ public class AssetBundleLoader : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Every language's locale, as the locales bundle holds them, so that Lang finds the one it asks for.
+    /// </summary>
     private void LoadLocale()
     {
-        string language = PrefsManager.GetObj(PrefsTypes.CurrentLanguage).ToString();
-        var file = (TextAsset)Resources.Load(LOCALES_PATH + language, typeof(TextAsset));
-        if (file == null)
+        foreach (var file in Resources.LoadAll<TextAsset>(LOCALES_PATH))
         {
-            Debug.LogError("No locale file: " + LOCALES_PATH + language);
-            return;
+            var localesData = ScriptableObject.CreateInstance<LocalesData>();
+            localesData.name = file.name;
+            localesData.curLanguage = file.name;
+            localesData.localeDictionary = new SerializableDictionaryStrStr();
+            localesData.UpdateLanguage(new MemoryStream(file.bytes));
+            dataFromBundles[file.name] = localesData;
         }
-
-        var localesData = ScriptableObject.CreateInstance<LocalesData>();
-        localesData.name = language;
-        localesData.curLanguage = language;
-        localesData.localeDictionary = new SerializableDictionaryStrStr();
-        localesData.UpdateLanguage(new MemoryStream(file.bytes));
-        dataFromBundles[language] = localesData;
     }
 
     /// <summary>

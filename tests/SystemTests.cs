@@ -234,23 +234,54 @@ public class SystemTests
         Assert.Equal("Coins", Lang.GetTitle(Stock.COINS));
     }
 
-    // Job 65: sound and music switched off stay off after the next load.
+    static SettingsWindow OpenSettings()
+    {
+        SystemSupport.CloseWindows();
+        UnityEngine.Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenCloseSettingsWindow);
+        return SystemSupport.Opened<SettingsWindow>(WindowUtility.settingsWindow);
+    }
+
+    // Job 64: a language chosen in the settings is saved, its texts are loaded and the island reloads in it.
+    [Fact]
+    public void LanguageChosenInTheSettings()
+    {
+        SystemSupport.StartIsland();
+        OpenSettings().OpenLanguageWindow();
+        var window = SystemSupport.Opened<ChooseLangWindow>(WindowUtility.chooseLangWindow);
+        EngineLoop.Step();
+        Assert.True(window.transform.Find("en/Tick").gameObject.activeSelf);
+        window.transform.Find("de").GetComponent<ChooseLangItem>().SetLang();
+        Assert.Equal("de", PrefsManager.GetObj(PrefsTypes.CurrentLanguage));
+        Assert.Equal("Münzen", Lang.GetTitle(Stock.COINS));
+        GoalsSupport.UnitsLoaded();
+        Assert.Equal("Münzen", Lang.GetTitle(Stock.COINS));
+
+        // A saved language other than the device's is the one the next start loads.
+        TestGame.StartIsland();
+        Assert.Equal("de", Lang.GetCurrLanguage());
+        Assert.Equal("Münzen", Lang.GetTitle(Stock.COINS));
+    }
+
+    // Job 65: sound and music switched off in the settings stay off after the next load.
     [Fact]
     public void SoundTogglesAreKept()
     {
         SystemSupport.StartIsland();
+        SettingsWindow settings = OpenSettings();
         Assert.True(SoundManager.Instance.IsPlaySoundEfx);
-        SoundManager.Instance.IsPlaySoundEfx = false;
-        SoundManager.Instance.IsPlaySoundMusic = false;
+        GoalsSupport.Field<UIToggle>(settings, "soundToggle").value = false;
+        GoalsSupport.Field<UIToggle>(settings, "musicToggle").value = false;
+        Assert.False(SoundManager.Instance.IsPlaySoundEfx);
         Assert.True(SoundManager.Instance.birdsSource.mute);
 
         SystemSupport.ReloadIsland();
         Assert.False(SoundManager.Instance.IsPlaySoundEfx);
         Assert.False(SoundManager.Instance.IsPlaySoundMusic);
         Assert.Equal(1, PrefsManager.GetObj(PrefsTypes.PlaySoundEfx));
+        Assert.False(GoalsSupport.Field<UIToggle>(OpenSettings(), "soundToggle").value);
     }
 
-    // Job 66: a reminder switched off stays off; going to the background schedules the others.
+    // Job 66: a reminder switched off stays off; going to the background schedules the others, each due after its delay.
     [Fact]
     public void RemindersFollowTheSettings()
     {
@@ -264,7 +295,54 @@ public class SystemTests
         EngineLoop.Pause(true);
         Assert.Contains(Notifications.Scheduled, n => (n.Id & 0xFFFF) == (int)NotificationEventType.ComeBack);
         Assert.DoesNotContain(Notifications.Scheduled, n => (n.Id & 0xFFFF) == (int)NotificationEventType.EnergyRestored);
+        // The last come-back reminder is the 90-day one.
+        Assert.InRange(Notifications.Scheduled.Last(n => (n.Id & 0xFFFF) == (int)NotificationEventType.ComeBack).Delay.TotalDays, 89.99, 90);
         EngineLoop.Pause(false);
+    }
+
+    // Job 66: a reminder switched off in the push settings is saved.
+    [Fact]
+    public void PushSettingsAreSaved()
+    {
+        SystemSupport.StartIsland();
+        OpenSettings().OnPushSettingsButtonClick();
+        var push = SystemSupport.Opened<PushSettingsWindow>(WindowUtility.pushSettingsWindow);
+        EngineLoop.Step();
+        Assert.True(GoalsSupport.Field<UIToggle>(push, "harvestToggle").value);
+        push.OnToggleChange(push.Harvest);
+        push.OnSaveButtonClick();
+        Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.pushSettingsWindow));
+        int saved = (int)PrefsManager.GetObj(PrefsTypes.PushIDS);
+        Assert.NotEqual(0, saved & push.Harvest);
+    }
+
+    // Job 67: clearing the cache forgets the bundles' versions behind the wait window.
+    [Fact]
+    public void ClearCacheForgetsTheBundles()
+    {
+        SystemSupport.StartIsland();
+        PrefsManager.SetObj(PrefsTypes.BundleVersionData, "{\"units\":3}");
+        OpenSettings().OnClearCacheClick();
+        SystemSupport.Opened<WaitToLoadWindow>(WindowUtility.waitToLoadWindow);
+        Assert.Equal(string.Empty, PrefsManager.GetObj(PrefsTypes.BundleVersionData));
+        EconomySupport.Wait(2.1f);
+        Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.waitToLoadWindow));
+    }
+
+    // Job 68: a report with a valid address reaches the server once; a wrong address sends nothing.
+    [Fact]
+    public void ReportReachesTheServer()
+    {
+        SystemSupport.StartIsland();
+        SettingsWindow settings = OpenSettings();
+        string uid = User.instance.userID;
+        int Reports() => SystemSupport.ServerState()["reports"]?.AsArray().Count(r => (string)r["uID"] == uid) ?? 0;
+        settings.SendToServer("The Bakery Is Stuck", "not-an-address");
+        settings.SendToServer("The Bakery Is Stuck", "Player@Example.com");
+        SystemSupport.WaitFor(() => Reports() == 1);
+        var report = SystemSupport.ServerState()["reports"].AsArray().Last(r => (string)r["uID"] == uid);
+        Assert.Equal("the bakery is stuck", (string)report["msg"]);
+        Assert.Equal("player@example.com", (string)report["email"]);
     }
 
     // Job 69: the rate prompt's "don't show again" choice is saved with the user and read back.

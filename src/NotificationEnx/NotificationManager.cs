@@ -125,9 +125,8 @@ namespace NotificationEnx {
         }
 
         private void AddOrUpdateNotification(int id, T data) {
-            // The cast binds to Delay_ms before dividing, so milliseconds are truncated to whole
-            // seconds, e.g. now 1000 with 90500 ms gives due time 1090.
-            var unixTime = _notificationHandler.GetNowUnixTime() + (uint) data.Delay_ms/1000;
+            // Milliseconds are truncated to whole seconds, e.g. now 1000 with 90500 ms gives due time 1090.
+            var unixTime = _notificationHandler.GetNowUnixTime() + (uint) (data.Delay_ms/1000);
 
             // A typename that is already pending is overwritten with its new due time.
             if(Notifications.ContainsKey(id))
