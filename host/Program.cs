@@ -75,13 +75,11 @@ public static class Program
     // The window prefabs that WindowManager.windowsPrefabs lists, by name, with their script alone (the others
     // are files under Prefabs/Windows/): those that the start itself opens or reads (the top panel shows the empty loader until the units have
     // loaded; CalendarWindowController takes its view at start; the first start's cutscene talks in
-    // the tutorial window; a returning player is asked to rate the game and shown the sales; a tower
-    // takes its window when it starts).
+    // the tutorial window; a tower takes its window when it starts).
     static readonly (string name, string script)[] Windows =
     {
         ("EmptyLoaderWindow", "EmptyPreloaderWindow"), ("CalendarWindow", "CalendarWindowView"),
-        ("TutorialWindow", "TutorialWindow"), ("RateWindow", "RateWindow"), ("SuperBankWindow", "SuperBankWindow"),
-        ("HFloorsWindow", "HFloorsWindow"),
+        ("TutorialWindow", "TutorialWindow"), ("HFloorsWindow", "HFloorsWindow"),
     };
 
     // The zones that each island's Island object lists (zoneManager): a zone's sid (ZonesDataModel) and

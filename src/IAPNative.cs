@@ -151,6 +151,8 @@ public class IAPNative : IStoreListener
     public void OnPurchaseFailed(Product product, PurchaseFailureReason reason)
     {
         Debug.LogWarning("Purchase of " + product.definition.storeSpecificId + " failed: " + reason);
+        if (currentOrder != null)
+            StatisticsCollector.instance.SendOrderStatistics(new PurchaseEventArgs(product), currentOrder, false);
         currentOrder = null;
         currentItem = null;
     }

@@ -10,26 +10,33 @@ public class MonetisationTests
 {
     const int HandfulOfCoins = 278;
 
-    // Job 56: a coins pack bought in the bank gives nothing unless the store says it was paid.
+    // Job 56: a coins pack bought in the bank (the coins entry of the top panel) gives nothing unless the store says it was paid.
     [Fact]
     public void BankPackIsGrantedOnlyWhenPaid()
     {
         SystemSupport.StartIsland();
-        var pack = SystemSupport.Wired<BankItem>(false);
-        pack.countLabel2 = null; // a one-prize tile has no second prize
-        pack.Initialize(GameData.GetModel<BankItemDataModel>().GetBankItem(HandfulOfCoins));
+        SystemSupport.CloseWindows();
+        UnityEngine.Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenBankCoins);
+        var bank = SystemSupport.Opened<SuperBank.SuperBankWindow>(WindowUtility.superBankWindow).GetComponentInChildren<BankWindow>();
+        EngineLoop.Step();
+        Assert.True(bank.coinsGrid.activeSelf);
+        Assert.Equal(2, bank.setsGrid.childCount);
+        var pack = bank.coinsGrid.GetComponentsInChildren<BankItem>().Single(i => i.GetSid() == HandfulOfCoins.ToString());
+        Assert.Equal("500", pack.countLabel.text.Trim());
         int coins = Stock.instance.GetMaterialCount(Stock.COINS);
+        string uid = User.instance.userID;
+        bool Reported(string status) => SystemSupport.ServerState()["orders"]?.AsArray().Any(o => (string)o["uID"] == uid
+            && ((string)o["order"]).Contains("\"sid\":\"" + HandfulOfCoins + "\"") && ((string)o["order"]).Contains("\"status\":\"" + status + "\"")) == true;
 
         pack.BuyIapWithReward();
         Assert.Equal(coins, Stock.instance.GetMaterialCount(Stock.COINS));
         Assert.Null(IAPNative.Instance.GetSaveData());
+        SystemSupport.WaitFor(() => Reported("0"));
 
         UnityPurchasing.ApproveNextPurchase();
         pack.BuyIapWithReward();
         Assert.Equal(coins + 500, Stock.instance.GetMaterialCount(Stock.COINS));
-        string uid = User.instance.userID;
-        SystemSupport.WaitFor(() => SystemSupport.ServerState()["orders"]?.AsArray()
-            .Any(o => (string)o["uID"] == uid && ((string)o["order"]).Contains("\"sid\":\"" + HandfulOfCoins + "\"")) == true);
+        SystemSupport.WaitFor(() => Reported("1"));
     }
 
     // Job 57: a subscription costs gems, pays its bonus at once and its daily bonus once a day.
