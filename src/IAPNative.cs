@@ -63,6 +63,18 @@ public class IAPNative : IStoreListener
         {
             builder.AddProduct(product.IapName, ProductType.Consumable);
         }
+        // The promos are sold by their price: one product for each price of the actions.
+        var promos = new HashSet<string>();
+        JsonData actions = SalesManager.Instance.ActionsJsonData["actions"];
+        foreach (string id in actions.Keys)
+        {
+            if (!actions[id].Keys.Contains("price") || !actions[id]["price"].Keys.Contains("Android"))
+                continue;
+            var iap = new PromoWindowIAP();
+            iap.UpdateData(actions[id]["price"]["Android"].ToString(), id);
+            if (promos.Add(iap.GetIapType().IapName))
+                builder.AddProduct(iap.GetIapType().IapName, ProductType.Consumable);
+        }
         UnityPurchasing.Initialize(this, builder);
     }
 
@@ -142,6 +154,8 @@ public class IAPNative : IStoreListener
         }
 
         GiveReward(currentItem, currentOrder.bonus == "1");
+        if (currentItem is PromoWindowIAP)
+            SalesManager.Instance.BuyAction(currentItem.GetSid());
         StatisticsCollector.instance.SendOrderStatistics(e, currentOrder, true);
         currentOrder = null;
         currentItem = null;

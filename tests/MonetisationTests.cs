@@ -78,26 +78,45 @@ public class MonetisationTests
         Assert.True(sales._actionsArchive["1"].buyed);
     }
 
-    // Rule of job 58: an action opens the window of its kind; the premium window counts down its offer's time.
-    [Fact]
-    public void AnActionOpensTheWindowOfItsKind()
+    static void StartWithSales()
     {
         SystemSupport.StartIsland();
         SystemSupport.WaitFor(() => ActionsFromServer.IsReady);
         EngineLoop.Step();
-        GoalsSupport.Windows(WindowUtility.promoWindow);
-        var premium = GoalsSupport.Window<PremiumSaleWindow>(WindowUtility.premiumSaleWindow);
-        premium.grid.AddComponent<UIGrid>();
-        GoalsSupport.UnitsLoaded();
-        WindowManager.instance.ClearQueue();
+        SystemSupport.CloseWindows();
+    }
 
+    // Job 58: a promo shown in its window pays its items only when the store says it was paid, and a paid one leaves the offers.
+    [Fact]
+    public void PromoIsRewardedOnlyWhenPaid()
+    {
+        StartWithSales();
         WindowManager.instance.helper.OpenActionWindow("1");
-        Assert.Equal("1", GoalsSupport.Queued(WindowUtility.promoWindow)["saleId"]);
-        WindowManager.instance.ClearQueue();
+        var promo = SystemSupport.Opened<PromoWindow>(WindowUtility.promoWindow);
+        Assert.Equal("x1000", promo.grid.GetComponentInChildren<UIPromoItem>().transform.Find("Count").GetComponent<UILabel>().text);
+        int coins = Stock.instance.GetMaterialCount(Stock.COINS);
+
+        promo.BuyAction();
+        Assert.Equal(coins, Stock.instance.GetMaterialCount(Stock.COINS));
+        Assert.Contains("1_actions", SalesManager.Instance._offers.Keys);
+
+        UnityPurchasing.ApproveNextPurchase();
+        promo.BuyAction();
+        Assert.Equal(coins + 1000, Stock.instance.GetMaterialCount(Stock.COINS));
+        Assert.DoesNotContain("1_actions", SalesManager.Instance._offers.Keys);
+        Assert.True(SalesManager.Instance._actionsArchive["1"].buyed);
+    }
+
+    // Rule of job 58: an action opens the window of its kind; the premium window counts down its offer's time.
+    [Fact]
+    public void AnActionOpensTheWindowOfItsKind()
+    {
+        StartWithSales();
         WindowManager.instance.helper.OpenActionWindow("3");
-        var opened = WindowManager.instance.GetWindow<PremiumSaleWindow>(WindowUtility.premiumSaleWindow);
-        Assert.True(WindowManager.instance.IsWindowOpen(WindowUtility.premiumSaleWindow));
-        Assert.StartsWith("23:59:", opened.leftTimeLabel.text);
+        var premium = SystemSupport.Opened<PremiumSaleWindow>(WindowUtility.premiumSaleWindow);
+        Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.promoWindow));
+        Assert.StartsWith("23:59:", premium.leftTimeLabel.text);
+        Assert.Equal("Coins", premium.titleDecorLabel.text);
     }
 
     // Job 59: with no ad ready, asking for a rewarded video neither rewards nor counts a view.
