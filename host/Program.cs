@@ -50,6 +50,7 @@ public static class Program
     static readonly Dictionary<string, string> FieldPrefabs = new Dictionary<string, string>
     {
         ["Treasures.bonusItem"] = "Prefabs/Samples/bonusItemResource",
+        ["SalesPresenter.scrollItemPrefab"] = "Prefabs/Windows/Parts/SaleScrollItem",
     };
 
     // Names of the objects that the code tells apart by name (the tap menu's buttons).
@@ -170,6 +171,10 @@ public static class Program
                 Wire(script, 2);
             list.Add(copy);
         }
+        // The top panel's sales scroll: its up and down arrows and the bar that tells where it is.
+        var sales = UnityEngine.Object.FindObjectOfType<SalesPresenter>();
+        sales.salesButtons = new[] { new GameObject("Up"), new GameObject("Down") };
+        sales.scroll.verticalScrollBar = sales.scroll.gameObject.AddComponent<UIProgressBar>();
         // The music the scene holds: the clips that the sound manager names, the first on the music source.
         var sound = UnityEngine.Object.FindObjectOfType<SoundManager>();
         sound.audioClipArray = new List<AudioClip> { Resources.Load<AudioClip>("MainMusic"), Resources.Load<AudioClip>("MainMusic2") };

@@ -119,6 +119,21 @@ public class MonetisationTests
         Assert.Equal("Coins", premium.titleDecorLabel.text);
     }
 
+    // Job 58: the top panel's sale scroll shows each offer with its countdown, the cross-promotion too.
+    [Fact]
+    public void SaleScrollShowsEachOffer()
+    {
+        StartWithSales();
+        var presenter = UnityEngine.Object.FindObjectOfType<SalesPresenter>();
+        EngineLoop.Step();
+        Assert.Equal(new[] { "1", "2", "3" }, presenter.SaleScrollItems.Select(i => i.sid).OrderBy(s => s));
+        var promo = presenter.SaleScrollItems.Single(i => i.sid == "1");
+        Assert.InRange(promo.leftTime, 47 * 3600, 48 * 3600);
+        Assert.Equal(TimeConverter.timeToDays(promo.leftTime + 1), promo.transform.Find("Label").GetComponent<UILabel>().text);
+        EconomySupport.Wait(2);
+        Assert.Equal(3, presenter.SaleScrollItems.Count);
+    }
+
     // Job 59: with no ad ready, asking for a rewarded video neither rewards nor counts a view.
     [Fact]
     public void NoRewardWithoutAnAd()
