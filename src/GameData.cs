@@ -59,6 +59,8 @@ public class GameData
     private GameData()
     {
         modelsManager = new ScriptableDataManager();
+        AssetBundleLoader.OnBundlesLoaded += ReadBigSaleRubbyData;
+        User.UserLvlUp += InstanceOnUserLvlUp;
     }
 
     public LitJson.JsonData jsonData;
@@ -104,6 +106,7 @@ public class GameData
 
     private void InstanceOnUserLvlUp(int lvl)
     {
+        CheckBigsale(lvl.ToString());
     }
 
     private void CheckBigsale(string lvl)

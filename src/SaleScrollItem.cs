@@ -53,7 +53,7 @@ public class SaleScrollItem : MonoBehaviour, ISortable
 
         ActionData promo = SalesManager.Instance.GetPromo(sid);
         _actionType = promo.type;
-		int duration = (int)promo.duration;
+		int duration = actType == "bigsale" ? SalesManager.Instance.GetBigsale(sid).duration : (int)promo.duration;
 		// The offer key is sid + "_" + type, matching SalesManager._offers. If the key is absent,
 		// leftTime keeps its inspector value.
 		if (SalesManager.Instance._offers.ContainsKey(sid + "_" + actType))

@@ -227,6 +227,7 @@ public class SalesManager : MonoBehaviour, IStartManager
 		try
 		{
 			UpdatePromo("actions", _actionsArchive);
+			UpdatePromo("bigsale", _bigsaleArchive);
             TopPanelBridge.UIPanel.GetSalesPresenter().UpdateSalesScroll(_offers);
         }
 		catch (Exception ex)

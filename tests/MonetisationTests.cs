@@ -78,6 +78,22 @@ public class MonetisationTests
         Assert.True(sales._actionsArchive["1"].buyed);
     }
 
+    // Job 58: the big sale is offered from its level on, and reaching that level starts the gems sale.
+    [Fact]
+    public void BigSaleOpensAtItsLevel()
+    {
+        SystemSupport.StartIsland(level: 4);
+        SystemSupport.WaitFor(() => ActionsFromServer.IsReady);
+        EngineLoop.Step();
+        Assert.DoesNotContain("1_bigsale", SalesManager.Instance._offers.Keys);
+        Assert.Equal(0, PrefsManager.GetObj(PrefsTypes.BigSaleRubbyStarted));
+
+        User.instance.LevelUp();
+        Assert.Contains("1_bigsale", SalesManager.Instance._offers.Keys);
+        Assert.True(Advertising.AdvertisingEvents.Instance.EventIsStarted(Advertising.AdvertisingType.BIGSALE));
+        Assert.InRange(UnixTime.instance.GetNowTime() - (int)PrefsManager.GetObj(PrefsTypes.BigSaleRubbyStarted), 0, 5);
+    }
+
     static void StartWithSales()
     {
         SystemSupport.StartIsland();
@@ -119,19 +135,19 @@ public class MonetisationTests
         Assert.Equal("Coins", premium.titleDecorLabel.text);
     }
 
-    // Job 58: the top panel's sale scroll shows each offer with its countdown, the cross-promotion too.
+    // Job 58: the top panel's sale scroll shows each offer with its countdown, the cross-promotion and the big sale too.
     [Fact]
     public void SaleScrollShowsEachOffer()
     {
         StartWithSales();
         var presenter = UnityEngine.Object.FindObjectOfType<SalesPresenter>();
         EngineLoop.Step();
-        Assert.Equal(new[] { "1", "2", "3" }, presenter.SaleScrollItems.Select(i => i.sid).OrderBy(s => s));
-        var promo = presenter.SaleScrollItems.Single(i => i.sid == "1");
+        Assert.Equal(new[] { "1_actions", "1_bigsale", "2_actions", "3_actions" }, presenter.SaleScrollItems.Select(i => i.sid + "_" + i.actType).OrderBy(s => s));
+        var promo = presenter.SaleScrollItems.Single(i => i.sid == "1" && i.actType == "actions");
         Assert.InRange(promo.leftTime, 47 * 3600, 48 * 3600);
         Assert.Equal(TimeConverter.timeToDays(promo.leftTime + 1), promo.transform.Find("Label").GetComponent<UILabel>().text);
         EconomySupport.Wait(2);
-        Assert.Equal(3, presenter.SaleScrollItems.Count);
+        Assert.Equal(4, presenter.SaleScrollItems.Count);
     }
 
     // Job 59: with no ad ready, asking for a rewarded video neither rewards nor counts a view.
