@@ -175,7 +175,7 @@ public class SystemTests
         Assert.StartsWith((points + 1) + ",", PrefsManager.GetObj(PrefsTypes.TimeTraveler).ToString());
     }
 
-    // Job 63: a ban the server holds reaches the game, and a banned player's save is not pushed.
+    // Job 63: a ban the server holds reaches the game: a banned player's save is not pushed and the ban window stays.
     [Fact]
     public void BannedPlayersSaveIsNotPushed()
     {
@@ -194,11 +194,50 @@ public class SystemTests
             EngineLoop.RealTime = true;
             EngineLoop.Run(30);
             Assert.Equal(before, SystemSupport.ServerSave(uid)?.ToJson());
+
+            // The ban window shows the ban, has no way out and comes back when closed.
+            var ban = SystemSupport.Opened<CheaterWindow>(WindowUtility.cheaterWindow);
+            Assert.Equal("flash:1482934467543", ban.messageLabel.text);
+            Assert.False(ban.repairButton.activeSelf);
+            ban.CloseWindow();
+            SystemSupport.Opened<CheaterWindow>(WindowUtility.cheaterWindow);
         }
         finally
         {
             SystemSupport.Post("ctr", "admin", "act", "setban", "uID", uid, "ban", "NO_BAN");
         }
+    }
+
+    // Job 63: a save to repair is unbanned from the ban window's button, and the main save loads again.
+    [Fact]
+    public void RepairButtonLiftsTheBan()
+    {
+        SystemSupport.StartIsland();
+        string uid = SystemInfo.deviceUniqueIdentifier;
+        SaveManager.instance.SaveGame();
+        SystemSupport.WaitFor(() => SystemSupport.ServerSave(uid) != null);
+        SystemSupport.Post("ctr", "admin", "act", "setban", "uID", uid, "ban", "SAVE_REPAIR");
+        UnixTime.instance.CheckServerTimeWebRequest();
+        SystemSupport.WaitFor(() => UnixTime.instance.GetBanType() == BanType.SAVE_REPAIR);
+        SaveManager.instance.SaveGame();
+        var ban = SystemSupport.Opened<CheaterWindow>(WindowUtility.cheaterWindow);
+        Assert.True(ban.repairButton.activeSelf);
+
+        bool loaded = false;
+        Action onLoad = () => loaded = true;
+        LoadManager.SceneLoad += onLoad;
+        try
+        {
+            ban.OnRepairClick();
+            SystemSupport.WaitFor(() => loaded);
+        }
+        finally
+        {
+            LoadManager.SceneLoad -= onLoad;
+        }
+        Assert.Equal(BanType.NO_BAN, UnixTime.instance.GetBanType());
+        Assert.Equal(0, (int)SystemSupport.Post("ctr", "user", "act", "time", "uID", uid)["data"]["ban"]);
+        Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.cheaterWindow));
     }
 
     // Rule of job 63: a banned player whose server save is gone starts the game over.
