@@ -43,7 +43,7 @@ public static class Program
         "ApplicationLoader.loaderWindow", "TopPanel.salesPresenter", "TopPanelFriends.salesPresenter",
         "TopPanelFriends.guestActionTip", "TopPanelFriends.freeGuestActionTip", "TopPanel.purchaseTip",
         "SuperBankWindow.pager", "ConfirmReplacePanel.confirm", "ConfirmReplacePanel.cancel", "ConfirmReplacePanel.delete",
-        "ConfirmReplacePanel.rotate", "ConfirmReplacePanel.backToStock",
+        "ConfirmReplacePanel.rotate", "ConfirmReplacePanel.backToStock", "NetworkManager.needUpdateFromMarketWindow",
     };
 
     // Prefab fields that the scene sets to a prefab file (other than Prefabs/Samples/<field>).

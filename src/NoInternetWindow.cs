@@ -47,7 +47,8 @@ public class NoInternetWindow : Window
             SoundManager.Instance.PlaySingle("Click");
         // The window closes first, and the check runs 0.5 s later through InvokeProxy.
         CloseWindow();
-        InvokeProxy.Invoke(this, WaitCheckInternet, 0.5f); 
+        // The closed window runs no coroutine: the clock that is checked waits instead.
+        InvokeProxy.Invoke(UnixTime.instance, WaitCheckInternet, 0.5f); 
     }
     private void WaitCheckInternet()
     {

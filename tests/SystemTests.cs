@@ -384,15 +384,47 @@ public class SystemTests
         Assert.Equal("player@example.com", (string)report["email"]);
     }
 
-    // Job 69: the rate prompt's "don't show again" choice is saved with the user and read back.
+    // Job 69: the start asks a returning player to rate the game; rating is remembered, "don't show again" is saved with the user.
     [Fact]
-    public void RatePromptChoiceIsKept()
+    public void RatePromptIsAnswered()
     {
-        SystemSupport.StartIsland(edit: save => save["showRateWind"] = "no");
+        SystemSupport.StartIsland();
+        var rate = SystemSupport.Opened<RateWindow>(WindowUtility.rateWindow);
+        Assert.Equal(1, PrefsManager.GetObj(PrefsTypes.CountOfRateWindowWasShowed));
+        rate.ChangeShowState();
+        rate.RateNow();
+        Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.rateWindow));
         Assert.False(NotificationManager.instance.showRate);
-        Assert.True(NotificationManager.instance.showFB);
+        EconomySupport.Wait(1.1f);
+        Assert.Equal(1, PrefsManager.GetObj(PrefsTypes.ClickRateButton));
         SaveManager.instance.SaveGame();
         Assert.Equal("no", (string)SystemSupport.SavedUser()["showRateWind"]);
+    }
+
+    // Job 70: without a connection a report shows the no-internet window, whose retry closes it and asks for the server time again.
+    [Fact]
+    public void NoInternetWindowRetries()
+    {
+        SystemSupport.StartIsland();
+        SettingsWindow settings = OpenSettings();
+        string kept = Environment.GetEnvironmentVariable("INTERNET_CHECK_HOST");
+        try
+        {
+            Environment.SetEnvironmentVariable("INTERNET_CHECK_HOST", "no-such-host.invalid");
+            settings.SendToServer("stuck", "player@example.com");
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("INTERNET_CHECK_HOST", kept);
+        }
+        var window = SystemSupport.Opened<NoInternetWindow>(WindowUtility.noInternetWindow);
+        bool synced = false;
+        Action onSync = () => synced = true;
+        UnixTime.OnServerTimeSync += onSync;
+        window.CheckInternet();
+        Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.noInternetWindow));
+        SystemSupport.WaitFor(() => synced);
+        UnixTime.OnServerTimeSync -= onSync;
     }
 
     // Job 70: without a connection the no-internet listeners are told.
