@@ -39,23 +39,34 @@ public class MonetisationTests
         SystemSupport.WaitFor(() => Reported("1"));
     }
 
-    // Job 57: a subscription costs gems, pays its bonus at once and its daily bonus once a day.
+    // Job 57: a subscription bought from the bank's subscription button costs gems, pays its bonus at once and its daily bonus once a day.
     [Fact]
     public void SubscriptionPaysItsBonusAndADailyBonusOnce()
     {
         SystemSupport.StartIsland();
+        // The start's last window is the rate prompt: the player closes it and what came before.
+        SystemSupport.Opened<RateWindow>(WindowUtility.rateWindow);
+        SystemSupport.CloseWindows();
+        UnityEngine.Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenBankGems);
+        var bank = SystemSupport.Opened<SuperBank.SuperBankWindow>(WindowUtility.superBankWindow);
+        bank.GetComponentInChildren<BankWindow>().OnAnnuityClick();
+        bank.CloseWindow();
+        var annuity = SystemSupport.Opened<AnnuityWindow>(WindowUtility.annuityWindow);
+        Assert.Equal("$4.99", annuity.actionsView[0].price.text);
+        Assert.Equal(2, annuity.chestGrid.childCount);
         int gems = Stock.instance.GetMaterialCount(Stock.GEMS);
-        AnnuityData offer = AnnuityManager.instance.GetActualLeft();
 
-        AnnuityManager.instance.Buy(offer.id);
+        annuity.OnBuy(annuity.actionsView[0].buyButton.gameObject);
         int afterBuy = gems - 5 + 10;
         Assert.Equal(afterBuy, Stock.instance.GetMaterialCount(Stock.GEMS));
-        Assert.True(AnnuityManager.instance.CanGetReward(offer.id));
+        Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.annuityWindow));
 
-        AnnuityManager.instance.GetDailyReward(offer.id);
-        AnnuityManager.instance.GetDailyReward(offer.id);
+        WindowManager.instance.AddWindowToQueue(WindowUtility.annuityWindow);
+        annuity = SystemSupport.Opened<AnnuityWindow>(WindowUtility.annuityWindow);
+        annuity.OnGetDailyReward(annuity.actionsView[0].getButton);
+        annuity.OnGetDailyReward(annuity.actionsView[0].getButton);
         Assert.Equal(afterBuy + 2, Stock.instance.GetMaterialCount(Stock.GEMS));
-        Assert.False(AnnuityManager.instance.CanGetReward(offer.id));
+        Assert.Equal("GrayBttnSmall", annuity.actionsView[0].getButton.normalSprite);
     }
 
     // Job 58: a promo unlocks at its level, is saved with its start, and a bought one leaves the offers.
