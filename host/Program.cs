@@ -43,7 +43,7 @@ public static class Program
         "ApplicationLoader.loaderWindow", "TopPanel.salesPresenter", "TopPanelFriends.salesPresenter",
         "TopPanelFriends.guestActionTip", "TopPanelFriends.freeGuestActionTip", "TopPanel.purchaseTip",
         "SuperBankWindow.pager", "ConfirmReplacePanel.confirm", "ConfirmReplacePanel.cancel", "ConfirmReplacePanel.delete",
-        "ConfirmReplacePanel.rotate", "ConfirmReplacePanel.backToStock",
+        "ConfirmReplacePanel.rotate", "ConfirmReplacePanel.backToStock", "NetworkManager.needUpdateFromMarketWindow",
     };
 
     // Fields that the scene leaves empty: the code sets them to the unit that a tap picks or calls.
@@ -56,6 +56,7 @@ public static class Program
     static readonly Dictionary<string, string> FieldPrefabs = new Dictionary<string, string>
     {
         ["Treasures.bonusItem"] = "Prefabs/Samples/bonusItemResource",
+        ["SalesPresenter.scrollItemPrefab"] = "Prefabs/Windows/Parts/SaleScrollItem",
     };
 
     // Objects of the scene that a prefab file holds (Prefabs/Panels/...): a copy under the script's object.
@@ -87,12 +88,11 @@ public static class Program
     // The window prefabs that WindowManager.windowsPrefabs lists, by name, with their script alone (the others
     // are files under Prefabs/Windows/): those that the start itself opens or reads (the top panel shows the empty loader until the units have
     // loaded; CalendarWindowController takes its view at start; the first start's cutscene talks in
-    // the tutorial window; a returning player is asked to rate the game and shown the sales; a tower
-    // takes its window when it starts).
+    // the tutorial window; a tower takes its window when it starts).
     static readonly (string name, string script)[] Windows =
     {
         ("EmptyLoaderWindow", "EmptyPreloaderWindow"), ("CalendarWindow", "CalendarWindowView"),
-        ("TutorialWindow", "TutorialWindow"), ("RateWindow", "RateWindow"),
+        ("TutorialWindow", "TutorialWindow"),
     };
 
     // The zones that each island's Island object lists (zoneManager): a zone's sid (ZonesDataModel) and
@@ -189,6 +189,10 @@ public static class Program
                 Wire(script, 2);
             list.Add(copy);
         }
+        // The top panel's sales scroll: its up and down arrows and the bar that tells where it is.
+        var sales = UnityEngine.Object.FindObjectOfType<SalesPresenter>();
+        sales.salesButtons = new[] { new GameObject("Up"), new GameObject("Down") };
+        sales.scroll.verticalScrollBar = sales.scroll.gameObject.AddComponent<UIProgressBar>();
         // The music the scene holds: the clips that the sound manager names, the first on the music source.
         var sound = UnityEngine.Object.FindObjectOfType<SoundManager>();
         sound.audioClipArray = new List<AudioClip> { Resources.Load<AudioClip>("MainMusic"), Resources.Load<AudioClip>("MainMusic2") };

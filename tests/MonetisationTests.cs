@@ -10,45 +10,63 @@ public class MonetisationTests
 {
     const int HandfulOfCoins = 278;
 
-    // Job 56: a coins pack bought in the bank gives nothing unless the store says it was paid.
+    // Job 56: a coins pack bought in the bank (the coins entry of the top panel) gives nothing unless the store says it was paid.
     [Fact]
     public void BankPackIsGrantedOnlyWhenPaid()
     {
         SystemSupport.StartIsland();
-        var pack = SystemSupport.Wired<BankItem>(false);
-        pack.countLabel2 = null; // a one-prize tile has no second prize
-        pack.Initialize(GameData.GetModel<BankItemDataModel>().GetBankItem(HandfulOfCoins));
+        SystemSupport.CloseWindows();
+        UnityEngine.Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenBankCoins);
+        var bank = SystemSupport.Opened<SuperBank.SuperBankWindow>(WindowUtility.superBankWindow).GetComponentInChildren<BankWindow>();
+        EngineLoop.Step();
+        Assert.True(bank.coinsGrid.activeSelf);
+        Assert.Equal(2, bank.setsGrid.childCount);
+        var pack = bank.coinsGrid.GetComponentsInChildren<BankItem>().Single(i => i.GetSid() == HandfulOfCoins.ToString());
+        Assert.Equal("500", pack.countLabel.text.Trim());
         int coins = Stock.instance.GetMaterialCount(Stock.COINS);
+        string uid = User.instance.userID;
+        bool Reported(string status) => SystemSupport.ServerState()["orders"]?.AsArray().Any(o => (string)o["uID"] == uid
+            && ((string)o["order"]).Contains("\"sid\":\"" + HandfulOfCoins + "\"") && ((string)o["order"]).Contains("\"status\":\"" + status + "\"")) == true;
 
         pack.BuyIapWithReward();
         Assert.Equal(coins, Stock.instance.GetMaterialCount(Stock.COINS));
         Assert.Null(IAPNative.Instance.GetSaveData());
+        SystemSupport.WaitFor(() => Reported("0"));
 
         UnityPurchasing.ApproveNextPurchase();
         pack.BuyIapWithReward();
         Assert.Equal(coins + 500, Stock.instance.GetMaterialCount(Stock.COINS));
-        string uid = User.instance.userID;
-        SystemSupport.WaitFor(() => SystemSupport.ServerState()["orders"]?.AsArray()
-            .Any(o => (string)o["uID"] == uid && ((string)o["order"]).Contains("\"sid\":\"" + HandfulOfCoins + "\"")) == true);
+        SystemSupport.WaitFor(() => Reported("1"));
     }
 
-    // Job 57: a subscription costs gems, pays its bonus at once and its daily bonus once a day.
+    // Job 57: a subscription bought from the bank's subscription button costs gems, pays its bonus at once and its daily bonus once a day.
     [Fact]
     public void SubscriptionPaysItsBonusAndADailyBonusOnce()
     {
         SystemSupport.StartIsland();
+        // The start's last window is the rate prompt: the player closes it and what came before.
+        SystemSupport.Opened<RateWindow>(WindowUtility.rateWindow);
+        SystemSupport.CloseWindows();
+        UnityEngine.Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenBankGems);
+        var bank = SystemSupport.Opened<SuperBank.SuperBankWindow>(WindowUtility.superBankWindow);
+        bank.GetComponentInChildren<BankWindow>().OnAnnuityClick();
+        bank.CloseWindow();
+        var annuity = SystemSupport.Opened<AnnuityWindow>(WindowUtility.annuityWindow);
+        Assert.Equal("$4.99", annuity.actionsView[0].price.text);
+        Assert.Equal(2, annuity.chestGrid.childCount);
         int gems = Stock.instance.GetMaterialCount(Stock.GEMS);
-        AnnuityData offer = AnnuityManager.instance.GetActualLeft();
 
-        AnnuityManager.instance.Buy(offer.id);
+        annuity.OnBuy(annuity.actionsView[0].buyButton.gameObject);
         int afterBuy = gems - 5 + 10;
         Assert.Equal(afterBuy, Stock.instance.GetMaterialCount(Stock.GEMS));
-        Assert.True(AnnuityManager.instance.CanGetReward(offer.id));
+        Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.annuityWindow));
 
-        AnnuityManager.instance.GetDailyReward(offer.id);
-        AnnuityManager.instance.GetDailyReward(offer.id);
+        WindowManager.instance.AddWindowToQueue(WindowUtility.annuityWindow);
+        annuity = SystemSupport.Opened<AnnuityWindow>(WindowUtility.annuityWindow);
+        annuity.OnGetDailyReward(annuity.actionsView[0].getButton);
+        annuity.OnGetDailyReward(annuity.actionsView[0].getButton);
         Assert.Equal(afterBuy + 2, Stock.instance.GetMaterialCount(Stock.GEMS));
-        Assert.False(AnnuityManager.instance.CanGetReward(offer.id));
+        Assert.Equal("GrayBttnSmall", annuity.actionsView[0].getButton.normalSprite);
     }
 
     // Job 58: a promo unlocks at its level, is saved with its start, and a bought one leaves the offers.
@@ -91,26 +109,76 @@ public class MonetisationTests
         }
     }
 
-    // Rule of job 58: an action opens the window of its kind; the premium window counts down its offer's time.
+    // Job 58: the big sale is offered from its level on, and reaching that level starts the gems sale.
     [Fact]
-    public void AnActionOpensTheWindowOfItsKind()
+    public void BigSaleOpensAtItsLevel()
+    {
+        SystemSupport.StartIsland(level: 4);
+        SystemSupport.WaitFor(() => ActionsFromServer.IsReady);
+        EngineLoop.Step();
+        Assert.DoesNotContain("1_bigsale", SalesManager.Instance._offers.Keys);
+        Assert.Equal(0, PrefsManager.GetObj(PrefsTypes.BigSaleRubbyStarted));
+
+        User.instance.LevelUp();
+        Assert.Contains("1_bigsale", SalesManager.Instance._offers.Keys);
+        Assert.True(Advertising.AdvertisingEvents.Instance.EventIsStarted(Advertising.AdvertisingType.BIGSALE));
+        Assert.InRange(UnixTime.instance.GetNowTime() - (int)PrefsManager.GetObj(PrefsTypes.BigSaleRubbyStarted), 0, 5);
+    }
+
+    static void StartWithSales()
     {
         SystemSupport.StartIsland();
         SystemSupport.WaitFor(() => ActionsFromServer.IsReady);
         EngineLoop.Step();
-        GoalsSupport.Windows(WindowUtility.promoWindow);
-        var premium = GoalsSupport.Window<PremiumSaleWindow>(WindowUtility.premiumSaleWindow);
-        premium.grid.AddComponent<UIGrid>();
-        GoalsSupport.UnitsLoaded();
-        WindowManager.instance.ClearQueue();
+        SystemSupport.CloseWindows();
+    }
 
+    // Job 58: a promo shown in its window pays its items only when the store says it was paid, and a paid one leaves the offers.
+    [Fact]
+    public void PromoIsRewardedOnlyWhenPaid()
+    {
+        StartWithSales();
         WindowManager.instance.helper.OpenActionWindow("1");
-        Assert.Equal("1", GoalsSupport.Queued(WindowUtility.promoWindow)["saleId"]);
-        WindowManager.instance.ClearQueue();
+        var promo = SystemSupport.Opened<PromoWindow>(WindowUtility.promoWindow);
+        Assert.Equal("x1000", promo.grid.GetComponentInChildren<UIPromoItem>().transform.Find("Count").GetComponent<UILabel>().text);
+        int coins = Stock.instance.GetMaterialCount(Stock.COINS);
+
+        promo.BuyAction();
+        Assert.Equal(coins, Stock.instance.GetMaterialCount(Stock.COINS));
+        Assert.Contains("1_actions", SalesManager.Instance._offers.Keys);
+
+        UnityPurchasing.ApproveNextPurchase();
+        promo.BuyAction();
+        Assert.Equal(coins + 1000, Stock.instance.GetMaterialCount(Stock.COINS));
+        Assert.DoesNotContain("1_actions", SalesManager.Instance._offers.Keys);
+        Assert.True(SalesManager.Instance._actionsArchive["1"].buyed);
+    }
+
+    // Rule of job 58: an action opens the window of its kind; the premium window counts down its offer's time.
+    [Fact]
+    public void AnActionOpensTheWindowOfItsKind()
+    {
+        StartWithSales();
         WindowManager.instance.helper.OpenActionWindow("3");
-        var opened = WindowManager.instance.GetWindow<PremiumSaleWindow>(WindowUtility.premiumSaleWindow);
-        Assert.True(WindowManager.instance.IsWindowOpen(WindowUtility.premiumSaleWindow));
-        Assert.StartsWith("23:59:", opened.leftTimeLabel.text);
+        var premium = SystemSupport.Opened<PremiumSaleWindow>(WindowUtility.premiumSaleWindow);
+        Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.promoWindow));
+        Assert.StartsWith("23:59:", premium.leftTimeLabel.text);
+        Assert.Equal("Coins", premium.titleDecorLabel.text);
+    }
+
+    // Job 58: the top panel's sale scroll shows each offer with its countdown, the cross-promotion and the big sale too.
+    [Fact]
+    public void SaleScrollShowsEachOffer()
+    {
+        StartWithSales();
+        var presenter = UnityEngine.Object.FindObjectOfType<SalesPresenter>();
+        EngineLoop.Step();
+        Assert.Equal(new[] { "1_actions", "1_bigsale", "2_actions", "3_actions" }, presenter.SaleScrollItems.Select(i => i.sid + "_" + i.actType).OrderBy(s => s));
+        var promo = presenter.SaleScrollItems.Single(i => i.sid == "1" && i.actType == "actions");
+        Assert.InRange(promo.leftTime, 47 * 3600, 48 * 3600);
+        Assert.Equal(TimeConverter.timeToDays(promo.leftTime + 1), promo.transform.Find("Label").GetComponent<UILabel>().text);
+        EconomySupport.Wait(2);
+        Assert.Equal(4, presenter.SaleScrollItems.Count);
     }
 
     // Job 59: with no ad ready, asking for a rewarded video neither rewards nor counts a view.

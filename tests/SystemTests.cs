@@ -175,7 +175,7 @@ public class SystemTests
         Assert.StartsWith((points + 1) + ",", PrefsManager.GetObj(PrefsTypes.TimeTraveler).ToString());
     }
 
-    // Job 63: a ban the server holds reaches the game, and a banned player's save is not pushed.
+    // Job 63: a ban the server holds reaches the game: a banned player's save is not pushed and the ban window stays.
     [Fact]
     public void BannedPlayersSaveIsNotPushed()
     {
@@ -194,11 +194,50 @@ public class SystemTests
             EngineLoop.RealTime = true;
             EngineLoop.Run(30);
             Assert.Equal(before, SystemSupport.ServerSave(uid)?.ToJson());
+
+            // The ban window shows the ban, has no way out and comes back when closed.
+            var ban = SystemSupport.Opened<CheaterWindow>(WindowUtility.cheaterWindow);
+            Assert.Equal("flash:1482934467543", ban.messageLabel.text);
+            Assert.False(ban.repairButton.activeSelf);
+            ban.CloseWindow();
+            SystemSupport.Opened<CheaterWindow>(WindowUtility.cheaterWindow);
         }
         finally
         {
             SystemSupport.Post("ctr", "admin", "act", "setban", "uID", uid, "ban", "NO_BAN");
         }
+    }
+
+    // Job 63: a save to repair is unbanned from the ban window's button, and the main save loads again.
+    [Fact]
+    public void RepairButtonLiftsTheBan()
+    {
+        SystemSupport.StartIsland();
+        string uid = SystemInfo.deviceUniqueIdentifier;
+        SaveManager.instance.SaveGame();
+        SystemSupport.WaitFor(() => SystemSupport.ServerSave(uid) != null);
+        SystemSupport.Post("ctr", "admin", "act", "setban", "uID", uid, "ban", "SAVE_REPAIR");
+        UnixTime.instance.CheckServerTimeWebRequest();
+        SystemSupport.WaitFor(() => UnixTime.instance.GetBanType() == BanType.SAVE_REPAIR);
+        SaveManager.instance.SaveGame();
+        var ban = SystemSupport.Opened<CheaterWindow>(WindowUtility.cheaterWindow);
+        Assert.True(ban.repairButton.activeSelf);
+
+        bool loaded = false;
+        Action onLoad = () => loaded = true;
+        LoadManager.SceneLoad += onLoad;
+        try
+        {
+            ban.OnRepairClick();
+            SystemSupport.WaitFor(() => loaded);
+        }
+        finally
+        {
+            LoadManager.SceneLoad -= onLoad;
+        }
+        Assert.Equal(BanType.NO_BAN, UnixTime.instance.GetBanType());
+        Assert.Equal(0, (int)SystemSupport.Post("ctr", "user", "act", "time", "uID", uid)["data"]["ban"]);
+        Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.cheaterWindow));
     }
 
     // Rule of job 63: a banned player whose server save is gone starts the game over.
@@ -234,23 +273,54 @@ public class SystemTests
         Assert.Equal("Coins", Lang.GetTitle(Stock.COINS));
     }
 
-    // Job 65: sound and music switched off stay off after the next load.
+    static SettingsWindow OpenSettings()
+    {
+        SystemSupport.CloseWindows();
+        UnityEngine.Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenCloseSettingsWindow);
+        return SystemSupport.Opened<SettingsWindow>(WindowUtility.settingsWindow);
+    }
+
+    // Job 64: a language chosen in the settings is saved, its texts are loaded and the island reloads in it.
+    [Fact]
+    public void LanguageChosenInTheSettings()
+    {
+        SystemSupport.StartIsland();
+        OpenSettings().OpenLanguageWindow();
+        var window = SystemSupport.Opened<ChooseLangWindow>(WindowUtility.chooseLangWindow);
+        EngineLoop.Step();
+        Assert.True(window.transform.Find("en/Tick").gameObject.activeSelf);
+        window.transform.Find("de").GetComponent<ChooseLangItem>().SetLang();
+        Assert.Equal("de", PrefsManager.GetObj(PrefsTypes.CurrentLanguage));
+        Assert.Equal("Münzen", Lang.GetTitle(Stock.COINS));
+        GoalsSupport.UnitsLoaded();
+        Assert.Equal("Münzen", Lang.GetTitle(Stock.COINS));
+
+        // A saved language other than the device's is the one the next start loads.
+        TestGame.StartIsland();
+        Assert.Equal("de", Lang.GetCurrLanguage());
+        Assert.Equal("Münzen", Lang.GetTitle(Stock.COINS));
+    }
+
+    // Job 65: sound and music switched off in the settings stay off after the next load.
     [Fact]
     public void SoundTogglesAreKept()
     {
         SystemSupport.StartIsland();
+        SettingsWindow settings = OpenSettings();
         Assert.True(SoundManager.Instance.IsPlaySoundEfx);
-        SoundManager.Instance.IsPlaySoundEfx = false;
-        SoundManager.Instance.IsPlaySoundMusic = false;
+        GoalsSupport.Field<UIToggle>(settings, "soundToggle").value = false;
+        GoalsSupport.Field<UIToggle>(settings, "musicToggle").value = false;
+        Assert.False(SoundManager.Instance.IsPlaySoundEfx);
         Assert.True(SoundManager.Instance.birdsSource.mute);
 
         SystemSupport.ReloadIsland();
         Assert.False(SoundManager.Instance.IsPlaySoundEfx);
         Assert.False(SoundManager.Instance.IsPlaySoundMusic);
         Assert.Equal(1, PrefsManager.GetObj(PrefsTypes.PlaySoundEfx));
+        Assert.False(GoalsSupport.Field<UIToggle>(OpenSettings(), "soundToggle").value);
     }
 
-    // Job 66: a reminder switched off stays off; going to the background schedules the others.
+    // Job 66: a reminder switched off stays off; going to the background schedules the others, each due after its delay.
     [Fact]
     public void RemindersFollowTheSettings()
     {
@@ -264,18 +334,97 @@ public class SystemTests
         EngineLoop.Pause(true);
         Assert.Contains(Notifications.Scheduled, n => (n.Id & 0xFFFF) == (int)NotificationEventType.ComeBack);
         Assert.DoesNotContain(Notifications.Scheduled, n => (n.Id & 0xFFFF) == (int)NotificationEventType.EnergyRestored);
+        // The last come-back reminder is the 90-day one.
+        Assert.InRange(Notifications.Scheduled.Last(n => (n.Id & 0xFFFF) == (int)NotificationEventType.ComeBack).Delay.TotalDays, 89.99, 90);
         EngineLoop.Pause(false);
     }
 
-    // Job 69: the rate prompt's "don't show again" choice is saved with the user and read back.
+    // Job 66: a reminder switched off in the push settings is saved.
     [Fact]
-    public void RatePromptChoiceIsKept()
+    public void PushSettingsAreSaved()
     {
-        SystemSupport.StartIsland(edit: save => save["showRateWind"] = "no");
+        SystemSupport.StartIsland();
+        OpenSettings().OnPushSettingsButtonClick();
+        var push = SystemSupport.Opened<PushSettingsWindow>(WindowUtility.pushSettingsWindow);
+        EngineLoop.Step();
+        Assert.True(GoalsSupport.Field<UIToggle>(push, "harvestToggle").value);
+        push.OnToggleChange(push.Harvest);
+        push.OnSaveButtonClick();
+        Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.pushSettingsWindow));
+        int saved = (int)PrefsManager.GetObj(PrefsTypes.PushIDS);
+        Assert.NotEqual(0, saved & push.Harvest);
+    }
+
+    // Job 67: clearing the cache forgets the bundles' versions behind the wait window.
+    [Fact]
+    public void ClearCacheForgetsTheBundles()
+    {
+        SystemSupport.StartIsland();
+        PrefsManager.SetObj(PrefsTypes.BundleVersionData, "{\"units\":3}");
+        OpenSettings().OnClearCacheClick();
+        SystemSupport.Opened<WaitToLoadWindow>(WindowUtility.waitToLoadWindow);
+        Assert.Equal(string.Empty, PrefsManager.GetObj(PrefsTypes.BundleVersionData));
+        EconomySupport.Wait(2.1f);
+        Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.waitToLoadWindow));
+    }
+
+    // Job 68: a report with a valid address reaches the server once; a wrong address sends nothing.
+    [Fact]
+    public void ReportReachesTheServer()
+    {
+        SystemSupport.StartIsland();
+        SettingsWindow settings = OpenSettings();
+        string uid = User.instance.userID;
+        int Reports() => SystemSupport.ServerState()["reports"]?.AsArray().Count(r => (string)r["uID"] == uid) ?? 0;
+        settings.SendToServer("The Bakery Is Stuck", "not-an-address");
+        settings.SendToServer("The Bakery Is Stuck", "Player@Example.com");
+        SystemSupport.WaitFor(() => Reports() == 1);
+        var report = SystemSupport.ServerState()["reports"].AsArray().Last(r => (string)r["uID"] == uid);
+        Assert.Equal("the bakery is stuck", (string)report["msg"]);
+        Assert.Equal("player@example.com", (string)report["email"]);
+    }
+
+    // Job 69: the start asks a returning player to rate the game; rating is remembered, "don't show again" is saved with the user.
+    [Fact]
+    public void RatePromptIsAnswered()
+    {
+        SystemSupport.StartIsland();
+        var rate = SystemSupport.Opened<RateWindow>(WindowUtility.rateWindow);
+        Assert.Equal(1, PrefsManager.GetObj(PrefsTypes.CountOfRateWindowWasShowed));
+        rate.ChangeShowState();
+        rate.RateNow();
+        Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.rateWindow));
         Assert.False(NotificationManager.instance.showRate);
-        Assert.True(NotificationManager.instance.showFB);
+        EconomySupport.Wait(1.1f);
+        Assert.Equal(1, PrefsManager.GetObj(PrefsTypes.ClickRateButton));
         SaveManager.instance.SaveGame();
         Assert.Equal("no", (string)SystemSupport.SavedUser()["showRateWind"]);
+    }
+
+    // Job 70: without a connection a report shows the no-internet window, whose retry closes it and asks for the server time again.
+    [Fact]
+    public void NoInternetWindowRetries()
+    {
+        SystemSupport.StartIsland();
+        SettingsWindow settings = OpenSettings();
+        string kept = Environment.GetEnvironmentVariable("INTERNET_CHECK_HOST");
+        try
+        {
+            Environment.SetEnvironmentVariable("INTERNET_CHECK_HOST", "no-such-host.invalid");
+            settings.SendToServer("stuck", "player@example.com");
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("INTERNET_CHECK_HOST", kept);
+        }
+        var window = SystemSupport.Opened<NoInternetWindow>(WindowUtility.noInternetWindow);
+        bool synced = false;
+        Action onSync = () => synced = true;
+        UnixTime.OnServerTimeSync += onSync;
+        window.CheckInternet();
+        Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.noInternetWindow));
+        SystemSupport.WaitFor(() => synced);
+        UnixTime.OnServerTimeSync -= onSync;
     }
 
     // Job 70: without a connection the no-internet listeners are told.
