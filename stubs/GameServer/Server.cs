@@ -212,7 +212,8 @@ public sealed class Server
 
     /// <summary>
     /// The gift {sid:count,...} is held beside the user's save, which a push does not touch, in the list
-    /// of {sid:count} that the client reads from user.adminGift; the next pop of the save hands it over once.
+    /// of {sid:count} that the client reads from user.adminGift. The client reads it from the pop that follows its
+    /// start-up push, so the first pop after a push hands it over, once (a restore's pop before any push does not).
     /// </summary>
     private JsonObject SetGift(string uid, string gift)
     {
@@ -220,6 +221,7 @@ public sealed class Server
             throw new ArgumentException("uID and gift {\"sid\":count,...} are needed");
         var list = new JsonArray(items.Select(p => (JsonNode)new JsonObject { [p.Key] = (int)Int(p.Value) }).ToArray());
         User(uid)["adminGift"] = list;
+        User(uid)["adminGiftAt"] = Now;
         return new JsonObject { ["uID"] = uid, ["adminGift"] = list.DeepClone() };
     }
 
@@ -261,9 +263,9 @@ public sealed class Server
 
     /// <summary>
     /// {"json":save} for a stored save (by uID, else by the fk that a friend visit sends), with the ban
-    /// that the server holds for its owner in save.user.ban and, when the owner pops it by uID, the admin gift
-    /// not yet delivered in save.user.adminGift (a pushed one is dropped); {} when there is none, so the reply
-    /// holds no "json". With "field", only that field of the save's user record (or of the save) comes back.
+    /// that the server holds for its owner in save.user.ban and, when the owner pops it by uID after a push,
+    /// the admin gift not yet delivered in save.user.adminGift (a pushed one is dropped); {} when there is
+    /// none, so the reply holds no "json". With "field", only that field of the save's user record (or of the save) comes back.
     /// </summary>
     private JsonObject Pop(string uid, string fk, string field, out string note)
     {
@@ -296,9 +298,11 @@ public sealed class Server
         {
             user["ban"] = BanOf(owner);
             user.Remove("adminGift");
-            if (owner == uid && string.IsNullOrEmpty(fk) && FindUser(owner)?["adminGift"] is JsonNode gift)
+            JsonObject held = FindUser(owner);
+            if (owner == uid && string.IsNullOrEmpty(fk) && held?["adminGift"] is JsonNode gift && Int(held["lastvisit"]) >= Int(held["adminGiftAt"]))
             {
-                FindUser(owner).Remove("adminGift");
+                held.Remove("adminGift");
+                held.Remove("adminGiftAt");
                 user["adminGift"] = gift.DeepClone();
                 note += ", gift " + Str(gift) + " delivered";
                 Save();
