@@ -12,8 +12,8 @@ public static class Program
 {
     public const string Preloader = "PreGameScene";
 
-    // Scripts of the preloader scene (ApplicationLoader, LoaderWait and what they wait for).
-    static readonly string[] PreloaderScripts = { "NetworkManager", "AssetBundleLoader", "UnixTime", "ApplicationLoader" };
+    // Scripts of the preloader scene (ApplicationLoader, LoaderWait and what they wait for, the statistics that outlive it).
+    static readonly string[] PreloaderScripts = { "NetworkManager", "AssetBundleLoader", "UnixTime", "StatisticsCollector+OnlineStatistics", "ApplicationLoader" };
 
     // Scripts that an island scene holds: the managers that LoadManager's steps call, those that
     // start themselves, and LoadManager last, since its Awake runs every load step. Objects go in the
@@ -26,7 +26,7 @@ public static class Program
         "SoundManager", "TipsController", "SalesManager", "GameEventManager", "MiniGameManager",
         "GameRatingManager", "FairManager", "WindowManager", "Island", "UnitPool", "PrefabsManager",
         "SpawnManager", "SocialNetworking", "SyncManager", "TimeTraveler", "SaveManager", "TravelManager",
-        "FacebookManager", "GameServicesManager", "NotificationManager", "StatisticsCollector+OnlineStatistics",
+        "FacebookManager", "GameServicesManager", "NotificationManager",
         "AppsFlyerManager", "GoogleStatistic", "AdsManager", "LocalNotificationManager",
         "EverydayBonusManager+EverydayFriendsGifts", "RetentionManager", "PrestigeManager", "CollectionManager",
         "CalendarWindowController", "NetworkManager", "InterfaceManager", "ButtonManager", "DailyQuestManager",
@@ -90,11 +90,12 @@ public static class Program
         ("HFloorsWindow", "HFloorsWindow"),
     };
 
-    // The zones that each island's Island object lists (zoneManager): a zone's sid (ZonesDataModel) and
-    // the value that the zone's cells hold in the island's map (GameData/Islands/<name>).
-    static readonly Dictionary<string, (int zoneSid, int mapId)[]> Zones = new Dictionary<string, (int, int)[]>
+    // The zones that each island's Island object lists (zoneManager): a zone's sid (ZonesDataModel), the
+    // value that the zone's cells hold in the island's map (GameData/Islands/<name>) and the sid of the gate
+    // that opens it (0: none).
+    static readonly Dictionary<string, (int zoneSid, int mapId, int gateSid)[]> Zones = new Dictionary<string, (int, int, int)[]>
     {
-        ["150"] = new[] { (1, 1), (2, 2) },
+        ["150"] = new[] { (1, 1, 0), (2, 2, 75) },
     };
 
     static readonly Assembly Game = Assembly.Load("Game");
@@ -168,7 +169,7 @@ public static class Program
         if (Zones.TryGetValue(scene, out var zones))
             typeof(IslandZoneManager).GetField("zoneStructure", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(
                 UnityEngine.Object.FindObjectOfType<Island>().zoneManager,
-                zones.Select(z => new IslandZoneManager.ZoneStructure { zoneSid = z.zoneSid, mapId = z.mapId }).ToArray());
+                zones.Select(z => new IslandZoneManager.ZoneStructure { zoneSid = z.zoneSid, mapId = z.mapId, relatedZonerSid = z.gateSid }).ToArray());
         var windowManager = (Component)UnityEngine.Object.FindObjectOfType(GameType("WindowManager"));
         var list = (List<GameObject>)windowManager.GetType().GetField("windowsPrefabs").GetValue(windowManager);
         foreach (var (name, script) in Windows)

@@ -255,7 +255,6 @@ public class SystemTests
     public void RemindersFollowTheSettings()
     {
         SystemSupport.StartIsland();
-        LocalNotificationManager.instance.EnableNotifications();
         LocalNotificationManager.instance.DisableNotification(NotificationEventType.EnergyRestored);
         Assert.False(LocalNotificationObserver.instance.CheckNotificationEnabled(NotificationEventType.EnergyRestored));
         Assert.True(LocalNotificationObserver.instance.CheckNotificationEnabled(NotificationEventType.ComeBack));

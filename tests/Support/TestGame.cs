@@ -73,6 +73,8 @@ public static class TestGame
         ClearEvents(typeof(ConfirmReplace));
         ClearEvents(typeof(WindowManager), nameof(WindowManager.OnOpenFirstWindow));
         ClearEvents(typeof(UnixTime), nameof(UnixTime.OnServerTimeSync));
+        // The last run's statistics collector, which lives as long as the program.
+        ClearEvents(typeof(AssetBundleLoader), nameof(AssetBundleLoader.OnBundlesLoaded));
         new GameObject("MainThread").AddComponent<MainThread>().Init();
     }
 
