@@ -211,15 +211,16 @@ public class BuildingTests
         Assert.Equal(tower.transform.position.y, camera.position.y, 3);
     }
 
-    // A ripe field is the field of the second saved unit, sown long ago.
+    // The second saved field was sown long ago, so it is ripe; the chicken has three feeds left.
     [Fact] // jobs 1-4 start with a tap on the unit
-    public void ATapOnARipeFieldGivesTheHandThatHarvestsIt()
+    public void ATapGivesTheHandThatHarvestsARipeFieldAndFeedsAHungryAnimal()
     {
         int now = (int)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
         EconomySupport.StartIsland(units: units =>
         {
             units["2"]["formulaId"] = LitJson.JsonMapper.ToObject("[\"60\"]");
             units["2"]["crafted"] = now - 100;
+            units["3"]["capacity"] = 3;
         });
         SystemSupport.CloseWindows();
         var field = (FieldTile)UnitPool.Instance.GetUnitByReplaceID(2);
@@ -232,5 +233,12 @@ public class BuildingTests
         EconomySupport.Drag(EconomySupport.OnScreen(Hand.instance), EconomySupport.OnScreen(field));
         Assert.Equal(wheat + 2, Count(20));
         Assert.Equal(Unit.UnitState.None, field.unitState);
+
+        // The hungry chicken's hand, dragged onto it, feeds it a wheat.
+        var chicken = EconomySupport.Unit<Animal>();
+        EconomySupport.Touch(EconomySupport.OnScreen(chicken));
+        EconomySupport.Drag(EconomySupport.OnScreen(Hand.instance), EconomySupport.OnScreen(chicken));
+        Assert.Equal(wheat + 1, Count(20));
+        Assert.Equal(Unit.UnitState.Product, chicken.unitState);
     }
 }
