@@ -80,12 +80,20 @@ public class BuildingTests
     }
 
     [Fact] // job 18
-    public void ABuildingIsDeletedOnlyOnceTheWarningIsAnswered()
+    public void ACancelledMoveGoesBackAndADeleteIsAskedFirst()
     {
         EconomySupport.StartIsland();
         SystemSupport.CloseWindows();
         var bakery = EconomySupport.Unit<Building>();
         int id = bakery.replace.id;
+        var at = EconomySupport.OnScreen(bakery);
+        EconomySupport.Drag(at, at + Cell(12, 6) - Cell(6, 8), 0.8f);
+        Assert.Equal(new Vector2(9, 4), bakery.replace.positionInGrid);
+        EconomySupport.Touch(Button("Cancel"));
+        Assert.Equal(new Vector2(6, 8), bakery.replace.positionInGrid);
+        Assert.Equal(6, Saved(bakery).x);
+        Assert.Equal(8, Saved(bakery).z);
+
         EconomySupport.Touch(EconomySupport.OnScreen(bakery), 0.8f);
         EconomySupport.Touch(Button("Delete"));
         var warning = SystemSupport.Opened<WarningDeleteWindow>(WindowUtility.warningDeleteWindow);
