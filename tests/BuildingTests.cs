@@ -111,12 +111,20 @@ public class BuildingTests
     }
 
     [Fact] // job 18
-    public void ABuildingIsDeletedOnlyOnceTheWarningIsAnswered()
+    public void ACancelledMoveGoesBackAndADeleteIsAskedFirst()
     {
         EconomySupport.StartIsland();
         SystemSupport.CloseWindows();
         var bakery = EconomySupport.Unit<Building>();
         int id = bakery.replace.id;
+        var at = EconomySupport.OnScreen(bakery);
+        EconomySupport.Drag(at, at + Cell(12, 6) - Cell(6, 8), 0.8f);
+        Assert.Equal(new Vector2(9, 4), bakery.replace.positionInGrid);
+        EconomySupport.Touch(Button("Cancel"));
+        Assert.Equal(new Vector2(6, 8), bakery.replace.positionInGrid);
+        Assert.Equal(6, Saved(bakery).x);
+        Assert.Equal(8, Saved(bakery).z);
+
         EconomySupport.Touch(EconomySupport.OnScreen(bakery), 0.8f);
         EconomySupport.Touch(Button("Delete"));
         var warning = SystemSupport.Opened<WarningDeleteWindow>(WindowUtility.warningDeleteWindow);
@@ -362,15 +370,16 @@ public class BuildingTests
         Assert.Equal(tower.transform.position.y, camera.position.y, 3);
     }
 
-    // A ripe field is the field of the second saved unit, sown long ago.
+    // The second saved field was sown long ago, so it is ripe; the chicken has three feeds left.
     [Fact] // jobs 1-4 start with a tap on the unit
-    public void ATapOnARipeFieldGivesTheHandThatHarvestsIt()
+    public void ATapGivesTheHandThatHarvestsARipeFieldAndFeedsAHungryAnimal()
     {
         int now = (int)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
         EconomySupport.StartIsland(units: units =>
         {
             units["2"]["formulaId"] = LitJson.JsonMapper.ToObject("[\"60\"]");
             units["2"]["crafted"] = now - 100;
+            units["3"]["capacity"] = 3;
         });
         SystemSupport.CloseWindows();
         var field = (FieldTile)UnitPool.Instance.GetUnitByReplaceID(2);
@@ -383,5 +392,12 @@ public class BuildingTests
         EconomySupport.Drag(EconomySupport.OnScreen(Hand.instance), EconomySupport.OnScreen(field));
         Assert.Equal(wheat + 2, Count(20));
         Assert.Equal(Unit.UnitState.None, field.unitState);
+
+        // The hungry chicken's hand, dragged onto it, feeds it a wheat.
+        var chicken = EconomySupport.Unit<Animal>();
+        EconomySupport.Touch(EconomySupport.OnScreen(chicken));
+        EconomySupport.Drag(EconomySupport.OnScreen(Hand.instance), EconomySupport.OnScreen(chicken));
+        Assert.Equal(wheat + 1, Count(20));
+        Assert.Equal(Unit.UnitState.Product, chicken.unitState);
     }
 }
