@@ -30,6 +30,7 @@ public class BuildingTests
     {
         EconomySupport.StartIsland();
         var flowers = ShopTile(65, ShopItemType.Decor);
+        Assert.Equal("20", flowers.PriceCountLabel.text);
         int coins = Count(Stock.COINS);
 
         flowers.OnClickBuyItem();
