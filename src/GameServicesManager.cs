@@ -206,7 +206,7 @@ public class GameServicesManager : MonoBehaviour, ISaveManager
                     else return;
                     break;
                 case AchievementType.OpenWorld:
-                    if (!UserController.instance.openZones.Contains(achievementMissionsData.Sid))
+                    if (!WorldManager.instance.openZones.Contains(achievementMissionsData.Sid))
                         return;
                     break;
                 default:
