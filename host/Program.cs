@@ -74,12 +74,12 @@ public static class Program
 
     // The window prefabs that WindowManager.windowsPrefabs lists, by name, with their script alone (the others
     // are files under Prefabs/Windows/): those that the start itself opens or reads (the top panel shows the empty loader until the units have
-    // loaded; CalendarWindowController takes its view at start; the first start's cutscene talks in
+    // loaded; the first start's cutscene talks in
     // the tutorial window; a returning player is asked to rate the game and shown the sales; a tower
     // takes its window when it starts).
     static readonly (string name, string script)[] Windows =
     {
-        ("EmptyLoaderWindow", "EmptyPreloaderWindow"), ("CalendarWindow", "CalendarWindowView"),
+        ("EmptyLoaderWindow", "EmptyPreloaderWindow"),
         ("TutorialWindow", "TutorialWindow"), ("RateWindow", "RateWindow"), ("SuperBankWindow", "SuperBankWindow"),
         ("HFloorsWindow", "HFloorsWindow"),
     };

@@ -39,9 +39,15 @@ public class CalendarWindowController : MonoBehaviour
 
     private void Start()
     {
+        User.UserLvlUp += CheckCalendar;
         // Setup waits 0.1 seconds so the calendar window is already registered with WindowManager;
         // earlier, GetWindow would not find it and the cast would give null.
         InvokeProxy.Invoke(this, InvokedStart, 0.1f);
+    }
+
+    private void OnDestroy()
+    {
+        User.UserLvlUp -= CheckCalendar;
     }
 
     private void InvokedStart()

@@ -133,21 +133,14 @@ public class RewardsTests
     [Fact]
     public void MonthlyCalendarOpensAtLevelSixGivesTodayFreeAndSellsOtherDays()
     {
-        SystemSupport.StartIsland(level: 6);
-        // The window as its prefab holds it: a cell, a label and two marks for each of 31 days, a sprite background.
-        var calendar = GoalsSupport.Window<CalendarWindowView>(WindowUtility.calendarWindow);
-        GameObject[] Days(string name) => Enumerable.Range(1, 31).Select(d => new GameObject(name + d)).ToArray();
-        GoalsSupport.SetField(calendar, "dayItems", Days("Day"));
-        GoalsSupport.SetField(calendar, "openedMarks", Days("Opened"));
-        GoalsSupport.SetField(calendar, "todayMarks", Days("Today"));
-        GoalsSupport.SetField(calendar, "dayLabels", Days("Label").Select(d => d.AddComponent<UILabel>()).ToArray());
-        calendar.Background.AddComponent<UISprite>();
-        EconomySupport.Wait(0.2f);
-        CalendarWindowController.instance.CheckCalendar(6);
-        EconomySupport.Wait(2.2f);
-        Assert.NotNull(GoalsSupport.Queued(WindowUtility.calendarWindow));
+        SystemSupport.StartIsland(level: 5);
+        GoalsSupport.UnitsLoaded();
+        SystemSupport.CloseWindows();
+        Stock.instance.Add(1, 300); // the experience of level 6
+        Assert.Equal(6, User.instance.userLevel);
+        int coins = Stock.instance.GetMaterialCount(2), gems = Stock.instance.GetMaterialCount(3);
 
-        var view = WindowManager.instance.GetWindow<CalendarWindowView>(WindowUtility.calendarWindow);
+        var view = SystemSupport.Opened<CalendarWindowView>(WindowUtility.calendarWindow);
         var now = UnixTime.instance.DateTimeFromUnixTime();
         var items = GameData.GetModel<GameDataModel.CalendarDataModels>().GetCalendar(now.Month).Items;
         int Gift(int day, int sid) => items[day].ContainsKey(sid) ? items[day][sid] : 0;
@@ -156,8 +149,8 @@ public class RewardsTests
         view.OnDayClick(view.itemTransform[now.Day - 1].gameObject);
         view.OnDayClick(view.itemTransform[other - 1].gameObject);
 
-        Assert.Equal(500 + Gift(now.Day, 2) + Gift(other, 2), Stock.instance.GetMaterialCount(2));
-        Assert.Equal(20 - 1 + Gift(now.Day, 3) + Gift(other, 3), Stock.instance.GetMaterialCount(3));
+        Assert.Equal(coins + Gift(now.Day, 2) + Gift(other, 2), Stock.instance.GetMaterialCount(2));
+        Assert.Equal(gems - 1 + Gift(now.Day, 3) + Gift(other, 3), Stock.instance.GetMaterialCount(3));
         Assert.Equal(2, CalendarWindowController.GetCalendarDataToSave()[now.Month].Count);
         Assert.Equal(UnixTime.instance.GetTommorowTime(), (int)PrefsManager.GetObj(PrefsTypes.TimeForCalendarShine));
     }
