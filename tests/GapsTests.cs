@@ -66,15 +66,7 @@ public class GapsTests
     public void EverydayBonusCardPaysTheDaysCoinsOnceTheCardsAreDealt()
     {
         GapsSupport.StartIsland();
-        var window = GoalsSupport.Window<EverydayBonusWindow>(WindowUtility.everydayBonusWindow);
-        var card = GoalsSupport.Prefab<EverydayBonusItem>();
-        // The prefab's card: a back sprite and the stars' inner particles; its buttons with their labels.
-        card.back.AddComponent<UISprite>();
-        new GameObject("star").AddComponent<ParticleSystem>().transform.SetParent(card._stars.transform);
-        GoalsSupport.SetField(window, "item", card.gameObject);
-        GoalsSupport.Field<GameObject>(window, "takeButton").AddComponent<UIButton>();
-        foreach (var button in new[] { "takeButton", "confirmButton" })
-            GoalsSupport.Field<GameObject>(window, button).AddComponent<UILabel>();
+        SystemSupport.CloseWindows();
         int coins = Count(Stock.COINS);
 
         WindowManager.instance.AddWindowToQueue(WindowUtility.everydayBonusWindow, WindowPriority.Normal,
