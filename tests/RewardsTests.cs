@@ -58,34 +58,33 @@ public class RewardsTests
         Assert.Equal(50, CalendarXManager.GetCalendarSave.Days[0].rewardCount[0]);
     }
 
-    // A player who has not got the track's main reward (gems) at the given step, the last one taken 'ago' seconds back.
+    // A player at the given step of the track, the last one taken 'ago' seconds back.
     static void StartRetention(int step, int ago)
     {
         SystemSupport.StartIsland(edit: save =>
         {
-            save["stock"]["3"] = 0;
             save["retention"] = step;
             PrefsManager.SetObj(PrefsTypes.RetentionTime, Now - ago);
         });
+        GoalsSupport.UnitsLoaded();
+        SystemSupport.CloseWindows();
     }
 
-    // Job 36: return rewards track
+    static RetentionWindow OpenRetention()
+    {
+        Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenRetention);
+        return SystemSupport.Opened<RetentionWindow>(WindowUtility.retentionWindow);
+    }
+
+    // Job 36: return rewards track (its main reward, flowers 65, is something a new player lacks)
     [Fact]
     public void RetentionStepIsTakenWhenItsWaitIsOverAndTheNextOneStartsCounting()
     {
         StartRetention(0, 3610);
-        // The window as its prefab holds it: its steps made from the item prefab.
-        var window = GoalsSupport.Window<RetentionWindow>(WindowUtility.retentionWindow);
-        var item = GoalsSupport.Prefab<RetentionItem>();
-        GoalsSupport.Part<ClickTipWithMessage>(item, "tooltip");
-        GoalsSupport.Part<ClickTipOnCollider>(window, "clickTip");
-        GoalsSupport.SetField(window, "retentionItemPrefab", item.gameObject);
-        GoalsSupport.UnitsLoaded();
         var retention = RetentionManager.instance;
         Assert.True(retention.GetTimeForNextRetentionItem < 0);
 
-        WindowManager.instance.GetWindow(WindowUtility.retentionWindow).OpenWindow(1, null);
-        WindowManager.instance.GetWindow(WindowUtility.retentionWindow).GetComponentsInChildren<RetentionItem>()[0].GetReward();
+        OpenRetention().GetComponentsInChildren<RetentionItem>()[0].GetReward();
         EconomySupport.Wait(3);
 
         Assert.Equal(550, Stock.instance.GetMaterialCount(2));
@@ -94,18 +93,28 @@ public class RewardsTests
     }
 
     [Fact]
+    public void TheTracksMainRewardComesAfterItsLastStepsWaitAndThenTheTrackHides()
+    {
+        StartRetention(2, 86400 + 10);
+        Assert.True(GoalsSupport.Field<GameObject>(RetentionManager.instance, "retentionButton").activeSelf);
+
+        OpenRetention().GetMainReward();
+
+        Assert.Equal(1, Stock.instance.GetMaterialCount(65));
+        Assert.False(GoalsSupport.Field<GameObject>(RetentionManager.instance, "retentionButton").activeSelf);
+    }
+
+    [Fact]
     public void RetentionWaitCountsFromTheLastStepAndTheTrackHidesOnceTheMainRewardIsOwned()
     {
         StartRetention(1, 100);
-        GoalsSupport.UnitsLoaded();
         Assert.InRange(RetentionManager.instance.GetTimeForNextRetentionItem, 7090, 7100);
         Assert.True(GoalsSupport.Field<GameObject>(RetentionManager.instance, "retentionButton").activeSelf);
 
         StartRetention(2, 100);
-        GoalsSupport.UnitsLoaded();
         Assert.InRange(RetentionManager.instance.GetTimeForNextRetentionItem, 86290, 86300);
 
-        SystemSupport.StartIsland(edit: save => save["retention"] = 1);
+        SystemSupport.StartIsland(edit: save => { save["retention"] = 1; save["stock"]["65"] = 1; });
         GoalsSupport.UnitsLoaded();
         Assert.False(GoalsSupport.Field<GameObject>(RetentionManager.instance, "retentionButton").activeSelf);
     }
