@@ -311,15 +311,27 @@ public class GoalsTests
         Assert.Equal(GameData.GetModel<GameDataModel.StorageDataModel>().GetData(259).Title, tip.title.text);
     }
 
-    // Job 30: in-game achievements
+    // The rating window's section that a top-panel entry asks for, then the one the player taps.
+    static T Section<T>(OpenWindowFromPanel entry, SuperBank.BankTabsList tab = SuperBank.BankTabsList.CollectionWindow) where T : Component
+    {
+        Object.FindObjectOfType<ButtonManager>().OpenWindow(entry);
+        var window = SystemSupport.Opened<SuperBank.SuperBankWindow>(WindowUtility.superRatingWindow);
+        if (tab != SuperBank.BankTabsList.CollectionWindow)
+            window.OnSectionClick(window.GetComponentsInChildren<SuperBank.SuperBankTab>().First(t => t.tabId == tab));
+        return window.GetComponentInChildren<T>();
+    }
+
+    // Job 30: in-game achievements (achievement 2 counts the rocks that the player breaks)
     [Fact]
-    public void AchievementStageIsClaimedOnlyOnceItsTargetIsReached()
+    public void AnAchievementsStageIsClaimedOnlyOnceTheGameHasCountedItsTarget()
     {
         SystemSupport.StartIsland();
+        GoalsSupport.UnitsLoaded();
+        var rock = Object.FindObjectOfType<Resource>();
 
-        IngameAchievementManager.SetIngameAchievementProgress("field", "harvest", 20, 9);
+        rock.Collect();
         Assert.False(IngameAchievementManager.IsCanTakeReward(2, 0));
-        IngameAchievementManager.SetIngameAchievementProgress("field", "harvest", 20);
+        rock.Collect();
         Assert.True(IngameAchievementManager.IsCanTakeReward(2, 0));
         IngameAchievementManager.SaveTakeReward(2);
         IngameAchievementManager.SaveTakeReward(2);
@@ -334,28 +346,31 @@ public class GoalsTests
     public void AchievementProgressComesBackFromTheSaveAndABrokenEntryStartsOver()
     {
         SystemSupport.StartIsland();
-        IngameAchievementManager.SetIngameAchievementProgress("field", "harvest", 20, 12);
+        IngameAchievementManager.SetIngameAchievementProgress("resource", "kick", 0, 3);
         IngameAchievementManager.SaveTakeReward(2);
         SaveManager.instance.SaveGame();
 
         SystemSupport.ReloadIsland();
-        Assert.Equal(12, IngameAchievementManager.IngameAchievementSave[2].CurrentScore);
+        Assert.Equal(3, IngameAchievementManager.IngameAchievementSave[2].CurrentScore);
         Assert.Equal(1, IngameAchievementManager.IngameAchievementSave[2].CurrentIndex);
 
-        SystemSupport.StartIsland(edit: save => save["IngameAchievement"] = JsonMapper.ToObject("{\"2\":{\"CurrentIndex\":1,\"CurrentScore\":12,\"TakeLastReward\":[1]}}"));
+        SystemSupport.StartIsland(edit: save => save["IngameAchievement"] = JsonMapper.ToObject("{\"2\":{\"CurrentIndex\":1,\"CurrentScore\":3,\"TakeLastReward\":[1]}}"));
         Assert.Equal(0, IngameAchievementManager.IngameAchievementSave[2].CurrentScore);
     }
 
-    // Job 31: collections
+    // Job 31: collections (collection 40 has five pieces, 30 to 34)
     [Fact]
-    public void ACompleteCollectionIsExchangedForItsReward()
+    public void ACompleteCollectionIsCountedOnTheTopPanelAndExchangedForItsReward()
     {
-        SystemSupport.StartIsland(edit: save => { save["stock"]["30"] = 1; save["stock"]["31"] = 2; });
-        var collection = SystemSupport.Wired<CollectionItem>();
-        collection.collectionElementPrefab = GoalsSupport.Prefab<CollectionItemElment>().gameObject;
-        collection.Initialization(40, new Dictionary<int, int> { { 30, 40 }, { 31, 40 } }, false);
-        Assert.True(collection.IsCollected);
+        SystemSupport.StartIsland(edit: save => { foreach (var sid in new[] { "30", "31", "32", "33", "34" }) save["stock"][sid] = 1; save["stock"]["31"] = 2; });
+        GoalsSupport.UnitsLoaded();
+        SystemSupport.CloseWindows();
+        var counter = GoalsSupport.Field<UILabel>(Object.FindObjectOfType<TopPanel>(), "collectionsCounterLabel");
+        Assert.Equal("1", counter.text);
 
+        var collection = Section<CollectionItem>(OpenWindowFromPanel.OpenCollectionWindow);
+        Assert.True(collection.IsCollected);
+        Assert.Equal(5, collection.grid.GetComponentsInChildren<CollectionItemElment>().Length);
         collection.ExchangeOneItemsInCollection();
 
         Assert.Equal(600, Stock.instance.GetMaterialCount(2));
@@ -363,5 +378,6 @@ public class GoalsTests
         Assert.Equal(1, Stock.instance.GetMaterialCount(31));
         Assert.False(collection.IsCollected);
         Assert.False(collection.exchangeOneButton.activeSelf);
+        Assert.Equal("0", counter.text);
     }
 }

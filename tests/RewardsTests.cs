@@ -9,18 +9,13 @@ public class RewardsTests
 {
     static int Now => (int)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 
-    // The calendar section of the SuperRating window: its eight day cells.
+    // The calendar section of the SuperRating window, from the top panel's calendar entry: its day cells.
     static CalendarXWindowItem[] OpenCalendar()
     {
-        var controller = SystemSupport.Wired<CalendarXWindowController>();
-        var view = GoalsSupport.Part<CalendarXWindowView>(controller, "windowView");
-        var cells = Enumerable.Range(0, CalendarXManager.GetCalendarSave.Days.Length)
-            .Select(i => SystemSupport.Wired<CalendarXWindowItem>()).ToArray();
-        foreach (var cell in cells)
-            GoalsSupport.Part<GrayscaleSwitcher>(cell, "graySwitcher");
-        GoalsSupport.SetField(view, "calendarItems", cells.Select(c => c.gameObject).ToArray());
-        controller.OpenWindow(0, null);
-        return cells;
+        GoalsSupport.UnitsLoaded();
+        SystemSupport.CloseWindows();
+        Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenCalendar);
+        return SystemSupport.Opened<SuperBank.SuperBankWindow>(WindowUtility.superRatingWindow).GetComponentsInChildren<CalendarXWindowItem>();
     }
 
     static UIButton TakeButton(CalendarXWindowItem cell) => GoalsSupport.Field<UIButton>(cell, "takeButton");

@@ -12,6 +12,7 @@ namespace SuperBank
         GoldenDecor,
         CollectionWindow,
         CalendarXWindow,
-        PrestigeWindow
+        PrestigeWindow,
+        AchievementWindow
     }
 }
