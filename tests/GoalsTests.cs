@@ -12,7 +12,7 @@ public class GoalsTests
     public void StoryQuestCompletesOnItsActionPaysAndOpensTheNext()
     {
         SystemSupport.StartIsland();
-        SystemSupport.CloseWindows();
+        GoalsSupport.Settle();
         var quests = QuestManager.instance;
         Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenQuest);
         var list = SystemSupport.Opened<QuestWindowController>(WindowUtility.questWindow);
@@ -78,8 +78,7 @@ public class GoalsTests
     public void ADialogIsReadThroughAndTheChaptersLastQuestPaysTheChapterAndStartsTheNext()
     {
         SystemSupport.StartIsland(edit: save => save["quests"] = JsonMapper.ToObject("{\"2\":{\"finish\":0,\"missionAndCount\":{\"1\":0}}}"));
-        GoalsSupport.UnitsLoaded();
-        SystemSupport.CloseWindows();
+        GoalsSupport.Settle();
         QuestManager.instance.CheckAction("animal", "feed", 62);
         SystemSupport.Opened<QuestRewardWindow>(WindowUtility.questRewardWindow).CloseWindow();
         var dialog = SystemSupport.Opened<QuestDialogWindow>(WindowUtility.questDialogWindow);
@@ -114,7 +113,7 @@ public class GoalsTests
     public void DailyStageCountsTheGamesActionsPaysThemAndMovesOn()
     {
         SystemSupport.StartIsland(level: 6, edit: save => save["quests"] = JsonMapper.ToObject("{\"4\":{\"finish\":0,\"missionAndCount\":{\"1\":0}}}"));
-        SystemSupport.CloseWindows();
+        GoalsSupport.Settle();
         var daily = DailyQuestManager.instance;
         var quests = QuestManager.instance;
         Assert.Equal(1, daily.Stage);
@@ -185,7 +184,7 @@ public class GoalsTests
     public void SkippingAQuestTakesItsPriceGivesTheMissingItemsAndCompletesIt()
     {
         SystemSupport.StartIsland();
-        SystemSupport.CloseWindows();
+        GoalsSupport.Settle();
         WindowManager.instance.AddWindowToQueue(WindowUtility.questSkipWindow, WindowPriority.Normal, new System.Collections.Hashtable { { "id", 1 } });
         var window = SystemSupport.Opened<QuestSkipWindow>(WindowUtility.questSkipWindow);
         Assert.Equal("1", window.priceSkipLabel.text);
@@ -285,7 +284,7 @@ public class GoalsTests
     public void AMissionsFindButtonSaysWhenNothingLeadsToItsItemAndHelpAndTipWindowsShowTheirPages()
     {
         SystemSupport.StartIsland();
-        SystemSupport.CloseWindows();
+        GoalsSupport.Settle();
         Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenQuest);
         SystemSupport.Opened<QuestWindowController>(WindowUtility.questWindow).GetComponentInChildren<MissionTargetItem>().Search();
         var notFound = SystemSupport.Opened<NotFindWindow>(WindowUtility.notFindWindow);
@@ -363,8 +362,7 @@ public class GoalsTests
     public void ACompleteCollectionIsCountedOnTheTopPanelAndExchangedForItsReward()
     {
         SystemSupport.StartIsland(edit: save => { foreach (var sid in new[] { "30", "31", "32", "33", "34" }) save["stock"][sid] = 1; save["stock"]["31"] = 2; });
-        GoalsSupport.UnitsLoaded();
-        SystemSupport.CloseWindows();
+        GoalsSupport.Settle();
         var counter = GoalsSupport.Field<UILabel>(Object.FindObjectOfType<TopPanel>(), "collectionsCounterLabel");
         Assert.Equal("1", counter.text);
 

@@ -12,8 +12,7 @@ public class RewardsTests
     // The calendar section of the SuperRating window, from the top panel's calendar entry: its day cells.
     static CalendarXWindowItem[] OpenCalendar()
     {
-        GoalsSupport.UnitsLoaded();
-        SystemSupport.CloseWindows();
+        GoalsSupport.Settle();
         Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenCalendar);
         return SystemSupport.Opened<SuperBank.SuperBankWindow>(WindowUtility.superRatingWindow).GetComponentsInChildren<CalendarXWindowItem>();
     }
@@ -61,8 +60,7 @@ public class RewardsTests
             save["retention"] = step;
             PrefsManager.SetObj(PrefsTypes.RetentionTime, Now - ago);
         });
-        GoalsSupport.UnitsLoaded();
-        SystemSupport.CloseWindows();
+        GoalsSupport.Settle();
     }
 
     static RetentionWindow OpenRetention()
@@ -119,14 +117,13 @@ public class RewardsTests
     public void AdminGiftFromTheServerSaveGoesToStockAndShowsItsWindow()
     {
         SystemSupport.StartIsland(level: 3);
-        GoalsSupport.UnitsLoaded();
+        GoalsSupport.Settle();
         SystemSupport.Post("ctr", "sync", "act", "push", "uID", User.instance.userID, "data", "{\"user\":{\"adminGift\":[{\"2\":100},{\"3\":5}]}}");
 
         SocialNetworking.instance.LoadUserGiftsWebRequest();
         SystemSupport.WaitFor(() => Stock.instance.GetMaterialCount(3) == 25);
         Assert.Equal(600, Stock.instance.GetMaterialCount(2));
 
-        SystemSupport.CloseWindows(); // the player closes the windows the start showed
         var gift = SystemSupport.Opened<AdminGiftWindow>(WindowUtility.adminGiftWindow);
         Assert.Equal(new[] { "100", "5" }, gift.grid.GetComponentsInChildren<UILabel>().Where(l => l.name == "Count").Select(l => l.text));
         gift.GetBonus();
@@ -138,8 +135,7 @@ public class RewardsTests
     public void MonthlyCalendarOpensAtLevelSixGivesTodayFreeAndSellsOtherDays()
     {
         SystemSupport.StartIsland(level: 5);
-        GoalsSupport.UnitsLoaded();
-        SystemSupport.CloseWindows();
+        GoalsSupport.Settle();
         Stock.instance.Add(1, 300); // the experience of level 6
         Assert.Equal(6, User.instance.userLevel);
         int coins = Stock.instance.GetMaterialCount(2), gems = Stock.instance.GetMaterialCount(3);

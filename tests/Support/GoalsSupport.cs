@@ -75,6 +75,17 @@ public static class GoalsSupport
         EconomySupport.Wait(0.2f);
     }
 
+    /// <summary>
+    /// Runs until the island's units are placed and the start has queued what it shows (the daily calendar comes
+    /// a second after), then closes those windows as the player would.
+    /// </summary>
+    public static void Settle()
+    {
+        UnitsLoaded();
+        EconomySupport.Wait(1.1f);
+        SystemSupport.CloseWindows();
+    }
+
     /// <summary>A tap on the object: what the UI camera sends to the collider under the finger.</summary>
     public static void Tap(Component button)
     {
