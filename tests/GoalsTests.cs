@@ -320,6 +320,32 @@ public class GoalsTests
         return window.GetComponentInChildren<T>();
     }
 
+    // Job 30: the achievements section of the rating window, from its tab
+    [Fact(Skip = "SharpScroll.SetToDefault reads the scene's StockWindow, which the economy windows bring (issue 16)")]
+    public void AnAchievementsStageRewardIsTakenInItsSectionOnceTheGameHasCountedItsTarget()
+    {
+        SystemSupport.StartIsland();
+        GoalsSupport.Settle();
+        var rock = Object.FindObjectOfType<Resource>();
+        rock.Collect();
+        var section = Section<UI.Windows.SuperRatingWindow.AchievementWindow.AchievementWindow>(OpenWindowFromPanel.OpenCollectionWindow, SuperBank.BankTabsList.AchievementWindow);
+        var item = section.GetComponentInChildren<UI.Windows.SuperRatingWindow.AchievementWindow.AchievementWindowItem>();
+        var score = GoalsSupport.Field<UILabel>(item, "scoreLabel");
+        var take = GoalsSupport.Field<UIButton>(item, "takeButton");
+        Assert.Equal("1/2", score.text);
+        int coins = Stock.instance.GetMaterialCount(2);
+        GoalsSupport.Tap(take);
+        Assert.Equal(coins, Stock.instance.GetMaterialCount(2));
+
+        rock.Collect();
+        Assert.Equal("2/2", score.text);
+        GoalsSupport.Tap(take);
+
+        Assert.Equal(coins + 50, Stock.instance.GetMaterialCount(2));
+        Assert.Equal(new[] { 1, 0 }, IngameAchievementManager.IngameAchievementSave[2].TakeLastReward);
+        Assert.Equal("2/5", score.text);
+    }
+
     // Job 30: in-game achievements (achievement 2 counts the rocks that the player breaks)
     [Fact]
     public void AnAchievementsStageIsClaimedOnlyOnceTheGameHasCountedItsTarget()
