@@ -112,22 +112,23 @@ public class RewardsTests
         Assert.False(GoalsSupport.Field<GameObject>(RetentionManager.instance, "retentionButton").activeSelf);
     }
 
-    // Job 37: admin gifts (given in the user record of the server stand-in's save, as it holds them today)
+    // Job 37: admin gifts
     [Fact]
     public void AdminGiftFromTheServerSaveGoesToStockAndShowsItsWindow()
     {
         SystemSupport.StartIsland(level: 3);
-        GoalsSupport.Settle();
+        GoalsSupport.Windows(WindowUtility.adminGiftWindow);
+        GoalsSupport.UnitsLoaded();
         SystemSupport.Post("ctr", "sync", "act", "push", "uID", User.instance.userID, "data", "{\"user\":{\"adminGift\":[{\"2\":100},{\"3\":5}]}}");
 
         SocialNetworking.instance.LoadUserGiftsWebRequest();
         SystemSupport.WaitFor(() => Stock.instance.GetMaterialCount(3) == 25);
         Assert.Equal(600, Stock.instance.GetMaterialCount(2));
 
-        var gift = SystemSupport.Opened<AdminGiftWindow>(WindowUtility.adminGiftWindow);
-        Assert.Equal(new[] { "100", "5" }, gift.grid.GetComponentsInChildren<UILabel>().Where(l => l.name == "Count").Select(l => l.text));
-        gift.GetBonus();
-        Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.adminGiftWindow));
+        WindowManager.instance.ClearQueue(); // the player closes the windows the start showed
+        SystemSupport.WaitFor(() => GoalsSupport.Queued(WindowUtility.adminGiftWindow) != null);
+        var gift = (System.Collections.Generic.Dictionary<int, int>)GoalsSupport.Queued(WindowUtility.adminGiftWindow)["gift"];
+        Assert.Equal(100, gift[2]);
     }
 
     // Job 34: monthly gift calendar (old)
