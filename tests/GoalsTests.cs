@@ -12,7 +12,7 @@ public class GoalsTests
     public void StoryQuestCompletesOnItsActionPaysAndOpensTheNext()
     {
         SystemSupport.StartIsland();
-        SystemSupport.CloseWindows();
+        GoalsSupport.Settle();
         var quests = QuestManager.instance;
         Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenQuest);
         var list = SystemSupport.Opened<QuestWindowController>(WindowUtility.questWindow);
@@ -78,8 +78,7 @@ public class GoalsTests
     public void ADialogIsReadThroughAndTheChaptersLastQuestPaysTheChapterAndStartsTheNext()
     {
         SystemSupport.StartIsland(edit: save => save["quests"] = JsonMapper.ToObject("{\"2\":{\"finish\":0,\"missionAndCount\":{\"1\":0}}}"));
-        GoalsSupport.UnitsLoaded();
-        SystemSupport.CloseWindows();
+        GoalsSupport.Settle();
         QuestManager.instance.CheckAction("animal", "feed", 62);
         SystemSupport.Opened<QuestRewardWindow>(WindowUtility.questRewardWindow).CloseWindow();
         var dialog = SystemSupport.Opened<QuestDialogWindow>(WindowUtility.questDialogWindow);
@@ -114,7 +113,7 @@ public class GoalsTests
     public void DailyStageCountsTheGamesActionsPaysThemAndMovesOn()
     {
         SystemSupport.StartIsland(level: 6, edit: save => save["quests"] = JsonMapper.ToObject("{\"4\":{\"finish\":0,\"missionAndCount\":{\"1\":0}}}"));
-        SystemSupport.CloseWindows();
+        GoalsSupport.Settle();
         var daily = DailyQuestManager.instance;
         var quests = QuestManager.instance;
         Assert.Equal(1, daily.Stage);
@@ -185,7 +184,7 @@ public class GoalsTests
     public void SkippingAQuestTakesItsPriceGivesTheMissingItemsAndCompletesIt()
     {
         SystemSupport.StartIsland();
-        SystemSupport.CloseWindows();
+        GoalsSupport.Settle();
         WindowManager.instance.AddWindowToQueue(WindowUtility.questSkipWindow, WindowPriority.Normal, new System.Collections.Hashtable { { "id", 1 } });
         var window = SystemSupport.Opened<QuestSkipWindow>(WindowUtility.questSkipWindow);
         Assert.Equal("1", window.priceSkipLabel.text);
@@ -285,7 +284,7 @@ public class GoalsTests
     public void AMissionsFindButtonSaysWhenNothingLeadsToItsItemAndHelpAndTipWindowsShowTheirPages()
     {
         SystemSupport.StartIsland();
-        SystemSupport.CloseWindows();
+        GoalsSupport.Settle();
         Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenQuest);
         SystemSupport.Opened<QuestWindowController>(WindowUtility.questWindow).GetComponentInChildren<MissionTargetItem>().Search();
         var notFound = SystemSupport.Opened<NotFindWindow>(WindowUtility.notFindWindow);
@@ -311,15 +310,53 @@ public class GoalsTests
         Assert.Equal(GameData.GetModel<GameDataModel.StorageDataModel>().GetData(259).Title, tip.title.text);
     }
 
-    // Job 30: in-game achievements
-    [Fact]
-    public void AchievementStageIsClaimedOnlyOnceItsTargetIsReached()
+    // The rating window's section that a top-panel entry asks for, then the one the player taps.
+    static T Section<T>(OpenWindowFromPanel entry, SuperBank.BankTabsList tab = SuperBank.BankTabsList.CollectionWindow) where T : Component
+    {
+        Object.FindObjectOfType<ButtonManager>().OpenWindow(entry);
+        var window = SystemSupport.Opened<SuperBank.SuperBankWindow>(WindowUtility.superRatingWindow);
+        if (tab != SuperBank.BankTabsList.CollectionWindow)
+            window.OnSectionClick(window.GetComponentsInChildren<SuperBank.SuperBankTab>().First(t => t.tabId == tab));
+        return window.GetComponentInChildren<T>();
+    }
+
+    // Job 30: the achievements section of the rating window, from its tab
+    [Fact(Skip = "SharpScroll.SetToDefault reads the scene's StockWindow, which the economy windows bring (issue 16)")]
+    public void AnAchievementsStageRewardIsTakenInItsSectionOnceTheGameHasCountedItsTarget()
     {
         SystemSupport.StartIsland();
+        GoalsSupport.Settle();
+        var rock = Object.FindObjectOfType<Resource>();
+        rock.Collect();
+        var section = Section<UI.Windows.SuperRatingWindow.AchievementWindow.AchievementWindow>(OpenWindowFromPanel.OpenCollectionWindow, SuperBank.BankTabsList.AchievementWindow);
+        var item = section.GetComponentInChildren<UI.Windows.SuperRatingWindow.AchievementWindow.AchievementWindowItem>();
+        var score = GoalsSupport.Field<UILabel>(item, "scoreLabel");
+        var take = GoalsSupport.Field<UIButton>(item, "takeButton");
+        Assert.Equal("1/2", score.text);
+        int coins = Stock.instance.GetMaterialCount(2);
+        GoalsSupport.Tap(take);
+        Assert.Equal(coins, Stock.instance.GetMaterialCount(2));
 
-        IngameAchievementManager.SetIngameAchievementProgress("field", "harvest", 20, 9);
+        rock.Collect();
+        Assert.Equal("2/2", score.text);
+        GoalsSupport.Tap(take);
+
+        Assert.Equal(coins + 50, Stock.instance.GetMaterialCount(2));
+        Assert.Equal(new[] { 1, 0 }, IngameAchievementManager.IngameAchievementSave[2].TakeLastReward);
+        Assert.Equal("2/5", score.text);
+    }
+
+    // Job 30: in-game achievements (achievement 2 counts the rocks that the player breaks)
+    [Fact]
+    public void AnAchievementsStageIsClaimedOnlyOnceTheGameHasCountedItsTarget()
+    {
+        SystemSupport.StartIsland();
+        GoalsSupport.UnitsLoaded();
+        var rock = Object.FindObjectOfType<Resource>();
+
+        rock.Collect();
         Assert.False(IngameAchievementManager.IsCanTakeReward(2, 0));
-        IngameAchievementManager.SetIngameAchievementProgress("field", "harvest", 20);
+        rock.Collect();
         Assert.True(IngameAchievementManager.IsCanTakeReward(2, 0));
         IngameAchievementManager.SaveTakeReward(2);
         IngameAchievementManager.SaveTakeReward(2);
@@ -334,28 +371,30 @@ public class GoalsTests
     public void AchievementProgressComesBackFromTheSaveAndABrokenEntryStartsOver()
     {
         SystemSupport.StartIsland();
-        IngameAchievementManager.SetIngameAchievementProgress("field", "harvest", 20, 12);
+        IngameAchievementManager.SetIngameAchievementProgress("resource", "kick", 0, 3);
         IngameAchievementManager.SaveTakeReward(2);
         SaveManager.instance.SaveGame();
 
         SystemSupport.ReloadIsland();
-        Assert.Equal(12, IngameAchievementManager.IngameAchievementSave[2].CurrentScore);
+        Assert.Equal(3, IngameAchievementManager.IngameAchievementSave[2].CurrentScore);
         Assert.Equal(1, IngameAchievementManager.IngameAchievementSave[2].CurrentIndex);
 
-        SystemSupport.StartIsland(edit: save => save["IngameAchievement"] = JsonMapper.ToObject("{\"2\":{\"CurrentIndex\":1,\"CurrentScore\":12,\"TakeLastReward\":[1]}}"));
+        SystemSupport.StartIsland(edit: save => save["IngameAchievement"] = JsonMapper.ToObject("{\"2\":{\"CurrentIndex\":1,\"CurrentScore\":3,\"TakeLastReward\":[1]}}"));
         Assert.Equal(0, IngameAchievementManager.IngameAchievementSave[2].CurrentScore);
     }
 
-    // Job 31: collections
+    // Job 31: collections (collection 40 has five pieces, 30 to 34)
     [Fact]
-    public void ACompleteCollectionIsExchangedForItsReward()
+    public void ACompleteCollectionIsCountedOnTheTopPanelAndExchangedForItsReward()
     {
-        SystemSupport.StartIsland(edit: save => { save["stock"]["30"] = 1; save["stock"]["31"] = 2; });
-        var collection = SystemSupport.Wired<CollectionItem>();
-        collection.collectionElementPrefab = GoalsSupport.Prefab<CollectionItemElment>().gameObject;
-        collection.Initialization(40, new Dictionary<int, int> { { 30, 40 }, { 31, 40 } }, false);
-        Assert.True(collection.IsCollected);
+        SystemSupport.StartIsland(edit: save => { foreach (var sid in new[] { "30", "31", "32", "33", "34" }) save["stock"][sid] = 1; save["stock"]["31"] = 2; });
+        GoalsSupport.Settle();
+        var counter = GoalsSupport.Field<UILabel>(Object.FindObjectOfType<TopPanel>(), "collectionsCounterLabel");
+        Assert.Equal("1", counter.text);
 
+        var collection = Section<CollectionItem>(OpenWindowFromPanel.OpenCollectionWindow);
+        Assert.True(collection.IsCollected);
+        Assert.Equal(5, collection.grid.GetComponentsInChildren<CollectionItemElment>().Length);
         collection.ExchangeOneItemsInCollection();
 
         Assert.Equal(600, Stock.instance.GetMaterialCount(2));
@@ -363,5 +402,6 @@ public class GoalsTests
         Assert.Equal(1, Stock.instance.GetMaterialCount(31));
         Assert.False(collection.IsCollected);
         Assert.False(collection.exchangeOneButton.activeSelf);
+        Assert.Equal("0", counter.text);
     }
 }

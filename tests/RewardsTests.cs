@@ -9,18 +9,12 @@ public class RewardsTests
 {
     static int Now => (int)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 
-    // The calendar section of the SuperRating window: its eight day cells.
+    // The calendar section of the SuperRating window, from the top panel's calendar entry: its day cells.
     static CalendarXWindowItem[] OpenCalendar()
     {
-        var controller = SystemSupport.Wired<CalendarXWindowController>();
-        var view = GoalsSupport.Part<CalendarXWindowView>(controller, "windowView");
-        var cells = Enumerable.Range(0, CalendarXManager.GetCalendarSave.Days.Length)
-            .Select(i => SystemSupport.Wired<CalendarXWindowItem>()).ToArray();
-        foreach (var cell in cells)
-            GoalsSupport.Part<GrayscaleSwitcher>(cell, "graySwitcher");
-        GoalsSupport.SetField(view, "calendarItems", cells.Select(c => c.gameObject).ToArray());
-        controller.OpenWindow(0, null);
-        return cells;
+        GoalsSupport.Settle();
+        Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenCalendar);
+        return SystemSupport.Opened<SuperBank.SuperBankWindow>(WindowUtility.superRatingWindow).GetComponentsInChildren<CalendarXWindowItem>();
     }
 
     static UIButton TakeButton(CalendarXWindowItem cell) => GoalsSupport.Field<UIButton>(cell, "takeButton");
@@ -58,34 +52,32 @@ public class RewardsTests
         Assert.Equal(50, CalendarXManager.GetCalendarSave.Days[0].rewardCount[0]);
     }
 
-    // A player who has not got the track's main reward (gems) at the given step, the last one taken 'ago' seconds back.
+    // A player at the given step of the track, the last one taken 'ago' seconds back.
     static void StartRetention(int step, int ago)
     {
         SystemSupport.StartIsland(edit: save =>
         {
-            save["stock"]["3"] = 0;
             save["retention"] = step;
             PrefsManager.SetObj(PrefsTypes.RetentionTime, Now - ago);
         });
+        GoalsSupport.Settle();
     }
 
-    // Job 36: return rewards track
+    static RetentionWindow OpenRetention()
+    {
+        Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenRetention);
+        return SystemSupport.Opened<RetentionWindow>(WindowUtility.retentionWindow);
+    }
+
+    // Job 36: return rewards track (its main reward, flowers 65, is something a new player lacks)
     [Fact]
     public void RetentionStepIsTakenWhenItsWaitIsOverAndTheNextOneStartsCounting()
     {
         StartRetention(0, 3610);
-        // The window as its prefab holds it: its steps made from the item prefab.
-        var window = GoalsSupport.Window<RetentionWindow>(WindowUtility.retentionWindow);
-        var item = GoalsSupport.Prefab<RetentionItem>();
-        GoalsSupport.Part<ClickTipWithMessage>(item, "tooltip");
-        GoalsSupport.Part<ClickTipOnCollider>(window, "clickTip");
-        GoalsSupport.SetField(window, "retentionItemPrefab", item.gameObject);
-        GoalsSupport.UnitsLoaded();
         var retention = RetentionManager.instance;
         Assert.True(retention.GetTimeForNextRetentionItem < 0);
 
-        WindowManager.instance.GetWindow(WindowUtility.retentionWindow).OpenWindow(1, null);
-        WindowManager.instance.GetWindow(WindowUtility.retentionWindow).GetComponentsInChildren<RetentionItem>()[0].GetReward();
+        OpenRetention().GetComponentsInChildren<RetentionItem>()[0].GetReward();
         EconomySupport.Wait(3);
 
         Assert.Equal(550, Stock.instance.GetMaterialCount(2));
@@ -94,18 +86,28 @@ public class RewardsTests
     }
 
     [Fact]
+    public void TheTracksMainRewardComesAfterItsLastStepsWaitAndThenTheTrackHides()
+    {
+        StartRetention(2, 86400 + 10);
+        Assert.True(GoalsSupport.Field<GameObject>(RetentionManager.instance, "retentionButton").activeSelf);
+
+        OpenRetention().GetMainReward();
+
+        Assert.Equal(1, Stock.instance.GetMaterialCount(65));
+        Assert.False(GoalsSupport.Field<GameObject>(RetentionManager.instance, "retentionButton").activeSelf);
+    }
+
+    [Fact]
     public void RetentionWaitCountsFromTheLastStepAndTheTrackHidesOnceTheMainRewardIsOwned()
     {
         StartRetention(1, 100);
-        GoalsSupport.UnitsLoaded();
         Assert.InRange(RetentionManager.instance.GetTimeForNextRetentionItem, 7090, 7100);
         Assert.True(GoalsSupport.Field<GameObject>(RetentionManager.instance, "retentionButton").activeSelf);
 
         StartRetention(2, 100);
-        GoalsSupport.UnitsLoaded();
         Assert.InRange(RetentionManager.instance.GetTimeForNextRetentionItem, 86290, 86300);
 
-        SystemSupport.StartIsland(edit: save => save["retention"] = 1);
+        SystemSupport.StartIsland(edit: save => { save["retention"] = 1; save["stock"]["65"] = 1; });
         GoalsSupport.UnitsLoaded();
         Assert.False(GoalsSupport.Field<GameObject>(RetentionManager.instance, "retentionButton").activeSelf);
     }
@@ -144,21 +146,13 @@ public class RewardsTests
     [Fact]
     public void MonthlyCalendarOpensAtLevelSixGivesTodayFreeAndSellsOtherDays()
     {
-        SystemSupport.StartIsland(level: 6);
-        // The window as its prefab holds it: a cell, a label and two marks for each of 31 days, a sprite background.
-        var calendar = GoalsSupport.Window<CalendarWindowView>(WindowUtility.calendarWindow);
-        GameObject[] Days(string name) => Enumerable.Range(1, 31).Select(d => new GameObject(name + d)).ToArray();
-        GoalsSupport.SetField(calendar, "dayItems", Days("Day"));
-        GoalsSupport.SetField(calendar, "openedMarks", Days("Opened"));
-        GoalsSupport.SetField(calendar, "todayMarks", Days("Today"));
-        GoalsSupport.SetField(calendar, "dayLabels", Days("Label").Select(d => d.AddComponent<UILabel>()).ToArray());
-        calendar.Background.AddComponent<UISprite>();
-        EconomySupport.Wait(0.2f);
-        CalendarWindowController.instance.CheckCalendar(6);
-        EconomySupport.Wait(2.2f);
-        Assert.NotNull(GoalsSupport.Queued(WindowUtility.calendarWindow));
+        SystemSupport.StartIsland(level: 5);
+        GoalsSupport.Settle();
+        Stock.instance.Add(1, 300); // the experience of level 6
+        Assert.Equal(6, User.instance.userLevel);
+        int coins = Stock.instance.GetMaterialCount(2), gems = Stock.instance.GetMaterialCount(3);
 
-        var view = WindowManager.instance.GetWindow<CalendarWindowView>(WindowUtility.calendarWindow);
+        var view = SystemSupport.Opened<CalendarWindowView>(WindowUtility.calendarWindow);
         var now = UnixTime.instance.DateTimeFromUnixTime();
         var items = GameData.GetModel<GameDataModel.CalendarDataModels>().GetCalendar(now.Month).Items;
         int Gift(int day, int sid) => items[day].ContainsKey(sid) ? items[day][sid] : 0;
@@ -167,8 +161,8 @@ public class RewardsTests
         view.OnDayClick(view.itemTransform[now.Day - 1].gameObject);
         view.OnDayClick(view.itemTransform[other - 1].gameObject);
 
-        Assert.Equal(500 + Gift(now.Day, 2) + Gift(other, 2), Stock.instance.GetMaterialCount(2));
-        Assert.Equal(20 - 1 + Gift(now.Day, 3) + Gift(other, 3), Stock.instance.GetMaterialCount(3));
+        Assert.Equal(coins + Gift(now.Day, 2) + Gift(other, 2), Stock.instance.GetMaterialCount(2));
+        Assert.Equal(gems - 1 + Gift(now.Day, 3) + Gift(other, 3), Stock.instance.GetMaterialCount(3));
         Assert.Equal(2, CalendarWindowController.GetCalendarDataToSave()[now.Month].Count);
         Assert.Equal(UnixTime.instance.GetTommorowTime(), (int)PrefsManager.GetObj(PrefsTypes.TimeForCalendarShine));
     }
