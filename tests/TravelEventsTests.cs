@@ -97,6 +97,43 @@ public class TravelEventsTests
         Assert.False(map.CanTravel(0, 0));
     }
 
+    // Job 50: the top panel's event entry opens the three-route map; a route's chest asks its price, the paid trip
+    // runs to the chest, and the chest then pays its treasure; the help button shows the event's text.
+    [Fact]
+    public void TreasureMapWindowSendsTheCharacterToAChestAndPaysIt()
+    {
+        SystemSupport.StartIsland();
+        GoalsSupport.UnitsLoaded();
+        SystemSupport.CloseWindows();
+        foreach (int material in new[] { 20, 21, 22, 23 })
+            Stock.instance.Add(material, 2);
+        UnityEngine.Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenEventWindow);
+        var map = SystemSupport.Opened<MapOfTreasuresEventWindow>(WindowUtility.mapOfTreasures3RoutesWindwow);
+        EngineLoop.Step();
+        var eventData = (MapOfTreasuresEvent)GameEventManager.instance.currentEvent;
+
+        map.OpenActionWindow(1, 0);
+        var price = SystemSupport.Opened<MaterialsPriceWindow>(WindowUtility.materialsPriceWindow);
+        var asked = eventData.eventSave[eventData.currentEventId].randomMaterialSave[1][0].randomMaterial;
+        Assert.Equal(new[] { 20, 21, 22, 23 }, asked.Keys.OrderBy(k => k));
+        var had = asked.Keys.ToDictionary(m => m, m => Stock.instance.GetMaterialCount(m));
+        price.NextButton();
+        Assert.False(eventData.CanTravel(1, 0));
+        Assert.All(asked, m => Assert.Equal(had[m.Key] - m.Value, Stock.instance.GetMaterialCount(m.Key)));
+        int coins = Stock.instance.GetMaterialCount(Stock.COINS);
+        EngineLoop.RealTime = false;
+        EconomySupport.Wait(62);
+        Assert.True(eventData.CanGetReward(1, 0));
+
+        map.OpenActionWindow(1, 0);
+        Assert.Equal(coins + 10, Stock.instance.GetMaterialCount(Stock.COINS));
+        Assert.False(eventData.CanGetReward(1, 0));
+
+        map.OpenHelpWindow();
+        var help = SystemSupport.Opened<EventHelpWindow>(WindowUtility.eventHelpWindow);
+        Assert.Equal(Lang.localeDictionary["gameevent:1:description"], GoalsSupport.Field<UILabel>(help, "descriptionLabel").text);
+    }
+
     // Job 52: the fair's row progress is kept with the user.
     [Fact]
     public void FairProgressIsKept()
