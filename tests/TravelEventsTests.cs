@@ -134,6 +134,26 @@ public class TravelEventsTests
         Assert.Equal(Lang.localeDictionary["gameevent:1:description"], GoalsSupport.Field<UILabel>(help, "descriptionLabel").text);
     }
 
+    // Job 51: the top panel's event-shop entry lists what the event currency buys; a row's buy takes the price.
+    [Fact]
+    public void EventShopBuysForTheEventCurrency()
+    {
+        SystemSupport.StartIsland();
+        GoalsSupport.UnitsLoaded();
+        SystemSupport.CloseWindows();
+        Stock.instance.Add(828, 15);
+        UnityEngine.Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenEventShop);
+        var shop = SystemSupport.Opened<EventShopWindow>(WindowUtility.eventShopWindow);
+        var row = Assert.Single(shop.GetComponentsInChildren<EventShopItem>());
+        Assert.Equal("10", GoalsSupport.Field<UILabel>(row, "priceLabel").text);
+
+        row.BuyEventShopItem();
+
+        Assert.Equal(5, Stock.instance.GetMaterialCount(828));
+        Assert.Equal(1, Stock.instance.GetMaterialCount(101));
+        Assert.Equal("1/1", GoalsSupport.Field<UILabel>(row, "countLabel").text);
+    }
+
     // Job 52: the fair's row progress is kept with the user.
     [Fact]
     public void FairProgressIsKept()
