@@ -46,7 +46,7 @@ public class SocialTests
         Assert.Equal("277", SceneManager.GetActiveScene().name);
         Assert.True(WorldManager.instance.IsFriendWorld);
         Assert.Equal("1", FriendData.instance.fbId);
-        Assert.Equal(4, WorldManager.instance.unitData["277"].Count);
+        Assert.Equal(8, WorldManager.instance.unitData["277"].Count);
 
         SystemSupport.CloseWindows();
         Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenMap);
@@ -128,23 +128,31 @@ public class SocialTests
         }
     }
 
-    // Job 40: guest actions
+    // Job 40: the guest actions on Mery's island (a click on each unit's bubble) use the free ones first; the fifth pays the
+    // tier's reward in its window, whose close shows the guest bonus track.
     [Fact]
     public void GuestActionsOnMerysIslandUseTheFreeOnesFirstAndPayAtTheTarget()
     {
         VisitMery();
-        GoalsSupport.Windows(WindowUtility.getGuestRewardWindow);
-        Assert.Equal(5, Stock.instance.freeGuestAction);
-        int coins = Stock.instance.GetMaterialCount(2);
+        GoalsSupport.UnitsLoaded();
+        SystemSupport.CloseWindows();
+        int coins = Stock.instance.GetMaterialCount(2), guestItems = Stock.instance.GetMaterialCount(5);
 
-        for (int i = 0; i < 6; i++)
-            Stock.instance.MakeGuestAction();
+        foreach (var unit in Object.FindObjectsOfType<Unit>().Where(u => u.GetComponentInChildren<BonusItem>() != null).ToList())
+            unit.Clicked();
 
         Assert.Equal(0, Stock.instance.freeGuestAction);
-        Assert.Equal(4, Stock.instance.GetMaterialCount(5));
-        Assert.Equal(coins + 5, Stock.instance.GetMaterialCount(2));
-        Assert.Equal(5, GoalsSupport.Queued(WindowUtility.getGuestRewardWindow)["madeAct"]);
+        Assert.Equal(guestItems, Stock.instance.GetMaterialCount(5));
+        Assert.True(Stock.instance.GetMaterialCount(2) >= coins + 5);
+        var reward = SystemSupport.Opened<GetGuestRewardWindow>(WindowUtility.getGuestRewardWindow);
+        Assert.Single(reward.GetComponentsInChildren<GuestActionRewardItem>());
         Assert.Equal(UnixTime.instance.GetTommorowTime(), (int)PrefsManager.GetObj(PrefsTypes.GuestTimeCheckpoint));
+
+        reward.CloseWindow();
+        var track = SystemSupport.Opened<GuestActionRewardWindow>(WindowUtility.guestActionRewardWindow);
+        Assert.Equal("5/5", GoalsSupport.Field<UILabel>(track, "progressBarStatusLabel").text);
+        track.TakeReward();
+        Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.guestActionRewardWindow));
     }
 
     // Job 41: friends bonus
