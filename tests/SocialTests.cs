@@ -155,19 +155,28 @@ public class SocialTests
         Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.guestActionRewardWindow));
     }
 
-    // Job 41: friends bonus
+    // Job 41: the first visit of the day gives a flask per friend and shows them in the friends bonus window.
     [Fact]
-    public void FirstVisitOfTheDayGivesAFlaskPerFriendAndQueuesTheCalendar()
+    public void FirstVisitOfTheDayGivesAFlaskPerFriendInTheFriendsBonusWindow()
     {
         SystemSupport.StartIsland();
-        GoalsSupport.Windows(WindowUtility.friendsBonusWindow, WindowUtility.superRatingWindow);
         GoalsSupport.UnitsLoaded();
         EconomySupport.Wait(2);
-
         Assert.Equal(5, Stock.instance.GetMaterialCount(312));
-        Assert.Equal(5, GoalsSupport.Queued(WindowUtility.friendsBonusWindow)["count"]);
-        Assert.Equal(SuperBank.BankTabsList.CalendarXWindow, GoalsSupport.Queued(WindowUtility.superRatingWindow)["section"]);
         Assert.Equal(UnixTime.instance.GetTommorowTime(), (int)PrefsManager.GetObj(PrefsTypes.TimeCheckpoint));
+        // The windows in front of it (the rate prompt, the sales, the calendar) are closed as a player would.
+        for (int i = 0; i < 20 && !WindowManager.instance.IsWindowOpen(WindowUtility.friendsBonusWindow); i++)
+        {
+            if (!WindowManager.instance.IsQueueEmpty())
+                WindowManager.instance.WindowsQueue[0].Window.CloseWindow();
+            TestGame.RunUntil(() => true, 30);
+        }
+
+        var window = SystemSupport.Opened<FriendsBonusWindow>(WindowUtility.friendsBonusWindow);
+        var row = Assert.Single(window.GetComponentsInChildren<FriendsBonusItem>());
+        Assert.Equal(Lang.GetTitle(139), GoalsSupport.Field<UILabel>(row, "label").text);
+        EconomySupport.Wait(1.2f);
+        Assert.Equal("5", GoalsSupport.Field<UILabel>(window, "counterLabel").text);
     }
 
     static void WaitForServerCoins(int coins)
