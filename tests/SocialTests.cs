@@ -227,6 +227,32 @@ public class SocialTests
         Assert.Equal(me.Rank, prestige.MyRank);
     }
 
+    // Job 43: the account's save of another device (found by the login's user/link) is listed in the sync window beside the
+    // current one; the chosen one is loaded.
+    [Fact]
+    public void SyncWindowLoadsTheChosenSaveOfTheAccountsOtherDevice()
+    {
+        SystemSupport.StartIsland(level: 3, edit: save => save["stock"]["2"] = 4302);
+        string other = Me;
+        SocialNetworking.instance.SyncUserDataWebRequest();
+        WaitForServerCoins(4302);
+        SystemSupport.Post("ctr", "user", "act", "link", "uID", other, "fk", "fb-43");
+
+        SystemSupport.StartIsland(level: 3);
+        GoalsSupport.UnitsLoaded();
+        SystemSupport.CloseWindows();
+        SyncManager.instance.OpenSyncWindow(SystemSupport.Post("ctr", "user", "act", "link", "uID", Me, "fk", "fb-43").ToJson());
+        var window = SystemSupport.Opened<GameSyncWindow>(WindowUtility.gameSyncWindow);
+        EngineLoop.Step();
+        var rows = window.GetComponentsInChildren<SyncItem>();
+        Assert.Equal(new[] { "500", "4302" }, rows.Select(r => r.gemsCount.text).OrderBy(c => c.Length));
+
+        rows.Single(r => r.gemsCount.text == "4302").Choose();
+        Travel(window.Sync);
+
+        Assert.Equal(4302, Stock.instance.GetMaterialCount(2));
+    }
+
     // Jobs 44, 43: the top panel's prestige entry opens the rating window at its prestige section with its two tabs;
     // while nobody is signed in it asks for a Facebook login, whose cancel leaves the player signed out.
     [Fact]
