@@ -42,6 +42,7 @@ public static class Program
     {
         "ApplicationLoader.loaderWindow", "TopPanel.salesPresenter", "TopPanelFriends.salesPresenter",
         "TopPanelFriends.guestActionTip", "TopPanelFriends.freeGuestActionTip", "TopPanel.purchaseTip",
+        "TopPanelTreasure.salesPresenter", "TopPanelTreasure.purchaseTip",
         "SuperBankWindow.pager", "ConfirmReplacePanel.confirm", "ConfirmReplacePanel.cancel", "ConfirmReplacePanel.delete",
         "ConfirmReplacePanel.rotate", "ConfirmReplacePanel.backToStock",
     };
@@ -157,7 +158,7 @@ public static class Program
         // inactive holder, so none of their scripts runs until the code makes a copy.
         prefabs = new GameObject("Prefabs");
         prefabs.SetActive(false);
-        Build(new[] { scene == "277" ? "TopPanelFriends" : "TopPanel" }, null, null);
+        Build(new[] { scene == "277" ? "TopPanelFriends" : scene == "692" ? "TopPanelTreasure" : "TopPanel" }, null, null);
         Build(IslandScripts, scene);
         if (Zones.TryGetValue(scene, out var zones))
             typeof(IslandZoneManager).GetField("zoneStructure", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(

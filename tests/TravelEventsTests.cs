@@ -52,22 +52,31 @@ public class TravelEventsTests
         Assert.Equal("150", PrefsManager.GetObj(PrefsTypes.LastSceneName));
     }
 
-    // Job 48: on a treasure island materials go to the island's own stock; currencies stay shared.
+    // Job 48: the treasure flight window (opened by its name) takes the island's charge and flies there; on the treasure island
+    // materials go to the island's own stock while currencies stay shared.
     [Fact]
-    public void TreasureIslandKeepsItsOwnStock()
+    public void TreasureFlightFliesToTheTreasureIslandWithItsOwnStock()
     {
         SystemSupport.StartIsland();
-        WorldManager.instance.worldState = WorldState.TREASURE_WORLD;
+        GoalsSupport.UnitsLoaded();
+        SystemSupport.CloseWindows();
+        int coins = Stock.instance.GetMaterialCount(Stock.COINS), wheat = Stock.instance.GetMaterialCount(20);
+        WindowManager.instance.AddWindowToQueue(WindowUtility.treasureFlightWindow, WindowPriority.Normal, new System.Collections.Hashtable { { "sid", 692 } });
+        var flight = SystemSupport.Opened<TreasureFlightWindow>(WindowUtility.treasureFlightWindow);
+        Assert.Equal("500/50", Assert.Single(flight.GetComponentsInChildren<ConstructionItem>()).haveNeedCountLabel.text);
+
+        Travel(flight.Click);
+
+        Assert.Equal("692", SceneManager.GetActiveScene().name);
+        Assert.True(WorldManager.instance.IsTreasureIslandWorld);
+        Assert.Equal(coins - 50, Stock.instance.GetMaterialCount(Stock.COINS));
         int onIsland = Stock.instance.GetMaterialCount(20);
         Stock.instance.Add(20, 3);
         Stock.instance.Add(Stock.COINS, 10);
         Assert.Equal(onIsland + 3, Stock.instance.GetMaterialCount(20));
-        Assert.True(Stock.instance.Take(20, onIsland + 3));
-        Assert.False(Stock.instance.CheckMaterial(20, 1));
-
         WorldManager.instance.worldState = WorldState.MAIN_WORLD;
-        Assert.Equal(5, Stock.instance.GetMaterialCount(20));
-        Assert.Equal(510, Stock.instance.GetMaterialCount(Stock.COINS));
+        Assert.Equal(wheat, Stock.instance.GetMaterialCount(20));
+        Assert.Equal(coins - 40, Stock.instance.GetMaterialCount(Stock.COINS));
     }
 
     // Job 50: the character goes one route at a time, chest by chest; a chest pays once, when reached.
