@@ -79,6 +79,35 @@ public class TravelEventsTests
         Assert.Equal(coins - 40, Stock.instance.GetMaterialCount(Stock.COINS));
     }
 
+    // Job 49: a click on the cave opens its expedition window; the requirement handed in and a booster used, the expedition
+    // starts, and when it is back the cave pays its reward.
+    [Fact]
+    public void CaveExpeditionTakesItsRequirementsAndPaysItsReward()
+    {
+        EconomySupport.StartIsland(units: units => EconomySupport.Put(units, 20, 79, 12, 3));
+        SystemSupport.CloseWindows();
+        Stock.instance.Add(259, 1);
+        int wheat = Stock.instance.GetMaterialCount(20);
+        var cave = EconomySupport.Unit<CavesUnit>();
+        cave.Clicked();
+        var window = SystemSupport.Opened<CavesWindow>(WindowUtility.cavesWindow);
+        var item = Assert.Single(window.GetComponentsInChildren<Caves.Item>());
+
+        window.UseBooster();
+        item.OnGiveButtonClick();
+        window.CompleteWindow();
+
+        Assert.Equal(wheat - 2, Stock.instance.GetMaterialCount(20));
+        Assert.Equal(0, Stock.instance.GetMaterialCount(259));
+        Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.cavesWindow));
+        int coins = Stock.instance.GetMaterialCount(Stock.COINS);
+        EngineLoop.RealTime = false;
+        EconomySupport.Wait(601);
+        cave.Clicked();
+        EconomySupport.Wait(1);
+        Assert.Equal(coins + 50, Stock.instance.GetMaterialCount(Stock.COINS));
+    }
+
     // Job 50: the character goes one route at a time, chest by chest; a chest pays once, when reached.
     [Fact]
     public void TreasureMapRouteIsTravelledChestByChest()
