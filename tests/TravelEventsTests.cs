@@ -192,6 +192,34 @@ public class TravelEventsTests
         Assert.Equal("1/1", GoalsSupport.Field<UILabel>(row, "countLabel").text);
     }
 
+    // Job 52: the fair's window (opened by its name) fills its row from the data; each kick takes the row's material,
+    // the quarter prizes and the main prize pay their treasures and are kept.
+    [Fact]
+    public void FairRowKicksToItsPrizes()
+    {
+        SystemSupport.StartIsland();
+        GoalsSupport.UnitsLoaded();
+        SystemSupport.CloseWindows();
+        Stock.instance.Add(20, 5);
+        int coins = Stock.instance.GetMaterialCount(Stock.COINS), gems = Stock.instance.GetMaterialCount(Stock.GEMS);
+        WindowManager.instance.AddWindowToQueue(WindowUtility.fairWindow, WindowPriority.Normal, new System.Collections.Hashtable { { "sid", 69 } });
+        var row = Assert.Single(SystemSupport.Opened<FairWindow>(WindowUtility.fairWindow).GetComponentsInChildren<FairRow>());
+        Assert.Equal("0/10", row.progressLabel.text);
+
+        for (int i = 0; i < 10; i++)
+            row.OnClick();
+        row.OnGet25();
+        row.OnGet50();
+        row.OnGet75();
+        row.OnPickup();
+
+        Assert.Equal("10/10", row.progressLabel.text);
+        Assert.Equal(0, Stock.instance.GetMaterialCount(20));
+        Assert.Equal(coins + 30, Stock.instance.GetMaterialCount(Stock.COINS));
+        Assert.Equal(gems + 1, Stock.instance.GetMaterialCount(Stock.GEMS));
+        Assert.Equal(4, FairManager.instance.GetBarSaveBySid(69, 20).receivedPrizes);
+    }
+
     // Job 52: the fair's row progress is kept with the user.
     [Fact]
     public void FairProgressIsKept()
