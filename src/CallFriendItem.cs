@@ -88,4 +88,10 @@ public class CallFriendItem : MonoBehaviour
 		// compile error.
 		StartCoroutine("CallFriendCorroutine");
 	}
+
+	IEnumerator CallFriendCorroutine()
+	{
+		FacebookManager.instance.FacebookAppRequest(fbRequestMessage, new[] { socialId }, null, null, null, string.Empty, fbRequestTitle);
+		yield break;
+	}
 }

@@ -309,6 +309,11 @@ public class CallFriendsWindow : Window {
 		StartCoroutine("CallAllFriendCorroutine");
 	}
 
+	private IEnumerator CallAllFriendCorroutine() {
+		FacebookManager.instance.FacebookAppRequest(fbRequestMessage, friendsIds, null, null, null, string.Empty, fbRequestTitle);
+		yield break;
+	}
+
 	/*
 	 * Open call friends window
 	 */

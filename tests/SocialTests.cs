@@ -227,6 +227,41 @@ public class SocialTests
         Assert.Equal(me.Rank, prestige.MyRank);
     }
 
+    // Job 42: the invite window (opened by its name) lays out a page of empty friend slots while nobody is signed in to
+    // Facebook, and its invite asks Facebook, which leaves the player signed out.
+    [Fact]
+    public void InviteWindowShowsEmptySlotsAndItsInviteLeavesThePlayerSignedOut()
+    {
+        SystemSupport.StartIsland(level: 3);
+        GoalsSupport.UnitsLoaded();
+        SystemSupport.CloseWindows();
+        WindowManager.instance.AddWindowToQueue("CallFriendsWindow", WindowPriority.Normal,
+            new System.Collections.Hashtable { { "text", "invite" }, { "title", "title" }, { "message", "message" } });
+        var window = SystemSupport.Opened<CallFriendsWindow>("CallFriendsWindow");
+        EngineLoop.Step();
+        var slots = window.GetComponentsInChildren<CallFriendItem>();
+        Assert.Equal(8, slots.Length);
+        Assert.All(slots, slot => Assert.False(slot.button.activeSelf));
+        Assert.Equal("invite", window.descriptionLabel.text);
+
+        var errors = new List<string>();
+        System.Action<LogType, string> onLog = (type, text) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(text); };
+        Debug.Logged += onLog;
+        try
+        {
+            window.CallAllFriends();
+            EngineLoop.Step();
+        }
+        finally
+        {
+            Debug.Logged -= onLog;
+        }
+
+        Assert.Empty(errors);
+        Assert.False(FacebookManager.IsLoggedToFB);
+        Assert.Equal(0, (int)PrefsManager.GetObj(PrefsTypes.NeedConnectFb));
+    }
+
     // Job 43: the account's save of another device (found by the login's user/link) is listed in the sync window beside the
     // current one; the chosen one is loaded.
     [Fact]
