@@ -236,6 +236,42 @@ public class TravelEventsTests
         Assert.Equal(1, FairManager.instance.GetBarSaveBySid(69, 21).receivedPrizes);
     }
 
+    // Job 53: the top panel's mini-game entry opens the duck shooter with its reward window; a new round spends a start life,
+    // the stone's hits on the spawned ducks score the level, and the reward window then pays the score's reward.
+    [Fact]
+    public void DuckShooterRoundIsScoredAndRewarded()
+    {
+        SystemSupport.StartIsland();
+        GoalsSupport.UnitsLoaded();
+        SystemSupport.CloseWindows();
+        var game = (DuckShooterMiniGame)MiniGameManager.instance.GetCurrentMiniGame;
+        UnityEngine.Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenMiniGameWindow);
+        var main = SystemSupport.Opened<DuckShooterMainWindow>(WindowUtility.duckShooterMainWindow);
+        var reward = SystemSupport.Opened<DuckShooterRewardWindow>(WindowUtility.duckShooterRewardWindow);
+        EngineLoop.Step();
+
+        reward.PlayAgainButton();
+        main.StartGame();
+        Assert.Equal(2, game.miniGameSave.startLifes);
+        // What the engine's physics reports when the slingshot's stone meets a flying duck.
+        var stone = main.GetComponentInChildren<DuckShooterStone>(true).GetComponent<Collider2D>();
+        EngineLoop.RealTime = false;
+        for (int i = 0; i < 20 && !WindowManager.instance.IsWindowOpen(WindowUtility.duckShooterRewardWindow); i++)
+        {
+            EconomySupport.Wait(6.5f);
+            foreach (var duck in main.GetComponentsInChildren<DuckShooterDuck>().Where(d => d.circleCollider.enabled))
+                duck.SendMessage("OnTriggerEnter2D", stone);
+        }
+        reward = SystemSupport.Opened<DuckShooterRewardWindow>(WindowUtility.duckShooterRewardWindow);
+        Assert.Equal(10, game.miniGameSave.score);
+        int coins = Stock.instance.GetMaterialCount(Stock.COINS);
+
+        reward.TakeRewardButton();
+
+        Assert.Equal(coins + 10, Stock.instance.GetMaterialCount(Stock.COINS));
+        Assert.Equal(1, game.miniGameSave.rewardTaken);
+    }
+
     // Job 53: the duck shooter spends start lives, earns rewards by score, and keeps both.
     [Fact]
     public void DuckShooterKeepsLivesScoreAndRewards()
@@ -244,9 +280,9 @@ public class TravelEventsTests
         var game = (DuckShooterMiniGame)MiniGameManager.instance.GetCurrentMiniGame;
         Assert.Equal(3, game.miniGameSave.startLifes);
         game.UseStartLife();
-        game.AddScores(60);
+        game.AddScores(6);
         Assert.Equal(0, game.GetRewardsWin());
-        game.AddScores(60);
+        game.AddScores(6);
         Assert.Equal(1, game.GetRewardWaitTaken());
         game.TakeReward();
         Assert.Equal(0, game.GetRewardWaitTaken());
@@ -255,7 +291,7 @@ public class TravelEventsTests
         SystemSupport.ReloadIsland();
         game = (DuckShooterMiniGame)MiniGameManager.instance.GetCurrentMiniGame;
         Assert.Equal(2, game.miniGameSave.startLifes);
-        Assert.Equal(120, game.miniGameSave.score);
+        Assert.Equal(12, game.miniGameSave.score);
         Assert.Equal(0, game.GetRewardWaitTaken());
     }
 
