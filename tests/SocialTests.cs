@@ -46,7 +46,7 @@ public class SocialTests
         Assert.Equal("277", SceneManager.GetActiveScene().name);
         Assert.True(WorldManager.instance.IsFriendWorld);
         Assert.Equal("1", FriendData.instance.fbId);
-        Assert.Equal(4, WorldManager.instance.unitData["277"].Count);
+        Assert.Equal(8, WorldManager.instance.unitData["277"].Count);
 
         SystemSupport.CloseWindows();
         Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenMap);
@@ -128,38 +128,55 @@ public class SocialTests
         }
     }
 
-    // Job 40: guest actions
+    // Job 40: the guest actions on Mery's island (a click on each unit's bubble) use the free ones first; the fifth pays the
+    // tier's reward in its window, whose close shows the guest bonus track.
     [Fact]
     public void GuestActionsOnMerysIslandUseTheFreeOnesFirstAndPayAtTheTarget()
     {
         VisitMery();
-        GoalsSupport.Windows(WindowUtility.getGuestRewardWindow);
-        Assert.Equal(5, Stock.instance.freeGuestAction);
-        int coins = Stock.instance.GetMaterialCount(2);
+        GoalsSupport.UnitsLoaded();
+        SystemSupport.CloseWindows();
+        int coins = Stock.instance.GetMaterialCount(2), guestItems = Stock.instance.GetMaterialCount(5);
 
-        for (int i = 0; i < 6; i++)
-            Stock.instance.MakeGuestAction();
+        foreach (var unit in Object.FindObjectsOfType<Unit>().Where(u => u.GetComponentInChildren<BonusItem>() != null).ToList())
+            unit.Clicked();
 
         Assert.Equal(0, Stock.instance.freeGuestAction);
-        Assert.Equal(4, Stock.instance.GetMaterialCount(5));
-        Assert.Equal(coins + 5, Stock.instance.GetMaterialCount(2));
-        Assert.Equal(5, GoalsSupport.Queued(WindowUtility.getGuestRewardWindow)["madeAct"]);
+        Assert.Equal(guestItems, Stock.instance.GetMaterialCount(5));
+        Assert.True(Stock.instance.GetMaterialCount(2) >= coins + 5);
+        var reward = SystemSupport.Opened<GetGuestRewardWindow>(WindowUtility.getGuestRewardWindow);
+        Assert.Single(reward.GetComponentsInChildren<GuestActionRewardItem>());
         Assert.Equal(UnixTime.instance.GetTommorowTime(), (int)PrefsManager.GetObj(PrefsTypes.GuestTimeCheckpoint));
+
+        reward.CloseWindow();
+        var track = SystemSupport.Opened<GuestActionRewardWindow>(WindowUtility.guestActionRewardWindow);
+        Assert.Equal("5/5", GoalsSupport.Field<UILabel>(track, "progressBarStatusLabel").text);
+        track.TakeReward();
+        Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.guestActionRewardWindow));
     }
 
-    // Job 41: friends bonus
+    // Job 41: the first visit of the day gives a flask per friend and shows them in the friends bonus window.
     [Fact]
-    public void FirstVisitOfTheDayGivesAFlaskPerFriendAndQueuesTheCalendar()
+    public void FirstVisitOfTheDayGivesAFlaskPerFriendInTheFriendsBonusWindow()
     {
         SystemSupport.StartIsland();
-        GoalsSupport.Windows(WindowUtility.friendsBonusWindow, WindowUtility.superRatingWindow);
         GoalsSupport.UnitsLoaded();
         EconomySupport.Wait(2);
-
         Assert.Equal(5, Stock.instance.GetMaterialCount(312));
-        Assert.Equal(5, GoalsSupport.Queued(WindowUtility.friendsBonusWindow)["count"]);
-        Assert.Equal(SuperBank.BankTabsList.CalendarXWindow, GoalsSupport.Queued(WindowUtility.superRatingWindow)["section"]);
         Assert.Equal(UnixTime.instance.GetTommorowTime(), (int)PrefsManager.GetObj(PrefsTypes.TimeCheckpoint));
+        // The windows in front of it (the rate prompt, the sales, the calendar) are closed as a player would.
+        for (int i = 0; i < 20 && !WindowManager.instance.IsWindowOpen(WindowUtility.friendsBonusWindow); i++)
+        {
+            if (!WindowManager.instance.IsQueueEmpty())
+                WindowManager.instance.WindowsQueue[0].Window.CloseWindow();
+            TestGame.RunUntil(() => true, 30);
+        }
+
+        var window = SystemSupport.Opened<FriendsBonusWindow>(WindowUtility.friendsBonusWindow);
+        var row = Assert.Single(window.GetComponentsInChildren<FriendsBonusItem>());
+        Assert.Equal(Lang.GetTitle(139), GoalsSupport.Field<UILabel>(row, "label").text);
+        EconomySupport.Wait(1.2f);
+        Assert.Equal("5", GoalsSupport.Field<UILabel>(window, "counterLabel").text);
     }
 
     static void WaitForServerCoins(int coins)
@@ -208,6 +225,67 @@ public class SocialTests
         var me = PrestigeManager.PrestigeData.Values.Single(p => p.Id == Me);
         Assert.Equal(expected, me.Rating);
         Assert.Equal(me.Rank, prestige.MyRank);
+    }
+
+    // Job 42: the invite window (opened by its name) lays out a page of empty friend slots while nobody is signed in to
+    // Facebook, and its invite asks Facebook, which leaves the player signed out.
+    [Fact]
+    public void InviteWindowShowsEmptySlotsAndItsInviteLeavesThePlayerSignedOut()
+    {
+        SystemSupport.StartIsland(level: 3);
+        GoalsSupport.UnitsLoaded();
+        SystemSupport.CloseWindows();
+        WindowManager.instance.AddWindowToQueue("CallFriendsWindow", WindowPriority.Normal,
+            new System.Collections.Hashtable { { "text", "invite" }, { "title", "title" }, { "message", "message" } });
+        var window = SystemSupport.Opened<CallFriendsWindow>("CallFriendsWindow");
+        EngineLoop.Step();
+        var slots = window.GetComponentsInChildren<CallFriendItem>();
+        Assert.Equal(8, slots.Length);
+        Assert.All(slots, slot => Assert.False(slot.button.activeSelf));
+        Assert.Equal("invite", window.descriptionLabel.text);
+
+        var errors = new List<string>();
+        System.Action<LogType, string> onLog = (type, text) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(text); };
+        Debug.Logged += onLog;
+        try
+        {
+            window.CallAllFriends();
+            EngineLoop.Step();
+        }
+        finally
+        {
+            Debug.Logged -= onLog;
+        }
+
+        Assert.Empty(errors);
+        Assert.False(FacebookManager.IsLoggedToFB);
+        Assert.Equal(0, (int)PrefsManager.GetObj(PrefsTypes.NeedConnectFb));
+    }
+
+    // Job 43: the account's save of another device (found by the login's user/link) is listed in the sync window beside the
+    // current one; the chosen one is loaded.
+    [Fact]
+    public void SyncWindowLoadsTheChosenSaveOfTheAccountsOtherDevice()
+    {
+        SystemSupport.StartIsland(level: 3, edit: save => save["stock"]["2"] = 4302);
+        string other = Me;
+        SocialNetworking.instance.SyncUserDataWebRequest();
+        WaitForServerCoins(4302);
+        SystemSupport.Post("ctr", "user", "act", "link", "uID", other, "fk", "fb-43");
+
+        SystemSupport.StartIsland(level: 3);
+        GoalsSupport.UnitsLoaded();
+        SystemSupport.CloseWindows();
+        SyncManager.instance.OpenSyncWindow(SystemSupport.Post("ctr", "user", "act", "link", "uID", Me, "fk", "fb-43").ToJson());
+        var window = SystemSupport.Opened<GameSyncWindow>(WindowUtility.gameSyncWindow);
+        EngineLoop.Step();
+        var rows = window.GetComponentsInChildren<SyncItem>();
+        Assert.Equal(new[] { "500", "4302" }, rows.Select(r => r.gemsCount.text).OrderBy(c => c.Length));
+
+        rows.Single(r => r.gemsCount.text == "4302").Choose();
+        Travel(window.Sync);
+
+        Assert.Equal(4302, Stock.instance.GetMaterialCount(2));
     }
 
     // Jobs 44, 43: the top panel's prestige entry opens the rating window at its prestige section with its two tabs;

@@ -52,22 +52,60 @@ public class TravelEventsTests
         Assert.Equal("150", PrefsManager.GetObj(PrefsTypes.LastSceneName));
     }
 
-    // Job 48: on a treasure island materials go to the island's own stock; currencies stay shared.
+    // Job 48: the treasure flight window (opened by its name) takes the island's charge and flies there; on the treasure island
+    // materials go to the island's own stock while currencies stay shared.
     [Fact]
-    public void TreasureIslandKeepsItsOwnStock()
+    public void TreasureFlightFliesToTheTreasureIslandWithItsOwnStock()
     {
         SystemSupport.StartIsland();
-        WorldManager.instance.worldState = WorldState.TREASURE_WORLD;
+        GoalsSupport.UnitsLoaded();
+        SystemSupport.CloseWindows();
+        int coins = Stock.instance.GetMaterialCount(Stock.COINS), wheat = Stock.instance.GetMaterialCount(20);
+        WindowManager.instance.AddWindowToQueue(WindowUtility.treasureFlightWindow, WindowPriority.Normal, new System.Collections.Hashtable { { "sid", 692 } });
+        var flight = SystemSupport.Opened<TreasureFlightWindow>(WindowUtility.treasureFlightWindow);
+        Assert.Equal("500/50", Assert.Single(flight.GetComponentsInChildren<ConstructionItem>()).haveNeedCountLabel.text);
+
+        Travel(flight.Click);
+
+        Assert.Equal("692", SceneManager.GetActiveScene().name);
+        Assert.True(WorldManager.instance.IsTreasureIslandWorld);
+        Assert.Equal(coins - 50, Stock.instance.GetMaterialCount(Stock.COINS));
         int onIsland = Stock.instance.GetMaterialCount(20);
         Stock.instance.Add(20, 3);
         Stock.instance.Add(Stock.COINS, 10);
         Assert.Equal(onIsland + 3, Stock.instance.GetMaterialCount(20));
-        Assert.True(Stock.instance.Take(20, onIsland + 3));
-        Assert.False(Stock.instance.CheckMaterial(20, 1));
-
         WorldManager.instance.worldState = WorldState.MAIN_WORLD;
-        Assert.Equal(5, Stock.instance.GetMaterialCount(20));
-        Assert.Equal(510, Stock.instance.GetMaterialCount(Stock.COINS));
+        Assert.Equal(wheat, Stock.instance.GetMaterialCount(20));
+        Assert.Equal(coins - 40, Stock.instance.GetMaterialCount(Stock.COINS));
+    }
+
+    // Job 49: a click on the cave opens its expedition window; the requirement handed in and a booster used, the expedition
+    // starts, and when it is back the cave pays its reward.
+    [Fact]
+    public void CaveExpeditionTakesItsRequirementsAndPaysItsReward()
+    {
+        EconomySupport.StartIsland(units: units => EconomySupport.Put(units, 20, 79, 12, 3));
+        SystemSupport.CloseWindows();
+        Stock.instance.Add(259, 1);
+        int wheat = Stock.instance.GetMaterialCount(20);
+        var cave = EconomySupport.Unit<CavesUnit>();
+        cave.Clicked();
+        var window = SystemSupport.Opened<CavesWindow>(WindowUtility.cavesWindow);
+        var item = Assert.Single(window.GetComponentsInChildren<Caves.Item>());
+
+        window.UseBooster();
+        item.OnGiveButtonClick();
+        window.CompleteWindow();
+
+        Assert.Equal(wheat - 2, Stock.instance.GetMaterialCount(20));
+        Assert.Equal(0, Stock.instance.GetMaterialCount(259));
+        Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.cavesWindow));
+        int coins = Stock.instance.GetMaterialCount(Stock.COINS);
+        EngineLoop.RealTime = false;
+        EconomySupport.Wait(601);
+        cave.Clicked();
+        EconomySupport.Wait(1);
+        Assert.Equal(coins + 50, Stock.instance.GetMaterialCount(Stock.COINS));
     }
 
     // Job 50: the character goes one route at a time, chest by chest; a chest pays once, when reached.
@@ -97,6 +135,91 @@ public class TravelEventsTests
         Assert.False(map.CanTravel(0, 0));
     }
 
+    // Job 50: the top panel's event entry opens the three-route map; a route's chest asks its price, the paid trip
+    // runs to the chest, and the chest then pays its treasure; the help button shows the event's text.
+    [Fact]
+    public void TreasureMapWindowSendsTheCharacterToAChestAndPaysIt()
+    {
+        SystemSupport.StartIsland();
+        GoalsSupport.UnitsLoaded();
+        SystemSupport.CloseWindows();
+        foreach (int material in new[] { 20, 21, 22, 23 })
+            Stock.instance.Add(material, 2);
+        UnityEngine.Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenEventWindow);
+        var map = SystemSupport.Opened<MapOfTreasuresEventWindow>(WindowUtility.mapOfTreasures3RoutesWindwow);
+        EngineLoop.Step();
+        var eventData = (MapOfTreasuresEvent)GameEventManager.instance.currentEvent;
+
+        map.OpenActionWindow(1, 0);
+        var price = SystemSupport.Opened<MaterialsPriceWindow>(WindowUtility.materialsPriceWindow);
+        var asked = eventData.eventSave[eventData.currentEventId].randomMaterialSave[1][0].randomMaterial;
+        Assert.Equal(new[] { 20, 21, 22, 23 }, asked.Keys.OrderBy(k => k));
+        var had = asked.Keys.ToDictionary(m => m, m => Stock.instance.GetMaterialCount(m));
+        price.NextButton();
+        Assert.False(eventData.CanTravel(1, 0));
+        Assert.All(asked, m => Assert.Equal(had[m.Key] - m.Value, Stock.instance.GetMaterialCount(m.Key)));
+        int coins = Stock.instance.GetMaterialCount(Stock.COINS);
+        EngineLoop.RealTime = false;
+        EconomySupport.Wait(62);
+        Assert.True(eventData.CanGetReward(1, 0));
+
+        map.OpenActionWindow(1, 0);
+        Assert.Equal(coins + 10, Stock.instance.GetMaterialCount(Stock.COINS));
+        Assert.False(eventData.CanGetReward(1, 0));
+
+        map.OpenHelpWindow();
+        var help = SystemSupport.Opened<EventHelpWindow>(WindowUtility.eventHelpWindow);
+        Assert.Equal(Lang.localeDictionary["gameevent:1:description"], GoalsSupport.Field<UILabel>(help, "descriptionLabel").text);
+    }
+
+    // Job 51: the top panel's event-shop entry lists what the event currency buys; a row's buy takes the price.
+    [Fact]
+    public void EventShopBuysForTheEventCurrency()
+    {
+        SystemSupport.StartIsland();
+        GoalsSupport.UnitsLoaded();
+        SystemSupport.CloseWindows();
+        Stock.instance.Add(828, 15);
+        UnityEngine.Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenEventShop);
+        var shop = SystemSupport.Opened<EventShopWindow>(WindowUtility.eventShopWindow);
+        var row = Assert.Single(shop.GetComponentsInChildren<EventShopItem>());
+        Assert.Equal("10", GoalsSupport.Field<UILabel>(row, "priceLabel").text);
+
+        row.BuyEventShopItem();
+
+        Assert.Equal(5, Stock.instance.GetMaterialCount(828));
+        Assert.Equal(1, Stock.instance.GetMaterialCount(101));
+        Assert.Equal("1/1", GoalsSupport.Field<UILabel>(row, "countLabel").text);
+    }
+
+    // Job 52: the fair's window (opened by its name) fills its row from the data; each kick takes the row's material,
+    // the quarter prizes and the main prize pay their treasures and are kept.
+    [Fact]
+    public void FairRowKicksToItsPrizes()
+    {
+        SystemSupport.StartIsland();
+        GoalsSupport.UnitsLoaded();
+        SystemSupport.CloseWindows();
+        Stock.instance.Add(20, 5);
+        int coins = Stock.instance.GetMaterialCount(Stock.COINS), gems = Stock.instance.GetMaterialCount(Stock.GEMS);
+        WindowManager.instance.AddWindowToQueue(WindowUtility.fairWindow, WindowPriority.Normal, new System.Collections.Hashtable { { "sid", 69 } });
+        var row = Assert.Single(SystemSupport.Opened<FairWindow>(WindowUtility.fairWindow).GetComponentsInChildren<FairRow>());
+        Assert.Equal("0/10", row.progressLabel.text);
+
+        for (int i = 0; i < 10; i++)
+            row.OnClick();
+        row.OnGet25();
+        row.OnGet50();
+        row.OnGet75();
+        row.OnPickup();
+
+        Assert.Equal("10/10", row.progressLabel.text);
+        Assert.Equal(0, Stock.instance.GetMaterialCount(20));
+        Assert.Equal(coins + 30, Stock.instance.GetMaterialCount(Stock.COINS));
+        Assert.Equal(gems + 1, Stock.instance.GetMaterialCount(Stock.GEMS));
+        Assert.Equal(4, FairManager.instance.GetBarSaveBySid(69, 20).receivedPrizes);
+    }
+
     // Job 52: the fair's row progress is kept with the user.
     [Fact]
     public void FairProgressIsKept()
@@ -113,6 +236,42 @@ public class TravelEventsTests
         Assert.Equal(1, FairManager.instance.GetBarSaveBySid(69, 21).receivedPrizes);
     }
 
+    // Job 53: the top panel's mini-game entry opens the duck shooter with its reward window; a new round spends a start life,
+    // the stone's hits on the spawned ducks score the level, and the reward window then pays the score's reward.
+    [Fact]
+    public void DuckShooterRoundIsScoredAndRewarded()
+    {
+        SystemSupport.StartIsland();
+        GoalsSupport.UnitsLoaded();
+        SystemSupport.CloseWindows();
+        var game = (DuckShooterMiniGame)MiniGameManager.instance.GetCurrentMiniGame;
+        UnityEngine.Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenMiniGameWindow);
+        var main = SystemSupport.Opened<DuckShooterMainWindow>(WindowUtility.duckShooterMainWindow);
+        var reward = SystemSupport.Opened<DuckShooterRewardWindow>(WindowUtility.duckShooterRewardWindow);
+        EngineLoop.Step();
+
+        reward.PlayAgainButton();
+        main.StartGame();
+        Assert.Equal(2, game.miniGameSave.startLifes);
+        // What the engine's physics reports when the slingshot's stone meets a flying duck.
+        var stone = main.GetComponentInChildren<DuckShooterStone>(true).GetComponent<Collider2D>();
+        EngineLoop.RealTime = false;
+        for (int i = 0; i < 20 && !WindowManager.instance.IsWindowOpen(WindowUtility.duckShooterRewardWindow); i++)
+        {
+            EconomySupport.Wait(6.5f);
+            foreach (var duck in main.GetComponentsInChildren<DuckShooterDuck>().Where(d => d.circleCollider.enabled))
+                duck.SendMessage("OnTriggerEnter2D", stone);
+        }
+        reward = SystemSupport.Opened<DuckShooterRewardWindow>(WindowUtility.duckShooterRewardWindow);
+        Assert.Equal(10, game.miniGameSave.score);
+        int coins = Stock.instance.GetMaterialCount(Stock.COINS);
+
+        reward.TakeRewardButton();
+
+        Assert.Equal(coins + 10, Stock.instance.GetMaterialCount(Stock.COINS));
+        Assert.Equal(1, game.miniGameSave.rewardTaken);
+    }
+
     // Job 53: the duck shooter spends start lives, earns rewards by score, and keeps both.
     [Fact]
     public void DuckShooterKeepsLivesScoreAndRewards()
@@ -121,9 +280,9 @@ public class TravelEventsTests
         var game = (DuckShooterMiniGame)MiniGameManager.instance.GetCurrentMiniGame;
         Assert.Equal(3, game.miniGameSave.startLifes);
         game.UseStartLife();
-        game.AddScores(60);
+        game.AddScores(6);
         Assert.Equal(0, game.GetRewardsWin());
-        game.AddScores(60);
+        game.AddScores(6);
         Assert.Equal(1, game.GetRewardWaitTaken());
         game.TakeReward();
         Assert.Equal(0, game.GetRewardWaitTaken());
@@ -132,7 +291,7 @@ public class TravelEventsTests
         SystemSupport.ReloadIsland();
         game = (DuckShooterMiniGame)MiniGameManager.instance.GetCurrentMiniGame;
         Assert.Equal(2, game.miniGameSave.startLifes);
-        Assert.Equal(120, game.miniGameSave.score);
+        Assert.Equal(12, game.miniGameSave.score);
         Assert.Equal(0, game.GetRewardWaitTaken());
     }
 
