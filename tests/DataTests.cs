@@ -51,6 +51,24 @@ public class DataTests
         Assert.NotSame(rock, rocks[0]);
     }
 
+    [Fact] // job 13
+    public void GoodsMoveFromTheStockIntoTheHoldUpToItsLimit()
+    {
+        // On island 692, beside the tent, with 60 wheat in the stock.
+        StartOn("692", save => save["stock"]["20"] = 60);
+        SystemSupport.CloseWindows();
+        UnitsManager.instance.FindBySid(765, false, false).Clicked();
+        var ship = SystemSupport.Opened<ShipWindow>(WindowUtility.shipWindow);
+
+        // What the move dialog hands the window for all of the wheat: the hold takes what its limit leaves.
+        ship.AddToShipHoldFromStock(20, 60);
+        Assert.Equal(50, SceneGameData.instance.shipSidAndCount.GetDictionary()[20]);
+        Assert.Equal(10, Count(20));
+        Assert.Equal(Stock.instance.backPackLimit, Stock.instance.backPackValue);
+        ship.AddToShipHoldFromStock(20, 10);
+        Assert.Equal(10, Count(20));
+    }
+
     [Fact] // job 14
     public void ExperienceReachesTheLastLevelWithTheTradingPostsOrders()
     {
@@ -95,15 +113,7 @@ public class DataTests
     [Fact] // issue 24: the unit kinds that island 692 holds
     public void EachUnitKindStandsOnTheIslandAndReactsToAClick()
     {
-        // A player past the tutorial whose last island was 692.
-        TestGame.Reset();
-        var save = LitJson.JsonMapper.ToObject(((TextAsset)Resources.Load("DefaultSaveData/Save", typeof(TextAsset))).text);
-        save["isTutorial"] = false;
-        save["heroView"] = 11;
-        SaveManagerNamespace.PrefsManager.SetObj(SaveManagerNamespace.PrefsTypes.User, save.ToJson());
-        SaveManagerNamespace.PrefsManager.SetObj(SaveManagerNamespace.PrefsTypes.LastSceneName, "692");
-        TestGame.StartIsland();
-        GoalsSupport.UnitsLoaded();
+        StartOn("692");
         EconomySupport.Wait(3);
         Unit Of(int sid) => UnitsManager.instance.FindBySid(sid, false, false);
         Assert.All(new[] { 72, 73, 77, 81, 82, 69, 98, 765, 766, 999 }, sid => Assert.NotNull(Of(sid)));
@@ -129,6 +139,20 @@ public class DataTests
         Of(81).Clicked();
         Assert.True(passed);
         Assert.Null(Requested(Of(82).OpenWindow));
+    }
+
+    // The program's start for a player past the tutorial whose last island was the given one, to its units' load.
+    static void StartOn(string island, System.Action<LitJson.JsonData> edit = null)
+    {
+        TestGame.Reset();
+        var save = LitJson.JsonMapper.ToObject(((TextAsset)Resources.Load("DefaultSaveData/Save", typeof(TextAsset))).text);
+        save["isTutorial"] = false;
+        save["heroView"] = 11;
+        edit?.Invoke(save);
+        SaveManagerNamespace.PrefsManager.SetObj(SaveManagerNamespace.PrefsTypes.User, save.ToJson());
+        SaveManagerNamespace.PrefsManager.SetObj(SaveManagerNamespace.PrefsTypes.LastSceneName, island);
+        TestGame.StartIsland();
+        GoalsSupport.UnitsLoaded();
     }
 
     // The window that the call asks the window manager for (it logs each request, held by the scene or not).

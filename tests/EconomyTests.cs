@@ -77,11 +77,11 @@ public class EconomyTests
         Assert.Equal(2, rock.capacity);
 
         Assert.False(rock.Collect());
-        // The last kick removes the rock and gives its remove treasure.
+        // The last kick removes the rock and gives its remove treasure (the spawner puts another in its place).
         Assert.True(rock.Collect());
         Assert.Equal(stone + 3, Count(23));
         Assert.Equal(coins + 5, Count(Stock.COINS));
-        Assert.Null(UnitsManager.instance.FindBySid(64, false, false));
+        Assert.DoesNotContain(rock, UnitsManager.instance.FindAllBySid(64));
     }
 
     [Fact] // job 5
