@@ -8,7 +8,7 @@ using System.Text.Json;
 namespace UnityEngine
 {
     /// <summary>
-    /// A prefab file holds one GameObject: {"name", "active", "layer", "tag", "components": [{"type", "enabled", "fields": {...}}], "children": [...]}.
+    /// A prefab file holds one GameObject: {"name", "active", "layer" (a number or a layer's name), "tag", "components": [{"type", "enabled", "fields": {...}}], "children": [...]}.
     /// "type" is a component class name (the game's or a stand-in's); "fields" sets its serialized fields by JsonUtility's rules
     /// (a stand-in component's public properties too). A field that holds an Object takes {"ref": "Child/Path"} (an object of this prefab,
     /// the path from its root, "" for the root; the component of the field's type on it), {"asset": "path"} (Resources.Load of the field's
@@ -46,7 +46,7 @@ namespace UnityEngine
         {
             if (e.TryGetProperty("name", out var n) && n.ValueKind == JsonValueKind.String) name = n.GetString();
             var go = new GameObject(name);
-            if (e.TryGetProperty("layer", out var layer)) go.layer = layer.GetInt32();
+            if (e.TryGetProperty("layer", out var layer)) go.layer = layer.ValueKind == JsonValueKind.String ? LayerMask.NameToLayer(layer.GetString()) : layer.GetInt32();
             if (e.TryGetProperty("tag", out var tag)) go.tag = tag.GetString();
             if (e.TryGetProperty("active", out var active) && active.ValueKind == JsonValueKind.False) go.SetActive(false);
             if (parent != null) go.transform.SetParent(parent, false);
