@@ -192,7 +192,8 @@ public class EconomyTests
         Assert.Equal(bread + 1, Count(24));
         Assert.Equal(Unit.UnitState.None, bakery.unitState);
 
-        // Crafted again, it waits its 60 s, and a tap on the bakery collects.
+        // Crafted again, it waits its 60 s (of game time), and a tap on the bakery collects.
+        EngineLoop.RealTime = false;
         window.prodItems.Single(row => row.GetFid() == 1).RecipeButtonClick();
         window.recipePanel.Create();
         EconomySupport.Wait(30);
