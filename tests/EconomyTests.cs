@@ -212,27 +212,21 @@ public class EconomyTests
     {
         // The bakery not built yet (level 0): its one stage takes 2 of material 23 and 60 s, and gives 10 experience.
         EconomySupport.StartIsland(save => save["stock"]["23"] = 3, units => units["6"]["level"] = 0);
+        SystemSupport.CloseWindows();
+        var errors = EconomySupport.Errors();
         var bakery = EconomySupport.Unit<Building>();
         int exp = Count(Stock.EXP);
-        // The construct window as its prefab holds it: a scrolled grid of material rows and the upgrade button.
-        var window = GoalsSupport.Window<SingleWindow>(WindowUtility.constructWindow);
-        var scroll = new GameObject("Scroll", typeof(UIPanel), typeof(UIScrollView));
-        scroll.transform.SetParent(window.transform);
-        window.grid.transform.SetParent(scroll.transform);
-        window.grid.AddComponent<UIGrid>();
-        window.upgradeButton.AddComponent<UIButton>();
-        for (int i = 0; i < 4; i++)
-            new GameObject("part" + i, typeof(UISprite)).transform.SetParent(window.upgradeButton.transform);
-        window.constructionItem = GoalsSupport.Prefab<ConstructionItem>().gameObject;
-        WindowManager.instance.ClearQueue();
 
         // A tap picks the bakery, and the end of the camera's pan (ProdwindowShift.finish) opens its window;
         // the engine stand-in's physics hits nothing, so the test makes that call. The button starts the stage.
         RaycastThrow.Instance.pickedUnit = bakery.gameObject;
         bakery.OpenWindow();
-        WindowManager.instance.GetWindow<SingleWindow>(WindowUtility.constructWindow).Click();
+        var window = SystemSupport.Opened<SingleWindow>(WindowUtility.constructWindow);
+        Assert.Equal("3/2", window.grid.GetComponentInChildren<ConstructionItem>().haveNeedCountLabel.text);
+        window.Click();
         Assert.Equal(1, Count(23));
         Assert.Equal(Unit.UnitState.Upgrade, bakery.unitState);
+        EngineLoop.RealTime = false;
         EconomySupport.Wait(61);
         Assert.Equal(Unit.UnitState.NeedCollect, bakery.unitState);
 
@@ -240,6 +234,7 @@ public class EconomyTests
         Assert.Equal(1, bakery.unitLevel);
         Assert.Equal(exp + 10, Count(Stock.EXP));
         Assert.Equal(Unit.UnitState.None, bakery.unitState);
+        Assert.Empty(errors);
     }
 
     [Fact] // job 8
