@@ -370,6 +370,8 @@ public class EconomyTests
     public void ExperienceRaisesTheLevelWithItsBonusesAndEnergy()
     {
         EconomySupport.StartIsland(save => save["stock"]["4"] = 5);
+        SystemSupport.CloseWindows();
+        var errors = EconomySupport.Errors();
         int coins = Count(Stock.COINS), gems = Count(Stock.GEMS);
         int raised = 0;
         User.UserLvlUp += level => raised = level;
@@ -381,9 +383,20 @@ public class EconomyTests
         Assert.Equal(120, User.instance.needExp);
         Assert.Equal(coins + 10 + 20, Count(Stock.COINS));
         Assert.Equal(gems + 2, Count(Stock.GEMS));
-        // A second later energy is filled to the new level's limit.
+        // Each level's window shows its bonuses; a second later energy is filled to the new limit.
+        var window = SystemSupport.Opened<LevelUpWindow>(WindowUtility.levelUpWindow);
+        EngineLoop.RealTime = false;
         EconomySupport.Wait(1.1f);
+        string[] Bonuses() => GoalsSupport.Field<GameObject>(window, "rewardGrid").GetComponentsInChildren<UILabel>().Select(l => l.text).ToArray();
+        Assert.Equal(new[] { "x10", "x1" }, Bonuses());
         Assert.Equal(23, Count(Stock.ENERGY));
+        window.CloseWithSound();
+        EconomySupport.Wait(0.2f);
+        Assert.Equal(new[] { "x20", "x1" }, Bonuses());
+        window.CloseWithSound();
+        Assert.False(WindowManager.instance.IsWindowInQueue(WindowUtility.levelUpWindow));
+        // The top panel's sales scroll logs its own missing row as the level changes.
+        Assert.Empty(errors.Where(e => !e.Contains("SalesPresenter")));
     }
 
     [Fact] // job 15
