@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -441,21 +442,43 @@ public class EconomyTests
     }
 
     [Fact] // job 16
-    public void BuyAnEnergyPackOnTheSpotWithGems()
+    public void BuyWhatIsMissingOnTheSpot()
     {
-        EconomySupport.StartIsland(save => save["stock"]["3"] = 3);
-        var pack = EconomySupport.Part<PurchaseItem>();
-        // Energy pack 68 of the purchase window: 10 energy for 2 gems.
-        pack.Initialization(GameData.GetModel<GameDataModel.EnergyDataModel>().GetEnergyData(68), new System.Collections.Hashtable());
-        int energy = Count(Stock.ENERGY);
+        EconomySupport.StartIsland(save => save["stock"]["23"] = 0);
+        SystemSupport.CloseWindows();
+        var errors = EconomySupport.Errors();
+        int gems = Count(Stock.GEMS), food = Count(Stock.WorkersEnergy);
 
+        // The purchase window of worker food (the hut's feed rows open it): five for two gems.
+        WindowManager.instance.helper.OpenPurchaseWindow(Stock.WorkersEnergy);
+        var purchase = SystemSupport.Opened<PurchaseWindow>(WindowUtility.purchaseWindow);
+        var pack = purchase.grid.GetComponentInChildren<PurchaseItem>();
+        Assert.Equal(("2", "+5"), (pack.priceLabel.text, pack.countLabel.text));
         pack.BuyItem();
-        Assert.Equal(1, Count(Stock.GEMS));
-        Assert.Equal(energy + 10, Count(Stock.ENERGY));
-        // One gem left: nothing is bought.
-        pack.BuyItem();
-        Assert.Equal(1, Count(Stock.GEMS));
-        Assert.Equal(energy + 10, Count(Stock.ENERGY));
+        Assert.Equal(gems - 2, Count(Stock.GEMS));
+        Assert.Equal(food + 5, Count(Stock.WorkersEnergy));
+        purchase.CloseWindow();
+
+        // An expedition's price in materials (the travel window queues it): two missing stone blocks are
+        // bought at their price of three, paid in gems, and handed over.
+        int paid = 0;
+        MaterialsPriceWindow.MaterialsTakenEvent += sid => paid = sid;
+        WindowManager.instance.AddWindowToQueue(WindowUtility.materialsPriceWindow, WindowPriority.OverOtherWindows,
+            new Hashtable { { "sid", 420 }, { "materials", new Dictionary<int, int> { { 23, 2 } } } });
+        var prices = SystemSupport.Opened<MaterialsPriceWindow>(WindowUtility.materialsPriceWindow);
+        prices.NextButton();
+        Assert.Equal(0, paid);
+        prices.grid.GetComponentInChildren<MaterialsPriceItem>().BuyButton();
+        Assert.Equal(gems - 2 - 6, Count(Stock.GEMS));
+        prices.NextButton();
+        Assert.Equal((420, 0), (paid, Count(23)));
+
+        // A price above a thousand asks first.
+        bool confirmed = false;
+        WindowManager.instance.helper.OpenConfirmWindow(3, 1500, () => confirmed = true);
+        SystemSupport.Opened<ConfirmWindow>(WindowUtility.confirmWindow).OnConfirmClick();
+        Assert.True(confirmed);
+        Assert.Empty(errors);
     }
 
     // The rules the jobs rest on.
