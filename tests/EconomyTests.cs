@@ -257,21 +257,49 @@ public class EconomyTests
     }
 
     [Fact] // job 9
-    public void BuildTheHutAndImproveItForItsFirstWorker()
+    public void BuildTheHutFeedItsWorkerAndImproveItForTheNext()
     {
         // The hut's one construction stage done and waiting to be collected.
-        EconomySupport.StartIsland(units: units => { units["7"]["level"] = 0; units["7"]["formulaId"] = LitJson.JsonMapper.ToObject("[\"0\"]"); });
+        EconomySupport.StartIsland(save => { save["stock"]["6"] = 2; save["stock"]["312"] = 1; },
+            units => { units["7"]["level"] = 0; units["7"]["formulaId"] = LitJson.JsonMapper.ToObject("[\"0\"]"); });
+        SystemSupport.CloseWindows();
+        var errors = EconomySupport.Errors();
         var hut = EconomySupport.Unit<Hut>();
         Assert.Equal(Unit.UnitState.NeedCollect, hut.unitState);
         int exp = Count(Stock.EXP);
 
+        // Built, the hut's first improvement hires its first worker, who is hungry.
         hut.Clicked();
         EconomySupport.Wait(0.5f);
         Assert.True(hut.IsBuilded);
         Assert.Equal(exp + 5, Count(Stock.EXP));
-        // The first improvement of the hut hires its first worker (whose unit needs the worker
-        // prefab: TechnoModel, TechnoView and TechnoController require each other).
         Assert.Equal(1, hut.Stage);
+        var worker = Workers.WorkersController.instance.GetAllWorkers().Single();
+        Assert.Equal(Workers.WorkerStatus.Hungry, worker.Status);
+
+        // The hut's window lists the worker with a feed button (one food for ten minutes) and an empty row.
+        hut.OpenWindow();
+        var window = SystemSupport.Opened<WorkerFeed.WorkerFeedWindow>(WindowUtility.workerFeedWindow);
+        window.GetComponentInChildren<WorkerFeed.WorkerFeedItem>().OnFeedButtonClick();
+        Assert.Equal(1, Count(Stock.WorkersEnergy));
+        Assert.Equal(Workers.WorkerStatus.Ready, worker.Status);
+        Assert.Equal(600, worker.SatietyTimeLeft);
+
+        // The empty row's improvement takes a wineskin and hires the next worker.
+        window.GetComponentInChildren<WorkerFeed.EmptyWorkerItem>().OnUpgradeClick();
+        SystemSupport.Opened<HutUpgradeWindow>(WindowUtility.hutUpgradeWindow).ButtonClick();
+        EconomySupport.Wait(0.5f);
+        Assert.Equal(2, hut.Stage);
+        Assert.Equal(0, Count(312));
+        Assert.Equal(2, Workers.WorkersController.instance.GetAllWorkers().Count);
+        Assert.Equal(2, window.GetComponentsInChildren<WorkerFeed.WorkerFeedItem>().Length);
+        window.CloseWindow();
+
+        // The top panel's workers entry offers a worker for gems.
+        Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenWorkerPurchase);
+        var purchase = SystemSupport.Opened<PurchaseWindow>(WindowUtility.purchaseWindow);
+        Assert.Equal("5", purchase.grid.GetComponentInChildren<PurchaseItem>().priceLabel.text);
+        Assert.Empty(errors);
     }
 
     [Fact] // job 10

@@ -14,37 +14,6 @@ public class GapsTests
 
     #region Island economy and building
 
-    [Fact] // job 9
-    public void TheHutsFirstImprovementHiresAHungryWorkerWhoIsFedInTheHutsWindow()
-    {
-        // The hut's one construction stage done and waiting to be collected.
-        GapsSupport.StartIsland(save => save["stock"]["6"] = 2,
-            units => { units["7"]["level"] = 0; units["7"]["formulaId"] = JsonMapper.ToObject("[\"0\"]"); });
-        var hut = EconomySupport.Unit<Hut>();
-        hut.Clicked();
-        EconomySupport.Wait(0.5f);
-        var worker = EconomySupport.Unit<TechnoModel>().GetComponent<TechnoController>();
-        Assert.Equal(Stock.Worker, worker.Sid);
-        Assert.Equal(WorkerStatus.Hungry, worker.Status);
-        Assert.Equal(new[] { worker }, WorkersController.instance.GetAllWorkers());
-
-        // The hut's window lists its worker with a feed button: one food feeds it for ten minutes.
-        var window = GoalsSupport.Window<WorkerFeed.WorkerFeedWindow>(WindowUtility.workerFeedWindow);
-        GoalsSupport.Part<ClickTipOnCollider>(window, "workersTip");
-        var row = GoalsSupport.Prefab<WorkerFeed.WorkerFeedItem>();
-        var food = GoalsSupport.Field<GameObject>(row, "flyingFood");
-        food.AddComponent<SpriteRenderer>();
-        food.AddComponent<MiracleMove>();
-        GoalsSupport.SetField(window, "workerItemPrefab", row.gameObject);
-        GoalsSupport.SetField(window, "emptyItemPrefab", GoalsSupport.Prefab<WorkerFeed.EmptyWorkerItem>().gameObject);
-        hut.OpenWindow();
-        Opened<WorkerFeed.WorkerFeedWindow>(WindowUtility.workerFeedWindow).GetComponentInChildren<WorkerFeed.WorkerFeedItem>().OnFeedButtonClick();
-        Assert.Equal(1, Count(Stock.WorkersEnergy));
-        Assert.Equal(WorkerStatus.Ready, worker.Status);
-        Assert.Equal(600, worker.SatietyTimeLeft);
-        Assert.Equal(new[] { worker }, WorkersController.instance.GetFedWorkers());
-    }
-
     [Fact] // job 22
     public void TheHeroWalksToTheTappedCell()
     {
