@@ -45,6 +45,7 @@ public class ShipDragDropItem : UIDragDropItem
         		optParams1.Add("toShipHold", true);
         		optParams1.Add("sid", shipItem.sid);
         		optParams1.Add("count", shipItem.count);
+        		WindowManager.instance.AddWindowToQueue(WindowUtility.shipReplaceWindow, WindowPriority.OverOtherWindows, optParams1);
         	}
         	else if(surface.tag == "StockContainer") // если попытка перетаскивания в хранилище
         	{
@@ -53,6 +54,7 @@ public class ShipDragDropItem : UIDragDropItem
         		optParams2.Add("toShipHold", false);
         		optParams2.Add("sid", shipItem.sid);
         		optParams2.Add("count", shipItem.count);
+        		WindowManager.instance.AddWindowToQueue(WindowUtility.shipReplaceWindow, WindowPriority.OverOtherWindows, optParams2);
         	}
         }
         // Drops with no surface, and any tag other than the two containers, also go to the base

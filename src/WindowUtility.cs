@@ -26,6 +26,7 @@ public  class WindowUtility {
 	public static string getGuestRewardWindow = "GetGuestRewardWindow";
 	public static string guestActionRewardWindow = "GuestActionRewardWindow";
 	public static string holdWindow = "HoldWindow";
+	public static string shipReplaceWindow = "ShipReplaceWindow";
 	public static string hutUpgradeWindow = "HutUpgradeWindow";
 	public static string levelUpWindow = "LevelUpWindow";
 	public static string loginNoticeWindow = "LoginNoticeWindow";

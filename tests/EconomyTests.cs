@@ -376,23 +376,39 @@ public class EconomyTests
     public void UnloadTheShipHoldIntoTheStock()
     {
         EconomySupport.StartIsland(save => save["shipHold"]["20"] = 3);
+        SystemSupport.CloseWindows();
+        var errors = EconomySupport.Errors();
         Assert.Equal(3, SceneGameData.instance.shipSidAndCount.GetDictionary()[20]);
         Assert.Equal(3, Stock.instance.backPackValue);
         int wheat = Count(20);
 
-        // The ship window's lists are grids of item prefabs.
-        var ship = EconomySupport.Part<ShipWindow>();
-        ship.stockDropContainer.AddComponent<UIGrid>();
-        ship.shipDropContainer.AddComponent<UIGrid>();
-        ship.shipItemPrefab = EconomySupport.Part<ShipItem>().gameObject;
-        ship.AddToStockFromShipHold(20, 2);
+        // What a tap on the tent queues (Tent.Clicked); the hold lists its wheat.
+        WindowManager.instance.AddWindowToQueue(WindowUtility.shipWindow);
+        var ship = SystemSupport.Opened<ShipWindow>(WindowUtility.shipWindow);
+        EconomySupport.Wait(0.1f);
+        void Drag(ShipItem row, GameObject onto)
+        {
+            row.GetComponent<ShipDragDropItem>().StartDragging();
+            row.GetComponent<ShipDragDropItem>().StopDragging(onto);
+        }
+        ShipItem HoldRow() => ship.shipDropContainer.GetComponentsInChildren<ShipItem>().FirstOrDefault(row => row.sid == 20);
+        Assert.Equal("3", HoldRow().countLabel.text);
+        // Dragged onto the stock, the wheat asks how much to move: two of three.
+        Drag(HoldRow(), ship.stockDropContainer);
+        var move = SystemSupport.Opened<ShipReplaceWindow>(WindowUtility.shipReplaceWindow);
+        move.AddReplaceCount(1);
+        Assert.Equal("2", move.itemReplaceLabel.text);
+        move.Replace();
         Assert.Equal(wheat + 2, Count(20));
         Assert.Equal(1, SceneGameData.instance.shipSidAndCount.GetDictionary()[20]);
         Assert.Equal(1, Stock.instance.backPackValue);
-        // More than the hold has moves what it has.
-        ship.AddToStockFromShipHold(20, 5);
+        // The last one moves at once.
+        EconomySupport.Wait(0.1f);
+        Drag(HoldRow(), ship.stockDropContainer);
+        EconomySupport.Wait(0.1f);
         Assert.Equal(wheat + 3, Count(20));
         Assert.True(ship.IsHoldEmpty());
+        Assert.Empty(errors);
     }
 
     [Fact] // job 14
