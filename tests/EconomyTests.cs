@@ -303,9 +303,11 @@ public class EconomyTests
     }
 
     [Fact] // job 10
-    public void CollectCoinsFromAGoldenTreeAndItsNextCycle()
+    public void CollectCoinsFromAGoldenTreeAndSpeedUpItsNextCycle()
     {
-        EconomySupport.StartIsland(units: units => EconomySupport.Put(units, 20, 71, 12, 3));
+        EconomySupport.StartIsland(save => save["stock"]["3"] = 2, units => EconomySupport.Put(units, 20, 71, 12, 3));
+        SystemSupport.CloseWindows();
+        var errors = EconomySupport.Errors();
         var golden = EconomySupport.Unit<Golden>();
         // Saved long ago: the first cycle is over on the next tick.
         EconomySupport.Wait(2);
@@ -317,6 +319,17 @@ public class EconomyTests
         Assert.Equal(4, golden.capacity);
         Assert.Equal(Unit.UnitState.Product, golden.unitState);
         Assert.InRange(golden.crafted - UnixTime.instance.GetNowTime(), 3599, 3600);
+
+        // Its window (after the camera's pan): a gem ends the hour's cycle.
+        RaycastThrow.Instance.pickedUnit = golden.gameObject;
+        golden.OpenWindow();
+        var window = SystemSupport.Opened<SpeedWindowExtended>(WindowUtility.speedWindowExtended);
+        Assert.Equal("1", window.speedPrice.text);
+        window.Click();
+        EconomySupport.Wait(1);
+        Assert.Equal(1, Count(Stock.GEMS));
+        Assert.Equal(Unit.UnitState.NeedCollect, golden.unitState);
+        Assert.Empty(errors);
     }
 
     [Fact] // job 11
