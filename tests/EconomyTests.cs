@@ -335,20 +335,35 @@ public class EconomyTests
     [Fact] // job 11
     public void FeedAnInvaderThroughItsStagesForTreasure()
     {
-        EconomySupport.StartIsland(save => { save["stock"]["21"] = 1; save["stock"]["22"] = 1; },
+        EconomySupport.StartIsland(save => { save["stock"]["21"] = 1; save["stock"]["22"] = 0; },
             units => EconomySupport.Put(units, 20, 78, 12, 3));
+        SystemSupport.CloseWindows();
+        var errors = EconomySupport.Errors();
         var bear = EconomySupport.Unit<Invader>();
         int coins = Count(Stock.COINS), gems = Count(Stock.GEMS);
 
-        // Stage 1 eats an egg for t_coins; stage 2 an apple for t_gems, and the bear leaves.
-        bear.Action("");
+        // Stage 1 eats an egg from the feeding hand for t_coins.
+        bear.Clicked();
+        Hand.instance.SendMessage("OnTriggerEnter", bear.GetComponent<Collider>());
         Assert.Equal(1, bear.unitLevel);
         Assert.Equal(0, Count(21));
         Assert.Equal(coins + 10, Count(Stock.COINS));
-        bear.Action("");
+        // Stage 2 wants an apple, which is missing: the purchase window offers it.
+        Hand.instance.MouseUp();
+        bear.Clicked();
+        Hand.instance.SendMessage("OnTriggerEnter", bear.GetComponent<Collider>());
+        Assert.Equal(1, bear.unitLevel);
+        Assert.Equal("item_22", (string)GoalsSupport.Queued(WindowUtility.purchaseWindow)["view"]);
+        SystemSupport.Opened<PurchaseWindow>(WindowUtility.purchaseWindow).CloseWindow();
+
+        // With an apple it eats for t_gems and leaves.
+        Stock.instance.Add(22, 1);
+        bear.Clicked();
+        Hand.instance.SendMessage("OnTriggerEnter", bear.GetComponent<Collider>());
         Assert.Equal(0, Count(22));
         Assert.Equal(gems + 1, Count(Stock.GEMS));
         Assert.Null(UnitsManager.instance.FindBySid(78, false, false));
+        Assert.Empty(errors);
     }
 
     [Fact] // job 12
