@@ -239,21 +239,29 @@ public class EconomyTests
     }
 
     [Fact] // job 8
-    public void SpeedUpAGrowingFieldWithFertiliser()
+    public void SpeedUpABuildingsStageWithGemsButNotWithAnAd()
     {
-        EconomySupport.StartIsland(save => save["stock"]["259"] = 1);
-        var field = EconomySupport.Unit<FieldTile>();
-        field.Action("60");
+        // The bakery not built yet; its stage is started in its construct window.
+        EconomySupport.StartIsland(save => { save["stock"]["3"] = 1; save["stock"]["23"] = 2; }, units => units["6"]["level"] = 0);
+        SystemSupport.CloseWindows();
+        var errors = EconomySupport.Errors();
+        var bakery = EconomySupport.Unit<Building>();
+        RaycastThrow.Instance.pickedUnit = bakery.gameObject;
+        bakery.OpenWindow();
+        SystemSupport.Opened<SingleWindow>(WindowUtility.constructWindow).Click();
+        Assert.Equal(Unit.UnitState.Upgrade, bakery.unitState);
 
-        field.Action(Stock.MANURE.ToString());
-        Assert.Equal(Unit.UnitState.NeedCollect, field.unitState);
-        Assert.Equal(0, Count(Stock.MANURE));
-
-        // Without fertiliser the crop keeps growing (the speed-up window is offered instead).
-        field.Action("Gather");
-        field.Action("60");
-        field.Action(Stock.MANURE.ToString());
-        Assert.Equal(Unit.UnitState.Product, field.unitState);
+        // Its window: no ad is ready, so the ad's speed-up gives nothing; a gem ends the stage.
+        EconomySupport.Wait(1);
+        bakery.OpenWindow();
+        var window = SystemSupport.Opened<SpeedWindow>(WindowUtility.speedWindow);
+        window.ClickOnWatchAddButton();
+        Assert.Equal(Unit.UnitState.Upgrade, bakery.unitState);
+        Assert.Equal("1", window.speedPrice.text);
+        window.Click();
+        Assert.Equal(0, Count(Stock.GEMS));
+        Assert.Equal(Unit.UnitState.NeedCollect, bakery.unitState);
+        Assert.Empty(errors);
     }
 
     [Fact] // job 9
