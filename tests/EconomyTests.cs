@@ -507,6 +507,9 @@ public class EconomyTests
         var tabs = bank.GetComponentsInChildren<SuperBank.SuperBankTab>(true);
         Assert.Equal(new[] { "Energy" }, tabs.Where(t => GoalsSupport.Field<GameObject>(t, "activeSkin").activeSelf).Select(t => t.tabId.ToString()));
         var section = bank.GetComponentInChildren<SectionEnergy>();
+        // The tab's button shows the section kept from the first open.
+        EventDelegate.Execute(tabs.Single(t => t.tabId == SuperBank.BankTabsList.Energy).GetComponent<UIButton>().onClick);
+        Assert.Same(section, bank.GetComponentInChildren<SectionEnergy>());
         int energy = Count(Stock.ENERGY);
 
         // Energy pack 68: 10 energy for 2 gems; with one gem left nothing is bought.
