@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -192,7 +193,8 @@ public class EconomyTests
         Assert.Equal(bread + 1, Count(24));
         Assert.Equal(Unit.UnitState.None, bakery.unitState);
 
-        // Crafted again, it waits its 60 s, and a tap on the bakery collects.
+        // Crafted again, it waits its 60 s (of game time), and a tap on the bakery collects.
+        EngineLoop.RealTime = false;
         window.prodItems.Single(row => row.GetFid() == 1).RecipeButtonClick();
         window.recipePanel.Create();
         EconomySupport.Wait(30);
@@ -211,27 +213,21 @@ public class EconomyTests
     {
         // The bakery not built yet (level 0): its one stage takes 2 of material 23 and 60 s, and gives 10 experience.
         EconomySupport.StartIsland(save => save["stock"]["23"] = 3, units => units["6"]["level"] = 0);
+        SystemSupport.CloseWindows();
+        var errors = EconomySupport.Errors();
         var bakery = EconomySupport.Unit<Building>();
         int exp = Count(Stock.EXP);
-        // The construct window as its prefab holds it: a scrolled grid of material rows and the upgrade button.
-        var window = GoalsSupport.Window<SingleWindow>(WindowUtility.constructWindow);
-        var scroll = new GameObject("Scroll", typeof(UIPanel), typeof(UIScrollView));
-        scroll.transform.SetParent(window.transform);
-        window.grid.transform.SetParent(scroll.transform);
-        window.grid.AddComponent<UIGrid>();
-        window.upgradeButton.AddComponent<UIButton>();
-        for (int i = 0; i < 4; i++)
-            new GameObject("part" + i, typeof(UISprite)).transform.SetParent(window.upgradeButton.transform);
-        window.constructionItem = GoalsSupport.Prefab<ConstructionItem>().gameObject;
-        WindowManager.instance.ClearQueue();
 
         // A tap picks the bakery, and the end of the camera's pan (ProdwindowShift.finish) opens its window;
         // the engine stand-in's physics hits nothing, so the test makes that call. The button starts the stage.
         RaycastThrow.Instance.pickedUnit = bakery.gameObject;
         bakery.OpenWindow();
-        WindowManager.instance.GetWindow<SingleWindow>(WindowUtility.constructWindow).Click();
+        var window = SystemSupport.Opened<SingleWindow>(WindowUtility.constructWindow);
+        Assert.Equal("3/2", window.grid.GetComponentInChildren<ConstructionItem>().haveNeedCountLabel.text);
+        window.Click();
         Assert.Equal(1, Count(23));
         Assert.Equal(Unit.UnitState.Upgrade, bakery.unitState);
+        EngineLoop.RealTime = false;
         EconomySupport.Wait(61);
         Assert.Equal(Unit.UnitState.NeedCollect, bakery.unitState);
 
@@ -239,48 +235,87 @@ public class EconomyTests
         Assert.Equal(1, bakery.unitLevel);
         Assert.Equal(exp + 10, Count(Stock.EXP));
         Assert.Equal(Unit.UnitState.None, bakery.unitState);
+        Assert.Empty(errors);
     }
 
     [Fact] // job 8
-    public void SpeedUpAGrowingFieldWithFertiliser()
+    public void SpeedUpABuildingsStageWithGemsButNotWithAnAd()
     {
-        EconomySupport.StartIsland(save => save["stock"]["259"] = 1);
-        var field = EconomySupport.Unit<FieldTile>();
-        field.Action("60");
+        // The bakery not built yet; its stage is started in its construct window.
+        EconomySupport.StartIsland(save => { save["stock"]["3"] = 1; save["stock"]["23"] = 2; }, units => units["6"]["level"] = 0);
+        SystemSupport.CloseWindows();
+        var errors = EconomySupport.Errors();
+        var bakery = EconomySupport.Unit<Building>();
+        RaycastThrow.Instance.pickedUnit = bakery.gameObject;
+        bakery.OpenWindow();
+        SystemSupport.Opened<SingleWindow>(WindowUtility.constructWindow).Click();
+        Assert.Equal(Unit.UnitState.Upgrade, bakery.unitState);
 
-        field.Action(Stock.MANURE.ToString());
-        Assert.Equal(Unit.UnitState.NeedCollect, field.unitState);
-        Assert.Equal(0, Count(Stock.MANURE));
-
-        // Without fertiliser the crop keeps growing (the speed-up window is offered instead).
-        field.Action("Gather");
-        field.Action("60");
-        field.Action(Stock.MANURE.ToString());
-        Assert.Equal(Unit.UnitState.Product, field.unitState);
+        // Its window: no ad is ready, so the ad's speed-up gives nothing; a gem ends the stage.
+        EconomySupport.Wait(1);
+        bakery.OpenWindow();
+        var window = SystemSupport.Opened<SpeedWindow>(WindowUtility.speedWindow);
+        window.ClickOnWatchAddButton();
+        Assert.Equal(Unit.UnitState.Upgrade, bakery.unitState);
+        Assert.Equal("1", window.speedPrice.text);
+        window.Click();
+        Assert.Equal(0, Count(Stock.GEMS));
+        Assert.Equal(Unit.UnitState.NeedCollect, bakery.unitState);
+        Assert.Empty(errors);
     }
 
     [Fact] // job 9
-    public void BuildTheHutAndImproveItForItsFirstWorker()
+    public void BuildTheHutFeedItsWorkerAndImproveItForTheNext()
     {
         // The hut's one construction stage done and waiting to be collected.
-        EconomySupport.StartIsland(units: units => { units["7"]["level"] = 0; units["7"]["formulaId"] = LitJson.JsonMapper.ToObject("[\"0\"]"); });
+        EconomySupport.StartIsland(save => { save["stock"]["6"] = 2; save["stock"]["312"] = 1; },
+            units => { units["7"]["level"] = 0; units["7"]["formulaId"] = LitJson.JsonMapper.ToObject("[\"0\"]"); });
+        SystemSupport.CloseWindows();
+        var errors = EconomySupport.Errors();
         var hut = EconomySupport.Unit<Hut>();
         Assert.Equal(Unit.UnitState.NeedCollect, hut.unitState);
         int exp = Count(Stock.EXP);
 
+        // Built, the hut's first improvement hires its first worker, who is hungry.
         hut.Clicked();
         EconomySupport.Wait(0.5f);
         Assert.True(hut.IsBuilded);
         Assert.Equal(exp + 5, Count(Stock.EXP));
-        // The first improvement of the hut hires its first worker (whose unit needs the worker
-        // prefab: TechnoModel, TechnoView and TechnoController require each other).
         Assert.Equal(1, hut.Stage);
+        var worker = Workers.WorkersController.instance.GetAllWorkers().Single();
+        Assert.Equal(Workers.WorkerStatus.Hungry, worker.Status);
+
+        // The hut's window lists the worker with a feed button (one food for ten minutes) and an empty row.
+        hut.OpenWindow();
+        var window = SystemSupport.Opened<WorkerFeed.WorkerFeedWindow>(WindowUtility.workerFeedWindow);
+        window.GetComponentInChildren<WorkerFeed.WorkerFeedItem>().OnFeedButtonClick();
+        Assert.Equal(1, Count(Stock.WorkersEnergy));
+        Assert.Equal(Workers.WorkerStatus.Ready, worker.Status);
+        Assert.Equal(600, worker.SatietyTimeLeft);
+
+        // The empty row's improvement takes a wineskin and hires the next worker.
+        window.GetComponentInChildren<WorkerFeed.EmptyWorkerItem>().OnUpgradeClick();
+        SystemSupport.Opened<HutUpgradeWindow>(WindowUtility.hutUpgradeWindow).ButtonClick();
+        EconomySupport.Wait(0.5f);
+        Assert.Equal(2, hut.Stage);
+        Assert.Equal(0, Count(312));
+        Assert.Equal(2, Workers.WorkersController.instance.GetAllWorkers().Count);
+        Assert.Equal(2, window.GetComponentsInChildren<WorkerFeed.WorkerFeedItem>().Length);
+        window.CloseWindow();
+
+        // The top panel's workers entry offers a worker for gems.
+        Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenWorkerPurchase);
+        var purchase = SystemSupport.Opened<PurchaseWindow>(WindowUtility.purchaseWindow);
+        Assert.Equal("5", purchase.grid.GetComponentInChildren<PurchaseItem>().priceLabel.text);
+        Assert.Empty(errors);
     }
 
     [Fact] // job 10
-    public void CollectCoinsFromAGoldenTreeAndItsNextCycle()
+    public void CollectCoinsFromAGoldenTreeAndSpeedUpItsNextCycle()
     {
-        EconomySupport.StartIsland(units: units => EconomySupport.Put(units, 20, 71, 12, 3));
+        EconomySupport.StartIsland(save => save["stock"]["3"] = 2, units => EconomySupport.Put(units, 20, 71, 12, 3));
+        SystemSupport.CloseWindows();
+        var errors = EconomySupport.Errors();
         var golden = EconomySupport.Unit<Golden>();
         // Saved long ago: the first cycle is over on the next tick.
         EconomySupport.Wait(2);
@@ -292,25 +327,51 @@ public class EconomyTests
         Assert.Equal(4, golden.capacity);
         Assert.Equal(Unit.UnitState.Product, golden.unitState);
         Assert.InRange(golden.crafted - UnixTime.instance.GetNowTime(), 3599, 3600);
+
+        // Its window (after the camera's pan): a gem ends the hour's cycle.
+        RaycastThrow.Instance.pickedUnit = golden.gameObject;
+        golden.OpenWindow();
+        var window = SystemSupport.Opened<SpeedWindowExtended>(WindowUtility.speedWindowExtended);
+        Assert.Equal("1", window.speedPrice.text);
+        window.Click();
+        EconomySupport.Wait(1);
+        Assert.Equal(1, Count(Stock.GEMS));
+        Assert.Equal(Unit.UnitState.NeedCollect, golden.unitState);
+        Assert.Empty(errors);
     }
 
     [Fact] // job 11
     public void FeedAnInvaderThroughItsStagesForTreasure()
     {
-        EconomySupport.StartIsland(save => { save["stock"]["21"] = 1; save["stock"]["22"] = 1; },
+        EconomySupport.StartIsland(save => { save["stock"]["21"] = 1; save["stock"]["22"] = 0; },
             units => EconomySupport.Put(units, 20, 78, 12, 3));
+        SystemSupport.CloseWindows();
+        var errors = EconomySupport.Errors();
         var bear = EconomySupport.Unit<Invader>();
         int coins = Count(Stock.COINS), gems = Count(Stock.GEMS);
 
-        // Stage 1 eats an egg for t_coins; stage 2 an apple for t_gems, and the bear leaves.
-        bear.Action("");
+        // Stage 1 eats an egg from the feeding hand for t_coins.
+        bear.Clicked();
+        Hand.instance.SendMessage("OnTriggerEnter", bear.GetComponent<Collider>());
         Assert.Equal(1, bear.unitLevel);
         Assert.Equal(0, Count(21));
         Assert.Equal(coins + 10, Count(Stock.COINS));
-        bear.Action("");
+        // Stage 2 wants an apple, which is missing: the purchase window offers it.
+        Hand.instance.MouseUp();
+        bear.Clicked();
+        Hand.instance.SendMessage("OnTriggerEnter", bear.GetComponent<Collider>());
+        Assert.Equal(1, bear.unitLevel);
+        Assert.Equal("item_22", (string)GoalsSupport.Queued(WindowUtility.purchaseWindow)["view"]);
+        SystemSupport.Opened<PurchaseWindow>(WindowUtility.purchaseWindow).CloseWindow();
+
+        // With an apple it eats for t_gems and leaves.
+        Stock.instance.Add(22, 1);
+        bear.Clicked();
+        Hand.instance.SendMessage("OnTriggerEnter", bear.GetComponent<Collider>());
         Assert.Equal(0, Count(22));
         Assert.Equal(gems + 1, Count(Stock.GEMS));
         Assert.Null(UnitsManager.instance.FindBySid(78, false, false));
+        Assert.Empty(errors);
     }
 
     [Fact] // job 12
@@ -351,29 +412,47 @@ public class EconomyTests
     public void UnloadTheShipHoldIntoTheStock()
     {
         EconomySupport.StartIsland(save => save["shipHold"]["20"] = 3);
+        SystemSupport.CloseWindows();
+        var errors = EconomySupport.Errors();
         Assert.Equal(3, SceneGameData.instance.shipSidAndCount.GetDictionary()[20]);
         Assert.Equal(3, Stock.instance.backPackValue);
         int wheat = Count(20);
 
-        // The ship window's lists are grids of item prefabs.
-        var ship = EconomySupport.Part<ShipWindow>();
-        ship.stockDropContainer.AddComponent<UIGrid>();
-        ship.shipDropContainer.AddComponent<UIGrid>();
-        ship.shipItemPrefab = EconomySupport.Part<ShipItem>().gameObject;
-        ship.AddToStockFromShipHold(20, 2);
+        // What a tap on the tent queues (Tent.Clicked); the hold lists its wheat.
+        WindowManager.instance.AddWindowToQueue(WindowUtility.shipWindow);
+        var ship = SystemSupport.Opened<ShipWindow>(WindowUtility.shipWindow);
+        EconomySupport.Wait(0.1f);
+        void Drag(ShipItem row, GameObject onto)
+        {
+            row.GetComponent<ShipDragDropItem>().StartDragging();
+            row.GetComponent<ShipDragDropItem>().StopDragging(onto);
+        }
+        ShipItem HoldRow() => ship.shipDropContainer.GetComponentsInChildren<ShipItem>().FirstOrDefault(row => row.sid == 20);
+        Assert.Equal("3", HoldRow().countLabel.text);
+        // Dragged onto the stock, the wheat asks how much to move: two of three.
+        Drag(HoldRow(), ship.stockDropContainer);
+        var move = SystemSupport.Opened<ShipReplaceWindow>(WindowUtility.shipReplaceWindow);
+        move.AddReplaceCount(1);
+        Assert.Equal("2", move.itemReplaceLabel.text);
+        move.Replace();
         Assert.Equal(wheat + 2, Count(20));
         Assert.Equal(1, SceneGameData.instance.shipSidAndCount.GetDictionary()[20]);
         Assert.Equal(1, Stock.instance.backPackValue);
-        // More than the hold has moves what it has.
-        ship.AddToStockFromShipHold(20, 5);
+        // The last one moves at once.
+        EconomySupport.Wait(0.1f);
+        Drag(HoldRow(), ship.stockDropContainer);
+        EconomySupport.Wait(0.1f);
         Assert.Equal(wheat + 3, Count(20));
         Assert.True(ship.IsHoldEmpty());
+        Assert.Empty(errors);
     }
 
     [Fact] // job 14
     public void ExperienceRaisesTheLevelWithItsBonusesAndEnergy()
     {
         EconomySupport.StartIsland(save => save["stock"]["4"] = 5);
+        SystemSupport.CloseWindows();
+        var errors = EconomySupport.Errors();
         int coins = Count(Stock.COINS), gems = Count(Stock.GEMS);
         int raised = 0;
         User.UserLvlUp += level => raised = level;
@@ -385,9 +464,20 @@ public class EconomyTests
         Assert.Equal(120, User.instance.needExp);
         Assert.Equal(coins + 10 + 20, Count(Stock.COINS));
         Assert.Equal(gems + 2, Count(Stock.GEMS));
-        // A second later energy is filled to the new level's limit.
+        // Each level's window shows its bonuses; a second later energy is filled to the new limit.
+        var window = SystemSupport.Opened<LevelUpWindow>(WindowUtility.levelUpWindow);
+        EngineLoop.RealTime = false;
         EconomySupport.Wait(1.1f);
+        string[] Bonuses() => GoalsSupport.Field<GameObject>(window, "rewardGrid").GetComponentsInChildren<UILabel>().Select(l => l.text).ToArray();
+        Assert.Equal(new[] { "x10", "x1" }, Bonuses());
         Assert.Equal(23, Count(Stock.ENERGY));
+        window.CloseWithSound();
+        EconomySupport.Wait(0.2f);
+        Assert.Equal(new[] { "x20", "x1" }, Bonuses());
+        window.CloseWithSound();
+        Assert.False(WindowManager.instance.IsWindowInQueue(WindowUtility.levelUpWindow));
+        // The top panel's sales scroll logs its own missing row as the level changes.
+        Assert.Empty(errors.Where(e => !e.Contains("SalesPresenter")));
     }
 
     [Fact] // job 15
@@ -417,6 +507,9 @@ public class EconomyTests
         var tabs = bank.GetComponentsInChildren<SuperBank.SuperBankTab>(true);
         Assert.Equal(new[] { "Energy" }, tabs.Where(t => GoalsSupport.Field<GameObject>(t, "activeSkin").activeSelf).Select(t => t.tabId.ToString()));
         var section = bank.GetComponentInChildren<SectionEnergy>();
+        // The tab's button shows the section kept from the first open.
+        EventDelegate.Execute(tabs.Single(t => t.tabId == SuperBank.BankTabsList.Energy).GetComponent<UIButton>().onClick);
+        Assert.Same(section, bank.GetComponentInChildren<SectionEnergy>());
         int energy = Count(Stock.ENERGY);
 
         // Energy pack 68: 10 energy for 2 gems; with one gem left nothing is bought.
@@ -432,21 +525,43 @@ public class EconomyTests
     }
 
     [Fact] // job 16
-    public void BuyAnEnergyPackOnTheSpotWithGems()
+    public void BuyWhatIsMissingOnTheSpot()
     {
-        EconomySupport.StartIsland(save => save["stock"]["3"] = 3);
-        var pack = EconomySupport.Part<PurchaseItem>();
-        // Energy pack 68 of the purchase window: 10 energy for 2 gems.
-        pack.Initialization(GameData.GetModel<GameDataModel.EnergyDataModel>().GetEnergyData(68), new System.Collections.Hashtable());
-        int energy = Count(Stock.ENERGY);
+        EconomySupport.StartIsland(save => save["stock"]["23"] = 0);
+        SystemSupport.CloseWindows();
+        var errors = EconomySupport.Errors();
+        int gems = Count(Stock.GEMS), food = Count(Stock.WorkersEnergy);
 
+        // The purchase window of worker food (the hut's feed rows open it): five for two gems.
+        WindowManager.instance.helper.OpenPurchaseWindow(Stock.WorkersEnergy);
+        var purchase = SystemSupport.Opened<PurchaseWindow>(WindowUtility.purchaseWindow);
+        var pack = purchase.grid.GetComponentInChildren<PurchaseItem>();
+        Assert.Equal(("2", "+5"), (pack.priceLabel.text, pack.countLabel.text));
         pack.BuyItem();
-        Assert.Equal(1, Count(Stock.GEMS));
-        Assert.Equal(energy + 10, Count(Stock.ENERGY));
-        // One gem left: nothing is bought.
-        pack.BuyItem();
-        Assert.Equal(1, Count(Stock.GEMS));
-        Assert.Equal(energy + 10, Count(Stock.ENERGY));
+        Assert.Equal(gems - 2, Count(Stock.GEMS));
+        Assert.Equal(food + 5, Count(Stock.WorkersEnergy));
+        purchase.CloseWindow();
+
+        // An expedition's price in materials (the travel window queues it): two missing stone blocks are
+        // bought at their price of three, paid in gems, and handed over.
+        int paid = 0;
+        MaterialsPriceWindow.MaterialsTakenEvent += sid => paid = sid;
+        WindowManager.instance.AddWindowToQueue(WindowUtility.materialsPriceWindow, WindowPriority.OverOtherWindows,
+            new Hashtable { { "sid", 420 }, { "materials", new Dictionary<int, int> { { 23, 2 } } } });
+        var prices = SystemSupport.Opened<MaterialsPriceWindow>(WindowUtility.materialsPriceWindow);
+        prices.NextButton();
+        Assert.Equal(0, paid);
+        prices.grid.GetComponentInChildren<MaterialsPriceItem>().BuyButton();
+        Assert.Equal(gems - 2 - 6, Count(Stock.GEMS));
+        prices.NextButton();
+        Assert.Equal((420, 0), (paid, Count(23)));
+
+        // A price above a thousand asks first.
+        bool confirmed = false;
+        WindowManager.instance.helper.OpenConfirmWindow(3, 1500, () => confirmed = true);
+        SystemSupport.Opened<ConfirmWindow>(WindowUtility.confirmWindow).OnConfirmClick();
+        Assert.True(confirmed);
+        Assert.Empty(errors);
     }
 
     // The rules the jobs rest on.
