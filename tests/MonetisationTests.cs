@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Linq;
 using GameDataModel;
 using SaveManagerNamespace;
@@ -159,6 +160,23 @@ public class MonetisationTests
         Assert.Equal(TimeConverter.timeToDays(promo.leftTime + 1), promo.transform.Find("Label").GetComponent<UILabel>().text);
         EconomySupport.Wait(2);
         Assert.Equal(4, presenter.SaleScrollItems.Count);
+    }
+
+    // Job 60: the cross-promotion, opened by its name with its offer, gives its items once its store page is opened, and leaves the offers.
+    [Fact]
+    public void CrossSaleGivesItsItemsForAVisit()
+    {
+        StartWithSales();
+        WindowManager.instance.AddWindowToQueue(WindowUtility.crossSaleWindow, WindowPriority.Normal, new Hashtable { { "promoId", "2" } });
+        var cross = SystemSupport.Opened<CrossSaleWindow>(WindowUtility.crossSaleWindow);
+        Assert.Equal("Our other island", GoalsSupport.Field<UILabel>(cross, "titleLabel").text);
+        Assert.Equal("x5", GoalsSupport.Field<UILabel>(cross, "rewardCountLabel").text);
+        int gems = Stock.instance.GetMaterialCount(Stock.GEMS);
+
+        cross.MoveButton();
+        Assert.Equal(gems + 5, Stock.instance.GetMaterialCount(Stock.GEMS));
+        Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.crossSaleWindow));
+        Assert.DoesNotContain("2_actions", SalesManager.Instance._offers.Keys);
     }
 
     // Job 59: with no ad ready, asking for a rewarded video neither rewards nor counts a view.
