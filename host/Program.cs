@@ -53,6 +53,12 @@ public static class Program
         ["SalesPresenter.scrollItemPrefab"] = "Prefabs/Windows/Parts/SaleScrollItem",
     };
 
+    // Art lists that the scene's scripts look up by name: blank sprites of those names (the sale scroll's icons).
+    static readonly Dictionary<string, string[]> ArtLists = new Dictionary<string, string[]>
+    {
+        ["SpriteManager.shopSprites"] = new[] { "w_coins_3", "w_coins_4", "bax_3", "bax_4", "energy1", "energy3", "food1", "cross_2" },
+    };
+
     // Names of the objects that the code tells apart by name (the tap menu's buttons).
     static readonly Dictionary<string, string> FieldNames = new Dictionary<string, string>
     {
@@ -244,6 +250,11 @@ public static class Program
                     continue;
                 bool isComponent = typeof(Component).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract
                     && (field.FieldType.Assembly != Game || GameTypedFields.Contains(t.Name + "." + field.Name));
+                if (ArtLists.TryGetValue(t.Name + "." + field.Name, out var art))
+                {
+                    field.SetValue(component, art.Select(n => Resources.Load<Sprite>(n)).ToList());
+                    continue;
+                }
                 if (IsArt(field.FieldType))
                 {
                     field.SetValue(component, Resources.Load(field.Name, field.FieldType));
