@@ -177,6 +177,8 @@ public static class Program
                 Wire(script, 2);
             list.Add(copy);
         }
+        // The actions that the scene's SalesManager sells as building sales.
+        UnityEngine.Object.FindObjectOfType<SalesManager>().sidsForBuildingActions = new List<string> { "4" };
         // The top panel's sales scroll: its up and down arrows and the bar that tells where it is.
         var sales = UnityEngine.Object.FindObjectOfType<SalesPresenter>();
         sales.salesButtons = new[] { new GameObject("Up"), new GameObject("Down") };

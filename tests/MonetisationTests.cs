@@ -147,6 +147,25 @@ public class MonetisationTests
         Assert.Equal("Coins", premium.titleDecorLabel.text);
     }
 
+    // Job 58: a building sale shows its building and gives it only when paid.
+    [Fact]
+    public void BuildingSaleGivesTheBuildingWhenPaid()
+    {
+        StartWithSales();
+        WindowManager.instance.helper.OpenActionWindow("4");
+        var sale = SystemSupport.Opened<BuildingSaleWindow>(WindowUtility.buildingSaleWindow);
+        Assert.Equal("Bakery", sale.titleLabel.text);
+        Assert.StartsWith("23:59:", sale.leftTimeLabel.text);
+        int bakeries = Stock.instance.GetMaterialCount(97);
+
+        sale.BuyAction();
+        Assert.Equal(bakeries, Stock.instance.GetMaterialCount(97));
+        UnityPurchasing.ApproveNextPurchase();
+        sale.BuyAction();
+        Assert.Equal(bakeries + 1, Stock.instance.GetMaterialCount(97));
+        Assert.DoesNotContain("4_actions", SalesManager.Instance._offers.Keys);
+    }
+
     // Job 58: the top panel's sale scroll shows each offer with its countdown, the cross-promotion and the big sale too.
     [Fact]
     public void SaleScrollShowsEachOffer()
@@ -154,12 +173,12 @@ public class MonetisationTests
         StartWithSales();
         var presenter = UnityEngine.Object.FindObjectOfType<SalesPresenter>();
         EngineLoop.Step();
-        Assert.Equal(new[] { "1_actions", "1_bigsale", "2_actions", "3_actions" }, presenter.SaleScrollItems.Select(i => i.sid + "_" + i.actType).OrderBy(s => s));
+        Assert.Equal(new[] { "1_actions", "1_bigsale", "2_actions", "3_actions", "4_actions" }, presenter.SaleScrollItems.Select(i => i.sid + "_" + i.actType).OrderBy(s => s));
         var promo = presenter.SaleScrollItems.Single(i => i.sid == "1" && i.actType == "actions");
         Assert.InRange(promo.leftTime, 47 * 3600, 48 * 3600);
         Assert.Equal(TimeConverter.timeToDays(promo.leftTime + 1), promo.transform.Find("Label").GetComponent<UILabel>().text);
         EconomySupport.Wait(2);
-        Assert.Equal(4, presenter.SaleScrollItems.Count);
+        Assert.Equal(5, presenter.SaleScrollItems.Count);
     }
 
     // Job 60: the cross-promotion, opened by its name with its offer, gives its items once its store page is opened, and leaves the offers.
