@@ -106,6 +106,25 @@ public class MonetisationTests
         Assert.InRange(UnixTime.instance.GetNowTime() - (int)PrefsManager.GetObj(PrefsTypes.BigSaleRubbyStarted), 0, 5);
     }
 
+    // Job 58: the big sale window, opened by its name, lists the offered sale's items and sells one for its new gem price.
+    [Fact]
+    public void BigSaleSellsAnItemForGems()
+    {
+        StartWithSales();
+        WindowManager.instance.AddWindowToQueue(WindowUtility.bigsaleWindow);
+        var sale = SystemSupport.Opened<BigsaleWindow>(WindowUtility.bigsaleWindow);
+        Assert.Equal("Big sale", sale.titleLabel.text);
+        var item = sale.grid.GetComponentsInChildren<BigsaleItem>().Single();
+        Assert.Equal("Statue", item.titleLabel.text);
+        Assert.Equal("20", item.oldPriceLabel.text);
+        int gems = Stock.instance.GetMaterialCount(Stock.GEMS);
+        int statues = Stock.instance.GetMaterialCount(66);
+
+        item.OnBuyClick();
+        Assert.Equal(gems - 10, Stock.instance.GetMaterialCount(Stock.GEMS));
+        Assert.Equal(statues + 1, Stock.instance.GetMaterialCount(66));
+    }
+
     static void StartWithSales()
     {
         SystemSupport.StartIsland();
