@@ -56,7 +56,7 @@ public static class Program
     // Art lists that the scene's scripts look up by name: blank sprites of those names (the sale scroll's icons).
     static readonly Dictionary<string, string[]> ArtLists = new Dictionary<string, string[]>
     {
-        ["SpriteManager.shopSprites"] = new[] { "w_coins_3", "w_coins_4", "bax_3", "bax_4", "energy1", "energy3", "food1", "cross_2" },
+        ["SpriteManager.shopSprites"] = new[] { "w_coins_3", "w_coins_4", "bax_3", "bax_4", "energy1", "energy3", "food1", "cross_2", "item_97" },
     };
 
     // Names of the objects that the code tells apart by name (the tap menu's buttons).
