@@ -368,7 +368,7 @@ public class SystemTests
         Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.waitToLoadWindow));
     }
 
-    // Job 68: a report with a valid address reaches the server once; a wrong address sends nothing.
+    // Job 68: a report with a valid address reaches the server, once in five minutes; a wrong address sends nothing.
     [Fact]
     public void ReportReachesTheServer()
     {
@@ -382,6 +382,12 @@ public class SystemTests
         var report = SystemSupport.ServerState()["reports"].AsArray().Last(r => (string)r["uID"] == uid);
         Assert.Equal("the bakery is stuck", (string)report["msg"]);
         Assert.Equal("player@example.com", (string)report["email"]);
+
+        // A second report within five minutes is not sent.
+        SystemSupport.WaitFor(() => !GoalsSupport.Field<bool>(settings, "_canSendMessage"));
+        settings.SendToServer("Again", "player@example.com");
+        EconomySupport.Wait(1);
+        Assert.Equal(1, Reports());
     }
 
     // Job 69: the start asks a returning player to rate the game; rating is remembered, "don't show again" is saved with the user.

@@ -9,9 +9,12 @@ using UnityEngine;
 /// </summary>
 public static class GapsSupport
 {
-    /// <summary>EconomySupport's island for a player who declined the rate prompt, so that no window is up.</summary>
-    public static void StartIsland(Action<JsonData> save = null, Action<JsonData> units = null) =>
+    /// <summary>EconomySupport's island for a player who declined the rate prompt, with the start's bank offer closed, so that no window is up.</summary>
+    public static void StartIsland(Action<JsonData> save = null, Action<JsonData> units = null)
+    {
         EconomySupport.StartIsland(user => { user["showRateWind"] = "no"; save?.Invoke(user); }, units);
+        SystemSupport.CloseWindows();
+    }
 
     /// <summary>A release without drag over the middle of an island cell: the point and the island's position.</summary>
     public static void TapGround(Vector2 cell)
