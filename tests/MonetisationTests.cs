@@ -68,6 +68,11 @@ public class MonetisationTests
         annuity.OnGetDailyReward(annuity.actionsView[0].getButton);
         Assert.Equal(afterBuy + 2, Stock.instance.GetMaterialCount(Stock.GEMS));
         Assert.Equal("GrayBttnSmall", annuity.actionsView[0].getButton.normalSprite);
+
+        // The help shows first, the subscriptions come back when it is closed.
+        annuity.OnHelpClicked();
+        SystemSupport.Opened<AnnuityHelpWindow>(WindowUtility.annuityHelpWindow).CloseWindow();
+        SystemSupport.Opened<AnnuityWindow>(WindowUtility.annuityWindow);
     }
 
     // Job 58: a promo unlocks at its level, is saved with its start, and a bought one leaves the offers.
