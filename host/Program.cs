@@ -65,6 +65,12 @@ public static class Program
         ["InterfaceManager.friendPanel"] = "Prefabs/Panels/FriendPanel",
     };
 
+    // Art lists that the scene's scripts look up by name: blank sprites of those names (the sale scroll's icons).
+    static readonly Dictionary<string, string[]> ArtLists = new Dictionary<string, string[]>
+    {
+        ["SpriteManager.shopSprites"] = new[] { "w_coins_3", "w_coins_4", "bax_3", "bax_4", "energy1", "energy3", "food1", "cross_2", "item_97" },
+    };
+
     // Names of the objects that the code tells apart by name (the tap menu's buttons).
     static readonly Dictionary<string, string> FieldNames = new Dictionary<string, string>
     {
@@ -188,6 +194,8 @@ public static class Program
                 Wire(script, 2);
             list.Add(copy);
         }
+        // The actions that the scene's SalesManager sells as building sales.
+        UnityEngine.Object.FindObjectOfType<SalesManager>().sidsForBuildingActions = new List<string> { "4" };
         // The top panel's sales scroll: its up and down arrows and the bar that tells where it is.
         var sales = UnityEngine.Object.FindObjectOfType<SalesPresenter>();
         sales.salesButtons = new[] { new GameObject("Up"), new GameObject("Down") };
@@ -276,6 +284,11 @@ public static class Program
                     continue;
                 bool isComponent = typeof(Component).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract
                     && (field.FieldType.Assembly != Game || GameTypedFields.Contains(t.Name + "." + field.Name));
+                if (ArtLists.TryGetValue(t.Name + "." + field.Name, out var art))
+                {
+                    field.SetValue(component, art.Select(n => Resources.Load<Sprite>(n)).ToList());
+                    continue;
+                }
                 if (IsArt(field.FieldType))
                 {
                     field.SetValue(component, Resources.Load(field.Name, field.FieldType));

@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Linq;
 using GameDataModel;
 using SaveManagerNamespace;
@@ -67,6 +68,11 @@ public class MonetisationTests
         annuity.OnGetDailyReward(annuity.actionsView[0].getButton);
         Assert.Equal(afterBuy + 2, Stock.instance.GetMaterialCount(Stock.GEMS));
         Assert.Equal("GrayBttnSmall", annuity.actionsView[0].getButton.normalSprite);
+
+        // The help shows first, the subscriptions come back when it is closed.
+        annuity.OnHelpClicked();
+        SystemSupport.Opened<AnnuityHelpWindow>(WindowUtility.annuityHelpWindow).CloseWindow();
+        SystemSupport.Opened<AnnuityWindow>(WindowUtility.annuityWindow);
     }
 
     // Job 58: a promo unlocks at its level, is saved with its start, and a bought one leaves the offers.
@@ -125,6 +131,25 @@ public class MonetisationTests
         Assert.InRange(UnixTime.instance.GetNowTime() - (int)PrefsManager.GetObj(PrefsTypes.BigSaleRubbyStarted), 0, 5);
     }
 
+    // Job 58: the big sale window, opened by its name, lists the offered sale's items and sells one for its new gem price.
+    [Fact]
+    public void BigSaleSellsAnItemForGems()
+    {
+        StartWithSales();
+        WindowManager.instance.AddWindowToQueue(WindowUtility.bigsaleWindow);
+        var sale = SystemSupport.Opened<BigsaleWindow>(WindowUtility.bigsaleWindow);
+        Assert.Equal("Big sale", sale.titleLabel.text);
+        var item = sale.grid.GetComponentsInChildren<BigsaleItem>().Single();
+        Assert.Equal("Statue", item.titleLabel.text);
+        Assert.Equal("20", item.oldPriceLabel.text);
+        int gems = Stock.instance.GetMaterialCount(Stock.GEMS);
+        int statues = Stock.instance.GetMaterialCount(66);
+
+        item.OnBuyClick();
+        Assert.Equal(gems - 10, Stock.instance.GetMaterialCount(Stock.GEMS));
+        Assert.Equal(statues + 1, Stock.instance.GetMaterialCount(66));
+    }
+
     static void StartWithSales()
     {
         SystemSupport.StartIsland();
@@ -166,6 +191,25 @@ public class MonetisationTests
         Assert.Equal("Coins", premium.titleDecorLabel.text);
     }
 
+    // Job 58: a building sale shows its building and gives it only when paid.
+    [Fact]
+    public void BuildingSaleGivesTheBuildingWhenPaid()
+    {
+        StartWithSales();
+        WindowManager.instance.helper.OpenActionWindow("4");
+        var sale = SystemSupport.Opened<BuildingSaleWindow>(WindowUtility.buildingSaleWindow);
+        Assert.Equal("Bakery", sale.titleLabel.text);
+        Assert.StartsWith("23:59:", sale.leftTimeLabel.text);
+        int bakeries = Stock.instance.GetMaterialCount(97);
+
+        sale.BuyAction();
+        Assert.Equal(bakeries, Stock.instance.GetMaterialCount(97));
+        UnityPurchasing.ApproveNextPurchase();
+        sale.BuyAction();
+        Assert.Equal(bakeries + 1, Stock.instance.GetMaterialCount(97));
+        Assert.DoesNotContain("4_actions", SalesManager.Instance._offers.Keys);
+    }
+
     // Job 58: the top panel's sale scroll shows each offer with its countdown, the cross-promotion and the big sale too.
     [Fact]
     public void SaleScrollShowsEachOffer()
@@ -173,12 +217,29 @@ public class MonetisationTests
         StartWithSales();
         var presenter = UnityEngine.Object.FindObjectOfType<SalesPresenter>();
         EngineLoop.Step();
-        Assert.Equal(new[] { "1_actions", "1_bigsale", "2_actions", "3_actions" }, presenter.SaleScrollItems.Select(i => i.sid + "_" + i.actType).OrderBy(s => s));
+        Assert.Equal(new[] { "1_actions", "1_bigsale", "2_actions", "3_actions", "4_actions" }, presenter.SaleScrollItems.Select(i => i.sid + "_" + i.actType).OrderBy(s => s));
         var promo = presenter.SaleScrollItems.Single(i => i.sid == "1" && i.actType == "actions");
         Assert.InRange(promo.leftTime, 47 * 3600, 48 * 3600);
         Assert.Equal(TimeConverter.timeToDays(promo.leftTime + 1), promo.transform.Find("Label").GetComponent<UILabel>().text);
         EconomySupport.Wait(2);
-        Assert.Equal(4, presenter.SaleScrollItems.Count);
+        Assert.Equal(5, presenter.SaleScrollItems.Count);
+    }
+
+    // Job 60: the cross-promotion, opened by its name with its offer, gives its items once its store page is opened, and leaves the offers.
+    [Fact]
+    public void CrossSaleGivesItsItemsForAVisit()
+    {
+        StartWithSales();
+        WindowManager.instance.AddWindowToQueue(WindowUtility.crossSaleWindow, WindowPriority.Normal, new Hashtable { { "promoId", "2" } });
+        var cross = SystemSupport.Opened<CrossSaleWindow>(WindowUtility.crossSaleWindow);
+        Assert.Equal("Our other island", GoalsSupport.Field<UILabel>(cross, "titleLabel").text);
+        Assert.Equal("x5", GoalsSupport.Field<UILabel>(cross, "rewardCountLabel").text);
+        int gems = Stock.instance.GetMaterialCount(Stock.GEMS);
+
+        cross.MoveButton();
+        Assert.Equal(gems + 5, Stock.instance.GetMaterialCount(Stock.GEMS));
+        Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.crossSaleWindow));
+        Assert.DoesNotContain("2_actions", SalesManager.Instance._offers.Keys);
     }
 
     // Job 59: with no ad ready, asking for a rewarded video neither rewards nor counts a view.
