@@ -43,8 +43,7 @@ public static class Program
         "ApplicationLoader.loaderWindow", "TopPanel.salesPresenter", "TopPanelFriends.salesPresenter",
         "TopPanelFriends.guestActionTip", "TopPanelFriends.freeGuestActionTip", "TopPanel.purchaseTip",
         "TopPanelTreasure.salesPresenter", "TopPanelTreasure.purchaseTip",
-        "SuperBankWindow.pager", "ConfirmReplacePanel.confirm", "ConfirmReplacePanel.cancel", "ConfirmReplacePanel.delete",
-        "ConfirmReplacePanel.rotate", "ConfirmReplacePanel.backToStock", "NetworkManager.needUpdateFromMarketWindow",
+        "NetworkManager.needUpdateFromMarketWindow",
     };
 
     // Fields that the scene leaves empty: the code sets them to the unit that a tap picks or calls.
@@ -71,14 +70,6 @@ public static class Program
         ["SpriteManager.shopSprites"] = new[] { "w_coins_3", "w_coins_4", "bax_3", "bax_4", "energy1", "energy3", "food1", "cross_2", "item_97" },
     };
 
-    // Names of the objects that the code tells apart by name (the tap menu's buttons).
-    static readonly Dictionary<string, string> FieldNames = new Dictionary<string, string>
-    {
-        ["ConfirmReplacePanel.confirm"] = "ConfirmButton", ["ConfirmReplacePanel.cancel"] = "CancelButton",
-        ["ConfirmReplacePanel.delete"] = "DeleteButton", ["ConfirmReplacePanel.rotate"] = "RotateButton",
-        ["ConfirmReplacePanel.backToStock"] = "BackToStockButton",
-    };
-
     // Components that the object of a GameObject field holds in the scene, where the start reads them.
     static readonly Dictionary<string, string[]> FieldComponents = new Dictionary<string, string[]>
     {
@@ -88,7 +79,6 @@ public static class Program
         ["PrefabsManager.dialogBox"] = new[] { "UnitTipWindow" },
         ["PrefabsManager.buyedItem"] = new[] { "UI2DSprite", "CollectedItem" },
         ["PrefabsManager.itemSubtrack"] = new[] { "PurchaseTip" },
-        ["Hand.text"] = new[] { "TextMesh", "FontOutline" }, ["Hand.itemSprite"] = new[] { "TweenAlpha" },
     };
 
     // The window prefabs that WindowManager.windowsPrefabs lists, by name, with their script alone (the others
@@ -319,7 +309,7 @@ public static class Program
                 // badge, which it hides), which must not be the script's own object.
                 var holder = new GameObject(field.Name);
                 holder.transform.SetParent(component.transform);
-                var child = new GameObject(FieldNames.TryGetValue(t.Name + "." + field.Name, out var name) ? name : field.Name);
+                var child = new GameObject(field.Name);
                 child.transform.SetParent(holder.transform);
                 if (!isComponent)
                 {
@@ -331,8 +321,6 @@ public static class Program
                 {
                     var part = field.FieldType == typeof(Transform) ? child.transform : child.AddComponent(field.FieldType);
                     field.SetValue(component, part);
-                    if (FieldComponents.TryGetValue(t.Name + "." + field.Name, out var more))
-                        Build(more, null, child);
                     Wire(part, depth - 1);
                 }
             }

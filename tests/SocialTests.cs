@@ -12,22 +12,6 @@ public class SocialTests
     static string Me => SystemInfo.deviceUniqueIdentifier;
 
     // Runs the scene change that the action starts (through the transit scene) until the new island has loaded.
-    static void Travel(System.Action go)
-    {
-        bool loaded = false;
-        System.Action onLoad = () => loaded = true;
-        LoadManager.SceneLoad += onLoad;
-        try
-        {
-            go();
-            SystemSupport.WaitFor(() => loaded);
-        }
-        finally
-        {
-            LoadManager.SceneLoad -= onLoad;
-        }
-    }
-
     // Jobs 38, 39: the top panel's friends entry slides out the panel with Mery's row; her row visits her island, the map brings the player home.
     [Fact]
     public void FriendPanelListsMeryAndHerRowVisitsHerIslandAndTheMapBringsThePlayerHome()
@@ -42,7 +26,7 @@ public class SocialTests
         Assert.Equal("1", mery.Id);
         Assert.Equal(Lang.GetTitle(139), mery.nameLabel.text);
 
-        Travel(() => mery.SendMessage("OnClick"));
+        SystemSupport.Travel(() => mery.SendMessage("OnClick"));
         Assert.Equal("277", SceneManager.GetActiveScene().name);
         Assert.True(WorldManager.instance.IsFriendWorld);
         Assert.Equal("1", FriendData.instance.fbId);
@@ -51,7 +35,7 @@ public class SocialTests
         SystemSupport.CloseWindows();
         Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenMap);
         var map = SystemSupport.Opened<TravelWindow>(WindowUtility.travelWindow);
-        Travel(() => map.territories.Single(t => t.name == "HomeButton").SendMessage("OnClick"));
+        SystemSupport.Travel(() => map.territories.Single(t => t.name == "HomeButton").SendMessage("OnClick"));
         Assert.Equal("150", SceneManager.GetActiveScene().name);
         Assert.False(WorldManager.instance.IsFriendWorld);
     }
@@ -68,7 +52,7 @@ public class SocialTests
 
         SystemSupport.StartIsland(level: 3);
         GoalsSupport.UnitsLoaded();
-        Travel(() => TravelManager.instance.LoadFriendDataWebRequest(friend, friend));
+        SystemSupport.Travel(() => TravelManager.instance.LoadFriendDataWebRequest(friend, friend));
 
         Assert.Equal("277", SceneManager.GetActiveScene().name);
         Assert.True(WorldManager.instance.IsFriendWorld);
@@ -283,7 +267,7 @@ public class SocialTests
         Assert.Equal(new[] { "500", "4302" }, rows.Select(r => r.gemsCount.text).OrderBy(c => c.Length));
 
         rows.Single(r => r.gemsCount.text == "4302").Choose();
-        Travel(window.Sync);
+        SystemSupport.Travel(window.Sync);
 
         Assert.Equal(4302, Stock.instance.GetMaterialCount(2));
     }

@@ -9,22 +9,6 @@ using Xunit;
 public class TravelEventsTests
 {
     // Runs the scene change that the action starts (through the transit scene) until the new island has loaded.
-    static void Travel(Action go)
-    {
-        bool loaded = false;
-        Action onLoad = () => loaded = true;
-        LoadManager.SceneLoad += onLoad;
-        try
-        {
-            go();
-            SystemSupport.WaitFor(() => loaded);
-        }
-        finally
-        {
-            LoadManager.SceneLoad -= onLoad;
-        }
-    }
-
     static TerritoryItem Island(string name) =>
         SystemSupport.Opened<TravelWindow>(WindowUtility.travelWindow).territories.Single(t => t.name == name);
 
@@ -37,7 +21,7 @@ public class TravelEventsTests
         Stock.instance.Add(20, 7);
         var panel = UnityEngine.Object.FindObjectOfType<ButtonManager>();
         panel.OpenWindow(OpenWindowFromPanel.OpenMap);
-        Travel(() => Island("420").SendMessage("OnClick"));
+        SystemSupport.Travel(() => Island("420").SendMessage("OnClick"));
         Assert.Equal("420", SceneManager.GetActiveScene().name);
         Assert.Equal("420", WorldManager.instance.currentWorldName);
         Assert.Equal("420", PrefsManager.GetObj(PrefsTypes.LastSceneName));
@@ -47,7 +31,7 @@ public class TravelEventsTests
         SystemSupport.CloseWindows();
         panel = UnityEngine.Object.FindObjectOfType<ButtonManager>();
         panel.OpenWindow(OpenWindowFromPanel.OpenMap);
-        Travel(() => Island("150").SendMessage("OnClick"));
+        SystemSupport.Travel(() => Island("150").SendMessage("OnClick"));
         Assert.Equal("150", SceneManager.GetActiveScene().name);
         Assert.Equal("150", PrefsManager.GetObj(PrefsTypes.LastSceneName));
     }
@@ -65,7 +49,7 @@ public class TravelEventsTests
         var flight = SystemSupport.Opened<TreasureFlightWindow>(WindowUtility.treasureFlightWindow);
         Assert.Equal("500/50", Assert.Single(flight.GetComponentsInChildren<ConstructionItem>()).haveNeedCountLabel.text);
 
-        Travel(flight.Click);
+        SystemSupport.Travel(flight.Click);
 
         Assert.Equal("692", SceneManager.GetActiveScene().name);
         Assert.True(WorldManager.instance.IsTreasureIslandWorld);

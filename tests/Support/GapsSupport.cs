@@ -1,11 +1,9 @@
 using System;
-using System.Reflection;
 using LitJson;
 using UnityEngine;
 
 /// <summary>
-/// What the tests of the last jobs share, on the island that EconomySupport starts (window prefabs and
-/// their parts come from GoalsSupport): a tap on empty ground as RaycastThrow reports it.
+/// What the tests of the last jobs share: the island that EconomySupport starts, with the start's windows closed.
 /// </summary>
 public static class GapsSupport
 {
@@ -15,17 +13,5 @@ public static class GapsSupport
         EconomySupport.StartIsland(user => { user["showRateWind"] = "no"; save?.Invoke(user); }, units);
         SystemSupport.CloseWindows();
         EngineLoop.RealTime = false;
-    }
-
-    /// <summary>A release without drag over the middle of an island cell: the point and the island's position.</summary>
-    public static void TapGround(Vector2 cell)
-    {
-        var island = Island.CurrentIsland.transform.position;
-        // Island.ConvertToGrid's inverse: a cell's middle in the island's isometric coordinates.
-        float x = cell.x + 0.5f, y = cell.y + 0.5f;
-        var point = island + new Vector3((x - y) * 0.44175f / 2, -(x + y) * 0.24225f / 2, 0);
-        var tap = (RaycastThrow.raycastEmptyUpDelegate)typeof(RaycastThrow)
-            .GetField(nameof(RaycastThrow.OnEmptyMouseUpNotDrag), BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-        tap?.Invoke(point, island);
     }
 }

@@ -52,13 +52,19 @@ public static class SystemSupport
     /// <summary>Loads the island scene again, as after a restore, and waits until its managers have loaded.</summary>
     public static void ReloadIsland(string scene = "150")
     {
+        Travel(() => SceneManager.LoadScene(scene), false);
+    }
+
+    /// <summary>Does what takes the player to another island (a map's or a friend's button) and waits until its scene has loaded.</summary>
+    public static void Travel(Action go, bool realTime = true)
+    {
         bool loaded = false;
         Action onLoad = () => loaded = true;
         LoadManager.SceneLoad += onLoad;
         try
         {
-            SceneManager.LoadScene(scene);
-            TestGame.RunUntil(() => loaded, 300, false);
+            go();
+            TestGame.RunUntil(() => loaded, 300, realTime);
         }
         finally
         {
