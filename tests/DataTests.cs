@@ -54,9 +54,10 @@ public class DataTests
     [Fact] // job 13
     public void GoodsMoveFromTheStockIntoTheHoldUpToItsLimit()
     {
-        // On island 692, beside the tent, with 60 wheat in the stock.
-        StartOn("692", save => save["stock"]["20"] = 60);
+        // On treasure island 692, beside the tent, with 60 wheat in the island's own stock.
+        StartOn("692");
         SystemSupport.CloseWindows();
+        Stock.instance.Add(20, 60);
         UnitsManager.instance.FindBySid(765, false, false).Clicked();
         var ship = SystemSupport.Opened<ShipWindow>(WindowUtility.shipWindow);
 
