@@ -36,6 +36,11 @@ public class FriendsPresenterNew : MonoBehaviour
 		UnitPool.OnAllUnitsLoad += InitFriendsPanel;
 	}
 
+	private void OnDestroy()
+	{
+		UnitPool.OnAllUnitsLoad -= InitFriendsPanel;
+	}
+
 	private void InitFriendsPanel()
 	{
 		if (!alreadyInit)
