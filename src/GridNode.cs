@@ -1,5 +1,6 @@
 using Core.Territory.AdditionalEffects;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -29,10 +30,10 @@ public class GridNode : IGridNode
     }
 
     /// <summary>
-    /// Returns a new empty array on every call.
+    /// The units on the cell, each as a wind-reactive item.
     /// </summary>
     public IGridItem[] GetItems()
     {
-        return new IGridItem[0];
+        return obj.Select(unit => (IGridItem)new WindUnit(unit.gameObject)).ToArray();
     }
 }

@@ -183,18 +183,28 @@ public static class EditorTools
     static void Wind()
     {
         Island island = StartIsland();
+        // The island places its units three seconds after its start; the game's log is not shown but the tool's.
+        bool placed = false;
+        UnitPool.OnAllUnitsLoad += () => placed = true;
+        starting = true;
+        EngineLoop.RunUntil(() => placed, 600);
+        starting = false;
         var tool = Tool<WindTestActivator>(t => typeof(WindTestActivator).GetField("island", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(t, island));
         EngineLoop.Run(2);
-        Out.WriteLine("island " + island.name + " grid " + island.grid.GetLength(0) + "x" + island.grid.GetLength(1) + ": Test WIND");
-        try
-        {
-            typeof(WindTestActivator).GetMethod("Test", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tool, null);
-            Out.WriteLine("wind test done");
-        }
-        catch (TargetInvocationException e)
-        {
-            Out.WriteLine("wind test stopped: " + e.InnerException.GetType().Name + " (WindTest blows over cells 30..49 x 30..49)");
-        }
+        // The test blows over cells 30..49 x 30..49: the run's grid is 50x50, with the island's 20x20 cells (and their units) there.
+        var grid = new GridNode[50, 50];
+        for (int x = 0; x < 50; x++)
+            for (int y = 0; y < 50; y++)
+                grid[x, y] = x >= 30 && y >= 30 ? island.grid[x - 30, y - 30] : new GridNode(0, true);
+        island.grid = grid;
+        Out.WriteLine("island " + island.name + " grid " + grid.GetLength(0) + "x" + grid.GetLength(1) + ", its cells at 30..49: Test WIND");
+        typeof(WindTestActivator).GetMethod("Test", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tool, null);
+        float start = Time.time;
+        starting = true;
+        EngineLoop.Run(30);
+        starting = false;
+        foreach (Unit unit in grid.Cast<GridNode>().SelectMany(node => node.obj).Distinct())
+            Out.WriteLine("unit " + unit.sid + " rotation z " + unit.transform.eulerAngles.z.ToString("0.0") + " after " + (Time.time - start).ToString("0.0") + " s");
     }
 
     static void Stock(int sid, int count)
