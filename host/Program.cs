@@ -95,6 +95,7 @@ public static class Program
     static readonly Dictionary<string, (int zoneSid, int mapId, int gateSid)[]> Zones = new Dictionary<string, (int, int, int)[]>
     {
         ["150"] = new[] { (1, 1, 0), (2, 2, 75) },
+        ["692"] = new[] { (1, 1, 0) },
     };
 
     static readonly Assembly Game = Assembly.Load("Game");

@@ -409,17 +409,22 @@ public class EconomyTests
     }
 
     [Fact] // job 13
-    public void UnloadTheShipHoldIntoTheStock()
+    public void UnloadTheShipHoldIntoTheStockAndLoadItUpToTheBackpacksLimit()
     {
-        EconomySupport.StartIsland(save => save["shipHold"]["20"] = 3);
-        SystemSupport.CloseWindows();
+        SystemSupport.StartIsland(edit: save =>
+        {
+            save["shipHold"]["20"] = 3;
+            SaveManagerNamespace.PrefsManager.SetObj(SaveManagerNamespace.PrefsTypes.LastSceneName, "692");
+        });
+        GoalsSupport.Settle();
         var errors = EconomySupport.Errors();
         Assert.Equal(3, SceneGameData.instance.shipSidAndCount.GetDictionary()[20]);
         Assert.Equal(3, Stock.instance.backPackValue);
+        Stock.instance.Add(20, 60);
         int wheat = Count(20);
 
-        // What a tap on the tent queues (Tent.Clicked); the hold lists its wheat.
-        WindowManager.instance.AddWindowToQueue(WindowUtility.shipWindow);
+        // A tap on the tent opens the ship window; the hold lists its wheat.
+        EconomySupport.Touch(EconomySupport.OnScreen(UnitsManager.instance.FindBySid(765)));
         var ship = SystemSupport.Opened<ShipWindow>(WindowUtility.shipWindow);
         EconomySupport.Wait(0.1f);
         void Drag(ShipItem row, GameObject onto)
@@ -427,10 +432,10 @@ public class EconomyTests
             row.GetComponent<ShipDragDropItem>().StartDragging();
             row.GetComponent<ShipDragDropItem>().StopDragging(onto);
         }
-        ShipItem HoldRow() => ship.shipDropContainer.GetComponentsInChildren<ShipItem>().FirstOrDefault(row => row.sid == 20);
-        Assert.Equal("3", HoldRow().countLabel.text);
+        ShipItem Row(GameObject container) => container.GetComponentsInChildren<ShipItem>().FirstOrDefault(row => row.sid == 20);
+        Assert.Equal("3", Row(ship.shipDropContainer).countLabel.text);
         // Dragged onto the stock, the wheat asks how much to move: two of three.
-        Drag(HoldRow(), ship.stockDropContainer);
+        Drag(Row(ship.shipDropContainer), ship.stockDropContainer);
         var move = SystemSupport.Opened<ShipReplaceWindow>(WindowUtility.shipReplaceWindow);
         move.AddReplaceCount(1);
         Assert.Equal("2", move.itemReplaceLabel.text);
@@ -438,12 +443,17 @@ public class EconomyTests
         Assert.Equal(wheat + 2, Count(20));
         Assert.Equal(1, SceneGameData.instance.shipSidAndCount.GetDictionary()[20]);
         Assert.Equal(1, Stock.instance.backPackValue);
-        // The last one moves at once.
+
+        // Back from the stock into the hold, no more than the backpack holds.
         EconomySupport.Wait(0.1f);
-        Drag(HoldRow(), ship.stockDropContainer);
-        EconomySupport.Wait(0.1f);
-        Assert.Equal(wheat + 3, Count(20));
-        Assert.True(ship.IsHoldEmpty());
+        Drag(Row(ship.stockDropContainer), ship.shipDropContainer);
+        move = SystemSupport.Opened<ShipReplaceWindow>(WindowUtility.shipReplaceWindow);
+        for (int i = 0; i < 6; i++)
+            move.AddReplaceCount(10);
+        Assert.Equal((Stock.instance.backPackLimit - 1).ToString(), move.itemReplaceLabel.text);
+        move.Replace();
+        Assert.Equal(Stock.instance.backPackLimit, Stock.instance.backPackValue);
+        Assert.Equal(wheat + 3 - Stock.instance.backPackLimit, Count(20));
         Assert.Empty(errors);
     }
 
