@@ -273,4 +273,54 @@ public class MonetisationTests
         Assert.True(AdsManager.Instance.IsLimitRiched);
         Assert.Equal(5, PrefsManager.GetObj(PrefsTypes.WatchAddCounter));
     }
+
+    // The program's start on the treasure island 692, which holds the cinemas and the cloud promoter, with the start's windows closed.
+    static void StartOnTheTreasureIsland()
+    {
+        SystemSupport.StartIsland(edit: save => PrefsManager.SetObj(PrefsTypes.LastSceneName, "692"));
+        GoalsSupport.Settle();
+        // The friends' gifts come half a second after the daily bonus.
+        EconomySupport.Wait(0.5f);
+        SystemSupport.CloseWindows();
+    }
+
+    // Job 59: with an ad loaded, a tap on the cinema opens the watch window with a row for each material it may give;
+    // the stand-in has no video to play, so the watch button gives no chests and counts no view.
+    [Fact]
+    public void CinemaShowsItsRewardsButGivesNothingWhenTheAdFails()
+    {
+        StartOnTheTreasureIsland();
+        UnityEngine.Advertisements.Advertisement.LoadAd();
+        EconomySupport.Touch(EconomySupport.OnScreen(UnitsManager.instance.FindBySid(81)));
+        var window = SystemSupport.Opened<WatchAddWindow>(WindowUtility.watchAddWindow);
+        var pools = GameData.GetModel<WatchAddDataModel>().GetData(81).currentPools;
+        var rows = window.GetComponentsInChildren<CinemaRewardItem>();
+        Assert.NotEmpty(rows);
+        Assert.Equal(pools.SelectMany(p => p.poolMaterials).Select(m => m.SID).Distinct(), rows.Select(r => r.RewardVO.sid));
+        int coins = Stock.instance.GetMaterialCount(Stock.COINS), gems = Stock.instance.GetMaterialCount(Stock.GEMS);
+
+        window.ClickOnWatchAddButton();
+        EconomySupport.Wait(0.5f);
+        Assert.Empty(window.GetComponentsInChildren<WatchAddRewardItem>());
+        Assert.Equal(0, AdsManager.Instance.WatchAddCounter);
+        window.CloseWindow();
+        Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.watchAddWindow));
+        Assert.Equal(coins, Stock.instance.GetMaterialCount(Stock.COINS));
+        Assert.Equal(gems, Stock.instance.GetMaterialCount(Stock.GEMS));
+    }
+
+    // Job 60: a tap on the cloud promoter opens the cross-promotion window; its button opens the promoted game's store page.
+    [Fact]
+    public void CloudPromoterOpensThePromotedGamesStorePage()
+    {
+        StartOnTheTreasureIsland();
+        var urls = new System.Collections.Generic.List<string>();
+        Debug.Logged += (type, text) => { if (text.StartsWith("OpenURL: ")) urls.Add(text.Substring(9)); };
+        EconomySupport.Touch(EconomySupport.OnScreen(UnitsManager.instance.FindBySid(766)));
+        var promo = SystemSupport.Opened<PromotionWindow>(WindowUtility.promotionWindow);
+        Assert.Equal(Lang.localeDictionary["flash:1478515582601"], promo.mainLabel.text);
+
+        promo.PlayCloudFarmGame();
+        Assert.Equal("https://play.google.com/store/apps/details?id=com.drasarex.GoldenFrontier", Assert.Single(urls));
+    }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity Ads (UnityEngine.Advertisements): initializes, but no ad is ever ready; Show reports Failed.
+// Stand-in for Unity Ads (UnityEngine.Advertisements): initializes, but no ad is ready unless a test has called LoadAd; Show reports Failed (it has no video to play).
 using System;
 
 namespace UnityEngine.Advertisements
@@ -28,19 +28,28 @@ namespace UnityEngine.Advertisements
             isInitialized = true;
         }
 
+        private static bool loaded;
+
+        /// <summary>Stand-in only, for a test: an ad has loaded, so IsReady answers true until the next Show.</summary>
+        public static void LoadAd()
+        {
+            loaded = true;
+        }
+
         public static bool IsReady()
         {
-            return false;
+            return loaded;
         }
 
         public static bool IsReady(string placementId)
         {
-            return false;
+            return loaded;
         }
 
         public static void Show(string placementId, ShowOptions showOptions)
         {
-            Debug.Log("[Ads] no ad ready for " + (placementId ?? "default placement") + ": show failed");
+            loaded = false;
+            Debug.Log("[Ads] no video to play for " + (placementId ?? "default placement") + ": show failed");
             showOptions?.resultCallback?.Invoke(ShowResult.Failed);
         }
     }
