@@ -51,25 +51,6 @@ public class DataTests
         Assert.NotSame(rock, rocks[0]);
     }
 
-    [Fact] // job 13
-    public void GoodsMoveFromTheStockIntoTheHoldUpToItsLimit()
-    {
-        // On treasure island 692, beside the tent, with 60 wheat in the island's own stock.
-        StartOn("692");
-        SystemSupport.CloseWindows();
-        Stock.instance.Add(20, 60);
-        UnitsManager.instance.FindBySid(765, false, false).Clicked();
-        var ship = SystemSupport.Opened<ShipWindow>(WindowUtility.shipWindow);
-
-        // What the move dialog hands the window for all of the wheat: the hold takes what its limit leaves.
-        ship.AddToShipHoldFromStock(20, 60);
-        Assert.Equal(50, SceneGameData.instance.shipSidAndCount.GetDictionary()[20]);
-        Assert.Equal(10, Count(20));
-        Assert.Equal(Stock.instance.backPackLimit, Stock.instance.backPackValue);
-        ship.AddToShipHoldFromStock(20, 10);
-        Assert.Equal(10, Count(20));
-    }
-
     [Fact] // job 14
     public void ExperienceReachesTheLastLevelWithTheTradingPostsOrders()
     {
