@@ -266,13 +266,11 @@ public class GoalsTests
     public void FindingAnItemLeadsToTheStockWhenItIsThereElseExplainsWhereItComesFrom()
     {
         SystemSupport.StartIsland();
-        GoalsSupport.Windows(WindowUtility.simpleWindow);
         Assert.True(Others.FindUtil.Find(259));
         EconomySupport.Wait(1);
         Assert.Equal(Lang.localeDictionary["storage:259:find"], GoalsSupport.Queued(WindowUtility.simpleWindow)["message"]);
 
         SystemSupport.StartIsland(edit: save => save["stock"]["259"] = 2);
-        GoalsSupport.Windows(WindowUtility.stockWindow);
         Assert.True(Others.FindUtil.Find(259));
         EconomySupport.Wait(1);
         Assert.NotNull(GoalsSupport.Queued(WindowUtility.stockWindow));

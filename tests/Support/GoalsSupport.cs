@@ -77,12 +77,12 @@ public static class GoalsSupport
 
     /// <summary>
     /// Runs until the island's units are placed and the start has queued what it shows (the daily calendar comes
-    /// a second after), then closes those windows as the player would.
+    /// a second after, the friends' gifts half a second later), then closes those windows as the player would.
     /// </summary>
     public static void Settle()
     {
         UnitsLoaded();
-        EconomySupport.Wait(1.1f);
+        EconomySupport.Wait(1.6f);
         SystemSupport.CloseWindows();
     }
 

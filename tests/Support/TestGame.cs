@@ -75,11 +75,12 @@ public static class TestGame
         UnitPool.ResetListeners();
         Shortcut.onFirstRun = null;
         Timer.Reset();
-        // Listeners of the tap menu, the first window and the server clock that the last world's
-        // units and fields left.
+        // Listeners of the tap menu, the first window, the server clock and the stock that the last world's
+        // units, fields and open windows left.
         ClearEvents(typeof(ConfirmReplace));
         ClearEvents(typeof(WindowManager), nameof(WindowManager.OnOpenFirstWindow));
         ClearEvents(typeof(UnixTime), nameof(UnixTime.OnServerTimeSync));
+        ClearEvents(typeof(Stock), nameof(Stock.OnStockUpdate));
         // The last run's statistics collector, which lives as long as the program.
         ClearEvents(typeof(AssetBundleLoader), nameof(AssetBundleLoader.OnBundlesLoaded));
         new GameObject("MainThread").AddComponent<MainThread>().Init();
