@@ -116,30 +116,24 @@ public class RewardsTests
     [Fact]
     public void AdminGiftSetBeforeTheStartIsGivenOnce()
     {
-        var asked = new System.Collections.Generic.List<string>();
-        System.Action<LogType, string> log = (type, line) => { if (line.Contains(WindowUtility.adminGiftWindow)) asked.Add(line); };
-        Debug.Logged += log;
-        try
-        {
-            SystemSupport.StartIsland(level: 3, edit: save => SystemSupport.Admin("act", "setgift", "uID", SystemInfo.deviceUniqueIdentifier, "gift", "{\"2\":100,\"3\":5}"));
-            SystemSupport.WaitFor(() => Stock.instance.GetMaterialCount(3) == 25);
-            Assert.Equal(600, Stock.instance.GetMaterialCount(2));
-            WindowManager.instance.ClearQueue(); // the player closes the windows the start showed
-            SystemSupport.WaitFor(() => asked.Count > 0); // AdminGiftWindow queued with the gift
+        SystemSupport.StartIsland(level: 3, edit: save => SystemSupport.Admin("act", "setgift", "uID", SystemInfo.deviceUniqueIdentifier, "gift", "{\"2\":100,\"3\":5}"));
+        SystemSupport.WaitFor(() => Stock.instance.GetMaterialCount(3) == 25);
+        Assert.Equal(600, Stock.instance.GetMaterialCount(2));
+        WindowManager.instance.ClearQueue(); // the player closes the windows the start showed
+        var window = SystemSupport.Opened<AdminGiftWindow>(WindowUtility.adminGiftWindow);
+        Assert.Equal(2, window.grid.transform.childCount);
+        window.GetBonus(); // the gift, already in the stock, flies out of the window
+        Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.adminGiftWindow));
+        Assert.Contains(Object.FindObjectsOfType<BonusItemResource>(), b => b.sid == 2);
 
-            TestGame.Reset(nextStart: true);
-            TestGame.StartIsland();
-            SystemSupport.WaitFor(() => (bool)typeof(SocialNetworking).GetField("adminGiftChecked", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null));
-            WindowManager.instance.ClearQueue();
-            EconomySupport.Wait(2f);
-            Assert.Equal(25, Stock.instance.GetMaterialCount(3));
-            Assert.Equal(600, Stock.instance.GetMaterialCount(2));
-            Assert.Single(asked);
-        }
-        finally
-        {
-            Debug.Logged -= log;
-        }
+        TestGame.Reset(nextStart: true);
+        TestGame.StartIsland();
+        SystemSupport.WaitFor(() => (bool)typeof(SocialNetworking).GetField("adminGiftChecked", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null));
+        WindowManager.instance.ClearQueue();
+        EconomySupport.Wait(2f);
+        Assert.Equal(25, Stock.instance.GetMaterialCount(3));
+        Assert.Equal(600, Stock.instance.GetMaterialCount(2));
+        Assert.False(WindowManager.instance.IsWindowInQueue(WindowUtility.adminGiftWindow));
     }
 
     // Job 34: monthly gift calendar (old)
