@@ -319,7 +319,7 @@ public class GoalsTests
     }
 
     // Job 30: the achievements section of the rating window, from its tab
-    [Fact(Skip = "SharpScroll.SetToDefault reads the scene's StockWindow, which the economy windows bring (issue 16)")]
+    [Fact]
     public void AnAchievementsStageRewardIsTakenInItsSectionOnceTheGameHasCountedItsTarget()
     {
         SystemSupport.StartIsland();
