@@ -266,13 +266,11 @@ public class GoalsTests
     public void FindingAnItemLeadsToTheStockWhenItIsThereElseExplainsWhereItComesFrom()
     {
         SystemSupport.StartIsland();
-        GoalsSupport.Windows(WindowUtility.simpleWindow);
         Assert.True(Others.FindUtil.Find(259));
         EconomySupport.Wait(1);
         Assert.Equal(Lang.localeDictionary["storage:259:find"], GoalsSupport.Queued(WindowUtility.simpleWindow)["message"]);
 
         SystemSupport.StartIsland(edit: save => save["stock"]["259"] = 2);
-        GoalsSupport.Windows(WindowUtility.stockWindow);
         Assert.True(Others.FindUtil.Find(259));
         EconomySupport.Wait(1);
         Assert.NotNull(GoalsSupport.Queued(WindowUtility.stockWindow));
@@ -321,7 +319,7 @@ public class GoalsTests
     }
 
     // Job 30: the achievements section of the rating window, from its tab
-    [Fact(Skip = "SharpScroll.SetToDefault reads the scene's StockWindow, which the economy windows bring (issue 16)")]
+    [Fact]
     public void AnAchievementsStageRewardIsTakenInItsSectionOnceTheGameHasCountedItsTarget()
     {
         SystemSupport.StartIsland();
