@@ -532,6 +532,12 @@ public class EconomyTests
         section.items[0].BuyItem();
         Assert.Equal(energy + 10, Count(Stock.ENERGY));
         Assert.Equal(1, Count(Stock.GEMS));
+        Assert.NotNull(bank.GetComponentInChildren<BankWindow>());
+        Assert.Null(bank.GetComponentInChildren<SectionEnergy>());
+        // The shop's tab shows the shop.
+        EventDelegate.Execute(tabs.Single(t => t.tabId == SuperBank.BankTabsList.Shop).GetComponent<UIButton>().onClick);
+        Assert.NotNull(bank.GetComponentInChildren<ShopWindow>());
+        Assert.Null(bank.GetComponentInChildren<BankWindow>());
     }
 
     [Fact] // job 16
