@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using LitJson;
 using UnityEngine;
 
@@ -68,44 +67,5 @@ public static class EconomySupport
         var errors = new List<string>();
         Debug.Logged += (type, text) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(text); };
         return errors;
-    }
-
-    /// <summary>A blank UI piece (a window's row, a window prefab): the script and the objects its fields name.</summary>
-    public static T Part<T>() where T : Component => (T)Wired(new GameObject(typeof(T).Name).AddComponent<T>(), 2);
-
-    static Component Wired(Component component, int depth)
-    {
-        Wire(component, depth);
-        return component;
-    }
-
-    static Sprite Blank() => Sprite.Create(new Texture2D(100, 100), new Rect(0, 0, 100, 100), Vector2.one / 2);
-
-    // Sets the piece's empty GameObject and component fields to child objects, as a prefab holds them.
-    static void Wire(Component component, int depth = 1)
-    {
-        for (var t = component.GetType(); t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
-            foreach (var field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                if (!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null)
-                    continue;
-                if (field.FieldType == typeof(Sprite) && field.GetValue(component) == null)
-                    field.SetValue(component, Blank());
-                bool isComponent = typeof(Component).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract;
-                if ((field.FieldType != typeof(GameObject) && !isComponent) || field.GetValue(component) as UnityEngine.Object != null)
-                    continue;
-                if (isComponent && component.GetComponent(field.FieldType) != null)
-                {
-                    field.SetValue(component, component.GetComponent(field.FieldType));
-                    continue;
-                }
-                // A child object of a prefab is a sprite of its art.
-                var child = new GameObject(field.Name);
-                child.transform.SetParent(component.transform);
-                child.AddComponent<SpriteRenderer>().sprite = Blank();
-                field.SetValue(component, isComponent ? child.GetComponent(field.FieldType) ?? child.AddComponent(field.FieldType) : child);
-                if (isComponent && depth > 0)
-                    Wire((Component)field.GetValue(component), depth - 1);
-            }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using System.Text.Json.Nodes;
 using LitJson;
 using SaveManagerNamespace;
@@ -34,19 +33,6 @@ public static class SystemSupport
         edit?.Invoke(save);
         PrefsManager.SetObj(PrefsTypes.User, save.ToJson());
         TestGame.StartIsland();
-    }
-
-    /// <summary>
-    /// A script with its serialized parts (labels, sprites, child objects) set as host/Program.cs
-    /// sets a scene's; an inactive one gets no OnEnable.
-    /// </summary>
-    public static T Wired<T>(bool active = true) where T : Component
-    {
-        var holder = new GameObject(typeof(T).Name);
-        holder.SetActive(active);
-        T script = holder.AddComponent<T>();
-        typeof(Program).GetMethod("Wire", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { script, 2 });
-        return script;
     }
 
     /// <summary>Loads the island scene again, as after a restore, and waits until its managers have loaded.</summary>
