@@ -127,18 +127,7 @@ namespace UnityEngine
         public bool isTrigger { get; set; }
 
         // World bounds: the local box's corners carried through the transform.
-        public Bounds bounds
-        {
-            get
-            {
-                Bounds local = LocalBounds();
-                Vector3 min = local.min, max = local.max;
-                var b = new Bounds(transform.TransformPoint(min), Vector3.zero);
-                for (int i = 1; i < 8; i++)
-                    b.Encapsulate(transform.TransformPoint(new Vector3((i & 1) != 0 ? max.x : min.x, (i & 2) != 0 ? max.y : min.y, (i & 4) != 0 ? max.z : min.z)));
-                return b;
-            }
-        }
+        public Bounds bounds => transform.TransformBounds(LocalBounds());
 
         internal virtual Bounds LocalBounds() => new Bounds(Vector3.zero, Vector3.zero);
     }

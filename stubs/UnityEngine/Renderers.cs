@@ -152,12 +152,7 @@ namespace UnityEngine
             {
                 Bounds local = LocalBounds();
                 Transform t = transform;
-                if (t == null) return local;
-                Vector3 min = local.min, max = local.max;
-                var b = new Bounds(t.TransformPoint(min), Vector3.zero);
-                for (int i = 1; i < 8; i++)
-                    b.Encapsulate(t.TransformPoint(new Vector3((i & 1) != 0 ? max.x : min.x, (i & 2) != 0 ? max.y : min.y, (i & 4) != 0 ? max.z : min.z)));
-                return b;
+                return t == null ? local : t.TransformBounds(local);
             }
         }
 

@@ -184,6 +184,16 @@ namespace UnityEngine
 
         public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
 
+        /// <summary>Stand-in only: world bounds of local bounds, their corners carried through this transform (renderers' and colliders' bounds).</summary>
+        internal Bounds TransformBounds(Bounds local)
+        {
+            Vector3 min = local.min, max = local.max;
+            var b = new Bounds(TransformPoint(min), Vector3.zero);
+            for (int i = 1; i < 8; i++)
+                b.Encapsulate(TransformPoint(new Vector3((i & 1) != 0 ? max.x : min.x, (i & 2) != 0 ? max.y : min.y, (i & 4) != 0 ? max.z : min.z)));
+            return b;
+        }
+
         public Vector3 InverseTransformPoint(Vector3 p)
         {
             var q = parentValue == null ? p : parentValue.InverseTransformPoint(p);
