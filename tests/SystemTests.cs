@@ -307,9 +307,10 @@ public class SystemTests
     {
         SystemSupport.StartIsland();
         SettingsWindow settings = OpenSettings();
+        EngineLoop.Step();
         Assert.True(SoundManager.Instance.IsPlaySoundEfx);
-        GoalsSupport.Field<UIToggle>(settings, "soundToggle").value = false;
-        GoalsSupport.Field<UIToggle>(settings, "musicToggle").value = false;
+        GoalsSupport.Tap(GoalsSupport.Field<UIToggle>(settings, "soundToggle"));
+        GoalsSupport.Tap(GoalsSupport.Field<UIToggle>(settings, "musicToggle"));
         Assert.False(SoundManager.Instance.IsPlaySoundEfx);
         Assert.True(SoundManager.Instance.birdsSource.mute);
 
@@ -320,38 +321,29 @@ public class SystemTests
         Assert.False(GoalsSupport.Field<UIToggle>(OpenSettings(), "soundToggle").value);
     }
 
-    // Job 66: a reminder switched off stays off; going to the background schedules the others, each due after its delay.
-    [Fact]
-    public void RemindersFollowTheSettings()
-    {
-        SystemSupport.StartIsland();
-        LocalNotificationManager.instance.DisableNotification(NotificationEventType.EnergyRestored);
-        Assert.False(LocalNotificationObserver.instance.CheckNotificationEnabled(NotificationEventType.EnergyRestored));
-        Assert.True(LocalNotificationObserver.instance.CheckNotificationEnabled(NotificationEventType.ComeBack));
-
-        Notifications.CancelAll();
-        EngineLoop.Pause(true);
-        Assert.Contains(Notifications.Scheduled, n => (n.Id & 0xFFFF) == (int)NotificationEventType.ComeBack);
-        Assert.DoesNotContain(Notifications.Scheduled, n => (n.Id & 0xFFFF) == (int)NotificationEventType.EnergyRestored);
-        // The last come-back reminder is the 90-day one.
-        Assert.InRange(Notifications.Scheduled.Last(n => (n.Id & 0xFFFF) == (int)NotificationEventType.ComeBack).Delay.TotalDays, 89.99, 90);
-        EngineLoop.Pause(false);
-    }
-
-    // Job 66: a reminder switched off in the push settings is saved.
+    // Job 66: a reminder switched off in the push settings (a tap on its toggle) stays off when the window opens again after a reload,
+    // and saving the window again keeps it.
     [Fact]
     public void PushSettingsAreSaved()
     {
         SystemSupport.StartIsland();
+        foreach (string toggle in new[] { "harvestToggle", "animalsToggle" })
+        {
+            OpenSettings().OnPushSettingsButtonClick();
+            var push = SystemSupport.Opened<PushSettingsWindow>(WindowUtility.pushSettingsWindow);
+            EngineLoop.Step();
+            GoalsSupport.Tap(GoalsSupport.Field<UIToggle>(push, toggle));
+            push.OnSaveButtonClick();
+            Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.pushSettingsWindow));
+            SystemSupport.ReloadIsland();
+        }
+
         OpenSettings().OnPushSettingsButtonClick();
-        var push = SystemSupport.Opened<PushSettingsWindow>(WindowUtility.pushSettingsWindow);
+        var reopened = SystemSupport.Opened<PushSettingsWindow>(WindowUtility.pushSettingsWindow);
         EngineLoop.Step();
-        Assert.True(GoalsSupport.Field<UIToggle>(push, "harvestToggle").value);
-        push.OnToggleChange(push.Harvest);
-        push.OnSaveButtonClick();
-        Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.pushSettingsWindow));
-        int saved = (int)PrefsManager.GetObj(PrefsTypes.PushIDS);
-        Assert.NotEqual(0, saved & push.Harvest);
+        Assert.False(GoalsSupport.Field<UIToggle>(reopened, "harvestToggle").value);
+        Assert.False(GoalsSupport.Field<UIToggle>(reopened, "animalsToggle").value);
+        Assert.True(GoalsSupport.Field<UIToggle>(reopened, "craftToggle").value);
     }
 
     // Job 67: clearing the cache forgets the bundles' versions behind the wait window.

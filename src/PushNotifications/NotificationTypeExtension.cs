@@ -139,6 +139,7 @@ namespace PushNotifications
 			
 			switch (type) {
             case NotificationType.HarvestComplete: result = typeof(FieldTile); break;
+            case NotificationType.EnergyIsFull: break;
             case NotificationType.AnimalsReadyToCollect: result = typeof(Animal); break;
             case NotificationType.BuildingCraftComplete: result = typeof(Building); break;
             case NotificationType.GoldenDecorComplete: result = typeof(Golden); break;

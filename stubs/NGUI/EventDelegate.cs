@@ -11,6 +11,8 @@ public class EventDelegate
     private Callback mCallback;
     [SerializeField] private MonoBehaviour mTarget;
     [SerializeField] private string mMethodName;
+    /// <summary>Arguments of the named method, each read from a field or property of an object when the delegate runs.</summary>
+    [SerializeField] private Parameter[] mParameters;
 
     public bool oneShot;
 
@@ -32,10 +34,43 @@ public class EventDelegate
             return true;
         }
         if (mTarget == null || string.IsNullOrEmpty(mMethodName)) return false;
-        MethodInfo m = mTarget.GetType().GetMethod(mMethodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, System.Type.EmptyTypes, null);
+        int count = mParameters == null ? 0 : mParameters.Length;
+        MethodInfo m = null;
+        foreach (MethodInfo candidate in mTarget.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            if (candidate.Name == mMethodName && candidate.GetParameters().Length == count) m = candidate;
         if (m == null) return false;
-        m.Invoke(mTarget, null);
+        object[] args = new object[count];
+        for (int i = 0; i < count; i++) args[i] = mParameters[i].value;
+        m.Invoke(mTarget, count == 0 ? null : args);
         return true;
+    }
+
+    /// <summary>One argument: the object itself, or the value of its named field or property.</summary>
+    [System.Serializable]
+    public class Parameter
+    {
+        public Object obj;
+        public string field;
+
+        public object value
+        {
+            get
+            {
+                if (obj == null || string.IsNullOrEmpty(this.field)) return obj;
+                // A reference to a scene object stands for the component of it that holds the member.
+                GameObject go = obj as GameObject ?? (obj as Component)?.gameObject;
+                Object[] owners = go != null ? go.GetComponents<Component>() : new[] { obj };
+                const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+                foreach (Object owner in owners)
+                {
+                    FieldInfo f = owner.GetType().GetField(this.field, flags);
+                    if (f != null) return f.GetValue(owner);
+                    PropertyInfo p = owner.GetType().GetProperty(this.field, flags);
+                    if (p != null) return p.GetValue(owner);
+                }
+                return null;
+            }
+        }
     }
 
     private bool Same(Callback call) => mCallback != null && mCallback.Equals(call);

@@ -25,13 +25,18 @@ public class UIToggle : MonoBehaviour
         set => Set(value);
     }
 
-    /// <summary>Switches the toggle; onChange runs when the value changed and notify is set.</summary>
+    /// <summary>
+    /// Switches the toggle; onChange runs when the value changed and notify is set. Before the toggle has started the value
+    /// is only kept as its starting one, and Start then runs onChange once with it.
+    /// </summary>
     public void Set(bool state, bool notify = true)
     {
         if (!mStarted)
         {
-            mStarted = true;
-            mIsActive = startsActive;
+            mIsActive = state;
+            startsActive = state;
+            if (activeSprite != null) activeSprite.alpha = state ? 1f : 0f;
+            return;
         }
         if (mIsActive == state) return;
         if (state && group != 0)
@@ -66,12 +71,10 @@ public class UIToggle : MonoBehaviour
 
     protected virtual void Start()
     {
-        if (!mStarted)
-        {
-            mStarted = true;
-            mIsActive = startsActive;
-        }
-        if (activeSprite != null) activeSprite.alpha = mIsActive ? 1f : 0f;
+        if (mStarted) return;
+        mIsActive = !startsActive;
+        mStarted = true;
+        Set(startsActive);
     }
 
     protected virtual void OnClick()
