@@ -204,6 +204,36 @@ public class TravelEventsTests
         Assert.Equal(4, FairManager.instance.GetBarSaveBySid(69, 20).receivedPrizes);
     }
 
+    // Job 52: the fair guest's window (opened by its name) feeds the guest on the treasure island up to its mood, which the
+    // unit keeps, and trades it in for the mood's treasure.
+    [Fact]
+    public void FairGuestIsFedAndTradedIn()
+    {
+        SystemSupport.StartIsland(edit: save => PrefsManager.SetObj(PrefsTypes.LastSceneName, "692"));
+        GoalsSupport.Settle();
+        SystemSupport.CloseWindows();
+        Unit guest = UnitsManager.instance.FindBySid(70);
+        var errors = EconomySupport.Errors();
+        Stock.instance.Add(21, 6);
+        Stock.instance.Add(20, 1);
+        int coins = Stock.instance.GetMaterialCount(Stock.COINS);
+
+        WindowManager.instance.AddWindowToQueue(WindowUtility.fairSmileWindow, WindowPriority.Normal, new System.Collections.Hashtable { { "sid", 70 } });
+        var window = SystemSupport.Opened<FairSmileWindow>(WindowUtility.fairSmileWindow);
+        window.OnGive();
+        Assert.Equal(1, guest.unitLevel);
+        Assert.Equal("fair_pro_y_r", window.smileBar[0].spriteName);
+        window.OnGive();
+        Assert.Equal(2, guest.unitLevel);
+        Assert.Equal(0, Stock.instance.GetMaterialCount(21));
+
+        window.OnChange();
+        Assert.Equal(0, guest.unitLevel);
+        Assert.Equal(0, Stock.instance.GetMaterialCount(20));
+        Assert.Equal(coins + 10, Stock.instance.GetMaterialCount(Stock.COINS));
+        Assert.Empty(errors);
+    }
+
     // Job 52: the fair's row progress is kept with the user.
     [Fact]
     public void FairProgressIsKept()
