@@ -225,6 +225,25 @@ public class MonetisationTests
         Assert.Equal(5, presenter.SaleScrollItems.Count);
     }
 
+    // Job 58: a tap on an offer of the sale scroll opens the bank on its special section with that offer first; the offer's buy
+    // button asks the store, and an unpaid purchase gives nothing and leaves the offer.
+    [Fact]
+    public void SaleScrollTapShowsTheOfferInTheBank()
+    {
+        StartWithSales();
+        var presenter = UnityEngine.Object.FindObjectOfType<SalesPresenter>();
+        EngineLoop.Step();
+        GoalsSupport.Tap(presenter.SaleScrollItems.Single(i => i.sid == "4" && i.actType == "actions"));
+        var bank = SystemSupport.Opened<SuperBank.SuperBankWindow>(WindowUtility.superBankWindow);
+        var offer = bank.GetComponentsInChildren<SpecialOffers.SpecialOffer>().First();
+        Assert.Equal(4, offer.ActionID);
+        int bakeries = Stock.instance.GetMaterialCount(97);
+
+        GoalsSupport.Tap(offer.transform.Find("General/Buy").GetComponent<UIButton>());
+        Assert.Equal(bakeries, Stock.instance.GetMaterialCount(97));
+        Assert.Contains("4_actions", SalesManager.Instance._offers.Keys);
+    }
+
     // Job 60: the cross-promotion, opened by its name with its offer, gives its items once its store page is opened, and leaves the offers.
     [Fact]
     public void CrossSaleGivesItsItemsForAVisit()
