@@ -34,7 +34,7 @@ public class SyncItem : MonoBehaviour
         expTip.Initialization(level.gameObject,(int) SpecialItemType.Exp,false,false);
     }
 
-    public void Initialization(int level, int exp, int gemsCount, int coinsCount, string name, int time,
+    public void Initialization(int level, int exp, int coinsCount, int gemsCount, string name, int time,
         string deviceId, bool validVersion)
     {
         buttonLabel.text = Lang.localeDictionary["flash:1382952379978"];

@@ -264,9 +264,10 @@ public class SocialTests
         var window = SystemSupport.Opened<GameSyncWindow>(WindowUtility.gameSyncWindow);
         EngineLoop.Step();
         var rows = window.GetComponentsInChildren<SyncItem>();
-        Assert.Equal(new[] { "500", "4302" }, rows.Select(r => r.gemsCount.text).OrderBy(c => c.Length));
+        Assert.Equal(new[] { "500", "4302" }, rows.Select(r => r.coinsCount.text).OrderBy(c => c.Length));
+        Assert.All(rows, r => Assert.Equal("20", r.gemsCount.text));
 
-        rows.Single(r => r.gemsCount.text == "4302").Choose();
+        rows.Single(r => r.coinsCount.text == "4302").Choose();
         SystemSupport.Travel(window.Sync);
 
         Assert.Equal(4302, Stock.instance.GetMaterialCount(2));
