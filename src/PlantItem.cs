@@ -131,7 +131,7 @@ public class PlantItem : UIDragDropItem, ISortable, IPressableItem
 			IEnumerator<int> enumerator = plant.Price.Keys.GetEnumerator();
 			enumerator.MoveNext();
 			price = enumerator.Current;
-			priceLabel.text = price.ToString();
+			priceLabel.text = plant.Price[price].ToString();
 			productTime = plant.LevelTime;
 			enumerator = plant.Outs.Keys.GetEnumerator();
 			enumerator.MoveNext();

@@ -25,6 +25,7 @@ public class EconomyTests
         var window = SystemSupport.Opened<ProductFieldWindow>(WindowUtility.productFieldWindow);
         var seeds = window.prodItems.Single(row => row.sid == 60);
         Assert.Equal("Wheat seeds", seeds.titleLabel.text);
+        Assert.Equal("5", seeds.priceLabel.text);
         // A short press on the seeds' row gives the planting hand, which passes over the field.
         seeds.SendMessage("OnPress", true);
         seeds.SendMessage("OnPress", false);
