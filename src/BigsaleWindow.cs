@@ -6,14 +6,12 @@ using UnityEngine;
 /// The big sale that SalesManager offers: its items at their old and new gem prices, each bought
 /// for gems, and the time left of the sale, which closes the window.
 /// </summary>
-public class BigsaleWindow : Window
+public class BigsaleWindow : SaleCountdownWindow
 {
     public UILabel titleLabel;
-    public UILabel leftTimeLabel;
     public GameObject itemPrefab;
 
     private string saleId;
-    private int leftTime;
 
     public override void OpenWindow(int id, Hashtable contentParams = null)
     {
@@ -36,31 +34,15 @@ public class BigsaleWindow : Window
         }
         grid.GetComponent<UIGrid>().Reposition();
 
-        leftTime = SalesManager.Instance.BigsaleArchive[saleId].startTime
-                   + TimeExtensions.TimeExtensions.HoursToSeconds(saleData.duration)
-                   - UnixTime.instance.GetNowTime();
-        leftTimeLabel.text = TimeConverter.timeToDays(leftTime);
-        StopCoroutine("Check");
-        StartCoroutine("Check");
+        StartCountdown(SalesManager.Instance.BigsaleArchive[saleId].startTime
+                       + TimeExtensions.TimeExtensions.HoursToSeconds(saleData.duration)
+                       - UnixTime.instance.GetNowTime());
     }
 
     public override void CloseWindow(bool CascadeClose = false)
     {
-        StopCoroutine("Check");
         ClearObjects();
         base.CloseWindow(CascadeClose);
-    }
-
-    private IEnumerator Check()
-    {
-        while (leftTime > 0)
-        {
-            leftTime--;
-            leftTimeLabel.text = TimeConverter.timeToDays(leftTime);
-            yield return new WaitForSeconds(1);
-        }
-
-        CloseWindow();
     }
 
     /// <summary>

@@ -8,16 +8,14 @@ using UnityEngine;
 /// a countdown that closes the window.
 /// </summary>
 [IAP]
-public class BuildingSaleWindow : Window
+public class BuildingSaleWindow : SaleCountdownWindow
 {
     public UILabel titleLabel;
     public UILabel descriptionLabel;
-    public UILabel leftTimeLabel;
     public UILabel buyButtonLabel;
     public UI2DSprite buildingSprite;
 
     private PromoWindowIAP _iap;
-    private int leftTime;
 
     public override void OpenWindow(int id, Hashtable contentParams)
     {
@@ -34,35 +32,19 @@ public class BuildingSaleWindow : Window
         descriptionLabel.text = Lang.GetDescription(buildingSid);
         buildingSprite.sprite2D = SpriteManager.instance.GetSprite(buildingSid);
 
-        leftTime = SalesManager.Instance._offers[saleId + "_" + SalesManager.Instance._actionsArchive[saleId].type].startTime
-                   + TimeExtensions.TimeExtensions.HoursToSeconds((int)saleData.duration)
-                   - UnixTime.instance.GetNowTime();
-        leftTimeLabel.text = TimeConverter.timeToDays(leftTime);
-        StopCoroutine("Check");
-        StartCoroutine("Check");
+        StartCountdown(SalesManager.Instance._offers[saleId + "_" + SalesManager.Instance._actionsArchive[saleId].type].startTime
+                       + TimeExtensions.TimeExtensions.HoursToSeconds((int)saleData.duration)
+                       - UnixTime.instance.GetNowTime());
         iTween.ScaleFrom(gameObject, iTween.Hash("scale", Vector3.zero, "time", .3f));
     }
 
     public override void CloseWindow(bool CascadeClose = false)
     {
-        StopCoroutine("Check");
         base.CloseWindow(CascadeClose);
         if (transform.localScale.x < 1)
         {
             transform.localScale = Vector3.one;
         }
-    }
-
-    private IEnumerator Check()
-    {
-        while (leftTime > 0)
-        {
-            leftTime--;
-            leftTimeLabel.text = TimeConverter.timeToDays(leftTime);
-            yield return new WaitForSeconds(1);
-        }
-
-        CloseWindow();
     }
 
     public void BuyAction()

@@ -7,11 +7,10 @@ using UnityEngine;
 /// countdown that closes the window. While it is open a newer promo replaces its content in place.
 /// </summary>
 [IAP]
-public class PromoWindow : Window
+public class PromoWindow : SaleCountdownWindow
 {
     public UILabel titleLabel;
     public UILabel timeLabel;
-    public UILabel leftTimeLabel;
     public UILabel buyButtonLabel;
     public GameObject promoItemPrefab;
 
@@ -30,7 +29,6 @@ public class PromoWindow : Window
     private PromoWindowIAP _iap;
     private string saleId;
     private string actType;
-    private int leftTime;
 
     public override void OpenWindow(int id, Hashtable contentParams)
     {
@@ -44,7 +42,6 @@ public class PromoWindow : Window
     public override void CloseWindow(bool CascadeClose = false)
     {
         canOpenScale = false;
-        StopCoroutine("Check");
         ClearObjects();
         tempSales.Clear();
         base.CloseWindow(CascadeClose);
@@ -76,12 +73,9 @@ public class PromoWindow : Window
         grid.GetComponent<UIGrid>().Reposition();
 
         // Seconds left = offer start + duration hours in seconds - now.
-        leftTime = SalesManager.Instance._offers[saleId + "_" + actType].startTime
-                   + TimeExtensions.TimeExtensions.HoursToSeconds((int) saleData.duration)
-                   - UnixTime.instance.GetNowTime();
-        leftTimeLabel.text = TimeConverter.timeToDays(leftTime);
-        StopCoroutine("Check");
-        StartCoroutine("Check");
+        StartCountdown(SalesManager.Instance._offers[saleId + "_" + actType].startTime
+                       + TimeExtensions.TimeExtensions.HoursToSeconds((int) saleData.duration)
+                       - UnixTime.instance.GetNowTime());
     }
 
     private void AddItems(DictInt_Int items, bool isBonus)
@@ -101,17 +95,6 @@ public class PromoWindow : Window
         }
     }
 
-    private IEnumerator Check()
-    {
-        while (leftTime > 0)
-        {
-            leftTime--;
-            leftTimeLabel.text = TimeConverter.timeToDays(leftTime);
-            yield return new WaitForSeconds(1);
-        }
-
-        CloseWindow();
-    }
 
     public void BuyAction()
     {
