@@ -29,7 +29,7 @@ public static class Program
         "FacebookManager", "GameServicesManager", "NotificationManager",
         "AppsFlyerManager", "GoogleStatistic", "AdsManager", "LocalNotificationManager",
         "EverydayBonusManager+EverydayFriendsGifts", "RetentionManager", "PrestigeManager", "CollectionManager",
-        "CalendarWindowController", "NetworkManager", "InterfaceManager", "ButtonManager", "DailyQuestManager",
+        "CalendarWindowController", "NetworkManager", "InterfaceManager", "DailyQuestManager",
         "AnnuityManager", "FindUtil", "MaterialManager", "ParticleManager", "Treasures", "Hand", "FilledCircle", "DuplicateController",
         "ConfirmReplacePanel", "ResourceHighlight", "WorkersController", "ResourceHand+SpriteRenderer", "ToolTipManager", "UnitsManager", "LoadManager",
     };

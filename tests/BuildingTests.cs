@@ -18,7 +18,7 @@ public class BuildingTests
     static ShopItem ShopTile(int sid, ShopItemType group)
     {
         SystemSupport.CloseWindows();
-        Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenShop);
+        SystemSupport.PressPanel("openShop");
         var shop = SystemSupport.Opened<SuperBank.SuperBankWindow>(WindowUtility.superBankWindow).GetComponentInChildren<ShopWindow>();
         var tab = shop.GetComponentsInChildren<ChooseItemTypeButton>().Single(t => t.ShopItemType == group);
         tab.OnClick();

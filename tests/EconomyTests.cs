@@ -305,7 +305,7 @@ public class EconomyTests
         window.CloseWindow();
 
         // The top panel's workers entry offers a worker for gems.
-        Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenWorkerPurchase);
+        SystemSupport.PressPanel("openWorkerPurchase");
         var purchase = SystemSupport.Opened<PurchaseWindow>(WindowUtility.purchaseWindow);
         Assert.Equal("5", purchase.grid.GetComponentInChildren<PurchaseItem>().priceLabel.text);
         Assert.Empty(errors);
@@ -383,7 +383,7 @@ public class EconomyTests
         var errors = EconomySupport.Errors();
         int wheat = Count(20), coins = Count(Stock.COINS);
 
-        Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenStock);
+        SystemSupport.PressPanel("openStock");
         var window = SystemSupport.Opened<StockWindow>(WindowUtility.stockWindow);
         EconomySupport.Wait(0.2f);
         StockItem Row(int sid) => window.GetComponentsInChildren<StockItem>().FirstOrDefault(row => row.ItemData?.ItemSid == sid);
@@ -513,7 +513,7 @@ public class EconomyTests
         EconomySupport.StartIsland(save => { save["stock"]["3"] = 3; save["levels"] = 6; });
         SystemSupport.CloseWindows();
         var errors = EconomySupport.Errors();
-        Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenEnergyPurchase);
+        SystemSupport.PressPanel("openEnergyPurchase");
         var bank = SystemSupport.Opened<SuperBank.SuperBankWindow>(WindowUtility.superBankWindow);
         var tabs = bank.GetComponentsInChildren<SuperBank.SuperBankTab>(true);
         Assert.Equal(new[] { "Energy" }, tabs.Where(t => GoalsSupport.Field<GameObject>(t, "activeSkin").activeSelf).Select(t => t.tabId.ToString()));

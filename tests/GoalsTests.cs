@@ -14,7 +14,7 @@ public class GoalsTests
         SystemSupport.StartIsland();
         GoalsSupport.Settle();
         var quests = QuestManager.instance;
-        Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenQuest);
+        SystemSupport.PressPanel("openwQuest");
         var list = SystemSupport.Opened<QuestWindowController>(WindowUtility.questWindow);
         var mission = list.GetComponentInChildren<MissionTargetItem>();
         Assert.Equal("0/1", GoalsSupport.Field<UILabel>(mission, "missionProgressLabel").text);
@@ -283,7 +283,7 @@ public class GoalsTests
     {
         SystemSupport.StartIsland();
         GoalsSupport.Settle();
-        Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenQuest);
+        SystemSupport.PressPanel("openwQuest");
         SystemSupport.Opened<QuestWindowController>(WindowUtility.questWindow).GetComponentInChildren<MissionTargetItem>().Search();
         var notFound = SystemSupport.Opened<NotFindWindow>(WindowUtility.notFindWindow);
         EconomySupport.Wait(0.1f);
@@ -309,9 +309,9 @@ public class GoalsTests
     }
 
     // The rating window's section that a top-panel entry asks for, then the one the player taps.
-    static T Section<T>(OpenWindowFromPanel entry, SuperBank.BankTabsList tab = SuperBank.BankTabsList.CollectionWindow) where T : Component
+    static T Section<T>(string entry, SuperBank.BankTabsList tab = SuperBank.BankTabsList.CollectionWindow) where T : Component
     {
-        Object.FindObjectOfType<ButtonManager>().OpenWindow(entry);
+        SystemSupport.PressPanel(entry);
         var window = SystemSupport.Opened<SuperBank.SuperBankWindow>(WindowUtility.superRatingWindow);
         if (tab != SuperBank.BankTabsList.CollectionWindow)
             window.OnSectionClick(window.GetComponentsInChildren<SuperBank.SuperBankTab>().First(t => t.tabId == tab));
@@ -326,7 +326,7 @@ public class GoalsTests
         GoalsSupport.Settle();
         var rock = Object.FindObjectOfType<Resource>();
         rock.Collect();
-        var section = Section<UI.Windows.SuperRatingWindow.AchievementWindow.AchievementWindow>(OpenWindowFromPanel.OpenCollectionWindow, SuperBank.BankTabsList.AchievementWindow);
+        var section = Section<UI.Windows.SuperRatingWindow.AchievementWindow.AchievementWindow>("openCollectionWindow", SuperBank.BankTabsList.AchievementWindow);
         var item = section.GetComponentInChildren<UI.Windows.SuperRatingWindow.AchievementWindow.AchievementWindowItem>();
         var score = GoalsSupport.Field<UILabel>(item, "scoreLabel");
         var take = GoalsSupport.Field<UIButton>(item, "takeButton");
@@ -390,7 +390,7 @@ public class GoalsTests
         var counter = GoalsSupport.Field<UILabel>(Object.FindObjectOfType<TopPanel>(), "collectionsCounterLabel");
         Assert.Equal("1", counter.text);
 
-        var collection = Section<CollectionItem>(OpenWindowFromPanel.OpenCollectionWindow);
+        var collection = Section<CollectionItem>("openCollectionWindow");
         Assert.True(collection.IsCollected);
         Assert.Equal(5, collection.grid.GetComponentsInChildren<CollectionItemElment>().Length);
         collection.ExchangeOneItemsInCollection();

@@ -17,7 +17,7 @@ public class MonetisationTests
     {
         SystemSupport.StartIsland();
         SystemSupport.CloseWindows();
-        UnityEngine.Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenBankCoins);
+        SystemSupport.PressPanel("openBankCoins");
         var bank = SystemSupport.Opened<SuperBank.SuperBankWindow>(WindowUtility.superBankWindow).GetComponentInChildren<BankWindow>();
         EngineLoop.Step();
         Assert.True(bank.coinsGrid.activeSelf);
@@ -48,7 +48,7 @@ public class MonetisationTests
         // The start's last window is the rate prompt: the player closes it and what came before.
         SystemSupport.Opened<RateWindow>(WindowUtility.rateWindow);
         SystemSupport.CloseWindows();
-        UnityEngine.Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenBankGems);
+        SystemSupport.PressPanel("openBankGems");
         var bank = SystemSupport.Opened<SuperBank.SuperBankWindow>(WindowUtility.superBankWindow);
         bank.GetComponentInChildren<BankWindow>().OnAnnuityClick();
         bank.CloseWindow();

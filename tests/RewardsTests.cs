@@ -13,7 +13,7 @@ public class RewardsTests
     static CalendarXWindowItem[] OpenCalendar()
     {
         GoalsSupport.Settle();
-        Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenCalendar);
+        SystemSupport.PressPanel("openCalendar");
         return SystemSupport.Opened<SuperBank.SuperBankWindow>(WindowUtility.superRatingWindow).GetComponentsInChildren<CalendarXWindowItem>();
     }
 
@@ -65,7 +65,7 @@ public class RewardsTests
 
     static RetentionWindow OpenRetention()
     {
-        Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenRetention);
+        SystemSupport.PressPanel("openRetention");
         return SystemSupport.Opened<RetentionWindow>(WindowUtility.retentionWindow);
     }
 

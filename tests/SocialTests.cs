@@ -19,7 +19,7 @@ public class SocialTests
         SystemSupport.StartIsland(level: 3);
         GoalsSupport.UnitsLoaded();
         SystemSupport.CloseWindows();
-        Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.SwitchFriendPanel);
+        SystemSupport.PressPanel("switchFriendPanel");
         Assert.True(InterfaceManager.instance.friendPanelOn);
         var rows = InterfaceManager.instance.friendPanel.GetComponentsInChildren<FriendScrollItem>();
         var mery = rows.Single(r => r.Id != null);
@@ -33,7 +33,7 @@ public class SocialTests
         Assert.Equal(8, WorldManager.instance.unitData["277"].Count);
 
         SystemSupport.CloseWindows();
-        Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenMap);
+        SystemSupport.PressPanel("openMap");
         var map = SystemSupport.Opened<TravelWindow>(WindowUtility.travelWindow);
         SystemSupport.Travel(() => map.territories.Single(t => t.name == "HomeButton").SendMessage("OnClick"));
         Assert.Equal("150", SceneManager.GetActiveScene().name);
@@ -281,7 +281,7 @@ public class SocialTests
         SystemSupport.StartIsland(level: 3);
         GoalsSupport.UnitsLoaded();
         SystemSupport.CloseWindows();
-        Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenPrestigeWindow);
+        SystemSupport.PressPanel("openPrestigeWindow");
         var login = SystemSupport.Opened<LoginNoticeWindow>(WindowUtility.loginNoticeWindow);
         EngineLoop.Step();
         var section = WindowManager.instance.GetWindow(WindowUtility.superRatingWindow)
@@ -306,7 +306,7 @@ public class SocialTests
         GoalsSupport.UnitsLoaded();
         SystemSupport.CloseWindows();
 
-        Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenGameRatingWindow);
+        SystemSupport.PressPanel("openGameRatingWindow");
 
         SystemSupport.Opened<LoginNoticeWindow>(WindowUtility.loginNoticeWindow);
         Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.pointsWindow));

@@ -276,7 +276,7 @@ public class SystemTests
     static SettingsWindow OpenSettings()
     {
         SystemSupport.CloseWindows();
-        UnityEngine.Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenCloseSettingsWindow);
+        SystemSupport.PressPanel("openCloseSettingsWindow");
         return SystemSupport.Opened<SettingsWindow>(WindowUtility.settingsWindow);
     }
 

@@ -19,8 +19,7 @@ public class TravelEventsTests
         SystemSupport.StartIsland();
         SystemSupport.CloseWindows();
         Stock.instance.Add(20, 7);
-        var panel = UnityEngine.Object.FindObjectOfType<ButtonManager>();
-        panel.OpenWindow(OpenWindowFromPanel.OpenMap);
+        SystemSupport.PressPanel("openMap");
         SystemSupport.Travel(() => Island("420").SendMessage("OnClick"));
         Assert.Equal("420", SceneManager.GetActiveScene().name);
         Assert.Equal("420", WorldManager.instance.currentWorldName);
@@ -29,8 +28,7 @@ public class TravelEventsTests
         Assert.Null(GameObject.Find("TravelLoadWindow_clone"));
 
         SystemSupport.CloseWindows();
-        panel = UnityEngine.Object.FindObjectOfType<ButtonManager>();
-        panel.OpenWindow(OpenWindowFromPanel.OpenMap);
+        SystemSupport.PressPanel("openMap");
         SystemSupport.Travel(() => Island("150").SendMessage("OnClick"));
         Assert.Equal("150", SceneManager.GetActiveScene().name);
         Assert.Equal("150", PrefsManager.GetObj(PrefsTypes.LastSceneName));
@@ -129,7 +127,7 @@ public class TravelEventsTests
         SystemSupport.CloseWindows();
         foreach (int material in new[] { 20, 21, 22, 23 })
             Stock.instance.Add(material, 2);
-        UnityEngine.Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenEventWindow);
+        SystemSupport.PressPanel("openEventWindow");
         var map = SystemSupport.Opened<MapOfTreasuresEventWindow>(WindowUtility.mapOfTreasures3RoutesWindwow);
         EngineLoop.Step();
         var eventData = (MapOfTreasuresEvent)GameEventManager.instance.currentEvent;
@@ -164,7 +162,7 @@ public class TravelEventsTests
         GoalsSupport.UnitsLoaded();
         SystemSupport.CloseWindows();
         Stock.instance.Add(828, 15);
-        UnityEngine.Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenEventShop);
+        SystemSupport.PressPanel("openEventShop");
         var shop = SystemSupport.Opened<EventShopWindow>(WindowUtility.eventShopWindow);
         var row = Assert.Single(shop.GetComponentsInChildren<EventShopItem>());
         Assert.Equal("10", GoalsSupport.Field<UILabel>(row, "priceLabel").text);
@@ -259,7 +257,7 @@ public class TravelEventsTests
         GoalsSupport.UnitsLoaded();
         SystemSupport.CloseWindows();
         var game = (DuckShooterMiniGame)MiniGameManager.instance.GetCurrentMiniGame;
-        UnityEngine.Object.FindObjectOfType<ButtonManager>().OpenWindow(OpenWindowFromPanel.OpenMiniGameWindow);
+        SystemSupport.PressPanel("openMiniGameWindow");
         var main = SystemSupport.Opened<DuckShooterMainWindow>(WindowUtility.duckShooterMainWindow);
         var reward = SystemSupport.Opened<DuckShooterRewardWindow>(WindowUtility.duckShooterRewardWindow);
         EngineLoop.Step();

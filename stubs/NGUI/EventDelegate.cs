@@ -35,13 +35,18 @@ public class EventDelegate
         }
         if (mTarget == null || string.IsNullOrEmpty(mMethodName)) return false;
         int count = mParameters == null ? 0 : mParameters.Length;
+        // A method whose parameters past the given ones are optional takes their defaults (CloseWindow(bool CascadeClose = false)).
         MethodInfo m = null;
         foreach (MethodInfo candidate in mTarget.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-            if (candidate.Name == mMethodName && candidate.GetParameters().Length == count) m = candidate;
+        {
+            ParameterInfo[] ps = candidate.GetParameters();
+            if (candidate.Name == mMethodName && ps.Length >= count && (ps.Length == count || ps[count].IsOptional)) m = candidate;
+        }
         if (m == null) return false;
-        object[] args = new object[count];
-        for (int i = 0; i < count; i++) args[i] = mParameters[i].value;
-        m.Invoke(mTarget, count == 0 ? null : args);
+        ParameterInfo[] parameters = m.GetParameters();
+        object[] args = new object[parameters.Length];
+        for (int i = 0; i < args.Length; i++) args[i] = i < count ? mParameters[i].value : parameters[i].DefaultValue;
+        m.Invoke(mTarget, args.Length == 0 ? null : args);
         return true;
     }
 
