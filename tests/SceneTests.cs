@@ -29,6 +29,23 @@ public class SceneTests
         Assert.All(scroll, item => Assert.NotNull(item));
     }
 
+    // Jobs 48 and 58: the treasure island's top panel shows the running sales in its scroll, with no error at the start or on an update.
+    [Fact]
+    public void TheTreasureIslandsTopPanelShowsTheSales()
+    {
+        var errors = EconomySupport.Errors();
+        SystemSupport.StartIsland(2, save => SaveManagerNamespace.PrefsManager.SetObj(SaveManagerNamespace.PrefsTypes.LastSceneName, "692"));
+        SystemSupport.WaitFor(() => ActionsFromServer.IsReady);
+        EngineLoop.Step();
+        Assert.Equal("692", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        var scroll = TopPanelBridge.UIPanel.GetSalesPresenter().SaleScrollItems;
+        Assert.NotEmpty(scroll);
+        Assert.All(scroll, item => Assert.NotNull(item));
+        Stock.instance.Add(Stock.EXP, 65);
+        EconomySupport.Wait(0.1f);
+        Assert.DoesNotContain(errors, e => e.Contains("Exception"));
+    }
+
     // Job 20: the fog over zone 2 stays until the gate that opens the zone is built.
     [Fact]
     public void AZonesFogStaysUntilItsGateOpensIt()
