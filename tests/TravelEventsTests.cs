@@ -137,7 +137,7 @@ public class TravelEventsTests
         var asked = eventData.eventSave[eventData.currentEventId].randomMaterialSave[1][0].randomMaterial;
         Assert.Equal(new[] { 20, 21, 22, 23 }, asked.Keys.OrderBy(k => k));
         var had = asked.Keys.ToDictionary(m => m, m => Stock.instance.GetMaterialCount(m));
-        price.NextButton();
+        SystemSupport.Press(price, "NextButton");
         Assert.False(eventData.CanTravel(1, 0));
         Assert.All(asked, m => Assert.Equal(had[m.Key] - m.Value, Stock.instance.GetMaterialCount(m.Key)));
         int coins = Stock.instance.GetMaterialCount(Stock.COINS);
