@@ -81,7 +81,7 @@ public class Stock : IStartManager, ISaveManager
         return sidAndCount.GetStock(encryptedStock);
     }
 
-    private Dictionary<int, int> GetStockByWorldState()
+    public Dictionary<int, int> GetStockByWorldState()
     {
         return sidAndCount.GetStockByWorldState();
     }
@@ -752,8 +752,12 @@ public class Stock : IStartManager, ISaveManager
 
 	public object GetSaveData()
 	{
-		// The save holds the decoded stock of the current world only.
-		return GetStockByWorldState();
+		// The user's save holds the global stock; the island's own goes to its world's islandStock.
+		WorldState currentWorldState = WorldManager.instance.worldState;
+		WorldManager.instance.worldState = WorldState.MAIN_WORLD;
+		var stock = GetStockByWorldState();
+		WorldManager.instance.worldState = currentWorldState;
+		return stock;
 	}
 }
 

@@ -233,7 +233,7 @@ public class WorldManager : MonoBehaviour
         var world = new Dictionary<string, object>();
         world.Add("isTreasureIsland", Convert.ToInt32(IsTreasureIslandWorld));
         world.Add("zones", zonesData);
-        world.Add("islandStock", Stock.instance.GetSaveData());
+        world.Add("islandStock", Stock.instance.GetStockByWorldState());
         helper.MergeUnitData();
         world.Add("units", unitData);
         return world;
@@ -248,7 +248,7 @@ public class WorldManager : MonoBehaviour
         var world = new Dictionary<string, object>();
         world.Add("isTreasureIsland", IsTreasureIslandWorld ? 1 : 0);
         world.Add("zones", zonesData);
-        world.Add("islandStock", Stock.instance.GetSaveData());
+        world.Add("islandStock", Stock.instance.GetStockByWorldState());
         helper.MergeUnitData();
 
         // Only the current territory's units are sent. A missing territory is logged and sent as

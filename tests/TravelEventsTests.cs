@@ -35,7 +35,8 @@ public class TravelEventsTests
     }
 
     // Job 48: the treasure flight window (opened by its name) takes the island's charge and flies there; on the treasure island
-    // materials go to the island's own stock while currencies stay shared.
+    // materials go to the island's own stock while currencies stay shared; the map flies home to the home stock, and the island
+    // keeps its own.
     [Fact]
     public void TreasureFlightFliesToTheTreasureIslandWithItsOwnStock()
     {
@@ -47,18 +48,24 @@ public class TravelEventsTests
         var flight = SystemSupport.Opened<TreasureFlightWindow>(WindowUtility.treasureFlightWindow);
         Assert.Equal("500/50", Assert.Single(flight.GetComponentsInChildren<ConstructionItem>()).haveNeedCountLabel.text);
 
-        SystemSupport.Travel(flight.Click);
+        SystemSupport.Travel(() => SystemSupport.Press(flight, "Fly"));
 
         Assert.Equal("692", SceneManager.GetActiveScene().name);
         Assert.True(WorldManager.instance.IsTreasureIslandWorld);
         Assert.Equal(coins - 50, Stock.instance.GetMaterialCount(Stock.COINS));
-        int onIsland = Stock.instance.GetMaterialCount(20);
+        int onIsland = Stock.instance.GetMaterialCount(20) + 3;
         Stock.instance.Add(20, 3);
         Stock.instance.Add(Stock.COINS, 10);
-        Assert.Equal(onIsland + 3, Stock.instance.GetMaterialCount(20));
-        WorldManager.instance.worldState = WorldState.MAIN_WORLD;
+        Assert.Equal(onIsland, Stock.instance.GetMaterialCount(20));
+
+        SystemSupport.CloseWindows();
+        SystemSupport.PressPanel("openMap");
+        SystemSupport.Travel(() => Island("150").SendMessage("OnClick"));
+        Assert.Equal("150", SceneManager.GetActiveScene().name);
         Assert.Equal(wheat, Stock.instance.GetMaterialCount(20));
         Assert.Equal(coins - 40, Stock.instance.GetMaterialCount(Stock.COINS));
+        SystemSupport.ReloadIsland("692");
+        Assert.Equal(onIsland, Stock.instance.GetMaterialCount(20));
     }
 
     // Job 49: a click on the cave opens its expedition window; the requirement handed in and a booster used, the expedition
