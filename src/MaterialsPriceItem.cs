@@ -90,9 +90,7 @@ public class MaterialsPriceItem : MonoBehaviour
 
     public void BuyButton()
     {
-        // Compares against a single unit's price even though the purchase charges price times the
-        // shortfall.
-        if (Stock.instance.GetMaterialCount(3) < materialData.Price[materialData.Price.Keys.FirstOrDefault()])
+        if (Stock.instance.GetMaterialCount(3) < materialData.Price[materialData.Price.Keys.FirstOrDefault()] * (count - Stock.instance.GetMaterialCount(sid)))
         {
             WindowManager.instance.helper.OpenPurchaseWindow(3);
         }

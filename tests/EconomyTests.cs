@@ -566,11 +566,11 @@ public class EconomyTests
         WindowManager.instance.AddWindowToQueue(WindowUtility.materialsPriceWindow, WindowPriority.OverOtherWindows,
             new Hashtable { { "sid", 420 }, { "materials", new Dictionary<int, int> { { 23, 2 } } } });
         var prices = SystemSupport.Opened<MaterialsPriceWindow>(WindowUtility.materialsPriceWindow);
-        prices.NextButton();
+        SystemSupport.Press(prices, "NextButton");
         Assert.Equal(0, paid);
-        prices.grid.GetComponentInChildren<MaterialsPriceItem>().BuyButton();
+        SystemSupport.Press(prices.grid.GetComponentInChildren<MaterialsPriceItem>(), "buyButton");
         Assert.Equal(gems - 2 - 6, Count(Stock.GEMS));
-        prices.NextButton();
+        SystemSupport.Press(prices, "NextButton");
         Assert.Equal((420, 0), (paid, Count(23)));
 
         // A price above a thousand asks first.
@@ -578,6 +578,15 @@ public class EconomyTests
         WindowManager.instance.helper.OpenConfirmWindow(3, 1500, () => confirmed = true);
         SystemSupport.Opened<ConfirmWindow>(WindowUtility.confirmWindow).OnConfirmClick();
         Assert.True(confirmed);
+
+        // Four gems for a shortfall of six: nothing is given and the bank opens.
+        Stock.instance.Take(Stock.GEMS, Count(Stock.GEMS) - 4);
+        WindowManager.instance.AddWindowToQueue(WindowUtility.materialsPriceWindow, WindowPriority.OverOtherWindows,
+            new Hashtable { { "sid", 420 }, { "materials", new Dictionary<int, int> { { 23, 2 } } } });
+        prices = SystemSupport.Opened<MaterialsPriceWindow>(WindowUtility.materialsPriceWindow);
+        SystemSupport.Press(prices.grid.GetComponentInChildren<MaterialsPriceItem>(), "buyButton");
+        Assert.Equal((4, 0), (Count(Stock.GEMS), Count(23)));
+        Assert.True(SystemSupport.Opened<SuperBank.SuperBankWindow>(WindowUtility.superBankWindow).gameObject.activeInHierarchy);
         Assert.Empty(errors);
     }
 
