@@ -216,10 +216,17 @@ public static class EditorTools
         tool.GetItemStockCount();
         tool.RemoveItemFromStock();
         tool.GetItemStockCount();
+        // The editor user highlights in the stock window once it is open.
+        WindowManager.instance.AddWindowToQueue(WindowUtility.stockWindow, WindowPriority.OverOtherWindows, null);
+        starting = true;
+        EngineLoop.RunUntil(() => WindowManager.instance.IsWindowOpen(WindowUtility.stockWindow), 600);
+        starting = false;
         try
         {
             tool.HightlightStockItem();
-            Out.WriteLine("highlighted " + sid + " in " + WindowManager.instance.WindowsQueue.FirstOrDefault()?.Name);
+            EngineLoop.Run(2);
+            var item = (StockItem)typeof(StockWindow).GetField("_highlightedStockItem", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(WindowManager.instance.GetWindow(WindowUtility.stockWindow));
+            Out.WriteLine("highlighted " + item.ItemData.ItemSid + " in the open " + WindowUtility.stockWindow);
         }
         catch (NullReferenceException)
         {
