@@ -11,7 +11,7 @@ namespace UnityEngine
     /// A prefab file holds one GameObject: {"name", "active", "layer" (a number or a layer's name), "tag", "components": [{"type", "enabled", "fields": {...}}], "children": [...]}.
     /// "type" is a component class name (the game's or a stand-in's); "fields" sets its serialized fields by JsonUtility's rules
     /// (a stand-in component's public properties too). A field that holds an Object takes {"ref": "Child/Path"} (an object of this prefab,
-    /// the path from its root, "" for the root; the component of the field's type on it, or of the class that "type" names beside "ref"), {"asset": "path"} (Resources.Load of the field's
+    /// the path from its root, "" for the root; the component of the field's type on it (the object itself for a field of any Object), or of the class that "type" names beside "ref"), {"asset": "path"} (Resources.Load of the field's
     /// type) or null. The root's name is the file's unless "name" is given.
     /// </summary>
     internal static class Prefab
@@ -131,7 +131,7 @@ namespace UnityEngine
             string path = r.GetString();
             var t = string.IsNullOrEmpty(path) ? root.transform : root.transform.Find(path);
             if (e.TryGetProperty("type", out var named)) type = FindType(named.GetString()) ?? type;
-            Object found = t == null ? null : type == typeof(GameObject) ? t.gameObject : type == typeof(Transform) ? t : t.GetComponent(type);
+            Object found = t == null ? null : type == typeof(GameObject) || type == typeof(Object) ? t.gameObject : type == typeof(Transform) ? t : t.GetComponent(type);
             if (found == null) Debug.LogError("Prefab " + Path.GetFileName(file) + ": no " + type.Name + " at \"" + path + "\"");
             return found;
         }
