@@ -30,7 +30,7 @@ public class GapsTests
         EconomySupport.Wait(3.6f);
         Assert.True(take.isEnabled);
 
-        open.TakeBonus();
+        SystemSupport.Press(open, "takeButton");
         Assert.Equal(coins + 60, Count(Stock.COINS));
         Assert.Equal(UnixTime.instance.GetTommorowTime(), (int)PrefsManager.GetObj(PrefsTypes.TimeCheckpoint));
     }

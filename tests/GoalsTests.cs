@@ -23,7 +23,7 @@ public class GoalsTests
         quests.CheckAction("field", "plant", 60);
         var reward = SystemSupport.Opened<QuestRewardWindow>(WindowUtility.questRewardWindow);
         Assert.Equal("20", reward.rewardGrid.GetComponentsInChildren<UILabel>()[0].text);
-        reward.CloseWindow();
+        SystemSupport.Press(reward, "CloseButton");
 
         Assert.True(quests.IsComplete(1));
         Assert.Equal(520, Stock.instance.GetMaterialCount(2));
@@ -80,25 +80,24 @@ public class GoalsTests
         SystemSupport.StartIsland(edit: save => save["quests"] = JsonMapper.ToObject("{\"2\":{\"finish\":0,\"missionAndCount\":{\"1\":0}}}"));
         GoalsSupport.Settle();
         QuestManager.instance.CheckAction("animal", "feed", 62);
-        SystemSupport.Opened<QuestRewardWindow>(WindowUtility.questRewardWindow).CloseWindow();
+        SystemSupport.Press(SystemSupport.Opened<QuestRewardWindow>(WindowUtility.questRewardWindow), "CloseButton");
         var dialog = SystemSupport.Opened<QuestDialogWindow>(WindowUtility.questDialogWindow);
         Assert.Equal(Lang.localeDictionary["quests:6:description"], dialog.messageLabel.text);
-        dialog.CloseWindow();
+        EconomySupport.Wait(1.5f); // the OK button shows after a moment
+        SystemSupport.Press(dialog, "OkButton");
         Assert.True(QuestManager.instance.IsComplete(6));
         SystemSupport.CloseWindows();
         int coins = Stock.instance.GetMaterialCount(2), gems = Stock.instance.GetMaterialCount(3);
 
         QuestManager.instance.CheckAction("building", "crafting", 24);
-        SystemSupport.Opened<QuestRewardWindow>(WindowUtility.questRewardWindow).CloseWindow();
+        SystemSupport.Press(SystemSupport.Opened<QuestRewardWindow>(WindowUtility.questRewardWindow), "CloseButton");
         var titles = new List<string>();
         while (!WindowManager.instance.IsQueueEmpty())
         {
             var chapter = SystemSupport.Opened<QuestWindowChapter>(WindowUtility.questWindowChapter);
             titles.Add(GoalsSupport.Field<UILabel>(chapter, "titleLabel").text);
-            if (GoalsSupport.Field<GameObject>(chapter, "chapterFinish").activeSelf)
-                chapter.GetReward();
-            else
-                chapter.BeginChapter();
+            SystemSupport.Press(chapter, new[] { "FinishPanel/RewardButton", "StartPanel/BeginButton", "StoryPanel/BeginButton" }
+                .First(b => chapter.transform.Find(b).gameObject.activeInHierarchy));
             EconomySupport.Wait(0.1f);
         }
 
@@ -132,8 +131,8 @@ public class GoalsTests
         Assert.Equal(3, window.missionGrid.GetComponentsInChildren<DailyQuestItem>().Length);
         Assert.True(window.stageArrows[1].activeSelf);
         Assert.Equal("100", window.rewardGrid.GetComponentInChildren<UILabel>().text);
-        window.OpenKingShopWindow();
-        window.CloseWindow();
+        SystemSupport.Press(window, "KingShopButton");
+        SystemSupport.Press(window, "CloseButton");
         SystemSupport.Opened<ValuablesShopWindow>(WindowUtility.valuablesShopWindow);
     }
 
@@ -190,7 +189,7 @@ public class GoalsTests
         Assert.Equal("1", window.priceSkipLabel.text);
         Assert.Single(window.Grid.GetComponentsInChildren<QuestUniversalItem>());
 
-        window.BuyMaterial();
+        SystemSupport.Press(window, "SkipButton");
 
         Assert.Equal(19, Stock.instance.GetMaterialCount(3));
         Assert.Equal(1, Stock.instance.GetMaterialCount(60));
@@ -244,7 +243,7 @@ public class GoalsTests
         Assert.Equal(new[] { 97, 63 }, news.grid.GetComponentsInChildren<UpdateWindowItem>().Select(i => i.sid));
         Assert.Equal(1577836800, (int)PrefsManager.GetObj(PrefsTypes.LastUpdateTime));
         Assert.True(QuestManager.instance.CheckIfNew("4"));
-        news.CloseWindow();
+        SystemSupport.Press(news, "CloseButton");
 
         SystemSupport.ReloadIsland();
         EconomySupport.Wait(2.5f);
@@ -284,7 +283,7 @@ public class GoalsTests
         SystemSupport.StartIsland();
         GoalsSupport.Settle();
         SystemSupport.PressPanel("openwQuest");
-        SystemSupport.Opened<QuestWindowController>(WindowUtility.questWindow).GetComponentInChildren<MissionTargetItem>().Search();
+        SystemSupport.Press(SystemSupport.Opened<QuestWindowController>(WindowUtility.questWindow).GetComponentInChildren<MissionTargetItem>(), "searchButton");
         var notFound = SystemSupport.Opened<NotFindWindow>(WindowUtility.notFindWindow);
         EconomySupport.Wait(0.1f);
         Assert.Equal(Lang.localeDictionary["flash:1543998125017"], notFound.description.text);
@@ -314,7 +313,7 @@ public class GoalsTests
         SystemSupport.PressPanel(entry);
         var window = SystemSupport.Opened<SuperBank.SuperBankWindow>(WindowUtility.superRatingWindow);
         if (tab != SuperBank.BankTabsList.CollectionWindow)
-            window.OnSectionClick(window.GetComponentsInChildren<SuperBank.SuperBankTab>().First(t => t.tabId == tab));
+            SystemSupport.Press(window, "Tabs/" + tab);
         return window.GetComponentInChildren<T>();
     }
 
@@ -393,7 +392,7 @@ public class GoalsTests
         var collection = Section<CollectionItem>("openCollectionWindow");
         Assert.True(collection.IsCollected);
         Assert.Equal(5, collection.grid.GetComponentsInChildren<CollectionItemElment>().Length);
-        collection.ExchangeOneItemsInCollection();
+        SystemSupport.Press(collection, "exchangeOneButton");
 
         Assert.Equal(600, Stock.instance.GetMaterialCount(2));
         Assert.Equal(0, Stock.instance.GetMaterialCount(30));

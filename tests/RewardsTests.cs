@@ -122,7 +122,7 @@ public class RewardsTests
         WindowManager.instance.ClearQueue(); // the player closes the windows the start showed
         var window = SystemSupport.Opened<AdminGiftWindow>(WindowUtility.adminGiftWindow);
         Assert.Equal(2, window.grid.transform.childCount);
-        window.GetBonus(); // the gift, already in the stock, flies out of the window
+        SystemSupport.Press(window, "TakeButton"); // the gift, already in the stock, flies out of the window
         Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.adminGiftWindow));
         Assert.Contains(Object.FindObjectsOfType<BonusItemResource>(), b => b.sid == 2);
 
@@ -152,9 +152,9 @@ public class RewardsTests
         var items = GameData.GetModel<GameDataModel.CalendarDataModels>().GetCalendar(now.Month).Items;
         int Gift(int day, int sid) => items[day].ContainsKey(sid) ? items[day][sid] : 0;
         int other = now.Day == 1 ? 2 : 1;
-        view.OnDayClick(view.itemTransform[now.Day - 1].gameObject);
-        view.OnDayClick(view.itemTransform[now.Day - 1].gameObject);
-        view.OnDayClick(view.itemTransform[other - 1].gameObject);
+        SystemSupport.Press(view, "Days/Day" + now.Day);
+        SystemSupport.Press(view, "Days/Day" + now.Day);
+        SystemSupport.Press(view, "Days/Day" + other);
 
         Assert.Equal(coins + Gift(now.Day, 2) + Gift(other, 2), Stock.instance.GetMaterialCount(2));
         Assert.Equal(gems - 1 + Gift(now.Day, 3) + Gift(other, 3), Stock.instance.GetMaterialCount(3));

@@ -132,10 +132,10 @@ public class SocialTests
         Assert.Single(reward.GetComponentsInChildren<GuestActionRewardItem>());
         Assert.Equal(UnixTime.instance.GetTommorowTime(), (int)PrefsManager.GetObj(PrefsTypes.GuestTimeCheckpoint));
 
-        reward.CloseWindow();
+        SystemSupport.Press(reward, "CloseButton");
         var track = SystemSupport.Opened<GuestActionRewardWindow>(WindowUtility.guestActionRewardWindow);
         Assert.Equal("5/5", GoalsSupport.Field<UILabel>(track, "progressBarStatusLabel").text);
-        track.TakeReward();
+        SystemSupport.Press(track, "TakeButton");
         Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.guestActionRewardWindow));
     }
 
@@ -233,7 +233,7 @@ public class SocialTests
         Debug.Logged += onLog;
         try
         {
-            window.CallAllFriends();
+            SystemSupport.Press(window, "CallAllButton");
             EngineLoop.Step();
         }
         finally

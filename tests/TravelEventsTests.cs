@@ -132,7 +132,7 @@ public class TravelEventsTests
         EngineLoop.Step();
         var eventData = (MapOfTreasuresEvent)GameEventManager.instance.currentEvent;
 
-        map.OpenActionWindow(1, 0);
+        SystemSupport.Press(map, "Routes/Route1");
         var price = SystemSupport.Opened<MaterialsPriceWindow>(WindowUtility.materialsPriceWindow);
         var asked = eventData.eventSave[eventData.currentEventId].randomMaterialSave[1][0].randomMaterial;
         Assert.Equal(new[] { 20, 21, 22, 23 }, asked.Keys.OrderBy(k => k));
@@ -145,11 +145,11 @@ public class TravelEventsTests
         EconomySupport.Wait(62);
         Assert.True(eventData.CanGetReward(1, 0));
 
-        map.OpenActionWindow(1, 0);
+        SystemSupport.Press(map, "Routes/Route1");
         Assert.Equal(coins + 10, Stock.instance.GetMaterialCount(Stock.COINS));
         Assert.False(eventData.CanGetReward(1, 0));
 
-        map.OpenHelpWindow();
+        SystemSupport.Press(map, "HelpButton");
         var help = SystemSupport.Opened<EventHelpWindow>(WindowUtility.eventHelpWindow);
         Assert.Equal(Lang.localeDictionary["gameevent:1:description"], GoalsSupport.Field<UILabel>(help, "descriptionLabel").text);
     }
@@ -167,7 +167,7 @@ public class TravelEventsTests
         var row = Assert.Single(shop.GetComponentsInChildren<EventShopItem>());
         Assert.Equal("10", GoalsSupport.Field<UILabel>(row, "priceLabel").text);
 
-        row.BuyEventShopItem();
+        SystemSupport.Press(row, "Buy");
 
         Assert.Equal(5, Stock.instance.GetMaterialCount(828));
         Assert.Equal(1, Stock.instance.GetMaterialCount(101));
@@ -189,11 +189,11 @@ public class TravelEventsTests
         Assert.Equal("0/10", row.progressLabel.text);
 
         for (int i = 0; i < 10; i++)
-            row.OnClick();
-        row.OnGet25();
-        row.OnGet50();
-        row.OnGet75();
-        row.OnPickup();
+            SystemSupport.Press(row);
+        SystemSupport.Press(row, "Step0/Icon");
+        SystemSupport.Press(row, "Step1/Icon");
+        SystemSupport.Press(row, "Step2/Icon");
+        SystemSupport.Press(row, "PrizeButton");
 
         Assert.Equal("10/10", row.progressLabel.text);
         Assert.Equal(0, Stock.instance.GetMaterialCount(20));
@@ -218,14 +218,14 @@ public class TravelEventsTests
 
         WindowManager.instance.AddWindowToQueue(WindowUtility.fairSmileWindow, WindowPriority.Normal, new System.Collections.Hashtable { { "sid", 70 } });
         var window = SystemSupport.Opened<FairSmileWindow>(WindowUtility.fairSmileWindow);
-        window.OnGive();
+        SystemSupport.Press(window, "giveButton");
         Assert.Equal(1, guest.unitLevel);
         Assert.Equal("fair_pro_y_r", window.smileBar[0].spriteName);
-        window.OnGive();
+        SystemSupport.Press(window, "giveButton");
         Assert.Equal(2, guest.unitLevel);
         Assert.Equal(0, Stock.instance.GetMaterialCount(21));
 
-        window.OnChange();
+        SystemSupport.Press(window, "changeButton");
         Assert.Equal(0, guest.unitLevel);
         Assert.Equal(0, Stock.instance.GetMaterialCount(20));
         Assert.Equal(coins + 10, Stock.instance.GetMaterialCount(Stock.COINS));
