@@ -169,25 +169,47 @@ public class BuildingTests
     [Fact] // job 20
     public void BuildTheGateToOpenZoneTwo()
     {
-        EconomySupport.StartIsland();
+        // 50 coins: half of what the gate takes.
+        EconomySupport.StartIsland(save => save["stock"]["2"] = 50);
+        SystemSupport.CloseWindows();
+        var errors = EconomySupport.Errors();
         var gate = EconomySupport.Unit<Zoner>();
-        Assert.False(Island.CurrentIsland.IsOpenZone(2));
+        Assert.NotNull(Object.FindObjectOfType<ZoneFog>());
         // The cells past the gate (x 14 on) belong to zone 2: nothing can be placed there yet.
         Assert.False(Island.CurrentIsland.IsThisGridIsOpen(15, 3));
 
-        // What the construct window does once the 100 coins are taken: a 60 s stage.
-        gate.StartWork(UnixTime.instance.GetNowTime() + 60, 0, "0");
+        // A tap on one of them leads to the gate's construct window: its one stage takes 100 coins.
+        EconomySupport.Touch(Cell(15, 3));
+        var window = SystemSupport.Opened<SingleWindow>(WindowUtility.constructWindow);
+        var row = window.grid.GetComponentInChildren<ConstructionItem>();
+        Assert.Equal("50/100", row.haveNeedCountLabel.text);
+        // Too few coins: the build button takes nothing and highlights the row.
+        SystemSupport.Press(window, "upgradeButton");
+        Assert.Equal(50, Count(Stock.COINS));
+        Assert.True(row.substrate.activeSelf);
+        SystemSupport.Press(window, "CloseButton");
+
+        // With enough, a tap on the gate and its build button start the 60 s stage.
+        Stock.instance.Add(Stock.COINS, 50);
+        EconomySupport.Touch(EconomySupport.OnScreen(gate));
+        SystemSupport.Press(SystemSupport.Opened<SingleWindow>(WindowUtility.constructWindow), "upgradeButton");
+        Assert.Equal(0, Count(Stock.COINS));
+        EngineLoop.RealTime = false;
         EconomySupport.Wait(62);
         Assert.Equal(Unit.UnitState.NeedCollect, gate.unitState);
         int experience = Count(1);
-        gate.Clicked();
+        EconomySupport.Touch(EconomySupport.OnScreen(gate));
+        EconomySupport.Wait(0.1f);
         Assert.True(gate.IsBuilded);
         // The stage's reward: 10 experience.
         Assert.Equal(experience + 10, Count(1));
-        Assert.True(Island.CurrentIsland.IsOpenZone(2));
+        Assert.Null(Object.FindObjectOfType<ZoneFog>());
         Assert.True(Island.CurrentIsland.IsThisGridIsOpen(15, 3));
+        Assert.Empty(errors);
         SaveManager.instance.SaveGame();
-        Assert.Contains(2, SystemSupport.SavedUser()["openZones"].Cast<LitJson.JsonData>().Select(z => (int)z));
+        SystemSupport.ReloadIsland();
+        GoalsSupport.UnitsLoaded();
+        Assert.True(Island.CurrentIsland.IsOpenZone(2));
     }
 
     [Fact] // job 20

@@ -213,20 +213,24 @@ public class EconomyTests
     public void ConstructABuildingStageAndCollectItsReward()
     {
         // The bakery not built yet (level 0): its one stage takes 2 of material 23 and 60 s, and gives 10 experience.
-        EconomySupport.StartIsland(save => save["stock"]["23"] = 3, units => units["6"]["level"] = 0);
+        EconomySupport.StartIsland(save => save["stock"]["23"] = 1, units => units["6"]["level"] = 0);
         SystemSupport.CloseWindows();
         var errors = EconomySupport.Errors();
         var bakery = EconomySupport.Unit<Building>();
-        int exp = Count(Stock.EXP);
+        int exp = Count(Stock.EXP), gems = Count(Stock.GEMS);
 
         // A tap picks the bakery, and the end of the camera's pan (ProdwindowShift.finish) opens its window;
-        // the engine stand-in's physics hits nothing, so the test makes that call. The button starts the stage.
+        // the engine stand-in's physics hits nothing, so the test makes that call.
         RaycastThrow.Instance.pickedUnit = bakery.gameObject;
         bakery.OpenWindow();
         var window = SystemSupport.Opened<SingleWindow>(WindowUtility.constructWindow);
-        Assert.Equal("3/2", window.grid.GetComponentInChildren<ConstructionItem>().haveNeedCountLabel.text);
-        window.Click();
-        Assert.Equal(1, Count(23));
+        // The missing one is bought on the row at its price of three gems; the button starts the stage.
+        var row = window.grid.GetComponentInChildren<ConstructionItem>();
+        Assert.Equal(("1/2", "3"), (row.haveNeedCountLabel.text, row.buyPriceLabel.text));
+        SystemSupport.Press(row, "buyButton");
+        Assert.Equal((gems - 3, "2/2"), (Count(Stock.GEMS), row.haveNeedCountLabel.text));
+        SystemSupport.Press(window, "upgradeButton");
+        Assert.Equal(0, Count(23));
         Assert.Equal(Unit.UnitState.Upgrade, bakery.unitState);
         EngineLoop.RealTime = false;
         EconomySupport.Wait(61);
@@ -249,7 +253,7 @@ public class EconomyTests
         var bakery = EconomySupport.Unit<Building>();
         RaycastThrow.Instance.pickedUnit = bakery.gameObject;
         bakery.OpenWindow();
-        SystemSupport.Opened<SingleWindow>(WindowUtility.constructWindow).Click();
+        SystemSupport.Press(SystemSupport.Opened<SingleWindow>(WindowUtility.constructWindow), "upgradeButton");
         Assert.Equal(Unit.UnitState.Upgrade, bakery.unitState);
 
         // Its window: no ad is ready, so the ad's speed-up gives nothing; a gem ends the stage.

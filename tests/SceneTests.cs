@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>What the island and preloader scenes hold that the jobs read (the top panel, zone fog, statistics).</summary>
+/// <summary>What the island and preloader scenes hold that the jobs read (the top panel, statistics).</summary>
 public class SceneTests
 {
     // Job 73: the preloader's statistics track the loaded bundles and the first run once, and a reload of the island adds none.
@@ -27,20 +27,5 @@ public class SceneTests
         var scroll = TopPanelBridge.UIPanel.GetSalesPresenter().SaleScrollItems;
         Assert.NotEmpty(scroll);
         Assert.All(scroll, item => Assert.NotNull(item));
-    }
-
-    // Job 20: the fog over zone 2 stays until the gate that opens the zone is built.
-    [Fact]
-    public void AZonesFogStaysUntilItsGateOpensIt()
-    {
-        EconomySupport.StartIsland();
-        EconomySupport.Wait(1);
-        Assert.NotNull(Object.FindObjectOfType<ZoneFog>());
-        var gate = EconomySupport.Unit<Zoner>();
-        gate.StartWork(UnixTime.instance.GetNowTime(), 0, "0");
-        EconomySupport.Wait(1.1f);
-        gate.Clicked();
-        EconomySupport.Wait(0.1f);
-        Assert.Null(Object.FindObjectOfType<ZoneFog>());
     }
 }
