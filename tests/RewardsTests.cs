@@ -77,7 +77,10 @@ public class RewardsTests
         var retention = RetentionManager.instance;
         Assert.True(retention.GetTimeForNextRetentionItem < 0);
 
-        OpenRetention().GetComponentsInChildren<RetentionItem>()[0].GetReward();
+        var window = OpenRetention();
+        // Step 1 of the track: its first step's button, and no main reward yet.
+        Assert.False(window.transform.Find("retentionButton").gameObject.activeSelf);
+        SystemSupport.Press(window.GetComponentsInChildren<RetentionItem>()[0], "Button");
         EconomySupport.Wait(3);
 
         Assert.Equal(550, Stock.instance.GetMaterialCount(2));
@@ -91,7 +94,7 @@ public class RewardsTests
         StartRetention(2, 86400 + 10);
         Assert.True(GoalsSupport.Field<GameObject>(RetentionManager.instance, "retentionButton").activeSelf);
 
-        OpenRetention().GetMainReward();
+        SystemSupport.Press(OpenRetention(), "retentionButton");
 
         Assert.Equal(1, Stock.instance.GetMaterialCount(65));
         Assert.False(GoalsSupport.Field<GameObject>(RetentionManager.instance, "retentionButton").activeSelf);
