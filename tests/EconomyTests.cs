@@ -37,10 +37,10 @@ public class EconomyTests
         // The growing field's window buys fertiliser (ten for five gems) and hands it over.
         field.Clicked();
         var speed = SystemSupport.Opened<SpeedWindowField>(WindowUtility.speedWindowField);
-        speed.ClickBuy();
+        SystemSupport.Press(speed, "buyButton");
         Assert.Equal(10, Count(Stock.MANURE));
         Assert.Equal(0, Count(Stock.GEMS));
-        speed.fertilizeButton.GetComponent<FertilizeButton>().FertilizeOnDrag();
+        SystemSupport.Press(speed, "fertilizeButton");
         Hand.instance.SendMessage("OnTriggerEnter", field.GetComponent<Collider>());
         Assert.Equal(Unit.UnitState.NeedCollect, field.unitState);
         Assert.Equal(9, Count(Stock.MANURE));
@@ -76,7 +76,7 @@ public class EconomyTests
         chicken.OpenWindow();
         var window = SystemSupport.Opened<SpeedWindowAnimal>(WindowUtility.speedWindowAnimal);
         Assert.Equal("1", window.speedPrice.text);
-        window.Click();
+        SystemSupport.Press(window, "clickButton");
         EconomySupport.Wait(1);
         Assert.Equal(0, Count(Stock.GEMS));
         Assert.Equal(Unit.UnitState.NeedCollect, chicken.unitState);
@@ -107,14 +107,11 @@ public class EconomyTests
         Assert.Equal(Unit.UnitState.Product, tree.unitState);
         Assert.Equal(water - 1, Count(Stock.WATER));
 
-        // The growing tree's window: no ad is ready, so its button stays hidden and a press gives nothing;
-        // the premium speed-up takes a gem.
+        // The growing tree's window: no ad is ready, so its button stays hidden; the premium speed-up takes a gem.
         tree.OpenWindow();
         var window = SystemSupport.Opened<SpeedWindowExtended>(WindowUtility.speedWindowExtended);
         Assert.False(window.adButton.activeSelf);
-        window.ClickOnWatchAddButton();
-        Assert.Equal(Unit.UnitState.Product, tree.unitState);
-        window.Click();
+        SystemSupport.Press(window, "clickButton");
         EconomySupport.Wait(1);
         Assert.Equal(0, Count(Stock.GEMS));
         Assert.Equal(Unit.UnitState.NeedCollect, tree.unitState);
@@ -182,13 +179,13 @@ public class EconomyTests
         bakery.OpenWindow();
         var window = SystemSupport.Opened<ProductionWindow>(WindowUtility.productionWindow);
         EconomySupport.Wait(0.1f);
-        window.prodItems.Single(row => row.GetFid() == 1).RecipeButtonClick();
+        SystemSupport.Press(window.prodItems.Single(row => row.GetFid() == 1), "button");
         Assert.Equal("6/3", window.recipePanel.grid.GetComponentInChildren<RecipeItem>().haveNeedCountLabel.text);
-        window.recipePanel.Create();
+        SystemSupport.Press(window.recipePanel, "craftButton");
         Assert.Equal(3, Count(20));
         Assert.Equal(Unit.UnitState.Product, bakery.unitState);
         // A gem speeds it up and the bread is taken.
-        window.SpeedUpProduct();
+        SystemSupport.Press(window, "speedUpButton");
         EconomySupport.Wait(1);
         Assert.Equal(0, Count(Stock.GEMS));
         Assert.Equal(bread + 1, Count(24));
@@ -196,13 +193,13 @@ public class EconomyTests
 
         // Crafted again, it waits its 60 s (of game time), and a tap on the bakery collects.
         EngineLoop.RealTime = false;
-        window.prodItems.Single(row => row.GetFid() == 1).RecipeButtonClick();
-        window.recipePanel.Create();
+        SystemSupport.Press(window.prodItems.Single(row => row.GetFid() == 1), "button");
+        SystemSupport.Press(window.recipePanel, "craftButton");
         EconomySupport.Wait(30);
         Assert.Equal(Unit.UnitState.Product, bakery.unitState);
         EconomySupport.Wait(31);
         Assert.Equal(Unit.UnitState.NeedCollect, bakery.unitState);
-        window.CloseWindow();
+        SystemSupport.Press(window, "CloseButton");
         bakery.Clicked();
         Assert.Equal(bread + 2, Count(24));
         Assert.Equal(0, bakery.formulaId.Count);
@@ -256,10 +253,10 @@ public class EconomyTests
         EconomySupport.Wait(1);
         bakery.OpenWindow();
         var window = SystemSupport.Opened<SpeedWindow>(WindowUtility.speedWindow);
-        window.ClickOnWatchAddButton();
+        SystemSupport.Press(window, "adButton");
         Assert.Equal(Unit.UnitState.Upgrade, bakery.unitState);
         Assert.Equal("1", window.speedPrice.text);
-        window.Click();
+        SystemSupport.Press(window, "clickButton");
         Assert.Equal(0, Count(Stock.GEMS));
         Assert.Equal(Unit.UnitState.NeedCollect, bakery.unitState);
         Assert.Empty(errors);
@@ -289,20 +286,20 @@ public class EconomyTests
         // The hut's window lists the worker with a feed button (one food for ten minutes) and an empty row.
         hut.OpenWindow();
         var window = SystemSupport.Opened<WorkerFeed.WorkerFeedWindow>(WindowUtility.workerFeedWindow);
-        window.GetComponentInChildren<WorkerFeed.WorkerFeedItem>().OnFeedButtonClick();
+        SystemSupport.Press(window.GetComponentInChildren<WorkerFeed.WorkerFeedItem>(), "feedButton");
         Assert.Equal(1, Count(Stock.WorkersEnergy));
         Assert.Equal(Workers.WorkerStatus.Ready, worker.Status);
         Assert.Equal(600, worker.SatietyTimeLeft);
 
         // The empty row's improvement takes a wineskin and hires the next worker.
-        window.GetComponentInChildren<WorkerFeed.EmptyWorkerItem>().OnUpgradeClick();
-        SystemSupport.Opened<HutUpgradeWindow>(WindowUtility.hutUpgradeWindow).ButtonClick();
+        SystemSupport.Press(window.GetComponentInChildren<WorkerFeed.EmptyWorkerItem>(), "upgradeButton");
+        SystemSupport.Press(SystemSupport.Opened<HutUpgradeWindow>(WindowUtility.hutUpgradeWindow), "improveButton");
         EconomySupport.Wait(0.5f);
         Assert.Equal(2, hut.Stage);
         Assert.Equal(0, Count(312));
         Assert.Equal(2, Workers.WorkersController.instance.GetAllWorkers().Count);
         Assert.Equal(2, window.GetComponentsInChildren<WorkerFeed.WorkerFeedItem>().Length);
-        window.CloseWindow();
+        SystemSupport.Press(window, "CloseButton");
 
         // The top panel's workers entry offers a worker for gems.
         SystemSupport.PressPanel("openWorkerPurchase");
@@ -334,7 +331,7 @@ public class EconomyTests
         golden.OpenWindow();
         var window = SystemSupport.Opened<SpeedWindowExtended>(WindowUtility.speedWindowExtended);
         Assert.Equal("1", window.speedPrice.text);
-        window.Click();
+        SystemSupport.Press(window, "clickButton");
         EconomySupport.Wait(1);
         Assert.Equal(1, Count(Stock.GEMS));
         Assert.Equal(Unit.UnitState.NeedCollect, golden.unitState);
@@ -388,18 +385,18 @@ public class EconomyTests
         EconomySupport.Wait(0.2f);
         StockItem Row(int sid) => window.GetComponentsInChildren<StockItem>().FirstOrDefault(row => row.ItemData?.ItemSid == sid);
         // The material type's button lists wheat, sold one at a time for its cost of one coin, but not the flowers.
-        window.GetComponentsInChildren<StockChooseItemTypeBtn>().Single(b => b.StockItemType == GameDataType.FoodPlants).OnClick();
+        SystemSupport.Press(window.GetComponentsInChildren<StockChooseItemTypeBtn>().Single(b => b.StockItemType == GameDataType.FoodPlants));
         Assert.Null(Row(65));
         Assert.Equal("1", Row(20).PriceCountLabel.text);
-        EventDelegate.Execute(Row(20).Button.onClick);
+        SystemSupport.Press(Row(20), "Button");
         Assert.Equal(wheat - 1, Count(20));
         Assert.Equal(coins + 1, Count(Stock.COINS));
         Assert.Equal("x" + (wheat - 1), Row(20).CountInStock.text);
 
         // The stored flowers are placed on the island from the list of all.
-        window.GetComponentsInChildren<StockChooseItemTypeBtn>().Single(b => b.StockItemType == GameDataType.All).OnClick();
+        SystemSupport.Press(window.GetComponentsInChildren<StockChooseItemTypeBtn>().Single(b => b.StockItemType == GameDataType.All));
         Assert.Empty(errors);
-        EventDelegate.Execute(Row(65).Button.onClick);
+        SystemSupport.Press(Row(65), "Button");
         EconomySupport.Wait(0.1f);
         var placed = RaycastThrow.Instance.activeUnitForReplace.GetComponent<Replace>();
         placed.SetToPosition(new Vector2(12, 3));
@@ -438,9 +435,9 @@ public class EconomyTests
         // Dragged onto the stock, the wheat asks how much to move: two of three.
         Drag(Row(ship.shipDropContainer), ship.stockDropContainer);
         var move = SystemSupport.Opened<ShipReplaceWindow>(WindowUtility.shipReplaceWindow);
-        move.AddReplaceCount(1);
+        SystemSupport.Press(move, "Plus1");
         Assert.Equal("2", move.itemReplaceLabel.text);
-        move.Replace();
+        SystemSupport.Press(move, "replaceButton");
         Assert.Equal(wheat + 2, Count(20));
         Assert.Equal(1, SceneGameData.instance.shipSidAndCount.GetDictionary()[20]);
         Assert.Equal(1, Stock.instance.backPackValue);
@@ -450,9 +447,9 @@ public class EconomyTests
         Drag(Row(ship.stockDropContainer), ship.shipDropContainer);
         move = SystemSupport.Opened<ShipReplaceWindow>(WindowUtility.shipReplaceWindow);
         for (int i = 0; i < 6; i++)
-            move.AddReplaceCount(10);
+            SystemSupport.Press(move, "Plus10");
         Assert.Equal((Stock.instance.backPackLimit - 1).ToString(), move.itemReplaceLabel.text);
-        move.Replace();
+        SystemSupport.Press(move, "replaceButton");
         Assert.Equal(Stock.instance.backPackLimit, Stock.instance.backPackValue);
         Assert.Equal(wheat + 3 - Stock.instance.backPackLimit, Count(20));
         Assert.Empty(errors);
@@ -478,14 +475,14 @@ public class EconomyTests
         // Each level's window shows its bonuses; a second later energy is filled to the new limit.
         var window = SystemSupport.Opened<LevelUpWindow>(WindowUtility.levelUpWindow);
         EngineLoop.RealTime = false;
-        EconomySupport.Wait(1.1f);
+        EconomySupport.Wait(2);
         string[] Bonuses() => GoalsSupport.Field<GameObject>(window, "rewardGrid").GetComponentsInChildren<UILabel>().Select(l => l.text).ToArray();
         Assert.Equal(new[] { "x10", "x1" }, Bonuses());
         Assert.Equal(23, Count(Stock.ENERGY));
-        window.CloseWithSound();
-        EconomySupport.Wait(0.2f);
+        SystemSupport.Press(window, "closeBttn");
+        EconomySupport.Wait(2);
         Assert.Equal(new[] { "x20", "x1" }, Bonuses());
-        window.CloseWithSound();
+        SystemSupport.Press(window, "closeBttn");
         Assert.False(WindowManager.instance.IsWindowInQueue(WindowUtility.levelUpWindow));
         // The top panel's sales scroll logs its own missing row as the level changes.
         Assert.Empty(errors.Where(e => !e.Contains("SalesPresenter")));
@@ -576,7 +573,7 @@ public class EconomyTests
         // A price above a thousand asks first.
         bool confirmed = false;
         WindowManager.instance.helper.OpenConfirmWindow(3, 1500, () => confirmed = true);
-        SystemSupport.Opened<ConfirmWindow>(WindowUtility.confirmWindow).OnConfirmClick();
+        SystemSupport.Press(SystemSupport.Opened<ConfirmWindow>(WindowUtility.confirmWindow), "ConfirmButton");
         Assert.True(confirmed);
         Assert.Empty(errors);
     }

@@ -145,7 +145,9 @@ public class RewardsTests
         Stock.instance.Add(1, 300); // the experience of level 6
         Assert.Equal(6, User.instance.userLevel);
         int coins = Stock.instance.GetMaterialCount(2), gems = Stock.instance.GetMaterialCount(3);
-        SystemSupport.Opened<LevelUpWindow>(WindowUtility.levelUpWindow).CloseWindow(); // the calendar waits behind it
+        var levelUp = SystemSupport.Opened<LevelUpWindow>(WindowUtility.levelUpWindow);
+        EconomySupport.Wait(2); // its buttons take hold once its intro has played
+        SystemSupport.Press(levelUp, "closeBttn"); // the calendar waits behind it
 
         var view = SystemSupport.Opened<CalendarWindowView>(WindowUtility.calendarWindow);
         var now = UnixTime.instance.DateTimeFromUnixTime();
