@@ -131,7 +131,7 @@ public class BuildingTests
         var warning = SystemSupport.Opened<WarningDeleteWindow>(WindowUtility.warningDeleteWindow);
         Assert.NotNull(EconomySupport.Unit<Building>());
 
-        warning.DeleteUnit();
+        SystemSupport.Press(warning, "DeleteButton");
         EconomySupport.Wait(0.1f);
         Assert.Null(EconomySupport.Unit<Building>());
         Assert.False(WorldManager.instance.unitData["150"].ContainsKey(id.ToString()));
@@ -162,7 +162,7 @@ public class BuildingTests
         var window = SystemSupport.Opened<SingledecorRewardWindow>(WindowUtility.singledecorRewardWindow);
         var row = window.GetComponentInChildren<SingledecorRewardItem>();
         Assert.Contains(row.GetComponentsInChildren<UILabel>(), l => l.text == "20");
-        window.CloseWindow();
+        SystemSupport.Press(window, "CloseButton");
         Assert.True(WindowManager.instance.IsQueueEmpty());
     }
 
@@ -204,7 +204,7 @@ public class BuildingTests
         WindowManager.instance.helper.OpenZoneWindow(2);
         var window = SystemSupport.Opened<OpenZoneWindow>(WindowUtility.openZoneWindow);
         Assert.Equal(100, window.priceCount);
-        window.ConfirmedOpenForGems();
+        SystemSupport.Press(window, "BuyButton");
         EconomySupport.Wait(0.1f);
 
         Assert.Equal(coins - 100, Count(Stock.COINS));
@@ -230,8 +230,7 @@ public class BuildingTests
         Assert.True(WindowManager.instance.IsQueueEmpty());
         for (int i = 0; i < 4; i++)
             cloud.Clicked();
-        var help = SystemSupport.Opened<TerritoryHelpWindow>(WindowUtility.territoryHelpWindow);
-        help.CloseWindow();
+        SystemSupport.Press(SystemSupport.Opened<TerritoryHelpWindow>(WindowUtility.territoryHelpWindow), "CloseButton");
         Assert.True(WindowManager.instance.IsQueueEmpty());
     }
 
@@ -249,14 +248,14 @@ public class BuildingTests
 
         // The floor takes 3 kicks of one flour each, from the stock; each kick rolls its coin bonus.
         for (int i = 0; i < 3; i++)
-            flour.AddButton();
+            SystemSupport.Press(flour, "Add");
         Assert.Equal(stocked - 3, Count(20));
         Assert.Equal(3, tower.capacity);
         Assert.True(Count(Stock.COINS) > coins);
         // The floor's reward (50 coins) chosen and taken: the tower's one floor is done, it turns golden.
         coins = Count(Stock.COINS);
-        reward.ChooseRewardButton();
-        reward.TakeRewardButton();
+        SystemSupport.Press(reward, "Choose");
+        SystemSupport.Press(reward, "Take");
         Assert.Equal(coins + 50, Count(Stock.COINS));
         Assert.Equal(2, tower.unitLevel);
         Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.hFloorsWindow));
@@ -276,11 +275,11 @@ public class BuildingTests
         int flour = Count(20), eggs = Count(22), gems = Count(Stock.GEMS);
 
         // Flour from the stock; eggs, which the stock lacks, bought for 4 gems, then added: the exchange fills once.
-        rows[0].AddButton();
-        rows[1].BuyButton();
+        SystemSupport.Press(rows[0], "Add");
+        SystemSupport.Press(rows[1], "Buy");
         Assert.Equal(gems - 4, Count(Stock.GEMS));
-        rows[1].AddButton();
-        window.ExchangeButton();
+        SystemSupport.Press(rows[1], "Add");
+        SystemSupport.Press(window, "Exchange");
         Assert.Equal(flour - 1, Count(20));
         Assert.Equal(eggs, Count(22));
         Assert.Equal(1, house.capacity);
@@ -288,9 +287,9 @@ public class BuildingTests
 
         // The other two fillings skipped for 5 gems each: the house turns golden, its floor's reward (1 gem) is paid
         // and its window opens.
-        window.BuyButton();
+        SystemSupport.Press(window, "Buy");
         Assert.Equal(gems - 9, Count(Stock.GEMS));
-        window.BuyButton();
+        SystemSupport.Press(window, "Buy");
         Assert.Equal(gems - 13, Count(Stock.GEMS));
         Assert.Equal(3, house.capacity);
         Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.bFloorsWindow));

@@ -288,20 +288,20 @@ public class GoalsTests
         var notFound = SystemSupport.Opened<NotFindWindow>(WindowUtility.notFindWindow);
         EconomySupport.Wait(0.1f);
         Assert.Equal(Lang.localeDictionary["flash:1543998125017"], notFound.description.text);
-        notFound.CloseWindow();
+        SystemSupport.Press(notFound, "CloseButton");
 
         // What the hut's help button and the mini game's help hand their windows.
         WindowManager.instance.AddWindowToQueue(WindowUtility.helpWindow, WindowPriority.OverOtherWindows, new System.Collections.Hashtable
             { { "description", "How" }, { "description1", "One" }, { "description2", "Two" }, { "description3", "Three" }, { "image1", "HelpPic4" }, { "image2", "HelpPic5" }, { "image3", "HelpPic6" } });
         var help = SystemSupport.Opened<HelpWindow>(WindowUtility.helpWindow);
         Assert.Equal(new[] { "How", "One", "Three" }, new[] { help.description.text, help.helpLabel1.text, help.helpLabel3.text });
-        help.CloseWindow();
+        SystemSupport.Press(help, "CloseButton");
         var steps = new List<HelpInfoItemData> { new HelpInfoItemData("helpInfoStep_1", "Aim", "help_info_pic_1", "item_back_1"), new HelpInfoItemData("helpInfoStep_2", "Shoot", "help_info_pic_2", "item_back_2") };
         WindowManager.instance.AddWindowToQueue(WindowUtility.helpInfoWindow, WindowPriority.OverOtherWindows,
             new System.Collections.Hashtable { { "windowData", new HelpInfoWindowModel(steps, "Ducks") } });
         var info = SystemSupport.Opened<HelpInfoWindowController>(WindowUtility.helpInfoWindow);
         Assert.Equal(new[] { "Aim", "Shoot" }, info.GetComponentsInChildren<HelpInfoItemView>().Select(i => GoalsSupport.Field<UILabel>(i, "stepsDescription").text));
-        info.CloseWindow();
+        SystemSupport.Press(info, "CloseButton");
 
         WindowManager.instance.AddWindowToQueue(WindowUtility.tipsWindow, WindowPriority.Normal, new System.Collections.Hashtable { { "sid", 259 } });
         var tip = SystemSupport.Opened<TipsWindow>(WindowUtility.tipsWindow);

@@ -75,9 +75,9 @@ public class TravelEventsTests
         var window = SystemSupport.Opened<CavesWindow>(WindowUtility.cavesWindow);
         var item = Assert.Single(window.GetComponentsInChildren<Caves.Item>());
 
-        window.UseBooster();
-        item.OnGiveButtonClick();
-        window.CompleteWindow();
+        SystemSupport.Press(window, "Booster/Boost");
+        SystemSupport.Press(item, "Give");
+        SystemSupport.Press(window, "Begin");
 
         Assert.Equal(wheat - 2, Stock.instance.GetMaterialCount(20));
         Assert.Equal(0, Stock.instance.GetMaterialCount(259));
@@ -360,7 +360,7 @@ public class TravelEventsTests
         var row = Assert.Single(SystemSupport.Opened<BarterWindow>(WindowUtility.barterWindow).GetComponentsInChildren<BarterItem>());
         Assert.Equal(wanted + "/5", row.WantItem.countLabel.text);
 
-        row.Exchange();
+        SystemSupport.Press(row, "Exchange");
 
         Assert.Equal(wanted - 5, Stock.instance.GetMaterialCount(20));
         Assert.Equal(offered + 2, Stock.instance.GetMaterialCount(22));
