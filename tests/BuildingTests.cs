@@ -21,7 +21,7 @@ public class BuildingTests
         SystemSupport.PressPanel("openShop");
         var shop = SystemSupport.Opened<SuperBank.SuperBankWindow>(WindowUtility.superBankWindow).GetComponentInChildren<ShopWindow>();
         var tab = shop.GetComponentsInChildren<ChooseItemTypeButton>().Single(t => t.ShopItemType == group);
-        tab.OnClick();
+        SystemSupport.Press(tab);
         return shop.GetComponentsInChildren<ShopItem>().Single(i => i.ItemData != null && i.ItemData.ItemSid == sid);
     }
 
@@ -33,7 +33,7 @@ public class BuildingTests
         Assert.Equal("20", flowers.PriceCountLabel.text);
         int coins = Count(Stock.COINS);
 
-        flowers.OnClickBuyItem();
+        SystemSupport.Press(flowers, "Button");
         EconomySupport.Wait(0.1f);
         var decor = EconomySupport.Unit<Decor>();
         // Dragged to a free cell, then confirmed: the price (20 coins) is paid on placing.
@@ -65,7 +65,7 @@ public class BuildingTests
         Assert.False(statue.ItemData.NeedOpenItem);
 
         // The energy pack goes straight to the stock: 10 energy for 2 gems.
-        statue.GetComponentInParent<ShopWindow>().GetComponentsInChildren<ShopItem>().Single(i => i.ItemData?.ItemSid == 68).OnClickBuyItemToStock();
+        SystemSupport.Press(statue.GetComponentInParent<ShopWindow>().GetComponentsInChildren<ShopItem>().Single(i => i.ItemData?.ItemSid == 68), "Button");
         Assert.Equal(gems - 4, Count(Stock.GEMS));
         Assert.Equal(energy + 10, Count(4));
     }

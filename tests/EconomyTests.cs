@@ -519,24 +519,24 @@ public class EconomyTests
         Assert.Equal(new[] { "Energy" }, tabs.Where(t => GoalsSupport.Field<GameObject>(t, "activeSkin").activeSelf).Select(t => t.tabId.ToString()));
         var section = bank.GetComponentInChildren<SectionEnergy>();
         // The tab's button shows the section kept from the first open.
-        EventDelegate.Execute(tabs.Single(t => t.tabId == SuperBank.BankTabsList.Energy).GetComponent<UIButton>().onClick);
+        SystemSupport.Press(tabs.Single(t => t.tabId == SuperBank.BankTabsList.Energy));
         Assert.Same(section, bank.GetComponentInChildren<SectionEnergy>());
         int energy = Count(Stock.ENERGY);
 
         // Energy pack 68: 10 energy for 2 gems; with one gem left nothing is bought.
         Assert.Equal("2", section.items[0].priceLabel.text);
-        section.items[0].BuyItem();
+        SystemSupport.Press(section.items[0], "buyButton");
         Assert.Equal(1, Count(Stock.GEMS));
         Assert.Equal(energy + 10, Count(Stock.ENERGY));
         Assert.Empty(errors);
         // Short of gems: nothing is bought (the bank turns to its gem section).
-        section.items[0].BuyItem();
+        SystemSupport.Press(section.items[0], "buyButton");
         Assert.Equal(energy + 10, Count(Stock.ENERGY));
         Assert.Equal(1, Count(Stock.GEMS));
         Assert.NotNull(bank.GetComponentInChildren<BankWindow>());
         Assert.Null(bank.GetComponentInChildren<SectionEnergy>());
         // The shop's tab shows the shop.
-        EventDelegate.Execute(tabs.Single(t => t.tabId == SuperBank.BankTabsList.Shop).GetComponent<UIButton>().onClick);
+        SystemSupport.Press(tabs.Single(t => t.tabId == SuperBank.BankTabsList.Shop));
         Assert.NotNull(bank.GetComponentInChildren<ShopWindow>());
         Assert.Null(bank.GetComponentInChildren<BankWindow>());
     }

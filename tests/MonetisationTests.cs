@@ -29,13 +29,13 @@ public class MonetisationTests
         bool Reported(string status) => SystemSupport.ServerState()["orders"]?.AsArray().Any(o => (string)o["uID"] == uid
             && ((string)o["order"]).Contains("\"sid\":\"" + HandfulOfCoins + "\"") && ((string)o["order"]).Contains("\"status\":\"" + status + "\"")) == true;
 
-        pack.BuyIapWithReward();
+        SystemSupport.Press(pack);
         Assert.Equal(coins, Stock.instance.GetMaterialCount(Stock.COINS));
         Assert.Null(IAPNative.Instance.GetSaveData());
         SystemSupport.WaitFor(() => Reported("0"));
 
         UnityPurchasing.ApproveNextPurchase();
-        pack.BuyIapWithReward();
+        SystemSupport.Press(pack);
         Assert.Equal(coins + 500, Stock.instance.GetMaterialCount(Stock.COINS));
         SystemSupport.WaitFor(() => Reported("1"));
     }
@@ -50,28 +50,28 @@ public class MonetisationTests
         SystemSupport.CloseWindows();
         SystemSupport.PressPanel("openBankGems");
         var bank = SystemSupport.Opened<SuperBank.SuperBankWindow>(WindowUtility.superBankWindow);
-        bank.GetComponentInChildren<BankWindow>().OnAnnuityClick();
-        bank.CloseWindow();
+        SystemSupport.Press(bank.GetComponentInChildren<BankWindow>(), "AnnuityButton");
+        SystemSupport.Press(bank, "CloseButton");
         var annuity = SystemSupport.Opened<AnnuityWindow>(WindowUtility.annuityWindow);
         Assert.Equal("$4.99", annuity.actionsView[0].price.text);
         Assert.Equal(2, annuity.chestGrid.childCount);
         int gems = Stock.instance.GetMaterialCount(Stock.GEMS);
 
-        annuity.OnBuy(annuity.actionsView[0].buyButton.gameObject);
+        SystemSupport.Press(annuity, "LeftOffer/Buy");
         int afterBuy = gems - 5 + 10;
         Assert.Equal(afterBuy, Stock.instance.GetMaterialCount(Stock.GEMS));
         Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.annuityWindow));
 
         WindowManager.instance.AddWindowToQueue(WindowUtility.annuityWindow);
         annuity = SystemSupport.Opened<AnnuityWindow>(WindowUtility.annuityWindow);
-        annuity.OnGetDailyReward(annuity.actionsView[0].getButton);
-        annuity.OnGetDailyReward(annuity.actionsView[0].getButton);
+        SystemSupport.Press(annuity, "LeftOffer/Get");
+        SystemSupport.Press(annuity, "LeftOffer/Get");
         Assert.Equal(afterBuy + 2, Stock.instance.GetMaterialCount(Stock.GEMS));
         Assert.Equal("GrayBttnSmall", annuity.actionsView[0].getButton.normalSprite);
 
         // The help shows first, the subscriptions come back when it is closed.
-        annuity.OnHelpClicked();
-        SystemSupport.Opened<AnnuityHelpWindow>(WindowUtility.annuityHelpWindow).CloseWindow();
+        SystemSupport.Press(annuity, "HelpButton");
+        SystemSupport.Press(SystemSupport.Opened<AnnuityHelpWindow>(WindowUtility.annuityHelpWindow), "CloseButton");
         SystemSupport.Opened<AnnuityWindow>(WindowUtility.annuityWindow);
     }
 
@@ -145,7 +145,7 @@ public class MonetisationTests
         int gems = Stock.instance.GetMaterialCount(Stock.GEMS);
         int statues = Stock.instance.GetMaterialCount(66);
 
-        item.OnBuyClick();
+        SystemSupport.Press(item);
         Assert.Equal(gems - 10, Stock.instance.GetMaterialCount(Stock.GEMS));
         Assert.Equal(statues + 1, Stock.instance.GetMaterialCount(66));
     }
@@ -168,12 +168,12 @@ public class MonetisationTests
         Assert.Equal("x1000", promo.grid.GetComponentInChildren<UIPromoItem>().transform.Find("Count").GetComponent<UILabel>().text);
         int coins = Stock.instance.GetMaterialCount(Stock.COINS);
 
-        promo.BuyAction();
+        SystemSupport.Press(promo, "BuyButton");
         Assert.Equal(coins, Stock.instance.GetMaterialCount(Stock.COINS));
         Assert.Contains("1_actions", SalesManager.Instance._offers.Keys);
 
         UnityPurchasing.ApproveNextPurchase();
-        promo.BuyAction();
+        SystemSupport.Press(promo, "BuyButton");
         Assert.Equal(coins + 1000, Stock.instance.GetMaterialCount(Stock.COINS));
         Assert.DoesNotContain("1_actions", SalesManager.Instance._offers.Keys);
         Assert.True(SalesManager.Instance._actionsArchive["1"].buyed);
@@ -202,10 +202,10 @@ public class MonetisationTests
         Assert.StartsWith("23:59:", sale.leftTimeLabel.text);
         int bakeries = Stock.instance.GetMaterialCount(97);
 
-        sale.BuyAction();
+        SystemSupport.Press(sale, "BuyButton");
         Assert.Equal(bakeries, Stock.instance.GetMaterialCount(97));
         UnityPurchasing.ApproveNextPurchase();
-        sale.BuyAction();
+        SystemSupport.Press(sale, "BuyButton");
         Assert.Equal(bakeries + 1, Stock.instance.GetMaterialCount(97));
         Assert.DoesNotContain("4_actions", SalesManager.Instance._offers.Keys);
     }
@@ -255,7 +255,7 @@ public class MonetisationTests
         Assert.Equal("x5", GoalsSupport.Field<UILabel>(cross, "rewardCountLabel").text);
         int gems = Stock.instance.GetMaterialCount(Stock.GEMS);
 
-        cross.MoveButton();
+        SystemSupport.Press(cross, "MoveButton");
         Assert.Equal(gems + 5, Stock.instance.GetMaterialCount(Stock.GEMS));
         Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.crossSaleWindow));
         Assert.DoesNotContain("2_actions", SalesManager.Instance._offers.Keys);
@@ -318,11 +318,11 @@ public class MonetisationTests
         Assert.Equal(pools.SelectMany(p => p.poolMaterials).Select(m => m.SID).Distinct(), rows.Select(r => r.RewardVO.sid));
         int coins = Stock.instance.GetMaterialCount(Stock.COINS), gems = Stock.instance.GetMaterialCount(Stock.GEMS);
 
-        window.ClickOnWatchAddButton();
+        SystemSupport.Press(window, "WatchAddButton");
         EconomySupport.Wait(0.5f);
         Assert.Empty(window.GetComponentsInChildren<WatchAddRewardItem>());
         Assert.Equal(0, AdsManager.Instance.WatchAddCounter);
-        window.CloseWindow();
+        SystemSupport.Press(window, "CloseButton");
         Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.watchAddWindow));
         Assert.Equal(coins, Stock.instance.GetMaterialCount(Stock.COINS));
         Assert.Equal(gems, Stock.instance.GetMaterialCount(Stock.GEMS));
@@ -339,7 +339,7 @@ public class MonetisationTests
         var promo = SystemSupport.Opened<PromotionWindow>(WindowUtility.promotionWindow);
         Assert.Equal(Lang.localeDictionary["flash:1478515582601"], promo.mainLabel.text);
 
-        promo.PlayCloudFarmGame();
+        SystemSupport.Press(promo, "PlayButton");
         Assert.Equal("https://play.google.com/store/apps/details?id=com.drasarex.GoldenFrontier", Assert.Single(urls));
     }
 }
