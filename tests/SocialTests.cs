@@ -267,8 +267,8 @@ public class SocialTests
         Assert.Equal(new[] { "500", "4302" }, rows.Select(r => r.coinsCount.text).OrderBy(c => c.Length));
         Assert.All(rows, r => Assert.Equal("20", r.gemsCount.text));
 
-        rows.Single(r => r.coinsCount.text == "4302").Choose();
-        SystemSupport.Travel(window.Sync);
+        SystemSupport.Press(rows.Single(r => r.coinsCount.text == "4302"), "Button");
+        SystemSupport.Travel(() => SystemSupport.Press(window, "OkButton"));
 
         Assert.Equal(4302, Stock.instance.GetMaterialCount(2));
     }
@@ -291,7 +291,7 @@ public class SocialTests
             tabs.Select(t => GoalsSupport.Field<UILabel>(t, "title").text));
         Assert.Equal(Lang.localeDictionary["flash:1477491163779"], login.messageLabel.text);
 
-        login.Login();
+        SystemSupport.Press(login, "button");
 
         Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.loginNoticeWindow));
         Assert.False(FacebookManager.IsLoggedToFB);

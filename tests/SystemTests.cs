@@ -228,7 +228,7 @@ public class SystemTests
         LoadManager.SceneLoad += onLoad;
         try
         {
-            ban.OnRepairClick();
+            SystemSupport.Press(ban, "repairButton");
             SystemSupport.WaitFor(() => loaded);
         }
         finally
@@ -280,16 +280,24 @@ public class SystemTests
         return SystemSupport.Opened<SettingsWindow>(WindowUtility.settingsWindow);
     }
 
+    // The player types a report and its address into the settings' report section and presses send.
+    static void Send(SettingsWindow settings, string message, string email)
+    {
+        SystemSupport.Submit(settings, "Message", message);
+        SystemSupport.Submit(settings, "Email", email);
+        SystemSupport.Press(settings, "SendButton");
+    }
+
     // Job 64: a language chosen in the settings is saved, its texts are loaded and the island reloads in it.
     [Fact]
     public void LanguageChosenInTheSettings()
     {
         SystemSupport.StartIsland();
-        OpenSettings().OpenLanguageWindow();
+        SystemSupport.Press(OpenSettings(), "LanguageButton");
         var window = SystemSupport.Opened<ChooseLangWindow>(WindowUtility.chooseLangWindow);
         EngineLoop.Step();
         Assert.True(window.transform.Find("en/Tick").gameObject.activeSelf);
-        window.transform.Find("de").GetComponent<ChooseLangItem>().SetLang();
+        SystemSupport.Press(window, "de");
         Assert.Equal("de", PrefsManager.GetObj(PrefsTypes.CurrentLanguage));
         Assert.Equal("Münzen", Lang.GetTitle(Stock.COINS));
         GoalsSupport.UnitsLoaded();
@@ -329,16 +337,16 @@ public class SystemTests
         SystemSupport.StartIsland();
         foreach (string toggle in new[] { "harvestToggle", "animalsToggle" })
         {
-            OpenSettings().OnPushSettingsButtonClick();
+            SystemSupport.Press(OpenSettings(), "PushSettingsButton");
             var push = SystemSupport.Opened<PushSettingsWindow>(WindowUtility.pushSettingsWindow);
             EngineLoop.Step();
             GoalsSupport.Tap(GoalsSupport.Field<UIToggle>(push, toggle));
-            push.OnSaveButtonClick();
+            SystemSupport.Press(push, "SaveButton");
             Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.pushSettingsWindow));
             SystemSupport.ReloadIsland();
         }
 
-        OpenSettings().OnPushSettingsButtonClick();
+        SystemSupport.Press(OpenSettings(), "PushSettingsButton");
         var reopened = SystemSupport.Opened<PushSettingsWindow>(WindowUtility.pushSettingsWindow);
         EngineLoop.Step();
         Assert.False(GoalsSupport.Field<UIToggle>(reopened, "harvestToggle").value);
@@ -352,7 +360,7 @@ public class SystemTests
     {
         SystemSupport.StartIsland();
         PrefsManager.SetObj(PrefsTypes.BundleVersionData, "{\"units\":3}");
-        OpenSettings().OnClearCacheClick();
+        SystemSupport.Press(OpenSettings(), "ClearCacheButton");
         SystemSupport.Opened<WaitToLoadWindow>(WindowUtility.waitToLoadWindow);
         Assert.Equal(string.Empty, PrefsManager.GetObj(PrefsTypes.BundleVersionData));
         EconomySupport.Wait(2.1f);
@@ -367,8 +375,12 @@ public class SystemTests
         SettingsWindow settings = OpenSettings();
         string uid = User.instance.userID;
         int Reports() => SystemSupport.ServerState()["reports"]?.AsArray().Count(r => (string)r["uID"] == uid) ?? 0;
-        settings.SendToServer("The Bakery Is Stuck", "not-an-address");
-        settings.SendToServer("The Bakery Is Stuck", "Player@Example.com");
+        EngineLoop.Step();
+        SystemSupport.Press(settings, "Tabs/Report");
+        Assert.True(settings.transform.Find("Sections/Report").gameObject.activeSelf);
+        Send(settings, "The Bakery Is Stuck", "not-an-address");
+        Assert.Equal("19/300", GoalsSupport.Field<UILabel>(settings, "symbolsCountLabel").text);
+        Send(settings, "The Bakery Is Stuck", "Player@Example.com");
         SystemSupport.WaitFor(() => Reports() == 1);
         var report = SystemSupport.ServerState()["reports"].AsArray().Last(r => (string)r["uID"] == uid);
         Assert.Equal("the bakery is stuck", (string)report["msg"]);
@@ -376,7 +388,7 @@ public class SystemTests
 
         // A second report within five minutes is not sent.
         SystemSupport.WaitFor(() => !GoalsSupport.Field<bool>(settings, "_canSendMessage"));
-        settings.SendToServer("Again", "player@example.com");
+        Send(settings, "Again", "player@example.com");
         EconomySupport.Wait(1);
         Assert.Equal(1, Reports());
     }
@@ -388,8 +400,8 @@ public class SystemTests
         SystemSupport.StartIsland();
         var rate = SystemSupport.Opened<RateWindow>(WindowUtility.rateWindow);
         Assert.Equal(1, PrefsManager.GetObj(PrefsTypes.CountOfRateWindowWasShowed));
-        rate.ChangeShowState();
-        rate.RateNow();
+        SystemSupport.Press(rate, "checkBox");
+        SystemSupport.Press(rate, "RateButton");
         Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.rateWindow));
         Assert.False(NotificationManager.instance.showRate);
         EconomySupport.Wait(1.1f);
@@ -408,7 +420,7 @@ public class SystemTests
         try
         {
             Environment.SetEnvironmentVariable("INTERNET_CHECK_HOST", "no-such-host.invalid");
-            settings.SendToServer("stuck", "player@example.com");
+            Send(settings, "stuck", "player@example.com");
         }
         finally
         {
@@ -418,7 +430,7 @@ public class SystemTests
         bool synced = false;
         Action onSync = () => synced = true;
         UnixTime.OnServerTimeSync += onSync;
-        window.CheckInternet();
+        SystemSupport.Press(window, "UpdateButton");
         Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.noInternetWindow));
         SystemSupport.WaitFor(() => synced);
         UnixTime.OnServerTimeSync -= onSync;
@@ -450,7 +462,7 @@ public class SystemTests
         Stock.instance.Add(20, 7);
         SystemSupport.CloseWindows();
         WindowManager.instance.AddWindowToQueue(WindowUtility.quitWindow);
-        SystemSupport.Opened<QuitWindow>(WindowUtility.quitWindow).Quit();
+        SystemSupport.Press(SystemSupport.Opened<QuitWindow>(WindowUtility.quitWindow), "QuitButton");
         Assert.True(EngineLoop.HasQuit);
         Assert.Equal(12, (int)SystemSupport.SavedUser()["stock"]["20"]);
     }
