@@ -84,7 +84,7 @@ public class DataTests
         // The player picks a hero where the scene asks for one; the tutorial's cut scene follows.
         SystemSupport.WaitFor(() => QuestManager.instance.IsComplete(3) || WindowManager.instance.IsWindowOpen(WindowUtility.choosePersonageWindow));
         if (!QuestManager.instance.IsComplete(3))
-            SystemSupport.Opened<ChoosePersonageWindow>(WindowUtility.choosePersonageWindow).ChooseMale();
+            SystemSupport.Press(SystemSupport.Opened<ChoosePersonageWindow>(WindowUtility.choosePersonageWindow), "MaleButton");
         SystemSupport.WaitFor(() => QuestManager.instance.IsComplete(3));
         Assert.Equal(WorldState.MAIN_WORLD, WorldManager.instance.worldState);
         Assert.False((bool)SystemSupport.SavedUser()["isTutorial"]);

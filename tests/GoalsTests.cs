@@ -223,7 +223,7 @@ public class GoalsTests
         Assert.False(GoalsSupport.Field<GameObject>(choose, "closeButton").activeSelf);
         Assert.False(QuestManager.instance.questDataDictionary.ContainsKey(3));
 
-        choose.ChooseMale();
+        SystemSupport.Press(choose, "MaleButton");
 
         Assert.Equal(HeroView.Male, SceneGameData.instance.HeroView);
         Assert.True(QuestManager.instance.questDataDictionary.ContainsKey(3));
