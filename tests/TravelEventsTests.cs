@@ -248,40 +248,51 @@ public class TravelEventsTests
         Assert.Equal(1, FairManager.instance.GetBarSaveBySid(69, 21).receivedPrizes);
     }
 
-    // Job 53: the top panel's mini-game entry opens the duck shooter with its reward window; a new round spends a start life,
-    // the stone's hits on the spawned ducks score the level, and the reward window then pays the score's reward.
+    // Job 53: the top panel's mini-game entry opens the duck shooter with its reward window; each round spends a start life,
+    // the stone's hits on the spawned ducks pass the saved level, the next level's time runs out, and the reward window
+    // then pays the score's reward. The second and third rounds go on from the level reached.
     [Fact]
-    public void DuckShooterRoundIsScoredAndRewarded()
+    public void DuckShooterRoundsAreScoredAndRewarded()
     {
         SystemSupport.StartIsland();
         GoalsSupport.UnitsLoaded();
         SystemSupport.CloseWindows();
+        var errors = EconomySupport.Errors();
         var game = (DuckShooterMiniGame)MiniGameManager.instance.GetCurrentMiniGame;
-        SystemSupport.PressPanel("openMiniGameWindow");
-        var main = SystemSupport.Opened<DuckShooterMainWindow>(WindowUtility.duckShooterMainWindow);
-        var reward = SystemSupport.Opened<DuckShooterRewardWindow>(WindowUtility.duckShooterRewardWindow);
-        EngineLoop.Step();
-
-        reward.PlayAgainButton();
-        main.StartGame();
-        Assert.Equal(2, game.miniGameSave.startLifes);
-        // What the engine's physics reports when the slingshot's stone meets a flying duck.
-        var stone = main.GetComponentInChildren<DuckShooterStone>(true).GetComponent<Collider2D>();
-        EngineLoop.RealTime = false;
-        for (int i = 0; i < 20 && !WindowManager.instance.IsWindowOpen(WindowUtility.duckShooterRewardWindow); i++)
-        {
-            EconomySupport.Wait(6.5f);
-            foreach (var duck in main.GetComponentsInChildren<DuckShooterDuck>().Where(d => d.circleCollider.enabled))
-                duck.SendMessage("OnTriggerEnter2D", stone);
-        }
-        reward = SystemSupport.Opened<DuckShooterRewardWindow>(WindowUtility.duckShooterRewardWindow);
-        Assert.Equal(10, game.miniGameSave.score);
         int coins = Stock.instance.GetMaterialCount(Stock.COINS);
-
-        reward.TakeRewardButton();
-
-        Assert.Equal(coins + 10, Stock.instance.GetMaterialCount(Stock.COINS));
-        Assert.Equal(1, game.miniGameSave.rewardTaken);
+        for (int round = 1; round <= 3; round++)
+        {
+            SystemSupport.PressPanel("openMiniGameWindow");
+            var main = SystemSupport.Opened<DuckShooterMainWindow>(WindowUtility.duckShooterMainWindow);
+            var reward = SystemSupport.Opened<DuckShooterRewardWindow>(WindowUtility.duckShooterRewardWindow);
+            EngineLoop.RealTime = false;
+            EngineLoop.Step();
+            SystemSupport.Press(reward, "PlayAgainButton");
+            SystemSupport.Press(main, "startButton");
+            Assert.Equal(3 - round, game.miniGameSave.startLifes);
+            // What the engine's physics reports when the slingshot's stone meets a flying duck.
+            var stone = main.GetComponentInChildren<DuckShooterStone>(true).GetComponent<Collider2D>();
+            for (int i = 0; i < 20 && game.miniGameSave.level < round; i++)
+            {
+                EconomySupport.Wait(6.5f);
+                foreach (var duck in main.GetComponentsInChildren<DuckShooterDuck>().Where(d => d.circleCollider.enabled && game.miniGameSave.level < round))
+                    duck.SendMessage("OnTriggerEnter2D", stone);
+            }
+            SystemSupport.Press(main, "startButton");
+            EconomySupport.Wait(70);
+            reward = SystemSupport.Opened<DuckShooterRewardWindow>(WindowUtility.duckShooterRewardWindow);
+            Assert.Equal(round, game.miniGameSave.level);
+            Assert.Equal(new[] { 10, 25, 45 }[round - 1], game.miniGameSave.score);
+            if (round == 1)
+            {
+                SystemSupport.Press(reward, "RewardButton");
+                Assert.Equal(coins + 10, Stock.instance.GetMaterialCount(Stock.COINS));
+                Assert.Equal(1, game.miniGameSave.rewardTaken);
+            }
+            SystemSupport.Press(reward, "CloseButton");
+            Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.duckShooterMainWindow));
+        }
+        Assert.Empty(errors);
     }
 
     // Job 53: the duck shooter spends start lives, earns rewards by score, and keeps both.
