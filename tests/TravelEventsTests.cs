@@ -318,27 +318,46 @@ public class TravelEventsTests
         Assert.Equal(0, game.GetRewardWaitTaken());
     }
 
-    // Job 54: the trading post's window lists its orders; delivering the selected one takes its materials and pays its reward.
+    // Job 54: a tap on the trading post asks for its builder; the notice leads to the builder, whose construct window
+    // builds it (two stones, 60 s). A tap on the post then opens its orders: the selected one is refused while its
+    // materials are short, and delivered once they are there, taking them and paying its reward.
     [Fact]
     public void TradingPostOrderIsDelivered()
     {
-        SystemSupport.StartIsland();
+        SystemSupport.StartIsland(edit: save => { save["stock"]["20"] = 0; save["stock"]["23"] = 2; });
         GoalsSupport.UnitsLoaded();
         SystemSupport.CloseWindows();
-        Stock.instance.Add(20, 10);
-        EconomySupport.Unit<Trade>().OpenWindow();
+        var post = EconomySupport.Unit<Trade>();
+        EconomySupport.Touch(EconomySupport.OnScreen(post));
+        SystemSupport.Opened<SimpleWindow>(WindowUtility.simpleWindow).CloseWindow();
+        SystemSupport.Opened<SingleWindow>(WindowUtility.constructWindow).Click();
+        Assert.Equal(0, Stock.instance.GetMaterialCount(23));
+        EngineLoop.RealTime = false;
+        EconomySupport.Wait(61);
+        // What the start queued meanwhile (the rating, the friends' gifts) is closed; a tap collects the built stage.
+        SystemSupport.CloseWindows();
+        var builder = EconomySupport.Unit<Builder>();
+        EconomySupport.Touch(EconomySupport.OnScreen(builder));
+        Assert.True(builder.IsBuilded);
+
+        EconomySupport.Touch(EconomySupport.OnScreen(post));
         var window = SystemSupport.Opened<OrdersWindow>(WindowUtility.ordersWindow);
         EconomySupport.Wait(0.5f);
         OrderItemVO order = window.GetComponentsInChildren<OrderItem>()[0].OrderVO;
-        Assert.Equal(OrderItemVO.Ready, order.state);
         var need = order.getRequireList().Single();
-        int coins = Stock.instance.GetMaterialCount(Stock.COINS), has = Stock.instance.GetMaterialCount(need.Key);
+        int coins = Stock.instance.GetMaterialCount(Stock.COINS);
+        SystemSupport.Press(window, "CompleteButton");
+        Assert.Same(order, window.GetComponentsInChildren<OrderItem>()[0].OrderVO);
+        Stock.instance.Add(need.Key, need.Value);
+        Assert.Equal(OrderItemVO.Ready, order.state);
 
-        window.OnOrderCompleteClick();
+        SystemSupport.Press(window, "CompleteButton");
 
-        Assert.Equal(has - need.Value, Stock.instance.GetMaterialCount(need.Key));
+        Assert.Equal(0, Stock.instance.GetMaterialCount(need.Key));
         Assert.Equal(coins + order.coinsReward, Stock.instance.GetMaterialCount(Stock.COINS));
         Assert.NotSame(order, window.GetComponentsInChildren<OrderItem>()[0].OrderVO);
+        SystemSupport.Press(window, "CloseButton");
+        Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.ordersWindow));
     }
 
     // Job 54: a trading-post order asks for a material of the player's level and pays by its count.
