@@ -58,18 +58,37 @@ public class EconomyTests
     [Fact] // job 2
     public void FeedAnAnimalSpeedItUpAndCollectItsProduce()
     {
-        // A chicken with three feeds left (the shipped world gives it none).
-        EconomySupport.StartIsland(save => save["stock"]["3"] = 1, units => units["3"]["capacity"] = 3);
+        // A chicken with three feeds left (the shipped world gives it none), and no wheat.
+        EconomySupport.StartIsland(save => { save["stock"]["3"] = 1; save["stock"]["20"] = 0; }, units => units["3"]["capacity"] = 3);
         SystemSupport.CloseWindows();
         var errors = EconomySupport.Errors();
         var chicken = EconomySupport.Unit<Animal>();
-        int wheat = Count(20), eggs = Count(21);
+        int eggs = Count(21);
 
-        // A tap on the hungry chicken gives the feeding hand, which passes over it.
-        chicken.Clicked();
-        Hand.instance.SendMessage("OnTriggerEnter", chicken.GetComponent<Collider>());
+        // A tap on the hungry chicken gives the feeding hand, which passes over it: with no wheat, the wheat pack is
+        // offered (five for two gems); with one gem its buy button opens the bank and takes nothing.
+        void Feed()
+        {
+            chicken.Clicked();
+            Hand.instance.SendMessage("OnTriggerEnter", chicken.GetComponent<Collider>());
+            Hand.instance.MouseUp();
+        }
+        Feed();
+        var pack = SystemSupport.Opened<PurchaseWindow>(WindowUtility.purchaseWindow).grid.GetComponentInChildren<PurchaseItem>();
+        Assert.Equal(("2", "+5"), (pack.priceLabel.text, pack.countLabel.text));
+        SystemSupport.Press(pack, "buyButton");
+        SystemSupport.Opened<SuperBank.SuperBankWindow>(WindowUtility.superBankWindow);
+        Assert.Equal((1, 0), (Count(Stock.GEMS), Count(20)));
+        SystemSupport.CloseWindows();
+        Stock.instance.Add(Stock.GEMS, 2);
+        Feed();
+        var purchase = SystemSupport.Opened<PurchaseWindow>(WindowUtility.purchaseWindow);
+        SystemSupport.Press(purchase.grid.GetComponentInChildren<PurchaseItem>(), "buyButton");
+        Assert.Equal((1, 5), (Count(Stock.GEMS), Count(20)));
+        SystemSupport.Press(purchase, "CloseButton");
+        Feed();
         Assert.Equal(Unit.UnitState.Product, chicken.unitState);
-        Assert.Equal(wheat - 1, Count(20));
+        Assert.Equal(4, Count(20));
 
         // The eating chicken's window (after the camera's pan) speeds it up for a gem.
         RaycastThrow.Instance.pickedUnit = chicken.gameObject;
@@ -363,7 +382,7 @@ public class EconomyTests
         Hand.instance.SendMessage("OnTriggerEnter", bear.GetComponent<Collider>());
         Assert.Equal(1, bear.unitLevel);
         Assert.Equal("item_22", (string)GoalsSupport.Queued(WindowUtility.purchaseWindow)["view"]);
-        SystemSupport.Opened<PurchaseWindow>(WindowUtility.purchaseWindow).CloseWindow();
+        SystemSupport.Press(SystemSupport.Opened<PurchaseWindow>(WindowUtility.purchaseWindow), "CloseButton");
 
         // With an apple it eats for t_gems and leaves.
         Stock.instance.Add(22, 1);
@@ -547,17 +566,7 @@ public class EconomyTests
         EconomySupport.StartIsland(save => save["stock"]["23"] = 0);
         SystemSupport.CloseWindows();
         var errors = EconomySupport.Errors();
-        int gems = Count(Stock.GEMS), food = Count(Stock.WorkersEnergy);
-
-        // The purchase window of worker food (the hut's feed rows open it): five for two gems.
-        WindowManager.instance.helper.OpenPurchaseWindow(Stock.WorkersEnergy);
-        var purchase = SystemSupport.Opened<PurchaseWindow>(WindowUtility.purchaseWindow);
-        var pack = purchase.grid.GetComponentInChildren<PurchaseItem>();
-        Assert.Equal(("2", "+5"), (pack.priceLabel.text, pack.countLabel.text));
-        pack.BuyItem();
-        Assert.Equal(gems - 2, Count(Stock.GEMS));
-        Assert.Equal(food + 5, Count(Stock.WorkersEnergy));
-        purchase.CloseWindow();
+        int gems = Count(Stock.GEMS);
 
         // An expedition's price in materials (the travel window queues it): two missing stone blocks are
         // bought at their price of three, paid in gems, and handed over.
@@ -569,7 +578,7 @@ public class EconomyTests
         prices.NextButton();
         Assert.Equal(0, paid);
         prices.grid.GetComponentInChildren<MaterialsPriceItem>().BuyButton();
-        Assert.Equal(gems - 2 - 6, Count(Stock.GEMS));
+        Assert.Equal(gems - 6, Count(Stock.GEMS));
         prices.NextButton();
         Assert.Equal((420, 0), (paid, Count(23)));
 
