@@ -356,6 +356,10 @@ public class TravelEventsTests
         Assert.Equal(0, Stock.instance.GetMaterialCount(need.Key));
         Assert.Equal(coins + order.coinsReward, Stock.instance.GetMaterialCount(Stock.COINS));
         Assert.NotSame(order, window.GetComponentsInChildren<OrderItem>()[0].OrderVO);
+        // The next order, short of its materials, is cancelled: its slot reloads.
+        EconomySupport.Wait(1);
+        SystemSupport.Press(window, "CancelButton");
+        Assert.Equal(OrderItemVO.Reload, window.GetComponentsInChildren<OrderItem>()[0].OrderVO.state);
         SystemSupport.Press(window, "CloseButton");
         Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.ordersWindow));
     }
