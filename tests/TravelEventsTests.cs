@@ -336,8 +336,8 @@ public class TravelEventsTests
         SystemSupport.CloseWindows();
         var post = EconomySupport.Unit<Trade>();
         EconomySupport.Touch(EconomySupport.OnScreen(post));
-        SystemSupport.Opened<SimpleWindow>(WindowUtility.simpleWindow).CloseWindow();
-        SystemSupport.Opened<SingleWindow>(WindowUtility.constructWindow).Click();
+        SystemSupport.Press(SystemSupport.Opened<SimpleWindow>(WindowUtility.simpleWindow), "OkButton");
+        SystemSupport.Press(SystemSupport.Opened<SingleWindow>(WindowUtility.constructWindow), "upgradeButton");
         Assert.Equal(0, Stock.instance.GetMaterialCount(23));
         EngineLoop.RealTime = false;
         EconomySupport.Wait(61);
