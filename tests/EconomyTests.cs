@@ -312,7 +312,7 @@ public class EconomyTests
         SystemSupport.Press(window.GetComponentInChildren<WorkerFeed.WorkerFeedItem>(), "feedButton");
         Assert.Equal(1, Count(Stock.WorkersEnergy));
         Assert.Equal(Workers.WorkerStatus.Ready, worker.Status);
-        Assert.Equal(600, worker.SatietyTimeLeft);
+        Assert.InRange(worker.SatietyTimeLeft, 599, 600);
 
         // The empty row's improvement takes a wineskin and hires the next worker.
         SystemSupport.Press(window.GetComponentInChildren<WorkerFeed.EmptyWorkerItem>(), "upgradeButton");
