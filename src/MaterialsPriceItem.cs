@@ -90,7 +90,10 @@ public class MaterialsPriceItem : MonoBehaviour
 
     public void BuyButton()
     {
-        if (Stock.instance.GetMaterialCount(3) < materialData.Price[materialData.Price.Keys.FirstOrDefault()] * (count - Stock.instance.GetMaterialCount(sid)))
+        // Buys exactly the missing amount so stock reaches count.
+        int remains = count - Stock.instance.GetMaterialCount(sid);
+        int price = materialData.Price[materialData.Price.Keys.FirstOrDefault()] * remains;
+        if (Stock.instance.GetMaterialCount(3) < price)
         {
             WindowManager.instance.helper.OpenPurchaseWindow(3);
         }
@@ -104,10 +107,7 @@ public class MaterialsPriceItem : MonoBehaviour
                 Sid = sid.ToString()
             };
 
-            // Buys exactly the missing amount so stock reaches count.
-            int remains = count - Stock.instance.GetMaterialCount(sid);
-
-            Stock.instance.Take(3, materialData.Price[materialData.Price.Keys.FirstOrDefault()] * remains, d);
+            Stock.instance.Take(3, price, d);
             Stock.instance.Add(sid, remains);
         }
 

@@ -283,8 +283,8 @@ public class SystemTests
     // The player types a report and its address into the settings' report section and presses send.
     static void Send(SettingsWindow settings, string message, string email)
     {
-        SystemSupport.Submit(settings, "Message", message);
-        SystemSupport.Submit(settings, "Email", email);
+        SystemSupport.Type(settings, "Message", message);
+        SystemSupport.Type(settings, "Email", email);
         SystemSupport.Press(settings, "SendButton");
     }
 

@@ -45,10 +45,12 @@ public class EventDelegate
         if (m == null) return false;
         ParameterInfo[] parameters = m.GetParameters();
         object[] args = new object[parameters.Length];
-        for (int i = 0; i < args.Length; i++) args[i] = i < count ? mParameters[i].value : parameters[i].DefaultValue;
-        // An object given for a component parameter stands for its component of that type (OnSelectWindow(UIButton)).
-        for (int i = 0; i < count; i++)
+        for (int i = 0; i < args.Length; i++)
+        {
+            args[i] = i < count ? mParameters[i].value : parameters[i].DefaultValue;
+            // An object given for a component parameter stands for its component of that type (OnSelectWindow(UIButton)).
             if (args[i] is GameObject go && typeof(Component).IsAssignableFrom(parameters[i].ParameterType)) args[i] = go.GetComponent(parameters[i].ParameterType);
+        }
         m.Invoke(mTarget, args.Length == 0 ? null : args);
         return true;
     }

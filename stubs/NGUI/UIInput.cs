@@ -6,8 +6,6 @@ public class UIInput : MonoBehaviour
 {
     public UILabel label;
     public List<EventDelegate> onChange = new List<EventDelegate>();
-    /// <summary>Runs when the player submits the typed text (the return key).</summary>
-    public List<EventDelegate> onSubmit = new List<EventDelegate>();
 
     [SerializeField] private string mValue = "";
     [SerializeField] private string mDefaultText = "";
@@ -38,8 +36,6 @@ public class UIInput : MonoBehaviour
         get => mDefaultColor;
         set { mDefaultColor = value; UpdateLabel(); }
     }
-
-    public void Submit() => EventDelegate.Execute(onSubmit);
 
     private void UpdateLabel()
     {

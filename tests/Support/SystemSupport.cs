@@ -137,28 +137,22 @@ public static class SystemSupport
     /// <summary>A player's press on the shown button at that path under the object (the object itself for ""), as the UI kit delivers it: OnClick to the button's object.</summary>
     public static void Press(Component owner, string path = "")
     {
-        Transform button = path == "" ? owner.transform : owner.transform.Find(path);
-        Xunit.Assert.True(button != null && button.gameObject.activeInHierarchy, "no button " + path + " shown on " + owner.name);
-        button.gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+        Shown(owner, path).gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
     }
 
     /// <summary>A press on the top panel's entry: the button named after its ButtonManager property (openShop, openMap, ...).</summary>
     public static void PressPanel(string entry) => Press(UnityEngine.Object.FindObjectOfType<ButtonManager>(), entry);
 
-    /// <summary>A player's switch of the toggle at that path under the object.</summary>
-    public static void Toggle(Component owner, string path, bool value)
+    /// <summary>A player types the text into the shown input at that path under the object.</summary>
+    public static void Type(Component owner, string path, string text)
     {
-        Transform toggle = owner.transform.Find(path);
-        Xunit.Assert.True(toggle != null && toggle.gameObject.activeInHierarchy, "no toggle " + path + " shown on " + owner.name);
-        toggle.GetComponent<UIToggle>().value = value;
+        Shown(owner, path).GetComponent<UIInput>().value = text;
     }
 
-    /// <summary>A player types the text into the input at that path under the object and submits it.</summary>
-    public static void Submit(Component owner, string path, string text)
+    static Transform Shown(Component owner, string path)
     {
-        Transform input = owner.transform.Find(path);
-        Xunit.Assert.True(input != null && input.gameObject.activeInHierarchy, "no input " + path + " shown on " + owner.name);
-        input.GetComponent<UIInput>().value = text;
-        input.GetComponent<UIInput>().Submit();
+        Transform part = path == "" ? owner.transform : owner.transform.Find(path);
+        Xunit.Assert.True(part != null && part.gameObject.activeInHierarchy, "nothing shown at " + path + " on " + owner.name);
+        return part;
     }
 }
