@@ -407,14 +407,22 @@ public class EconomyTests
         var window = SystemSupport.Opened<StockWindow>(WindowUtility.stockWindow);
         EconomySupport.Wait(0.2f);
         StockItem Row(int sid) => window.GetComponentsInChildren<StockItem>().FirstOrDefault(row => row.ItemData?.ItemSid == sid);
-        // The material type's button lists wheat, sold one at a time for its cost of one coin, but not the flowers.
+        // The material type's button lists wheat, sold for its cost of one coin apiece, but not the flowers; its empty slots have no counter.
         SystemSupport.Press(window.GetComponentsInChildren<StockChooseItemTypeBtn>().Single(b => b.StockItemType == GameDataType.FoodPlants));
         Assert.Null(Row(65));
+        var empty = window.GetComponentsInChildren<StockItem>().First(row => row.ItemData == null);
+        Assert.False(empty.PlusBtn.gameObject.activeInHierarchy || empty.MinusBtn.gameObject.activeInHierarchy);
         Assert.Equal("1", Row(20).PriceCountLabel.text);
+        // Its counter goes up twice and down once, so two are sold.
+        SystemSupport.Press(Row(20), "SoldObject/PlusBtn");
+        SystemSupport.Press(Row(20), "SoldObject/PlusBtn");
+        SystemSupport.Press(Row(20), "SoldObject/MinusBtn");
+        Assert.Equal("2", Row(20).CountSoldLabel.text);
+        Assert.Equal("2", Row(20).PriceCountLabel.text);
         SystemSupport.Press(Row(20), "Button");
-        Assert.Equal(wheat - 1, Count(20));
-        Assert.Equal(coins + 1, Count(Stock.COINS));
-        Assert.Equal("x" + (wheat - 1), Row(20).CountInStock.text);
+        Assert.Equal(wheat - 2, Count(20));
+        Assert.Equal(coins + 2, Count(Stock.COINS));
+        Assert.Equal("x" + (wheat - 2), Row(20).CountInStock.text);
 
         // The stored flowers are placed on the island from the list of all.
         SystemSupport.Press(window.GetComponentsInChildren<StockChooseItemTypeBtn>().Single(b => b.StockItemType == GameDataType.All));

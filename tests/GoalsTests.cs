@@ -341,6 +341,15 @@ public class GoalsTests
         Assert.Equal(coins + 50, Stock.instance.GetMaterialCount(2));
         Assert.Equal(new[] { 1, 0 }, IngameAchievementManager.IngameAchievementSave[2].TakeLastReward);
         Assert.Equal("2/5", score.text);
+
+        var errors = EconomySupport.Errors();
+        var window = SystemSupport.Opened<SuperBank.SuperBankWindow>(WindowUtility.superRatingWindow);
+        SystemSupport.Press(window, "Tabs/" + SuperBank.BankTabsList.CollectionWindow);
+        rock.Collect();
+        SystemSupport.Press(window, "Tabs/" + SuperBank.BankTabsList.AchievementWindow);
+        Assert.Empty(errors);
+        Assert.Equal("3/5", score.text);
+        Assert.Equal("achstar", GoalsSupport.Field<GameObject>(item, "itemStarGrid").transform.GetChild(0).GetComponent<UISprite>().spriteName);
     }
 
     // Job 30: in-game achievements (achievement 2 counts the rocks that the player breaks)

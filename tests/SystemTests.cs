@@ -124,7 +124,7 @@ public class SystemTests
         string uid = User.instance.userID;
         Stock.instance.Add(20, 7);
         Assert.True(SaveManager.instance.SaveGame());
-        SystemSupport.WaitFor(() => (int?)SystemSupport.ServerSave(uid)?["stock"]["20"] == 12);
+        SystemSupport.WaitFor(() => SystemSupport.ServerSave(uid) is JsonData save && save.Keys.Contains("stock") && (int)save["stock"]["20"] == 12);
 
         JsonData local = SystemSupport.SavedUser();
         local["stock"]["20"] = 0;
