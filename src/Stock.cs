@@ -586,6 +586,11 @@ public class Stock : IStartManager, ISaveManager
 			return EncodeStock(workStock);
 		}
 
+		public Dictionary<int, int> GetGlobalStock()
+		{
+			return EncodeStock(globalStock);
+		}
+
 		/// <summary>
 		/// Despite the name, this decodes: it returns a new dictionary with plain counts, so
 		/// changes to it never reach the stock.
@@ -753,11 +758,7 @@ public class Stock : IStartManager, ISaveManager
 	public object GetSaveData()
 	{
 		// The user's save holds the global stock; the island's own goes to its world's islandStock.
-		WorldState currentWorldState = WorldManager.instance.worldState;
-		WorldManager.instance.worldState = WorldState.MAIN_WORLD;
-		var stock = GetStockByWorldState();
-		WorldManager.instance.worldState = currentWorldState;
-		return stock;
+		return sidAndCount.GetGlobalStock();
 	}
 }
 
