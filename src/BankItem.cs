@@ -266,10 +266,8 @@ public class BankItem : MonoBehaviour, IIapItem, IIapBonus
 
     private void ResetEffectStar()
     {
-        // Stopping by name only affects coroutines started by name; these were started from
-        // enumerators.
-        StopCoroutine("ChooseStarVariant");
-        StopCoroutine("EffectStarCor");
+        // Every coroutine on this tile is a star coroutine, so all of them are stopped here.
+        StopAllCoroutines();
         
         if (gameObject.activeSelf && NeedShine)
             StartCoroutine(ChooseStarVariant());
