@@ -102,6 +102,7 @@ public class BarterWantItem : MonoBehaviour
 		// Adds only the shortfall, read after the payment, so the stock ends at exactly the needed
 		// count.
 		Stock.instance.Add(this.sid, this.count - Stock.instance.GetMaterialCount(this.sid));
+		CheckButtonState();
 	}
 
 	public void onSearch()
