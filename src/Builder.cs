@@ -601,6 +601,7 @@ public class Builder : Unit, EventDrivenCore.IProduct
 	{
 		// lastCrafted follows crafted so the next queued recipe chains from the boosted time.
 		this.workTime -= boostTime;
+		this.finishTime -= boostTime;
 		this.crafted -= boostTime;
 		this.lastCrafted = this.crafted;
 		this.materialSampleQueue.TakeOffProductTime(boostTime);

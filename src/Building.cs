@@ -622,6 +622,7 @@ public class Building : Unit, EventDrivenCore.IProduct {
     /// </summary>
     public void TakeAwayProductLeftTime(int boostTime) {
         workTime -= boostTime;
+        finishTime -= boostTime;
         crafted -= boostTime;
         lastCrafted = crafted;
         materialSampleQueue.TakeOffProductTime(boostTime);
