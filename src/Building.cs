@@ -464,9 +464,9 @@ public class Building : Unit, EventDrivenCore.IProduct {
 
         TopPanelBridge.UIPanel.Refresh();
         this.DetachWorkers();
-        // Index 1 is the next queue slot, and Collect pays out every formula below
-        // currentQueueNumber. Only the first two queue entries are ever advanced here.
-        currentQueueNumber = 1;
+        // currentQueueNumber moves to the next queue slot, and Collect pays out every formula below
+        // currentQueueNumber.
+        currentQueueNumber++;
         // The next craft starts from this one's finish time, so queued crafts run back to back
         // even when finished offline.
         lastCrafted = finishTime;
@@ -562,14 +562,21 @@ public class Building : Unit, EventDrivenCore.IProduct {
             StatisticsCollector.AddToCraftsStatistic(this.sid, Int32.Parse(formulaId[0]));
         }//for
 
-        // The whole queue is cleared, so the else branch below never runs.
-        formulaId.Clear();
+        // Only the finished formulas are removed; any still queued keep the building producing.
+        for (int numberQueue = 0; numberQueue < currentQueueNumber; numberQueue++) {
+            formulaId.RemoveAt(0);
+        }
         currentQueueNumber = 0;
         if (formulaId.Count == 0) {
             crafted = 0;
             unitState = UnitState.None;
         } else {
             unitState = UnitState.Product;
+            // Take removed the marker, so the running craft gets a new one to collect it by.
+            _material = GameObject.Instantiate(PrefabsManager.instance.materialSampleQueue);
+            this.materialSampleQueue = _material.GetComponent<MaterialSampleQueue>();
+            materialSampleQueue.Create(this, formulaId[0], workTime);
+            this.UpdateMaterialSample();
         }
 
 		WorldManager.instance.UpdateUnit( replace.unitIsland.name, this );
