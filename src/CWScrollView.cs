@@ -56,9 +56,14 @@ public class CWScrollView : UIScrollView
 			}
 			else
 			{
-				// When a child is snapped into the centre, release skips the bounds spring and the
-				// finish events, leaving the motion to the centering.
-				if (centerOnChild) return;
+				// When a child is snapped into the centre, release skips the bounds spring and
+				// recenters instead, leaving the motion to the centering.
+				if (centerOnChild)
+				{
+					centerOnChild.Recenter();
+					if (mDragStarted && onDragFinished != null) { onDragFinished(); }
+					return;
+				}
 
 				if (restrictWithinPanel && mPanel.clipping != UIDrawCall.Clipping.None)
 				{
