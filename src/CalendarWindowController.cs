@@ -251,16 +251,18 @@ public class CalendarWindowController : MonoBehaviour
         {
             return;
         }
+        StatData statData = new StatData() { StatType = StatisticType.actions, Controller = "Calendar", Action = "open" };
+        // Currency 3 is charged before the item is granted; nothing is granted if Take fails.
+        if (Stock.instance.Take(3, CalendarItemHardPrice, statData) == false)
+        {
+            return;
+        }
         openedMonth[_currentMonth].Add(calendarItemId);
         int sid = GameData.GetModel<GameDataModel.CalendarDataModels>().GetCalendar(_currentMonth).Items[calendarItemId].Keys.First();
         int count = GameData.GetModel<GameDataModel.CalendarDataModels>().GetCalendar(_currentMonth).Items[calendarItemId][sid];
         Stock.instance.Add(sid, count);
         MakeFly(sid, itemTransform[calendarItemId - 1]);
         MakeParticles(itemTransform[calendarItemId - 1]);
-        StatData statData = new StatData() { StatType = StatisticType.actions, Controller = "Calendar", Action = "open" };
-        // Currency 3 is charged only after the item is granted, and the result of Take is not
-        // checked.
-        Stock.instance.Take(3, CalendarItemHardPrice, statData);
         CheckRewardAvailable();
     }
 
