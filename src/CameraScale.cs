@@ -54,8 +54,10 @@ public class CameraScale : MonoSingleton<CameraScale>
         }
    
         transform.position = cameraPosition;
-        // ScrollScale adds 1 before clamping, so a saved -8 loads as -7.
-        ScrollScale();
+        // The loaded depth is only clamped, so a saved -8 loads as -8.
+        ConstrainScale();
+        cameraControl.FindCameraSize();
+        CloudScale();
     }
     public void mobileScale()
     {
