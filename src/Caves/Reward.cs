@@ -26,8 +26,7 @@ namespace Caves
             this.count.text = count.ToString();
             this.percent = percent;
             UpdateProgressBar();
-            // These subscriptions are removed only in destroy; a Reward destroyed by other means
-            // stays subscribed.
+            // These subscriptions are removed in destroy and whenever the Reward is destroyed.
             CavesWindow.IncreaseRewardChance += UpdatePercent;
             CavesWindow.WindowCompleted += destroy;
         }
@@ -37,6 +36,12 @@ namespace Caves
             CavesWindow.IncreaseRewardChance -= UpdatePercent;
             CavesWindow.WindowCompleted -= destroy;
             Destroy(gameObject);
+        }
+
+        private void OnDestroy()
+        {
+            CavesWindow.IncreaseRewardChance -= UpdatePercent;
+            CavesWindow.WindowCompleted -= destroy;
         }
 
         private void UpdatePercent(int percent)
