@@ -25,6 +25,8 @@ public class CavesUnit : Unit, IProduct
 
     Dictionary<int, int> refBonus = new Dictionary<int, int>();
 
+    private static CavesUnit windowOwner;
+
     /// <summary>
     /// Level doubles as the "requirements done" flag: 1 means the window was completed and
     /// production may run, 0 means requirements are still open.
@@ -72,7 +74,7 @@ public class CavesUnit : Unit, IProduct
         Save(); 
         
         // A capacity of zero on a finite cave counts as unset, so it takes the configured value. A
-        // negative value stays, because Clicked sets -1 to mark an exhausted cave.
+        // negative value stays, because -1 marks an exhausted cave.
         if (!unitInfo.InfiniteCapacity && capacity == 0) 
         {
             
@@ -107,11 +109,13 @@ public class CavesUnit : Unit, IProduct
 
     private void WindowCompleted()
     {
+        if (windowOwner != this) return;
         isWindowCompleted = true;
     }
 
     private void SaveItem(int itemSid)
     {
+        if (windowOwner != this) return;
         UnitInfo.CompletedRequirements[itemSid] = 1;
         Save();
     }
@@ -188,8 +192,10 @@ public class CavesUnit : Unit, IProduct
         cantClick = true;
 
         this.productTime = productTime;
-        // Each StartWork call adds another handler. Tick and Product remove them, and Collect
+        // StartWork replaces any earlier handler. Tick and Product remove them, and Collect
         // calls StartWork again after Product has removed them.
+        UnixTime.OnServerTimeSync -= RefreshTime;
+        Timer.OnTick -= Tick;
         UnixTime.OnServerTimeSync += RefreshTime;
         Timer.OnTick += Tick;
     }
@@ -252,9 +258,9 @@ public class CavesUnit : Unit, IProduct
 
         
         // Material 2 is preferred as the icon. Otherwise the first rolled material is used, and
-        // First throws when nothing was rolled.
+        // material 2 stays when nothing was rolled.
         int material = 2;
-        if (!refBonus.Keys.Contains(2))
+        if (refBonus.Count > 0 && !refBonus.Keys.Contains(2))
         {
             material = refBonus.Keys.First();
         }
@@ -365,6 +371,7 @@ public class CavesUnit : Unit, IProduct
                 {"preview", unitInfo.Preview}
             };
             
+            windowOwner = this;
             WindowManager.instance.AddWindowToQueue(WindowUtility.cavesWindow, WindowPriority.Normal, data);
           
         }else if (unitState == UnitState.NeedCollect)
@@ -414,6 +421,7 @@ public class CavesUnit : Unit, IProduct
             if (capacity >= 0)
             {
                 capacity--;
+                if (capacity == 0) capacity = -1;
                 WorldManager.instance.UpdateUnit(replace.unitIsland.name,this);
                 // A cave marked Disappear deletes itself after its last collect, with a two-second
                 // delay so the reward animation can play.
