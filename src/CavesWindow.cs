@@ -113,14 +113,15 @@ public class CavesWindow : Window
         Stock.instance.Take(cavesData.activeBooster.material, cavesData.activeBooster.count);
         
         SaveBooster(cavesData.activeBooster);
+        var usedPercent = cavesData.activeBooster.percent;
         
         SelectNextBooster();
         
         InitializeBooster(cavesData);
         
-        // This passes the percent of the newly selected booster, not the one just used, while
-        // InitializeRewards counts the percents of boosters actually used.
-        IncreaseRewardChance(cavesData.activeBooster.percent);
+        // This passes the percent of the booster just used, as InitializeRewards counts the
+        // percents of boosters actually used.
+        IncreaseRewardChance(usedPercent);
     }
 
     /// <summary>
