@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// Routes a release to the component that handles the released object's tag. Each handler is looked
-/// up on this same GameObject, and unknown tags are ignored.
+/// up on the released GameObject, and unknown tags are ignored.
 /// </summary>
 public class ClickManager : MonoBehaviour
 {
@@ -19,19 +19,19 @@ public class ClickManager : MonoBehaviour
             case "ConfirmReplaceBar":
                 // GetComponent returns null when the component is missing, so the tag and the
                 // component must be on the same object.
-                GetComponent<ConfirmReplace>().MouseUp();
+                unit.GetComponent<ConfirmReplace>().MouseUp();
                 break;
             case "Cloud":
-                GetComponent<MaterialSample>().MouseUp();
+                unit.GetComponent<MaterialSample>().MouseUp();
                 break;
             case "ConstructConfirm":
-                GetComponent<ConstructConfirm>().MouseUp();
+                unit.GetComponent<ConstructConfirm>().MouseUp();
                 break;
             case "BonusItemResource":
-                GetComponent<BonusItemResource>().MouseUp();
+                unit.GetComponent<BonusItemResource>().MouseUp();
                 break;
             case "BonusItem":
-                GetComponent<BonusItem>().MouseUp();
+                unit.GetComponent<BonusItem>().MouseUp();
                 break;
         } 
 
