@@ -109,9 +109,9 @@ public class CollectionWindow : Window, SuperBank.IBankSection
             sharpScroll.SetToDefault();
         }
 
-        // Scrolling is enabled only with more than one full pair: 4 collections (2 pages) enable
-        // it, 3 collections (2 pages) do not.
-        scroll.enabled = collections.Count / 2 > 1;
+        // Scrolling is enabled whenever there is more than one page: 3 collections (2 pages) enable
+        // it, 2 collections (1 page) do not.
+        scroll.enabled = collections.Count > 2;
         // Same page total as ColectionContainersCount: 5 collections give ceil(2.5) = 3.
         pageCount = Mathf.CeilToInt(collections.Count / 2f);
         IsInitialize = true;
@@ -130,9 +130,9 @@ public class CollectionWindow : Window, SuperBank.IBankSection
     {
         var isAnyType = itemsSort.Any(item => item.IsCollected);
 
-        // Uses the same full-pair test as scroll.enabled, so arrows are hidden exactly when
+        // Uses the same page-count test as scroll.enabled, so arrows are hidden exactly when
         // dragging is disabled.
-        if (collections.Count / 2 <= 1)
+        if (collections.Count <= 2)
         {
             NGUITools.SetActive(prevButton, false);
             NGUITools.SetActive(nextButton, false);
