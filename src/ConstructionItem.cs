@@ -152,6 +152,7 @@ public class ConstructionItem : MonoBehaviour, ISortable
         SoundManager.Instance.PlaySingle("Click");
 
         // RefreshItem is subscribed so that the label updates after purchases made from a window.
+        Stock.OnStockUpdate -= RefreshItem;
         Stock.OnStockUpdate += RefreshItem;
 
         switch (sid)
