@@ -15,16 +15,16 @@ namespace Core.Territory.AdditionalEffects
 
         /// <summary>
         /// The start is truncated to int, then windArea.x by windArea.y cells are visited. There is
-        /// no bounds check. For example, start (30.7, 30) with area 20 covers x 30 to 49.
+        /// skipping of cells beyond the far grid edges. For example, start (30.7, 30) with area 20 covers x 30 to 49.
         /// </summary>
         public void MakeWind(Vector2 startPoint, Area windArea)
         {
             int startX = (int)startPoint.x;//X координата
             int startY = (int)startPoint.y;//Y координата
 
-            for (int x = startX; x < (startX + windArea.x); x++)//Находим ячейку x
+            for (int x = startX; x < (startX + windArea.x) && x < grid.GetLength(0); x++)//Находим ячейку x
             {
-                for (int y = startY; y < (startY + windArea.y); y++)//Находим ячейку y в ячейке x
+                for (int y = startY; y < (startY + windArea.y) && y < grid.GetLength(1); y++)//Находим ячейку y в ячейке x
                 {
                     IGridItem[] gridItems = grid[x, y].GetItems();//Получаем что там есть
                     foreach (IGridItem grindItem in gridItems)//вынимаем все объекты из ячейки
