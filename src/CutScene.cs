@@ -120,7 +120,7 @@ public class CutScene : MonoBehaviour
         arrowSpriteRenderer.material = MaterialManager.instance.fallingSpriteMaterial;
         arrowSpriteRenderer.sortingLayerName = "Cloud";
         // A very high order on the Cloud layer draws the arrow over other sprites on that layer.
-        arrowSpriteRenderer.sortingOrder = 33000;
+        arrowSpriteRenderer.sortingOrder = short.MaxValue;
         arrowSpriteRenderer.sprite = TutorialResources.instance.arrowSprite;
         // Pixels times 0.01 gives units. For example, a 128 px arrow gives 0.64, and with a sprite
         // top at 1.2 the arrow ends up at 1.2 + 0.5 + 0.64 = 2.34.

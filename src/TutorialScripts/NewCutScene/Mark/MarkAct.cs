@@ -46,7 +46,7 @@ namespace TutorialScripts.NewCutScene.Mark
             spriteRenderer.sortingLayerName = "OverCloud";
             // The "OverCloud" layer and a very high order keep the arrow above the scene. The
             // color starts fully transparent and the alpha tween fades it in.
-            spriteRenderer.sortingOrder = 33000;
+            spriteRenderer.sortingOrder = short.MaxValue;
             spriteRenderer.sprite = TutorialResources.instance.arrowSprite;
             spriteRenderer.color = Colors.HexToColor("0xFFFFFF00");
 
