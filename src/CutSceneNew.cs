@@ -86,7 +86,10 @@ public class CutSceneNew : BaseCutScene
             {
                 Debug.Log("сцена " + cutScene.ID + " действия закончились на старте действия");
             }
-            currentAct.OnComplete -= StartNext;
+            if (currentAct != null)
+            {
+                currentAct.OnComplete -= StartNext;
+            }
             parametersList.Clear();
             EndScene();
             return;
@@ -96,10 +99,11 @@ public class CutSceneNew : BaseCutScene
             currentAct.OnComplete -= StartNext;
         }
         // A step whose quest is already complete advances straight away. StartNext then recurses
-        // through StartAction before this call continues.
+        // through StartAction, and this call stops there.
         if (parametersList[currentAction].QID >= 0 && QuestManager.instance.IsComplete(parametersList[currentAction].QID))
         {
             StartNext();
+            return;
         }
         currentAct = null;
         // Re-checked because the recursive StartNext above can change currentAction.
