@@ -240,7 +240,7 @@ public class DailyQuestManager : MonoBehaviour
         {
             WindowManager.instance.AddWindowToQueue(WindowUtility.dailyQuestWindow, WindowPriority.Normal, null);
         }
-        else if(stage <= dailyQuestsData.Count)
+        else if(stage > 0 && stage <= dailyQuestsData.Count)
         {
             WindowManager.instance.AddWindowToQueue(WindowUtility.dailyQuestWindow, WindowPriority.Normal, null);
         }

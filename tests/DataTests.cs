@@ -115,7 +115,8 @@ public class DataTests
 
         // The others ask for their window on the click or, for those that pass it on, when the camera has panned to them.
         Assert.Equal("ShipWindow", Requested(Of(765).Clicked));
-        Assert.Equal("DailyQuestWindow", Requested(Of(999).Clicked));
+        // The daily quests' sender asks for no window while no stage runs (too few missions fit this player's level).
+        Assert.Null(Requested(Of(999).Clicked));
         Assert.Equal("PromotionWindow", Requested(Of(766).OpenWindow));
         Assert.Equal("ConstructWindow", Requested(Of(73).OpenWindow));
         Assert.Equal("ConstructWindow", Requested(Of(77).OpenWindow));
