@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using GameDataModel;
 using LitJson;
 
@@ -38,9 +39,9 @@ public class DuckShooterBonusDataParser
             DuckShooterBonus duckShooterBonu = new DuckShooterBonus();
 
             duckShooterBonu.Sid = int.Parse(socialPlatformname);
-            // The string goes through the culture-dependent float.Parse, e.g. "2.5" reads as 2.5
-            // under a dot-decimal culture.
-            duckShooterBonu.Time = float.Parse(helper.GetStringFromJson("time"));
+            // The string goes through float.Parse with the invariant culture, e.g. "2.5" reads as 2.5
+            // whatever the device culture.
+            duckShooterBonu.Time = float.Parse(helper.GetStringFromJson("time"), CultureInfo.InvariantCulture);
             duckShooterBonu.Sprite = helper.GetStringFromJson("preview");
             // Effect is the raw int from "effect"; its meaning is left to the caller.
             duckShooterBonu.Effect = helper.GetIntFromJson("effect");
