@@ -100,7 +100,7 @@ public class DuckShooterDuck : DuckShooterObject
 
         // The level's Speed is stored as a string and parsed here, so a value that is not a number
         // throws and the bird is never launched.
-        var levelSpeedIndex = float.Parse(MiniGameManager.instance.GetMiniGameData.duckShooterData.DuckShooterLevel[currentLevel].Speed);
+        var levelSpeedIndex = float.Parse(MiniGameManager.instance.GetMiniGameData.duckShooterData.DuckShooterLevel[currentLevel].Speed, System.Globalization.CultureInfo.InvariantCulture);
 
         var randomSide = Random.value < 0.5 ? -1 : 1;
         // Random.Range with ints excludes the maximum, so the size falls between 60 and 99.
@@ -219,6 +219,7 @@ public class DuckShooterDuck : DuckShooterObject
         transform.localPosition = new Vector3(START_BORDER_POSITION_X, Random.Range(MIN_BORDER_POSITION_Y, MAX_BORDER_POSITION_Y));
         animator.enabled = false;
         speed = 0;
+        isCanFly = false;
 
         if (!spawner.freeDuckShooterObjects.Contains(this))
         {
@@ -252,7 +253,7 @@ public class DuckShooterDuck : DuckShooterObject
         spawner.duckShooterObjectOnScreen.Clear();
         spawner.CheckDuckPosition();
 
-        if (spawner.duckShooterObjectOnScreen.Contains(this))
+        if (spawner.duckShooterObjectOnScreen.Contains(this) && currentFruit.GetComponent<CircleCollider2D>().enabled)
         {
             currentFruit.Shooted();
         }
