@@ -400,7 +400,7 @@ public class DuckShooterMainWindow : Window
     public void ResetGame()
     {
         currentTime = default;
-        currentLevel = miniGame.miniGameSave.level;
+        currentLevel = Mathf.Min(miniGame.miniGameSave.level, gameData.DuckShooterLevel.Count - 1);
         finalScore = default;
         RoundScore = default;
     }
