@@ -71,7 +71,7 @@ public class DuckShooterSpawner : MonoBehaviour
     private int SetObjectIndex()
     {
         // Picks a random prefab. Index 0 is counted as a duck and 1 as a goose; if the picked kind
-        // is used up, the other is taken. The index is returned whether or not any targets remain.
+        // is used up, the other is taken. The index is returned only while targets remain; otherwise -1.
         objectIndex = Random.Range(0, duckShooterObjects.Count);
         switch (objectIndex)
         {
@@ -95,7 +95,7 @@ public class DuckShooterSpawner : MonoBehaviour
         }
         else
         {
-            return objectIndex;
+            return -1;
         }
     }
     
