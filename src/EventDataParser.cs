@@ -83,10 +83,10 @@ public class EventDataParser
 							NeedMaterial _needMaterialGroup = new NeedMaterial();
 							_needMaterialGroup.Id = i;
 							_needMaterialGroup.RandomMaterial = new System.Collections.Generic.List<RandomMaterial>();
-							// The inner loop runs once per field of the resource group, and each
+							// The inner loop runs once per entry of the "material" array, and each
 							// pass reads index j of the "material", "from" and "to" arrays. The
 							// arrays are expected to line up with that count.
-							for(int j = 0; j < data["route"][keyRoutes]["chest"][keyChest]["openCond"]["resources"][i].Count; j++)
+							for(int j = 0; j < data["route"][keyRoutes]["chest"][keyChest]["openCond"]["resources"][i]["material"].Count; j++)
 							{
 								JsonData jsonRandomMaterial = data["route"][keyRoutes]["chest"][keyChest]["openCond"]["resources"][i];
 								parseHelper = new EventDataParserHelper(jsonRandomMaterial);
