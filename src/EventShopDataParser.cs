@@ -56,9 +56,8 @@ public class EventShopDataParser
 			}
 			EventShopDataItem _itemAll = new EventShopDataItem ();
 			_itemAll.Sid = int.Parse(keyMat);
-			// Reads the first price value by position, which is the 828 amount only when 828 is
-			// the first key of the price object.
-			_itemAll.Price = int.Parse(data["price"][0].ToString());
+			// Reads the price value stored under the 828 key of the price object.
+			_itemAll.Price = int.Parse(data["price"][(828).ToString()].ToString());
 			_itemAll.CountOnMap = parseHelper.GetIntFromJson("gcount");
 			_itemAll.Order = parseHelper.GetIntFromJson("order");
 			_dataObjAll.Items.Add(_itemAll);		
