@@ -163,7 +163,7 @@ public class FacebookManager : MonoBehaviour
         JsonWriter jw = new JsonWriter(sb);
         jw.WriteArrayStart();
 
-        JToken array = friendResult["data"];
+        JToken array = friendResult["data"] ?? new JArray();
         foreach (var toFriendData in from friendData in array.Select(CreateFriend)
             select new {fbData = friendData, facebookFriendContains = facebookFriends.ContainsKey(friendData.uid)}
             into a
@@ -206,9 +206,13 @@ public class FacebookManager : MonoBehaviour
 
         WWW www = new WWW(j["paging"]["next"].ToString());
         yield return www;
-        if (!String.IsNullOrEmpty(www.text))
+        if (String.IsNullOrEmpty(www.error) && !String.IsNullOrEmpty(www.text))
         {
             ParseFriend(www.text);
+        }
+        else
+        {
+            StartCoroutine(ReadNextFriend("{}"));
         }
     }
 
