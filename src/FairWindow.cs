@@ -174,7 +174,7 @@ public class FairWindow : Window
 		{
 			for (int i = 0; i < rows.Length; i++)
 			{
-				NGUITools.DestroyChildren(rows[i].transform);
+				Destroy(rows[i].gameObject);
 			}
 			rows = null;
 		}
