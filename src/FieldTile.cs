@@ -301,10 +301,15 @@ public class FieldTile : Unit, IHandCaller, IDuplicated, IProduct
             foreach (var pair in price)            
                 plantPrice.Add(pair.Key, pair.Value);
 
-            if (!Stock.instance.CheckMaterial(plantPrice))
+            Dictionary<int, int> plantNeed = new Dictionary<int, int>(plantPrice);
+            if (!WorldManager.instance.IsFriendWorld)
+                foreach (var pair in GameData.GetModel<GameDataModel.PlantDataModel>().GetPlant(int.Parse(paramsString)).Require)
+                    plantNeed[pair.Key] = (plantNeed.ContainsKey(pair.Key) ? plantNeed[pair.Key] : 0) + pair.Value;
+
+            if (!Stock.instance.CheckMaterial(plantNeed))
             {
                 bool shouldOpenExchangeWindow = false;
-                foreach (var pair in plantPrice)
+                foreach (var pair in plantNeed)
                 {
                     // A shortfall in material 2 gets its own hint and delayed purchase window.
                     // Other materials are only checked when material 2 is sufficient.
@@ -321,7 +326,7 @@ public class FieldTile : Unit, IHandCaller, IDuplicated, IProduct
                     }
                 }
                 if (!shouldOpenExchangeWindow)
-                    foreach (var pair in plantPrice)
+                    foreach (var pair in plantNeed)
                     {
                         if (pair.Key == 2)
                             continue;
