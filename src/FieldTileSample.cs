@@ -121,6 +121,14 @@ public class FieldTileSample : Cloud, IHandCaller {
 		Destroy(gameObject);
 	}
 
+	protected override void OnDestroy() {
+		base.OnDestroy();
+		Timer.OnTick -= Tick;
+		RaycastThrow.OnMouseDownEmpty -= this.MouseDown;
+		RaycastThrow.OnMouseDownUnit -= this.MouseDown;
+		RaycastThrow.OnMouseDownHand -= this.MouseDown;
+	}
+
 	private void SetProgress(float progress) {
 		float newProgress = Mathf.Clamp01(progress);
 		progressBar.SetProgress(newProgress);
