@@ -55,7 +55,7 @@ public class FlashUnitsReader : MonoBehaviour
             NullValueHandling = NullValueHandling.Ignore,
             Error = (o, e) =>
             {
-                Debug.Log("Deserialize error: " + e.ErrorContext.Error.InnerException.Message);
+                Debug.Log("Deserialize error: " + (e.ErrorContext.Error.InnerException ?? e.ErrorContext.Error).Message);
                 Debug.Log("Member: " + e.ErrorContext.Member.ToString());
                 Debug.Log("object: " + e.ErrorContext.OriginalObject.ToString());
                 e.ErrorContext.Handled = true;
