@@ -98,9 +98,8 @@ public class FoodPlant : Unit, IHandCaller
             {
                 target = plant;
             }
-            // A target whose crafted is zero is still replaced by any producing plant, since its
-            // comparison is made against the value zero.
-            if (plant.crafted > 0 && plant.crafted < target.crafted)
+            // A target whose crafted is zero is replaced by any producing plant.
+            if (plant.crafted > 0 && (target.crafted <= 0 || plant.crafted < target.crafted))
             {
                 target = plant;
             }
@@ -137,6 +136,7 @@ public class FoodPlant : Unit, IHandCaller
         // the full production length. Example: crafted 1000, Time 300, boost 100 gives crafted
         // 900, startTime 600.
         crafted -= boostTime;
+        workTime -= boostTime;
         startTime = crafted - UnitInfo.Time;
         upgrade = crafted;
         WorldManager.instance.UpdateUnit(replace.unitIsland.name, this);
