@@ -142,6 +142,7 @@ public class FoodPlantSample : Cloud, IHandCaller
 	/// </summary>
 	public override void FlyAway()
 	{
+		Timer.OnTick -= Tick;
 		if (point.x > 0)
 		{
 			point.x += 3;
@@ -293,6 +294,7 @@ public class FoodPlantSample : Cloud, IHandCaller
 	}
 
 	public void Take () {
+		Timer.OnTick -= Tick;
 		Destroy(gameObject);
 	}
 		
