@@ -113,9 +113,9 @@ public class FriendsPresenterNew : MonoBehaviour
 	private void initScroll()
 	{
 		UIGrid component = grid.GetComponent<UIGrid>();
-		foreach (Transform item in grid.transform)
+		for (int k = grid.transform.childCount - 1; k >= 0; k--)
 		{
-			Object.DestroyImmediate(item.gameObject);
+			Object.DestroyImmediate(grid.transform.GetChild(k).gameObject);
 		}
 		foreach (Transform item2 in component.transform)
 		{
