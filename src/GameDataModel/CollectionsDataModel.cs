@@ -136,7 +136,7 @@ public class CollectionDataParser
                 Reward = parser.GetDictIntFromJson("reward"),
                 Title = parser.GetStringFromJson("title"),
                 Visible = parser.GetIntFromJson("visible"),
-                Materials = materialCol[int.Parse(key)],
+                Materials = materialCol.ContainsKey(int.Parse(key)) ? materialCol[int.Parse(key)] : new List<int>(),
                 SearchParameters = parser.GetSearchParameters(),
             };
 
