@@ -100,6 +100,7 @@ namespace GameDataModel
                     _parameters.AddRange(markParameters.Cast<BaseParameters>().ToList());
                     _parameters.AddRange(walkParameteres.Cast<BaseParameters>().ToList());
                     _parameters.AddRange(highlightParameters.Cast<BaseParameters>().ToList());
+                    _parameters.AddRange(eventParameters.Cast<BaseParameters>().ToList());
                     // Sorts ascending by order, for example orders 3, 1, 2 become 1, 2, 3. This
                     // makes a new list instead of sorting in place.
                     _parameters = _parameters.OrderBy(p => p.order).ToList();
