@@ -18,9 +18,9 @@ namespace GameDataModel
 		{
 			FairDataParser cdp = new FairDataParser (jsonData ["storage"]);
 			
-			// Only the guest cache is reset, so fairDic built before a reparse keeps the old
-			// fairs.
+			// Both caches are reset so they are rebuilt from the new data.
 			smileDic = null;
+			fairDic = null;
 			fairList = cdp.GetFairData ();
 			smileList = cdp.GetSmiles ();
 		}
