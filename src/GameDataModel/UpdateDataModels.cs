@@ -66,14 +66,13 @@ namespace GameDataModel
         }
 
         /// <summary>
-        /// The result of the platform lookup is discarded, so this returns true for any known id.
+        /// Returns true only when the known id lists the Android platform.
         /// </summary>
         public bool IsUpdateEnable(string updateID)
         {
             if (_updateData.ContainsKey(updateID))
             {
-                _updateData[updateID].Social.Contains("Android");
-                return true;
+                return _updateData[updateID].Social.Contains("Android");
             }
 
             return false;
