@@ -81,11 +81,17 @@ public class GameEventManager : MonoBehaviour, IStartManager
 
     private bool CheckAccessToEvent()
     {
-        // Every configured world must match the current world name, so with two different worlds
-        // access is always denied. An empty Worlds map passes this check.
+        // One configured world must match the current world name. An empty Worlds map passes this check.
+        bool hasWorlds = false;
+        bool inWorld = false;
         foreach (KeyValuePair<int, int> kvp in GetEventData.eventData.Worlds)
-            if (kvp.Value.ToString() != WorldManager.instance.currentWorldName)
-                return false;
+        {
+            hasWorlds = true;
+            if (kvp.Value.ToString() == WorldManager.instance.currentWorldName)
+                inWorld = true;
+        }
+        if (hasWorlds && !inWorld)
+            return false;
 
         if (User.instance.userLevel < level)
             return false;
