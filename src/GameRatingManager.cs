@@ -27,6 +27,7 @@ public class GameRatingManager : MonoBehaviour, IStartManager, ISaveManager
     public Action OnGetRoom = null;
     public Action OnStockPush = null;
     private bool isPointRating = false;
+    private bool isRoomLookupFailed = false;
 
     public static GameRatingManager instance
     {
@@ -96,9 +97,9 @@ public class GameRatingManager : MonoBehaviour, IStartManager, ISaveManager
 
     private bool CheckAccessToRating()
     {
-        foreach (KeyValuePair<int, int> kvp in GetGameRatingData.gameRatingData.Worlds)
-            if (kvp.Value.ToString() != WorldManager.instance.currentWorldName)
-                return false;
+        if (GetGameRatingData.gameRatingData.Worlds.Any() &&
+            !GetGameRatingData.gameRatingData.Worlds.Any(kvp => kvp.Value.ToString() == WorldManager.instance.currentWorldName))
+            return false;
 
         if (User.instance.userLevel < GetGameRatingData.gameRatingData.Level)
             return false;
@@ -134,9 +135,12 @@ public class GameRatingManager : MonoBehaviour, IStartManager, ISaveManager
                 currentGameRatingId = GetGameRatingData.gameRatingData.Id;
 
             var saveData = SceneGameData.instance.userJsonFile["GameRatingSave"];
-            // An empty save leaves gameRatingSave empty, so the later First() calls throw.
+            // An empty save starts the current rating at 0.
             if (saveData.Keys.Count == 0)
+            {
                 saveData.Clear();
+                gameRatingSave.Add(GetGameRatingData.gameRatingData.Id, 0);
+            }
             Debug.Log("GameRating load save:" + LitJson.JsonMapper.ToJson(saveData));
 
             foreach (string key in saveData.Keys)
@@ -322,20 +326,28 @@ public class GameRatingManager : MonoBehaviour, IStartManager, ISaveManager
                 Debug.LogError(("request result of IdentifyCurrentUserToSomeRoom null"));
             }
         }
+        if (string.IsNullOrEmpty(currentRoomId))
+            isRoomLookupFailed = true;
     }
 
     /// <summary>
-    /// With no room id, this polls every 0.1 s with no timeout until findroom supplies one, so a
-    /// failed lookup leaves the wait window open.
+    /// With no room id, this polls every 0.1 s until findroom supplies one or the lookup fails,
+    /// in which case failure is reported to the leaderboard handler.
     /// </summary>
     IEnumerator GetAllRatingsOfCurrentRoom()
     {
         if (string.IsNullOrEmpty(currentRoomId))
         {
+            isRoomLookupFailed = false;
             GetRoomByFkFromServer();
-            while (string.IsNullOrEmpty(currentRoomId))
+            while (string.IsNullOrEmpty(currentRoomId) && !isRoomLookupFailed)
             {
                 yield return new WaitForSeconds(0.1f);
+            }
+            if (string.IsNullOrEmpty(currentRoomId))
+            {
+                LeaderboardGetDataEvent(false);
+                yield break;
             }
         }
 
@@ -440,6 +452,7 @@ public class GameRatingManager : MonoBehaviour, IStartManager, ISaveManager
 
     void GetRoomByFkFromServerWebRequest_RequestComplete(object sender, WebRequestResult e)
     {
+        bool isCreatingRoom = false;
         string s = e.resultString;
         Debug.Log(s);
         if (s != string.Empty && !WorldManager.instance.IsFriendWorld)
@@ -485,6 +498,7 @@ public class GameRatingManager : MonoBehaviour, IStartManager, ISaveManager
                         else
                         {
                             Debug.Log("CREATE NEW ROOM");
+                            isCreatingRoom = true;
                             IdentifyCurrentUserToSomeRoom();
                         }
                     }
@@ -504,6 +518,8 @@ public class GameRatingManager : MonoBehaviour, IStartManager, ISaveManager
         {
             SetButtonActive(false);
         }
+        if (!isCreatingRoom && string.IsNullOrEmpty(currentRoomId))
+            isRoomLookupFailed = true;
     }
 
     public void RatingStockPushWebRequest(int count)
