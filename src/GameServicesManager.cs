@@ -134,6 +134,12 @@ public class GameServicesManager : MonoBehaviour, ISaveManager
                 // dictionary.
                 achievementProgress.Add(int.Parse(key), int.Parse(achievementJson[key].ToString()));
             }
+
+            for (int i = 0; i < System.Enum.GetNames(typeof(AchievementType)).Length; i++)
+            {
+                if (!achievementProgress.ContainsKey(i))
+                    achievementProgress.Add(i, 0);
+            }
         }
         else
         {
@@ -332,6 +338,7 @@ public class GameServicesManager : MonoBehaviour, ISaveManager
                 catch
                 {
                     Debug.LogWarning("Dictionary achievementProgress not initialized");
+                    return;
                 }
 
                 break;
