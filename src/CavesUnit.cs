@@ -318,10 +318,10 @@ public class CavesUnit : Unit, IProduct
 
     public void ConfirmedSpeedUpByPercent(int boostTime)
     {
-        // Finish time and crafted both move earlier by the boost. RefreshTime reads crafted when
-        // the next server sync recomputes the remaining ticks.
+        // Finish time, crafted and the tick countdown all move earlier by the boost.
         finishTime -= boostTime;
         crafted -= boostTime;
+        productTime -= boostTime;
         upgrade = crafted;
         GenerateHudText(boostTime);
         WorldManager.instance.UpdateUnit(replace.unitIsland.name,this);

@@ -159,6 +159,7 @@ public class Golden : Unit, EventDrivenCore.IProduct
     {
         finishTime -= boostTime;
         crafted -= boostTime;
+        productTime -= boostTime;
         upgrade = crafted;
         GenerateHudText(boostTime);
         WorldManager.instance.UpdateUnit(replace.unitIsland.name, this);
@@ -217,11 +218,12 @@ public class Golden : Unit, EventDrivenCore.IProduct
     {
         if (!unitInfo.InfiniteCapacity)
         {
-            // Capacity below zero means the unit is spent: no reward is given and work is not
+            // Capacity at or below zero means the unit is spent: no reward is given and work is not
             // restarted.
-            if (capacity >= 0)
+            if (capacity > 0)
             {
                 --capacity;
+                if (capacity == 0) capacity = -1;
                 WorldManager.instance.UpdateUnit(replace.unitIsland.name, this);
                 if (capacity <= 0 && UnitInfo.Disappear)
                 {

@@ -117,10 +117,10 @@ public class WalkenGolden : Unit, IProduct
 
     public void ConfirmedSpeedUpByPercent(int boostTime)
     {
-        // Shortening crafted moves the production deadline earlier. The next server time sync
-        // recomputes productTime from crafted.
+        // Shortening crafted and the tick countdown moves the production deadline earlier.
         finishTime -= boostTime;
         crafted -= boostTime;
+        productTime -= boostTime;
         upgrade = crafted;
 
         GenerateHudText(boostTime);
