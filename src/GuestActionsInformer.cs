@@ -76,8 +76,11 @@ public class GuestActionsInformer : MonoBehaviour {
 
         timeLabel.gameObject.SetActive(switchTimer);
         leftLabel.gameObject.SetActive(!switchTimer);
-        // Subscribes on both on and off switches; OnTick unsubscribes itself before switching off.
-        Timer.OnTick += OnTick;
+        // Subscribes when switched on and unsubscribes when switched off.
+        if (switchTimer)
+            Timer.OnTick += OnTick;
+        else
+            Timer.OnTick -= OnTick;
     }
 
     private void OnGuestClick()
