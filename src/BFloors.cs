@@ -174,6 +174,12 @@ public class BFloors : Unit
 
     private void Timer_OnTick()
     {
+        // A destroyed building drops its tick handler and does nothing more.
+        if (this == null)
+        {
+            Timer.OnTick -= Timer_OnTick;
+            return;
+        }
         if (productTime > 0)
         {
             productTime--;

@@ -116,6 +116,12 @@ public class HFloors : Unit
 
     private void Timer_OnTick()
     {
+        // A destroyed building drops its tick handler and does nothing more.
+        if (this == null)
+        {
+            Timer.OnTick -= Timer_OnTick;
+            return;
+        }
         // A productTime of n needs n+1 ticks, because the reward is produced on the tick after the
         // count reaches 0.
         if (productTime > 0)
