@@ -128,7 +128,7 @@ public class HighlightUtil
     {
         
         var collider = target.GetComponent<Collider>();
-        var colliderType = collider.GetType();
+        var colliderType = collider != null ? collider.GetType() : null;
         if (collider is SphereCollider)
         {
             ResetSphereCollider(collider);
@@ -218,7 +218,7 @@ public class HighlightUtil
         }
         else
         {
-            markY = markObject.transform.position.y;
+            markY = 0f;
         }
         instantiateArrow = new GameObject();
         instantiateArrow.name = "MarkArrow";
