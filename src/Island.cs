@@ -623,7 +623,7 @@ public class Island : MonoBehaviour
     public bool IsThisGridIsOpen(int i, int j)
     {
         int mapId = grid[i, j].zoneId;
-        bool isThisID = openZones.Contains(mapId);
+        bool isThisID = openZones != null && openZones.Contains(mapId);
         return isThisID;
     }
 
