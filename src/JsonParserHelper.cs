@@ -341,6 +341,10 @@ public abstract class JsonParserHelper
                         obj.buy[i] = StringToInt(dataToSearch["mtower"][key]["type"]["kicks"]["buy"][i].ToString());
                         obj.bonus[i] = dataToSearch["mtower"][key]["type"]["kicks"]["bonus"][i].ToString();
                         obj.order[i] = StringToInt(dataToSearch["mtower"][key]["type"]["kicks"]["order"][i].ToString());
+                        if (dataToSearch["mtower"][key]["type"]["kicks"].Keys.Contains("limit"))
+                        {
+                            obj.limit[i] = StringToInt(dataToSearch["mtower"][key]["type"]["kicks"]["limit"][i].ToString());
+                        }
                     }
                 }
                 hFloorsKicksData.HFloorsKicksList.Add(obj);
