@@ -12,6 +12,7 @@ public class LocalGrid : MonoBehaviour
     private const int YDimension = 1;
     private Vector2 positionInGrid;
     private GridNode[,] _grid;
+    private MyPathNode[,] _pathGrid;
     private List<Vector2> _bottomBorders;
     private List<Vector2> _randomPositions;
 
@@ -20,7 +21,8 @@ public class LocalGrid : MonoBehaviour
     public void CreateGrid(Vector2 objectSize, Vector2 startPosition)
     {
         _grid = CreateNewGrid(objectSize);
-        aStar = new SpatialAStar<MyPathNode, object>(CreatePathGrid());
+        _pathGrid = CreatePathGrid();
+        aStar = new SpatialAStar<MyPathNode, object>(_pathGrid);
         this.positionInGrid = startPosition;
         IsInitialized = true;
     }
@@ -88,6 +90,7 @@ public class LocalGrid : MonoBehaviour
         if (this._grid.GetLength(0) <= node.X || this._grid.GetLength(1) <= node.Y) { return; }
 
         this._grid[node.X, node.Y].IsWall = isWall;
+        this._pathGrid[node.X, node.Y].IsWall = isWall;
     }
 
     private MyPathNode[,] CreatePathGrid()
