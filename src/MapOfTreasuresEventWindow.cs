@@ -174,7 +174,7 @@ public partial class MapOfTreasuresEventWindow : Window
 		tempTreasure++;
 		personageSprite.spriteName = "JoeIcoStop";
 		DisableTreasures();
-		if (tempTreasure >= routes.Count)
+		if (tempTreasure >= routes[tempRoute].treasures.Count)
 		{
 			NGUITools.SetActive(personageSprite.gameObject, false);
 			GameEventManager.instance.OnEndEvent -= EndEvent;
@@ -285,8 +285,8 @@ public partial class MapOfTreasuresEventWindow : Window
 		base.CloseWindow(CascadeClose);
 		mapOfTreasures.sprite2D = null;
 		Resources.UnloadAsset(loadedSprite);
-		// Only the start handler is removed here; OnEndEvent and MaterialsTakenEvent stay
-		// subscribed.
+		// The start and materials handlers are removed here; OnEndEvent stays subscribed.
 		GameEventManager.instance.OnStartEvent -= StartEvent;
+		MaterialsPriceWindow.MaterialsTakenEvent -= OnTravelContinue;
 	}
 }
