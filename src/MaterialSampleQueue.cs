@@ -18,6 +18,7 @@ public class MaterialSampleQueue : Cloud
     private Unit parentUnit;
     private int currentItemNumber = 0;
     private int leftTime;
+    private int lastAddedCount = 0;
     private int productTime;
     private bool isVisible = true;
 
@@ -55,6 +56,7 @@ public class MaterialSampleQueue : Cloud
             materialsInQueue[currentItemNumber].gameObject.SetActive(true);
         int materialSid = craftingFormula.Out;
         int materialCount = craftingFormula.Count;
+        int countBefore = materialsSid.Count;
         if(GameData.GetModel<MaterialsDataModel>().Contains(materialSid))
         {
             var material = GameData.GetModel<MaterialsDataModel>().GetMaterial(materialSid);
@@ -75,6 +77,7 @@ public class MaterialSampleQueue : Cloud
         }
         else
             Debug.LogError("MaterialDataModel doesn't containt sid: " + materialSid);
+        lastAddedCount = materialsSid.Count - countBefore;
         if (currentItemNumber != 0)
         {
             for (int i = 1; i < materialsInQueue.Count; i++)
@@ -125,8 +128,8 @@ public class MaterialSampleQueue : Cloud
     public void Take()
     {
         Dictionary<int, int> primaryMaterials = new Dictionary<int, int>();
-        // While the current item is still running, its last entry is left out of the payout.
-        int dec = leftTime <= 0 ? 0 : 1;
+        // While the current item is still running, its entries are left out of the payout.
+        int dec = leftTime <= 0 ? 0 : lastAddedCount;
         for (int i = materialsSid.Count - dec - 1; i >= 0; i--)
         {
             if (primaryMaterials.ContainsKey(materialsSid[i]))
