@@ -111,7 +111,9 @@ public class MaterialsPriceWindow: Window
 		}
 		
 		// Listeners get the sid passed in at open, raised only after every material was taken.
-		MaterialsTakenEvent(sid);
+		Action<int> handler = MaterialsTakenEvent;
+		if (handler != null)
+			handler(sid);
 		
 		CloseWindow();
 
