@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using GameDataModel;
 using UnityEngine;
 
@@ -41,7 +42,7 @@ public class AnnuityDataParser
                 position = (AnnuityPos)Enum.Parse(typeof(AnnuityPos), miniJasonData["position"].ToString()),
                 title = miniJasonData["title"].ToString(),
                 description = miniJasonData["description"].ToString(),
-                price = float.Parse(miniJasonData["price"].ToString()),
+                price = float.Parse(miniJasonData["price"].ToString(), CultureInfo.InvariantCulture),
 
                 bonus = parserHelper.GetDictIntFromJson("bonus"),
                 dailyBonus = parserHelper.GetDictIntFromJson("dailyBonus"),

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using GameDataModel;
 using LitJson;
 
@@ -42,9 +43,8 @@ public class DuckShooterBirdsDataParser
             // Storage keys must be numeric, or int.Parse throws and the whole parse stops.
             duckShooterBird.Sid = int.Parse(socialPlatformname);
             duckShooterBird.ScoreCount = helper.GetIntFromJson("pointsPrice");
-            // float.Parse uses the current culture, so the decimal separator in the data must
-            // match it.
-            duckShooterBird.Speed = float.Parse(helper.GetStringFromJson("fallingSpeed"));
+            // The data is read with the invariant culture, e.g. "1.5" reads as 1.5 on any device.
+            duckShooterBird.Speed = float.Parse(helper.GetStringFromJson("fallingSpeed"), CultureInfo.InvariantCulture);
             
             duckShooterBirds.Add(duckShooterBird);
         }

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using LitJson;
+using System.Globalization;
 
 public class OrdersJsonParserHelper : JsonParserHelper {
 
@@ -43,8 +44,8 @@ public class OrdersJsonParserHelper : JsonParserHelper {
 				ordersParameters.countTo							= int.Parse (jsonData ["items"]["count"][i]["to"].ToString ());
 				ordersParameters.materialEnergy						= int.Parse (jsonData ["items"]["mEnergy"][i].ToString ());
 				// Commas become dots so "1,5" parses as 1.5 under a dot-decimal culture.
-				ordersParameters.expCoof								= float.Parse (jsonData ["items"]["coefExp"][i].ToString ().Replace(",", "."));
-				ordersParameters.coinsCoof							= float.Parse (jsonData ["items"]["coefCent"][i].ToString ().Replace(",", "."));
+				ordersParameters.expCoof								= float.Parse (jsonData ["items"]["coefExp"][i].ToString ().Replace(",", "."), CultureInfo.InvariantCulture);
+				ordersParameters.coinsCoof							= float.Parse (jsonData ["items"]["coefCent"][i].ToString ().Replace(",", "."), CultureInfo.InvariantCulture);
 				ordersParameters.description						= jsonData ["items"]["description"][i].ToString ();
 				ordersParameters.tier								= int.Parse (jsonData ["items"]["difficult"][i].ToString ());
 				levelOrder.ordersParameters.Add (ordersParameters);
