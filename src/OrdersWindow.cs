@@ -276,6 +276,10 @@ public class OrdersWindow : Window
 
 	void UpdateRewardCounter()
 	{
+		if(_selectedItem == null)
+		{
+			return;
+		}
 		_CoinsRewardCountLabel.text = _selectedItem.OrderVO.coinsReward.ToString();
 		_ExpRewardCountLabel.text = _selectedItem.OrderVO.expReward.ToString();
 	}
@@ -400,6 +404,8 @@ public class OrdersWindow : Window
 
 		// The panel is only refreshed if the player still has this slot selected.
 		if(_selectedItem.OrderVO.order == item.OrderVO.order) {
+			// The slot now holds a new order, so the whole detail panel is rebuilt for it.
+			_selectedItem = null;
 			onItemSelect(item);
 		}
 	}
