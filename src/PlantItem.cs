@@ -112,8 +112,7 @@ public class PlantItem : UIDragDropItem, ISortable, IPressableItem
 
 	/// <summary>
 	/// -999 marks an argument as not given; without a sid nothing is set up. The unlock level
-	/// passed in is stored only at the end, so the lock check in this call still uses the earlier
-	/// unlockLevel.
+	/// passed in is stored before the lock check, so the check uses it.
 	/// </summary>
 	public void Initialization(int sid = -999, int level = -999, FieldTile pickedField = null)
 	{
@@ -146,6 +145,10 @@ public class PlantItem : UIDragDropItem, ISortable, IPressableItem
 			itemSprite.sprite2D = SpriteManager.instance.GetSprite(sidOut);
 			SpriteManager.MakeSpritePerfect(itemSprite, 70, 70);
 			NGUITools.CalculateNextDepth(base.gameObject);
+			if (level != -999)
+			{
+				unlockLevel = level;
+			}
 			if (unlockLevel > User.instance.userLevel)
 			{
 				isLock = true;
@@ -162,10 +165,6 @@ public class PlantItem : UIDragDropItem, ISortable, IPressableItem
 			}
 			// curPosX is recorded 0.2 world units left of the item.
 			curPosX = base.transform.position.x - 0.2f;
-			if (level != -999)
-			{
-				unlockLevel = level;
-			}
 		}
 	}
 
@@ -290,8 +289,9 @@ public class PlantItem : UIDragDropItem, ISortable, IPressableItem
 				iTween.MoveTo(itemSprite.gameObject, iTween.Hash("y", spriteInitialPosition.y, "x", spriteInitialPosition.x, "islocal", true, "time", 0.3f));
 				iTween.ScaleTo(itemSprite.gameObject, iTween.Hash("scale", Vector3.one, "time", 0.5f));
 			}
-			// Releasing before pressAndHoldDelay ends counts as a click and plants straight away.
-			if (RealTime.time < mDragStartTime)
+			// Releasing before pressAndHoldDelay ends counts as a click and plants straight away,
+			// unless the crop is locked.
+			if (RealTime.time < mDragStartTime && !isLock)
 			{
 				OnClick();
 			}
