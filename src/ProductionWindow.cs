@@ -363,11 +363,11 @@ public class ProductionWindow : Window
 
     public override void CloseWindow(bool CascadeClose = false)
     {
-        // If the window closes mid-animation, the speed-up is finished at once with gems taken,
-        // and the product is collected.
+        // If the window closes mid-animation, the speed-up is finished at once, with gems taken
+        // unless it was free, and the product is collected.
         if (isBoostAnim)
         {
-            ConfirmedSpeedUp(true);
+            ConfirmedSpeedUp(!isBoostFree);
             isBoostAnim = false;
             _pickedUnit.Collect();
             recipePanel.SwitchToRecipe(_pickedUnit.currentlySelectedFid);
@@ -546,6 +546,8 @@ public class ProductionWindow : Window
     public void SpeedUpFree()
     {
         SoundManager.Instance.PlaySingle("Click");
+        if (isBoostAnim)
+            return;
         StartCoroutine(afterSpeedUpCoro(free:true));
     }
 
@@ -563,6 +565,7 @@ public class ProductionWindow : Window
         // While this flag is set, recipe clicks are ignored. Closing the window completes the
         // speed-up right away instead of leaving it half-animated.
         isBoostAnim = true;
+        isBoostFree = free;
         float maxTimeToWait = 0.4f;
         float timeToWait = maxTimeToWait - maxTimeToWait * currentFilledAmount;
 
@@ -585,8 +588,14 @@ public class ProductionWindow : Window
         // taken when free is set.
         if (!free && _speedPriceCount > 1000)
         {
+            isBoostAnim = false;
             WindowManager.instance.helper.OpenConfirmWindow(3, _speedPriceCount,
-                CompareLeftTimeWithMinLT);
+                () =>
+                {
+                    CompareLeftTimeWithMinLT();
+                    if (_pickedUnit.unitState == Unit.UnitState.NeedCollect)
+                        _pickedUnit.Collect();
+                });
         }
         else
         {
@@ -883,6 +892,9 @@ public class ProductionWindow : Window
                 AchievementType.ProductPickaxes, "craft", itemCount, outSid
             );
         }                                                                                                                                              
+        if (formulaIdList.Count == 0)
+            return;
+        Timer.OnTick -= Tick;
         Timer.OnTick += Tick;
         recipePanel.SwitchToCraft(int.Parse(formulaIdList[0]));
         FillCraftPanel();
@@ -1095,6 +1107,7 @@ public class ProductionWindow : Window
     private ProductionItem FindTarget;
 
     bool isBoostAnim = false;
+    bool isBoostFree = false;
     //produintion item with the most state of visibility (always == 1)
     private ProductionItem _highlightedItem;
 }
