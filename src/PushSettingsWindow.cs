@@ -125,7 +125,7 @@ public class PushSettingsWindow : Window
         {
             // After the modulo below removes higher bits, the quotient shows whether bit i is set,
             // e.g. 10 % 8 = 2, then 2 / 2 = 1 for Harvest.
-            bool value = setting / i == 1;
+            bool value = setting / i % 2 == 1;
 
             switch(i)
             {
