@@ -159,8 +159,10 @@ public class QuestManager : MonoBehaviour
     currentQuestCompleteDelay = delay;
     foreach (var qId in changedQuests)
     {
-      // The indexer throws if qId was already removed from openQuests, for example when the same
-      // quest was completed earlier in this batch.
+      // A qId already removed from openQuests, for example when the same quest was completed
+      // earlier in this batch, is skipped.
+      if (!openQuests.ContainsKey(qId))
+        continue;
       var qData = openQuests[qId].missionAndCount;
       bool questIsComplete = true;
       List<int> keyList = new List<int>(qData.Keys);
@@ -464,6 +466,9 @@ public class QuestManager : MonoBehaviour
               break;
           }
 
+          if (!questDataDictionary.ContainsKey(serverQuestDataID))
+            questDataDictionary.Add(serverQuestDataID, new QuestItemData(UnixTime.instance.GetNowTime(), MissionAndCount, User.instance.userLevel));
+
           if (isProfit)
             newUpdateQuestsID.Add(serverQuestData.ID);
 
@@ -748,9 +753,9 @@ public class QuestManager : MonoBehaviour
         if (expired)
           continue;
 
-        // A timed quest that started after the last save is marked new and opened without checking
-        // its time window.
-        if (questData.timeStart > lastSaveTime)
+        // A timed quest that started after the last save and is within its time window is marked
+        // new and opened.
+        if (questData.timeStart > lastSaveTime && CheckQuestByTime(questKeyInt))
         {
           AddQuestToNewMarked(questKeyInt);
         }
@@ -814,9 +819,9 @@ public class QuestManager : MonoBehaviour
       if (questDataDictionary.ContainsKey(questId))
         continue;
 
-      // If a parent is recorded but not open, it is complete, so its unopened children are opened.
+      // If a parent is recorded as finished and not open, its unopened children are opened.
       // The same parent may be processed once for each such child.
-      if (questDataDictionary.ContainsKey(parentId) && !openQuests.ContainsKey(parentId))
+      if (questDataDictionary.ContainsKey(parentId) && questDataDictionary[parentId].finish > 0 && !openQuests.ContainsKey(parentId))
         OpenChildQuests(parentId);
     }
   }
