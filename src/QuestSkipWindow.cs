@@ -39,6 +39,7 @@ public class QuestSkipWindow : Window
 		btnLabel.text = Lang.localeDictionary["flash:1382952379751"];
 
 		notEnoug = new Dictionary<int, int>();
+		price = 0;
 
 		questId = qId;
 
@@ -65,8 +66,8 @@ public class QuestSkipWindow : Window
 			{
 				notEnoug.Add(mission.target[0], mission.need);
 			}
-			// price is never reset, so opening this same instance again adds to the previous
-			// total.
+			// price starts from zero on each opening and sums the skip price of every missing
+			// mission.
 			price = price + mission.skip;
 		}
 		
