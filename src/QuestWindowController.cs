@@ -34,8 +34,12 @@ public class QuestWindowController : Window
 	float cachedPosX;
 
     void Awake() {
-        // Subscribed in Awake but removed in OnDisable, so after the first disable the window no
-        // longer closes on quest completion unless Awake runs again.
+        // Subscribed in Awake and removed in OnDisable; OnEnable subscribes again after a disable.
+        QuestManager.OnQuestComplete += OnQuestComplete;
+    }
+
+    void OnEnable() {
+        QuestManager.OnQuestComplete -= OnQuestComplete;
         QuestManager.OnQuestComplete += OnQuestComplete;
     }
 
@@ -172,9 +176,8 @@ public class QuestWindowController : Window
         if (contentParams != null && contentParams.ContainsKey("highlight"))
         {
             highlightQuestId = Int32.Parse(contentParams["highlight"].ToString());
-            // pool is null until Initialization has run once, so a highlight on the very first
-            // open would throw here.
-            if (pool.Count > 0)
+            // pool is null until Initialization has run once.
+            if (pool != null && pool.Count > 0)
             {
                 pool.ResetPool();
             }
