@@ -53,6 +53,9 @@ public class RecipeItem : MonoBehaviour
 
 	private void RefreshRecipeItem()
 	{
+		_haveCount = Stock.instance.GetMaterialCount(sid);
+		_notEnoughCount = Mathf.Max(0, _needCount - _haveCount);
+		priceLabel.text = (_notEnoughCount * buyPrice).ToString();
 		haveNeedCountLabel.text = Stock.instance.GetMaterialCount(sid) + "/" + _needCount;
 		if (Stock.instance.CheckMaterial(sid, _needCount))
 		{
@@ -60,8 +63,8 @@ public class RecipeItem : MonoBehaviour
 		}
 		else
 		{
-			// _notEnoughCount is fixed at Initialization, so when stock changes only the label is
-			// updated and the price is not.
+			// _notEnoughCount is recomputed from the current stock above, so the price follows
+			// the label.
 			NGUITools.SetActive(buyButton, _notEnoughCount * buyPrice > 0);
 		}
 	}
