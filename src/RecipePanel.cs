@@ -180,7 +180,7 @@ public class RecipePanel : MonoBehaviour
 		var allIngred = recipeData.Items.Keys.ToList();
 		int ingredientsCounter = allIngred.Count;
 		
-		// Starts as the last key; once a Worker or Silver key is present it becomes the
+		// Starts as the last key; once a Worker or Silver key is present among several keys it becomes the
 		// second-to-last key, so the plus icon after the last shown ingredient stays hidden. With
 		// keys {A, B, Worker}, lastSid ends up as B.
 		int lastSid = allIngred[allIngred.Count - 1];
@@ -224,8 +224,8 @@ public class RecipePanel : MonoBehaviour
 			var value = price.Current.Value;
 			recipeItem.Initialization(sid, material, value);
 
-			if (allIngred.Contains((int) NonUiResource.MaterialSid.Worker) ||
-			    allIngred.Contains((int) NonUiResource.MaterialSid.Silver))
+			if (allIngred.Count > 1 && (allIngred.Contains((int) NonUiResource.MaterialSid.Worker) ||
+			    allIngred.Contains((int) NonUiResource.MaterialSid.Silver)))
 			{
 				lastSid = allIngred[allIngred.Count - 2];
 			}
