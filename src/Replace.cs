@@ -948,10 +948,10 @@ public class Replace : MonoBehaviour, IClickable
                     if (curUnit == null)
                         continue;
 
-                    // Returns rather than continues, so one failed check stops the search for all
-                    // remaining cells.
-                    if(UnitWalk == null)
-                        return;
+                    // Units without a walk component are skipped, and the search goes on.
+                    var curWalk = curUnit.GetComponent<Walk>();
+                    if(curWalk == null)
+                        continue;
 
 					WalkenGolden goldenWalk = curUnit.GetComponent<WalkenGolden> ();
 					if (goldenWalk != null && !goldenWalk.canWalk) {
@@ -987,9 +987,9 @@ public class Replace : MonoBehaviour, IClickable
                         int offsetPosition = 3;
                         walkCenter = new Vector2(walkCenter.x + offsetPosition, walkCenter.y + offsetPosition);
                     }
-                    var newPosition = UnitWalk.FindEmptySpace(itemFloorPosition, walkCenter, searchAround);
-                    UnitWalk.StopWalk();
-                    UnitWalk.WalkToAndStay(newPosition);
+                    var newPosition = curWalk.FindEmptySpace(itemFloorPosition, walkCenter, searchAround);
+                    curWalk.StopWalk();
+                    curWalk.WalkToAndStay(newPosition);
                 }
             }
         }
@@ -1590,6 +1590,10 @@ public class Replace : MonoBehaviour, IClickable
                     }
                 }
             }
+        }
+        else
+        {
+            canPlace = false;
         }
 
         ReplacedUnitColoring(canPlace);
