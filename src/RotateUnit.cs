@@ -315,7 +315,8 @@ public class RotateUnit : IPanelEvents
         UnitsManager.instance.InvokedOnAllUnitsLoad -= this.FirstInit;
         this.LoadData();
         this.FlipAllChilds(true);
-        this.FlipCollider();
+        if (this._curRotate == -1)
+            this.FlipCollider();
         this.LoadLength();
     }
 }
