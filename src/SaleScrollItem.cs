@@ -184,14 +184,17 @@ public class SaleScrollItem : MonoBehaviour, ISortable
     }
 
     /// <summary>
-    /// Follows corrected server time. Assumes the offer is still in _offers, since the indexer
-    /// throws otherwise.
+    /// Follows corrected server time. If the offer is no longer in _offers, leftTime keeps its
+    /// value.
     /// </summary>
     private void RefreshTime()
 	{
 		ActionData promo = SalesManager.Instance.GetPromo(sid);
 		int duration = (int)promo.duration;
-		leftTime = SalesManager.Instance._offers[sid + "_" + actType].startTime + TimeExtensions.TimeExtensions.HoursToSeconds(duration) - UnixTime.instance.GetNowTime();
+		if (SalesManager.Instance._offers.ContainsKey(sid + "_" + actType))
+		{
+			leftTime = SalesManager.Instance._offers[sid + "_" + actType].startTime + TimeExtensions.TimeExtensions.HoursToSeconds(duration) - UnixTime.instance.GetNowTime();
+		}
 	}
 
 	/// <summary>
