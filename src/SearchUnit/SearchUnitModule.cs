@@ -265,10 +265,9 @@ namespace SearchUnit
 
                         foreach (FieldTile tile in listUnits)
                         {
-                            // matSid must parse as an int whenever a field tile is reached; an
-                            // empty string throws here. A tile already producing the material is
-                            // preferred.
-                            if (tile.outSid == int.Parse(matSid))
+                            // A non-empty matSid must parse as an int; an empty one skips this
+                            // check. A tile already producing the material is preferred.
+                            if (!string.IsNullOrEmpty(matSid) && tile.outSid == int.Parse(matSid))
                             {
                                 searchResult = new UnitSearchResult();
                                 searchResult.unit = tile;
