@@ -33,6 +33,8 @@ public class SectionEnergy : Window, IBankSection {
     public void Initialization(string view, string message = "")
 	{
         NGUITools.SetActive(this.messageBox, false);
+        SetCharacterSprite();
+        ShowHideMessageBox(message);
         data = GameData.GetModel<GameDataModel.EnergyDataModel>().GetAllEnergyData();
 		int idx = 0;
 		int skipped = 0;
