@@ -12,8 +12,8 @@ public class SessionStatisticCollector : IStatisticCollector
 
     public void StartCollect()
     {
-        // Each server sync overwrites the stored start, so a session runs from the latest sync to
-        // the next statistics take.
+        // Each server sync overwrites the stored start, so a session runs from the latest sync or
+        // statistics take to the next statistics take.
         UnixTime.OnServerTimeSync += StartSession;
         StatisticsCollector.OnTakeStatistic += OnTakeStatistic;
     }
@@ -39,6 +39,7 @@ public class SessionStatisticCollector : IStatisticCollector
         // Zero start means no session recorded yet; non-positive lengths, e.g. end 100 start 150,
         // are dropped.
         if (start == 0 || lastSessionTime <= 0) return;
+        PrefsManager.SetObj(PrefsTypes.SessionStart, end);
         SendStat();
     }
 
