@@ -105,11 +105,20 @@ namespace SettlersEngine
         public void Update(T item)
         {
             int c = InnerList.Count;
-            while (item.Index - 1 >= 0 && OnCompare(item.Index - 1, item.Index) > 0)
-                SwitchElements(item.Index - 1, item.Index);
+            while (item.Index > 0 && OnCompare((item.Index - 1) / 2, item.Index) > 0)
+                SwitchElements((item.Index - 1) / 2, item.Index);
 
-            while (item.Index + 1 < c && OnCompare(item.Index + 1, item.Index) < 0)
-                SwitchElements(item.Index + 1, item.Index);
+            while (true)
+            {
+                int p = item.Index, s = p, l = 2 * p + 1, r = 2 * p + 2;
+                if (l < c && OnCompare(l, s) < 0)
+                    s = l;
+                if (r < c && OnCompare(r, s) < 0)
+                    s = r;
+                if (s == p)
+                    break;
+                SwitchElements(s, p);
+            }
         }
 
         /// <summary>
