@@ -228,7 +228,7 @@ public class ShopItem : MonoBehaviour
     {
         // The button stays visible for level-locked items so they can be opened with premium
         // currency.
-        NGUITools.SetActive(Button.gameObject, ItemData.IsAvailableByCount && ItemData.IsAvailableByLevel);
+        NGUITools.SetActive(Button.gameObject, ItemData.IsAvailableByCount);
 
         if (!Button.gameObject.activeSelf)
             return;
