@@ -183,7 +183,7 @@ public class ShopItemData
         }
         
         // Any price table found earlier wins over the leveled shop unit cost.
-        if (priceDict != null)
+        if (priceDict != null && priceDict.Count > 0)
         {
             currency = priceDict.FirstOrDefault().Key;
             price = priceDict[currency];
