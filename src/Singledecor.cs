@@ -133,6 +133,7 @@ public class Singledecor : Unit {
 		GameDataModel.CraftingData craftInfo = GameData.GetModel<GameDataModel.CraftingDataModels>().GetCrafting(int.Parse(formulaId[currentQueueNumber]));
 		int productTime = craftInfo.Time;
 
+        finishTime = UnixTime.instance.GetNowTime() + productTime;
         workTime = finishTime - UnixTime.instance.GetNowTime();
 		if (workTime <= 0)
 			workTime = 0;
@@ -372,7 +373,11 @@ public class Singledecor : Unit {
 				SoundManager.Instance.PlaySingle("FinishBuilding");
 				Upgrade();
 				upgrade = UnixTime.instance.GetNowTime();
-				GetComponentInChildren<ConstructConfirm>().CompleteProduct();
+				ConstructConfirm confirm = GetComponentInChildren<ConstructConfirm>();
+				if (confirm != null)
+				{
+					confirm.CompleteProduct();
+				}
 
 				break;
 			case UnitState.Product:
@@ -380,7 +385,11 @@ public class Singledecor : Unit {
 				finishTime -= workTime;
                 crafted -= workTime;
                 workTime = 0;
-				materialSampleQueue.Finish();
+				materialSampleQueue = GetComponentInChildren<MaterialSampleQueue>();
+				if (materialSampleQueue)
+				{
+					materialSampleQueue.Finish();
+				}
 				WorldManager.instance.UpdateUnit(replace.unitIsland.name, this);
 
 				Product();
