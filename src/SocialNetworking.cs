@@ -67,7 +67,7 @@ public class SocialNetworking : MonoBehaviour {
 
     public void GetSyncInfoFromServerWebRequest(Hashtable h) {
         StopCoroutine ("GetFKCoroutine");
-        StartCoroutine (GetFKCoroutine ());
+        StartCoroutine ("GetFKCoroutine");
     }
 
     /// <summary>
@@ -483,8 +483,14 @@ public class SocialNetworking : MonoBehaviour {
             JsonData giftsReceived = userDataGifts["user"]["adminGift"];
             for (int i = 0; i < giftsReceived.Count; i++) {
                 foreach (string key in giftsReceived[i].Keys) {
-                    // A sid repeated across gift entries throws on Add.
-                    giftDictionary.Add(int.Parse(key), int.Parse(giftsReceived[i][key].ToString()));
+                    // A sid repeated across gift entries has its counts summed.
+                    int sid = int.Parse(key);
+                    int count = int.Parse(giftsReceived[i][key].ToString());
+                    if (giftDictionary.ContainsKey(sid)) {
+                        giftDictionary[sid] += count;
+                    } else {
+                        giftDictionary.Add(sid, count);
+                    }
                 }
             }
         }
