@@ -175,7 +175,12 @@ public class SpawnManager : MonoBehaviour
     private void SpawnUnit(int sid, Island island, Vector2 pos, Vector2 size)
     {
         Debug.Log("Spawn unit " + sid + " to " + pos.ToString());
-        UnitsCreator.CreateUnit(sid, pos, OnUnitSpawn);
+        UnitsCreator.CreateUnit(sid, pos, unit =>
+        {
+            unit.replace.SetToPosition(unit.replace._positionInGrid, island);
+            WorldManager.instance.UpdateUnit(island.islandName, unit);
+            unit.gameObject.GetComponent<ISpawnable>().SpawnInit();
+        });
     }
 
     private void OnUnitSpawn(Unit unit)
