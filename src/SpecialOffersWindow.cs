@@ -69,8 +69,8 @@ public class SpecialOffersWindow : Window, SuperBank.IBankSection
         foreach (var action in actions)
         {
             var actionSave = GetActionSave(action.ID);
-            // GetActionSave returns null for an unarchived id, which makes this throw.
-            if (actionSave.buyed)
+            // GetActionSave returns null for an unarchived id, and such actions are skipped.
+            if (actionSave == null || actionSave.buyed)
             {
                 continue;
             }
