@@ -59,6 +59,7 @@ public class SpeedWindowExtended : Window
 		this.finishTime = finishTime;
 		unitInfo = GameData.GetModel<GameDataModel.StorageDataModel>().GetData(pickedUnit.sid);
 		NGUITools.SetActive(clickButton, true);
+		UpdateWindow();
 		// Price is 1 for a total span up to one hour (3600 s) and 2 beyond, e.g. 1800 s costs 1,
 		// 7200 s costs 2.
 		speedPriceCount = (finishTime - startTime <= 3600) ? 1 : 2;
@@ -115,7 +116,6 @@ public class SpeedWindowExtended : Window
 
         CheckAds();
 
-		UpdateWindow();
 
 		// Units whose storage data has SpeedUp 0 get no pay or ad button, and the frame shrinks to
 		// fit.
@@ -646,7 +646,8 @@ public class SpeedWindowExtended : Window
 	/// </summary>
 	public override void RefreshTime() {
 
-        CheckAds();
+        if (unitInfo.SpeedUp != 0)
+            CheckAds();
 
 		allTime = finishTime - startTime;
 
