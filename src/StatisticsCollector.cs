@@ -320,10 +320,18 @@ using UnityEngine.Purchasing;
             bool check = NetworkManager.checkInternetQuick();
             // Skipped while AddToStat is editing the counters, offline, or with no logged day.
             if (!check || _isBusy || _statLog.Count <= 0)
+            {
+                _sendStatistics = false;
                 return;
+            }
 
+            // The stored counters belong to the last day saved with them.
+            string savedLog = PrefsManager.GetObj(PrefsTypes.StatisticsLog).ToString();
             foreach (int logentry in _statLog)
             {
+                if (logentry.ToString() != savedLog.Split(',').Last())
+                    continue;
+
                 // Если данных по статистике нет, то делать нечего
                 if (string.IsNullOrEmpty(PrefsManager.GetObj(PrefsTypes.CurStatLog).ToString()))
                     continue;
@@ -344,7 +352,10 @@ using UnityEngine.Purchasing;
                     
                 // Отправка запросов на сервер
                 SendQueueToServer(queue);
+                if (queue.Count > 0)
+                    return;
             }
+            _sendStatistics = false;
         }
 
         private void SendQueueToServer(List<Dictionary<string, string>> queueDataToSend)
