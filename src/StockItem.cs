@@ -288,7 +288,10 @@ public class StockItem : MonoBehaviour
     {
         CantSoldLabel.text = Lang.localeDictionary["flash:1506504182608"];
         if (WantSoldCount > 1)
+        {
             WantSoldCount = 1;
+            UpdatePriceContainer();
+        }
     }
 
     private void UpdateCoutLabel()
