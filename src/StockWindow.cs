@@ -780,6 +780,7 @@ public class StockWindow : Window
 
 	#region search
 	private bool _searchIsActive;
+	private float _searchDefaultAlpha = -1f;
 
 	public void SwitchSearch()
 	{
@@ -795,10 +796,14 @@ public class StockWindow : Window
 				_searchInput.value = string.Empty;
 				_searchInput.label.text = string.Empty;
 				_searchInput.defaultText = Lang.localeDictionary["flash:1494511754351"];
+				if (_searchDefaultAlpha < 0f)
+				{
+					_searchDefaultAlpha = _searchInput.defaultColor.a;
+				}
 				_searchInput.defaultColor = new Color(_searchInput.defaultColor.r ,
 					_searchInput.defaultColor.g ,
 					_searchInput.defaultColor.b ,
-					_searchInput.defaultColor.a / 2);
+					_searchDefaultAlpha / 2);
 			});
 		}
 
