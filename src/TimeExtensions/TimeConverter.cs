@@ -95,7 +95,7 @@ public class TimeConverter : MonoBehaviour {
 			// Days here are floored, unlike timeToDays, and the remainder is passed on to
 			// timeToCuts.
 			str = hours/24 + " " + Lang.localeDictionary["flash:1382952379727"];
-			time -= hours.HoursToSeconds();
+			time -= (hours / 24 * 24).HoursToSeconds();
 
 			// A remainder of zero still appends the "0 seconds" text that timeToCuts returns for
 			// zero.
