@@ -204,15 +204,20 @@ public class ToolTipManager : MonoBehaviour
     public void HideToolTip()
     {
         if (tip != null)
+        {
+            tip.DestroyEvent -= destroyHandler;
             Destroy(tip.gameObject);
+            tip = null;
+            if (OnHide != null)
+                OnHide();
+        }
     }
     
     private void destroyHandler(object sender, EventArgs e)
     {
         if (OnHide != null)
             OnHide();
-        // tip is cleared only in the destroy event, so after HideToolTip it stays non-null until
-        // the object is actually destroyed.
+        // tip is cleared here when the tooltip destroys itself; HideToolTip clears it directly.
         tip = null;
     }
 }
