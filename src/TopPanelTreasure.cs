@@ -825,6 +825,11 @@ public class PurchaseItem : MonoBehaviour, ISortable
 		this.speedUpLabel.text = Lang.localeDictionary["flash:1548925162525"];
 	}
 
+	private void OnDestroy()
+	{
+		Timer.OnTick -= this.Timer_OnTick;
+	}
+
 	/// <summary>
 	/// Reads only the first price entry. A price of 0 marks the ad-rewarded item, whose
 	/// availability is driven by a stored next-allowed time. Any failure reading the price falls
