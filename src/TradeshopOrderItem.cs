@@ -234,10 +234,10 @@ public class TradeshopOrderItem : MonoBehaviour {
 		j = j["data"]["slot"];
 		int sid = int.Parse(j["sid"].ToString());
 		int count = int.Parse(j["count"].ToString());
-		int sid2 = int.Parse(j["sid"].ToString());
+		int sid2 = this.cost[number];
 		
 		Stock.instance.Take(sid, count);
-		// Adds to material 2, using the "sid" value as the amount.
+		// Adds to material 2, using the slot's sale price as the amount.
 		Stock.instance.Add(2, sid2);
 		
 		NGUITools.SetActive(this.sellButton[number], false);
