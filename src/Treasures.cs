@@ -72,7 +72,7 @@ public class Treasures : MonoBehaviour {
 			}
 		}
 		// The additional items are appended into main.Items itself, not into a copy.
-		if (needAdditional) {
+		if (needAdditional && additional != null) {
 			main.Items.AddRange (additional.Items);
 		}
 		List<TreasuresItemVO> result = new List<TreasuresItemVO>();
@@ -135,8 +135,8 @@ public class Treasures : MonoBehaviour {
 				randomSids.Add (kvp.Key);
 			}
 			int index = UnityEngine.Random.Range (0, randomSids.Count);
-			// Add throws if that material id is already a key in bonus.
-			bonus.Add (randomSids[index], main.RandomMaterial [randomSids [index]]);
+			// The amount is summed onto any count that material id already has in bonus.
+			bonus [randomSids [index]] = (bonus.ContainsKey (randomSids [index]) ? bonus [randomSids [index]] : 0) + main.RandomMaterial [randomSids [index]];
 			result.Add (new TreasuresItemVO (randomSids [index], main.RandomMaterial [randomSids [index]]));
 		}
 		
