@@ -146,6 +146,13 @@ public class Tribute : Unit, EventDrivenCore.IProduct {
     /// </summary>
     void Tick()
     {
+        if (this == null)
+        {
+            UnixTime.OnServerTimeSync -= RefreshTime;
+            Timer.OnTick -= Tick;
+            return;
+        }
+
         if (productTime > 0)
         {
             productTime--;
