@@ -7,6 +7,7 @@ public class TutorialHero : MonoBehaviour
 
     void OnEnable()
     {
+        animator = GetComponent<Animator>();
     }
 
     public void StandUp()
