@@ -221,13 +221,14 @@ public class TutorialRaycastThrow : MonoBehaviour
                 return;
             }
 
-            // Down needs a TutorialUnit on the object or a parent. MouseDown, however, goes to
-            // IClickable and ITutorialUnit on clickObject itself.
+            // Down needs a TutorialUnit on the object or a parent. MouseDown goes to that unit
+            // and to the IClickable on the object or a parent.
             ITutorialUnit tutUnit = clickObject.GetComponent<TutorialUnit>() ?? clickObject.GetComponentInParent<TutorialUnit>();
             if (tutUnit == null) return;
 
-            clickObject.GetComponent<IClickable>().MouseDown();
-            clickObject.GetComponent<ITutorialUnit>().MouseDown();
+            IClickable clickable = clickObject.GetComponent<IClickable>() ?? clickObject.GetComponentInParent<IClickable>();
+            clickable.MouseDown();
+            tutUnit.MouseDown();
         }
         else if (InputController.GetUp)
         {
@@ -252,7 +253,8 @@ public class TutorialRaycastThrow : MonoBehaviour
             if (clickObject.GetComponentInChildren<Replace>(true) == null)
                 tutUnit.MouseUp();
 
-            clickObject.GetComponent<IClickable>().MouseUp();
+            IClickable clickable = clickObject.GetComponent<IClickable>() ?? clickObject.GetComponentInParent<IClickable>();
+            clickable?.MouseUp();
 
             // Cleared so that an up without a fresh down does nothing.
             clickObject = null;
