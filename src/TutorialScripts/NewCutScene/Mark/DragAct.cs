@@ -168,13 +168,14 @@ namespace TutorialScripts.NewCutScene.Mark
         public IEnumerator Rewind()
         {
             yield return new WaitForSeconds(QuestManager.instance.currentQuestCompleteDelay);
+            if (pointWasAchieved)
+                yield break;
             if (CutSceneNew.CurrentScene != null && dragParams.rewind)
             {
                 CutSceneNew.CurrentScene.Rewind(dragParams.rewindNum);
             }
 
-            // If the point was reached during the wait, this act is kept, although the rewind
-            // above may already have run.
+            // If the point was reached during the wait, this act is kept and no rewind runs.
             if (pointWasAchieved)
                 yield break;
 
