@@ -21,7 +21,7 @@ namespace TutorialScripts.NewCutScene.MarkUI
 
             UISprite mSprite = parameters.Target.GetComponentInChildren<UISprite>();
 
-            // With no UISprite on the target, no arrow is shown and this step never signals
+            // With no UISprite on the target, no arrow is shown, but this step still signals
             // sequence completion.
             if (mSprite != null)
             {
@@ -33,6 +33,10 @@ namespace TutorialScripts.NewCutScene.MarkUI
                 instantiateArrow.transform.eulerAngles = new Vector3(0, 0, (parameters as MarkUIParameters).Rotation);
 
                 PunchPosition();
+            }
+            else
+            {
+                this.StartCoroutine(onPunchComplete());
             }
         }
 
