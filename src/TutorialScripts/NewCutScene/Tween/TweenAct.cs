@@ -37,12 +37,20 @@ namespace TutorialScripts.NewCutScene.Tween
                     {
                         StartCoroutine(TweenPositionTarget());
                     }
+                    else
+                    {
+                        checkSequenceComplete();
+                    }
                     break;
 
                 case TweenParameters.TweenType.Scale:
                     if (((TweenParameters)this.parameters).ToVector3 != Vector3.zero)
                     {
                         StartCoroutine(TweenScaleTarget());
+                    }
+                    else
+                    {
+                        checkSequenceComplete();
                     }
                     break;
 
