@@ -19,14 +19,13 @@ namespace UI.Windows.SuperRatingWindow.AchievementWindow
             {
                 PrefsManager.SetObj(PrefsTypes.LastVisitGame, nowTime);
             }
-            // Day-of-month difference only; a month or year change is handled below.
-            int lifetimeInDaysGame = now.Day - last.Day;
+            // Calendar-day difference between the two dates, across month and year changes too.
+            int lifetimeInDaysGame = (now.Date - last.Date).Days;
 
             if (now.Month - last.Month != 0 || now.Year - last.Year != 0)
             {
                 // Across a month or year boundary, a visit within 86400 seconds of the last one
-                // counts as the next day. A longer gap keeps the day difference, which may be
-                // negative and falls to default.
+                // counts as the next day. A longer gap keeps the calendar day difference.
                 if (nowTime - lastVisit <= SecondsInOneDay)
                 {
                     lifetimeInDaysGame = 1;
