@@ -53,6 +53,7 @@ namespace UI.Windows.SuperRatingWindow.PrestigeWindow
             NGUITools.SetActive(defaultPhoto.gameObject, true);
             NGUITools.SetActive(fbPhoto.gameObject, false);
             
+            StopAllCoroutines();
             StartCoroutine(LoadFacebookPhoto(data.PhotoLink));
             
             if(button != null)
@@ -67,10 +68,7 @@ namespace UI.Windows.SuperRatingWindow.PrestigeWindow
                     button.onClick.Clear();
                 }
                 
-                if (data.Id == User.instance.userID)
-                {
-                    NGUITools.SetActive(button.gameObject, false);
-                }
+                NGUITools.SetActive(button.gameObject, data.Id != User.instance.userID);
                 
                 button.onClick.Add(new EventDelegate(OnButtonClick));
             }
