@@ -48,8 +48,7 @@ public class UIAttachedParticle : MonoBehaviour {
             ParticleSystem.Stop();
         }
 
-        // This builds a fresh enumerator, so it does not stop a coroutine started from another
-        // UpdateTransformChange call.
-        StopCoroutine(UpdateTransformChange());
+        // Stops every coroutine running on this behaviour, including the UpdateTransformChange loop.
+        StopAllCoroutines();
     }
 }
