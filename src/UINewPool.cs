@@ -61,9 +61,9 @@ public class UINewPool : MonoBehaviour
         MonoBehaviour[] objectsArray = new MonoBehaviour[Count];
         for (int i = 0; i < objectsArray.Length; i++)
         {
-            // Finds elements by substring, so with ten or more objects "_1" also matches "_10";
+            // Finds elements by the "_" + index suffix given in CreatePool;
             // names must stay unique per index.
-            objectsArray[i] = _pooledObjects.First(c => c.name.Contains(i.ToString()));
+            objectsArray[i] = _pooledObjects.First(c => c.name.EndsWith("_" + i));
             objectsArray[i].transform.SetSiblingIndex(i);
         }
         _pooledObjects = objectsArray;
