@@ -28,7 +28,7 @@ public class UIObjectsPool : MonoBehaviour
     {
         List<GameObject> orderedList = new List<GameObject>();
 
-        int firstObjNum = pooledObjects.IndexOf(First);
+        int firstObjNum = Mathf.Max(0, pooledObjects.IndexOf(First));
         for (int i = firstObjNum; i < pooledObjects.Count; i++)
         {
             orderedList.Add(pooledObjects[i]);
