@@ -181,9 +181,8 @@ namespace UnityAds
 					return;
 				}
 			}
-			// An unknown sid gets a new entry with a zero first-attempt time, not the time passed
-			// in.
-			AddAdvertisingData(sid);
+			// An unknown sid gets a new entry with the first-attempt time passed in.
+			UnitsGivingAdvertising.Add(new RewardedMaterialsDailyCount(sid, firstAttemptTime, new Dictionary<int, int>()));
 		}
 		public RewardedMaterialsDailyCount GetBuildingsRewardedMaterials(int sid)
 		{
