@@ -32,7 +32,7 @@ public class User : MonoBehaviour, IStartManager
     
     /// <summary>
     /// Reads the level from the saved user data and experience as material 1; the thresholds are
-    /// taken from the level table at level - 1 and level + 1.
+    /// taken from the level table at level and level + 1.
     /// </summary>
     public void LoadGameData()
     {
@@ -41,7 +41,7 @@ public class User : MonoBehaviour, IStartManager
         currentExp = Stock.instance.GetMaterialCount(1);
 
         if(userLevel > 1) {
-            prevNeedExp = GameData.GetModel<GameDataModel.LevelsDataModels>().GetLevel(userLevel - 1).Experience;
+            prevNeedExp = GameData.GetModel<GameDataModel.LevelsDataModels>().GetLevel(userLevel).Experience;
         }
         needExp = GameData.GetModel<GameDataModel.LevelsDataModels>().GetLevel(userLevel + 1).Experience;
 
