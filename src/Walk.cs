@@ -222,6 +222,7 @@ public class Walk : MonoBehaviour
         IsWalked = false;
         IsRun = false;
         IsHorseRide = false;
+        IsWalkWithSack = false;
         ResetAnimTriggerByName("RunBack");
         ResetAnimTriggerByName("RunFace");
         ResetAnimTriggerByName("HorseRide");
@@ -646,8 +647,9 @@ public class Walk : MonoBehaviour
         var y = (int) curTarget.y + mod * radius;
         if (x < 0) x = 0;
         if (y < 0) y = 0;
-        // Only x is capped at the upper edge, and the cap is cells itself, not cells - 1.
-        if (x > UnitIsland.cells) x = UnitIsland.cells;
+        // Both are capped at the last index, cells - 1 and rows - 1.
+        if (x >= UnitIsland.cells) x = UnitIsland.cells - 1;
+        if (y >= UnitIsland.rows) y = UnitIsland.rows - 1;
         var cycleStartPos = new Vector2(x, y);
         if (!up)
         {
@@ -669,7 +671,7 @@ public class Walk : MonoBehaviour
             {
                 for (var j = (int) beginPos.y; j <= endPos.y; j++)
                 {
-                    if ((UnitIsland != null) && (!UnitIsland.grid[i, j].IsWall))
+                    if ((UnitIsland != null) && (UnitIsland.grid[i, j] != null) && (!UnitIsland.grid[i, j].IsWall))
                     {
                         return new Vector2(i, j);
                     }
@@ -682,7 +684,7 @@ public class Walk : MonoBehaviour
             {
                 for (var j = (int) endPos.y; j >= beginPos.y; j--)
                 {
-                    if (UnitIsland != null && (!UnitIsland.grid[i, j].IsWall))
+                    if (UnitIsland != null && UnitIsland.grid[i, j] != null && (!UnitIsland.grid[i, j].IsWall))
                     {
                         return new Vector2(i, j);
                     }
