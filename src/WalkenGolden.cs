@@ -274,6 +274,8 @@ public class WalkenGolden : Unit, IProduct
             }
             else
             {
+                UnixTime.OnServerTimeSync -= RefreshTime;
+                Timer.OnTick -= Tick;
                 replace.FreeAfterDelete();
                 replace.DeleteUnit();
                 if (WorldManager.instance.IsTreasureIslandWorld)
