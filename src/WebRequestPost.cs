@@ -256,6 +256,7 @@ public static class WebRequestPost
             wrResult.resultString = "ERROR";
 
             HandlerCallback(workerObject, "Error");
+            return;
         }
 
         socket.BeginGetResponse(GetResponseCallback, workerObject);
