@@ -61,6 +61,11 @@ public class WindowManager : MonoBehaviour {
         helper = new WindowManagerHelper();
     }
 
+    void OnDestroy() {
+        Window.OnCloseWindow -= OnWindowClose;
+        OnCloseLastWindow -= SetInterfaceFull;
+    }
+
     public static bool IsEventHandlerRegistered(openFirstWindow searchDel) {
         if(OnOpenFirstWindow != null && searchDel != null) {
             foreach(Delegate del in OnOpenFirstWindow.GetInvocationList()) {
@@ -195,6 +200,7 @@ public class WindowManager : MonoBehaviour {
         // When the interface is not ready, this method subscribes itself to the init event and
         // returns. The flag makes sure it unsubscribes once on the next successful run.
         if(!InterfaceManager.instance.isInitialized) {
+            InterfaceManager.instance.OnInterfaceInit -= OpenWindowFromQueue;
             InterfaceManager.instance.OnInterfaceInit += OpenWindowFromQueue;
             isInterfaceInit = false;
             return;

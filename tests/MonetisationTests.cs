@@ -16,6 +16,7 @@ public class MonetisationTests
     public void BankPackIsGrantedOnlyWhenPaid()
     {
         SystemSupport.StartIsland();
+        GoalsSupport.UnitsLoaded();
         SystemSupport.CloseWindows();
         SystemSupport.PressPanel("openBankCoins");
         var bank = SystemSupport.Opened<SuperBank.SuperBankWindow>(WindowUtility.superBankWindow).GetComponentInChildren<BankWindow>();

@@ -459,6 +459,7 @@ public class SystemTests
     public void QuitSavesTheGame()
     {
         SystemSupport.StartIsland();
+        GoalsSupport.UnitsLoaded();
         Stock.instance.Add(20, 7);
         SystemSupport.CloseWindows();
         WindowManager.instance.AddWindowToQueue(WindowUtility.quitWindow);

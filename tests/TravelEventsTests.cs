@@ -17,6 +17,7 @@ public class TravelEventsTests
     public void TravelMapFliesToTheOtherIslandAndBack()
     {
         SystemSupport.StartIsland();
+        GoalsSupport.UnitsLoaded();
         SystemSupport.CloseWindows();
         Stock.instance.Add(20, 7);
         SystemSupport.PressPanel("openMap");
@@ -25,7 +26,8 @@ public class TravelEventsTests
         Assert.Equal("420", WorldManager.instance.currentWorldName);
         Assert.Equal("420", PrefsManager.GetObj(PrefsTypes.LastSceneName));
         Assert.Equal(12, Stock.instance.GetMaterialCount(20));
-        Assert.Null(GameObject.Find("TravelLoadWindow_clone"));
+        // The travel load window goes once the island's units have loaded.
+        SystemSupport.WaitFor(() => GameObject.Find("TravelLoadWindow_clone") == null);
 
         SystemSupport.CloseWindows();
         SystemSupport.PressPanel("openMap");

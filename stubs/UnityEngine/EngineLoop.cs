@@ -293,6 +293,9 @@ namespace UnityEngine
                     Messages.Call(mb, message, arg);
         }
 
+        /// <summary>Sends OnLevelWasLoaded(index) to every active script once a scene has loaded, as the engine does.</summary>
+        internal static void LevelWasLoaded(int index) => Broadcast("OnLevelWasLoaded", false, index);
+
         /// <summary>Sends OnApplicationFocus(!paused) and OnApplicationPause(paused) to every active script, as a phone does going to the background and back.</summary>
         public static void Pause(bool paused)
         {

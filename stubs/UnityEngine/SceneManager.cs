@@ -189,6 +189,7 @@ namespace UnityEngine.SceneManagement
             scenes[scene.handle].isLoaded = true;
             Time.levelLoadTime = Time.time;
             foreach (var root in scene.GetRootGameObjects()) EngineLoop.Activate(root);
+            EngineLoop.LevelWasLoaded(scene.buildIndex);
         }
     }
 }
