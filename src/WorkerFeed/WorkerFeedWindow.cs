@@ -191,6 +191,8 @@ namespace WorkerFeed
                 : premiumWorkerItemPrefab;
             GameObject highlighted = null;
             IWorkerFeedItem item = CreateItem(technoController, itemPrefab, ref highlighted);
+            item.PharseLocaleKey = Lang.GetDescription(technoController.TechnoData.ID);
+            item.FoodFlyFromPosition = foodCountLabel.transform.position;
             UpdateScroll();
             // Only the repositioning after the new empty slot is animated.
             uiGrid.animateSmoothly = true;
