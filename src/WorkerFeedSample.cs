@@ -106,6 +106,7 @@ public class WorkerFeedSample : Cloud
 	/// </summary>
 	private void Invoke(System.Action action, float delay)
 	{
+		StopAllCoroutines();
 		StartCoroutine(InvokeCoroutine(action, delay));
 	}
 
