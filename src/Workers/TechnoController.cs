@@ -330,6 +330,11 @@ namespace Workers
             }
         }
 
+        private void OnDestroy()
+        {
+            Timer.OnTick -= this.Tick;
+        }
+
         // Property that use in views and controllers
 
         public int Sid
