@@ -228,9 +228,12 @@ namespace Workers
             yield return new WaitForSeconds(randomTime);
 
             // If the walk is stopped, already running, or the unit comes from the shop, another
-            // wait is queued, but the walk below still starts without a return.
+            // wait is queued instead of starting the walk.
             if (walk.walkStoped || walk.IsWalked || _model.replace.fromShop)
+            {
                 StartCoroutine(StartWalk());
+                yield break;
+            }
 
             walk.StartWalk();
         }
