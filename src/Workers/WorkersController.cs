@@ -227,10 +227,10 @@ namespace Workers
         {
             var list = GetAttachedWorkers(count, replaceID);
 
-            // Workers already on this building are reused when their count matches. Otherwise null
-            // from the lookup would throw on Count, so only zero attached reaches the ready-count
+            // Workers already on this building are reused when their count matches, and null from
+            // the lookup is passed on as is, so only zero attached reaches the ready-count
             // check.
-            if (list.Count.Equals(count)) return list;
+            if (list == null || list.Count.Equals(count)) return list;
 
             // All count workers must be fed and ready, or null is returned and none are taken.
             if (Model.FedWorkers.Count(worker => worker.Status.Equals(WorkerStatus.Ready)) < count)
