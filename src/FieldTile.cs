@@ -74,7 +74,11 @@ public class FieldTile : Unit, IHandCaller, IDuplicated, IProduct
             if (!WorldManager.instance.IsFriendWorld)
                 UnitsManager.instance.InvokedOnAllUnitsLoad += StartWorkOnAllUnitsLoad;
             else
-                FriendWorldAnimation(int.Parse(formulaId[0]));
+            {
+                int friendFormulaId;
+                int.TryParse(formulaId[0], out friendFormulaId);
+                FriendWorldAnimation(friendFormulaId);
+            }
         }
 
         // Marks a loaded field as already duplicated, so that CheckForDuplicate does not spawn a

@@ -85,7 +85,9 @@ namespace oldField
                 }
                 else
                 {
-                    FriendWorldAnimation(int.Parse(formulaId[0]));
+                    int friendFormulaId;
+                    int.TryParse(formulaId[0], out friendFormulaId);
+                    FriendWorldAnimation(friendFormulaId);
                 }
             }
 
@@ -297,13 +299,22 @@ namespace oldField
                     passPrice.Add(plant.Key, plant.Value);
                 }
 
-                if (!Stock.instance.CheckMaterial(passPrice))
+                Dictionary<int, int> passNeed = new Dictionary<int, int>(passPrice);
+                if (!WorldManager.instance.IsFriendWorld)
+                {
+                    foreach (var plant in GameData.GetModel<PlantDataModel>().GetPlant(int.Parse(paramsString)).Require)
+                    {
+                        passNeed[plant.Key] = (passNeed.ContainsKey(plant.Key) ? passNeed[plant.Key] : 0) + plant.Value;
+                    }
+                }
+
+                if (!Stock.instance.CheckMaterial(passNeed))
                 {
                     bool energy = false;
                     // Missing energy is reported first, with a hud text and a delayed purchase
                     // window. Only when energy is sufficient does the purchase window open, for
                     // the first other missing material.
-                    foreach (var founds in passPrice)
+                    foreach (var founds in passNeed)
                     {
                         if (founds.Key == EnergySid && !Stock.instance.CheckMaterial(founds.Key, founds.Value))
                         {
@@ -317,7 +328,7 @@ namespace oldField
 
                     if (!energy)
                     {
-                        foreach (var founds in passPrice)
+                        foreach (var founds in passNeed)
                         {
                             if (founds.Key != EnergySid && !Stock.instance.CheckMaterial(founds.Key, founds.Value))
                             {
