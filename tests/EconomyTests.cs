@@ -225,6 +225,26 @@ public class EconomyTests
         Assert.Empty(errors);
     }
 
+    [Fact] // job 6
+    public void AQueueFinishedWhileAwayIsPaidInFullAndItsLastCraftGoesOn()
+    {
+        // Three breads queued 150 s ago: two were done while away, the third has about 30 s left.
+        int queued = (int)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 150;
+        EconomySupport.StartIsland(null, units => { units["6"]["formulaId"] = LitJson.JsonMapper.ToObject("[\"1\", \"1\", \"1\"]"); units["6"]["crafted"] = queued; });
+        SystemSupport.CloseWindows();
+        var bakery = EconomySupport.Unit<Building>();
+        int bread = Count(24);
+        EngineLoop.RealTime = false;
+        EconomySupport.Wait(3);
+        EconomySupport.Touch(EconomySupport.OnScreen(bakery));
+        Assert.Equal(bread + 2, Count(24));
+        Assert.Equal(Unit.UnitState.Product, bakery.unitState);
+        EconomySupport.Wait(35);
+        EconomySupport.Touch(EconomySupport.OnScreen(bakery));
+        Assert.Equal(bread + 3, Count(24));
+        Assert.Equal(0, bakery.formulaId.Count);
+    }
+
     [Fact] // job 7
     public void ConstructABuildingStageAndCollectItsReward()
     {
