@@ -70,6 +70,17 @@ public class BuildingTests
         Assert.Equal(energy + 10, Count(4));
     }
 
+    [Fact] // job 17
+    public void ALevelLockedTilesButtonUnlocksItForGems()
+    {
+        EconomySupport.StartIsland();
+        int gems = Count(Stock.GEMS);
+        var statue = ShopTile(66, ShopItemType.Important);
+        SystemSupport.Press(statue, "Button");
+        Assert.Equal(gems - 2, Count(Stock.GEMS));
+        Assert.False(statue.ItemData.NeedOpenItem);
+    }
+
     // A tap menu button of the scene, where it shows on the screen.
     static Vector3 Button(string name) =>
         EconomySupport.OnScreen(ConfirmReplacePanel.Instance.GetComponentsInChildren<ConfirmReplace>().Single(b => b.name == name + "Button"));
