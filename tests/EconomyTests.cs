@@ -222,6 +222,20 @@ public class EconomyTests
         bakery.Clicked();
         Assert.Equal(bread + 2, Count(24));
         Assert.Equal(0, bakery.formulaId.Count);
+
+        // In its last 30 s a craft speeds up for free; closing the window during that animation takes no gems.
+        Stock.instance.Add(20, 3);
+        Stock.instance.Add(Stock.GEMS, 2);
+        RaycastThrow.Instance.pickedUnit = bakery.gameObject;
+        bakery.OpenWindow();
+        window = SystemSupport.Opened<ProductionWindow>(WindowUtility.productionWindow);
+        SystemSupport.Press(window.prodItems.Single(row => row.GetFid() == 1), "button");
+        SystemSupport.Press(window.recipePanel, "craftButton");
+        EconomySupport.Wait(31);
+        SystemSupport.Press(window, "SpeedUp30SecButton");
+        SystemSupport.Press(window, "CloseButton");
+        Assert.Equal(2, Count(Stock.GEMS));
+        Assert.Equal(bread + 3, Count(24));
         Assert.Empty(errors);
     }
 
