@@ -395,6 +395,25 @@ public class EconomyTests
         Assert.Empty(errors);
     }
 
+    [Fact] // job 10
+    public void AGoldenTreePaysOnlyAsOftenAsItsCapacity()
+    {
+        EconomySupport.StartIsland(units: units => { EconomySupport.Put(units, 20, 71, 12, 3); units["20"]["capacity"] = 1; });
+        SystemSupport.CloseWindows();
+        EconomySupport.Wait(2);
+        int coins = Count(Stock.COINS);
+        EconomySupport.Unit<Golden>().Clicked();
+        Assert.Equal(coins + 10, Count(Stock.COINS));
+
+        // Spent, it stays spent after a restart, and its next cycle pays nothing.
+        SaveManager.instance.SaveGame();
+        SystemSupport.ReloadIsland();
+        EngineLoop.RealTime = false;
+        EconomySupport.Wait(3601);
+        EconomySupport.Unit<Golden>().Clicked();
+        Assert.Equal(coins + 10, Count(Stock.COINS));
+    }
+
     [Fact] // job 11
     public void FeedAnInvaderThroughItsStagesForTreasure()
     {
