@@ -196,6 +196,25 @@ public class GoalsTests
         Assert.True(QuestManager.instance.IsComplete(1));
     }
 
+    // Job 26: the skip window opened a second time asks the same price, not the sum of both openings
+    [Fact]
+    public void QuestSkipWindowOpenedAgainAsksTheSamePrice()
+    {
+        SystemSupport.StartIsland();
+        GoalsSupport.Settle();
+        WindowManager.instance.AddWindowToQueue(WindowUtility.questSkipWindow, WindowPriority.Normal, new System.Collections.Hashtable { { "id", 1 } });
+        SystemSupport.Press(SystemSupport.Opened<QuestSkipWindow>(WindowUtility.questSkipWindow), "CloseButton");
+        SystemSupport.WaitFor(() => !WindowManager.instance.IsWindowOpen(WindowUtility.questSkipWindow));
+        WindowManager.instance.AddWindowToQueue(WindowUtility.questSkipWindow, WindowPriority.Normal, new System.Collections.Hashtable { { "id", 1 } });
+        var window = SystemSupport.Opened<QuestSkipWindow>(WindowUtility.questSkipWindow);
+        Assert.Equal("1", window.priceSkipLabel.text);
+
+        SystemSupport.Press(window, "SkipButton");
+
+        Assert.Equal(19, Stock.instance.GetMaterialCount(3));
+        Assert.True(QuestManager.instance.IsComplete(1));
+    }
+
     // Job 28: tutorial cut scenes (a first start with the hero chosen: the cut scene starts once the units are placed)
     [Fact]
     public void TutorialCutSceneRunsItsActsAndCompletesItsQuest()
