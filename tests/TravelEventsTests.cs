@@ -99,6 +99,31 @@ public class TravelEventsTests
         Assert.Equal(coins + 50, Stock.instance.GetMaterialCount(Stock.COINS));
     }
 
+    // Job 49: with two caves on the island, only the cave whose window was completed goes on its expedition.
+    [Fact]
+    public void CaveExpeditionStartsOnlyTheCaveWhoseWindowWasCompleted()
+    {
+        EconomySupport.StartIsland(units: units => { EconomySupport.Put(units, 20, 79, 12, 3); EconomySupport.Put(units, 21, 79, 12, 6); });
+        SystemSupport.CloseWindows();
+        var caves = UnityEngine.Object.FindObjectsOfType<CavesUnit>();
+        Assert.Equal(2, caves.Length);
+        caves[0].Clicked();
+        var window = SystemSupport.Opened<CavesWindow>(WindowUtility.cavesWindow);
+        SystemSupport.Press(Assert.Single(window.GetComponentsInChildren<Caves.Item>()), "Give");
+        SystemSupport.Press(window, "Begin");
+
+        int coins = Stock.instance.GetMaterialCount(Stock.COINS);
+        EngineLoop.RealTime = false;
+        EconomySupport.Wait(601);
+        caves[1].Clicked();
+        EconomySupport.Wait(1);
+        Assert.Equal(coins, Stock.instance.GetMaterialCount(Stock.COINS));
+        SystemSupport.CloseWindows();
+        caves[0].Clicked();
+        EconomySupport.Wait(1);
+        Assert.Equal(coins + 50, Stock.instance.GetMaterialCount(Stock.COINS));
+    }
+
     // Job 50: the character goes one route at a time, chest by chest; a chest pays once, when reached.
     [Fact]
     public void TreasureMapRouteIsTravelledChestByChest()
