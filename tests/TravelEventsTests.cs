@@ -124,6 +124,33 @@ public class TravelEventsTests
         Assert.Equal(coins + 50, Stock.instance.GetMaterialCount(Stock.COINS));
     }
 
+    // Job 49: a cave whose last expedition was collected stays used up after a reload.
+    [Fact]
+    public void UsedUpCaveStaysUsedUpAfterAReload()
+    {
+        EconomySupport.StartIsland(units: units => { EconomySupport.Put(units, 20, 79, 12, 3); units["20"]["capacity"] = 1; });
+        SystemSupport.CloseWindows();
+        var cave = EconomySupport.Unit<CavesUnit>();
+        cave.Clicked();
+        var window = SystemSupport.Opened<CavesWindow>(WindowUtility.cavesWindow);
+        SystemSupport.Press(Assert.Single(window.GetComponentsInChildren<Caves.Item>()), "Give");
+        SystemSupport.Press(window, "Begin");
+        int coins = Stock.instance.GetMaterialCount(Stock.COINS);
+        EngineLoop.RealTime = false;
+        EconomySupport.Wait(601);
+        cave.Clicked();
+        EconomySupport.Wait(1);
+        Assert.Equal(coins + 50, Stock.instance.GetMaterialCount(Stock.COINS));
+
+        SaveManager.instance.SaveGame();
+        SystemSupport.ReloadIsland();
+        GoalsSupport.UnitsLoaded();
+        SystemSupport.CloseWindows();
+        EconomySupport.Unit<CavesUnit>().Clicked();
+        EconomySupport.Wait(1);
+        Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.cavesWindow));
+    }
+
     // Job 50: the character goes one route at a time, chest by chest; a chest pays once, when reached.
     [Fact]
     public void TreasureMapRouteIsTravelledChestByChest()
