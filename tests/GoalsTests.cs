@@ -105,6 +105,12 @@ public class GoalsTests
         Assert.Equal(2, QuestManager.instance.GetChapterDataToSave());
         Assert.Equal(coins + 10 + 50, Stock.instance.GetMaterialCount(2));
         Assert.Equal(gems + 2 + 1, Stock.instance.GetMaterialCount(3));
+
+        // A reload pays the chapter's end and story no second time.
+        SaveManager.instance.SaveGame();
+        SystemSupport.ReloadIsland();
+        Assert.Equal(coins + 10 + 50, Stock.instance.GetMaterialCount(2));
+        Assert.Equal(gems + 2 + 1, Stock.instance.GetMaterialCount(3));
     }
 
     // Job 27: daily quests, past level 5 (the save holds only quest 4 open, so the story quests take none of these actions)
