@@ -728,7 +728,7 @@ public class EconomyTests
     [Fact]
     public void AFieldNeedsEnergyAndItsSeedPrice()
     {
-        EconomySupport.StartIsland(save => { save["stock"]["4"] = 0; save["stock"]["2"] = 4; });
+        EconomySupport.StartIsland(save => { save["stock"]["4"] = 0; save["stock"]["2"] = 4; save["stock"]["22"] = 0; });
         var field = EconomySupport.Unit<FieldTile>();
 
         field.Action("60");
@@ -739,6 +739,21 @@ public class EconomyTests
         Assert.Equal(Unit.UnitState.None, field.unitState);
         Assert.Equal(4, Count(Stock.COINS));
         Assert.Equal(1, Count(Stock.ENERGY));
+
+        // A seed that also requires an apple (the data is the program's for the whole run), with the coins there but no apple.
+        var require = GameData.GetModel<GameDataModel.PlantDataModel>().GetPlant(60).Require;
+        require.Add(22, 1);
+        try
+        {
+            Stock.instance.Add(Stock.COINS, 1);
+            field.Action("60");
+            Assert.Equal(Unit.UnitState.None, field.unitState);
+            Assert.Equal(5, Count(Stock.COINS));
+        }
+        finally
+        {
+            require.Remove(22);
+        }
     }
 
     [Fact]
