@@ -330,7 +330,7 @@ public class SystemTests
     }
 
     // Job 66: a reminder switched off in the push settings (a tap on its toggle) stays off when the window opens again after a reload,
-    // and saving the window again keeps it.
+    // and saving the window again keeps it; the untouched ones, the temporary offers' too, stay on.
     [Fact]
     public void PushSettingsAreSaved()
     {
@@ -352,6 +352,7 @@ public class SystemTests
         Assert.False(GoalsSupport.Field<UIToggle>(reopened, "harvestToggle").value);
         Assert.False(GoalsSupport.Field<UIToggle>(reopened, "animalsToggle").value);
         Assert.True(GoalsSupport.Field<UIToggle>(reopened, "craftToggle").value);
+        Assert.True(GoalsSupport.Field<UIToggle>(reopened, "temporaryToggle").value);
     }
 
     // Job 67: clearing the cache forgets the bundles' versions behind the wait window.
