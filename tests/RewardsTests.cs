@@ -165,5 +165,12 @@ public class RewardsTests
         Assert.Equal(gems - 1 + Gift(now.Day, 3) + Gift(other, 3), Stock.instance.GetMaterialCount(3));
         Assert.Equal(2, CalendarWindowController.GetCalendarDataToSave()[now.Month].Count);
         Assert.Equal(UnixTime.instance.GetTommorowTime(), (int)PrefsManager.GetObj(PrefsTypes.TimeForCalendarShine));
+
+        // Without gems another day is neither opened nor given.
+        Stock.instance.Take(3, Stock.instance.GetMaterialCount(3));
+        coins = Stock.instance.GetMaterialCount(2);
+        SystemSupport.Press(view, "Days/Day" + (now.Day == 3 ? 4 : 3));
+        Assert.Equal(coins, Stock.instance.GetMaterialCount(2));
+        Assert.Equal(2, CalendarWindowController.GetCalendarDataToSave()[now.Month].Count);
     }
 }
