@@ -214,6 +214,9 @@ public class EconomyTests
         EngineLoop.RealTime = false;
         SystemSupport.Press(window.prodItems.Single(row => row.GetFid() == 1), "button");
         SystemSupport.Press(window.recipePanel, "craftButton");
+        // The wheat row follows the stock that the craft took: the three now missing are offered.
+        var wheat = window.recipePanel.grid.GetComponentInChildren<RecipeItem>();
+        Assert.Equal(("0/3", true), (wheat.haveNeedCountLabel.text, wheat.buyButton.activeSelf));
         EconomySupport.Wait(30);
         Assert.Equal(Unit.UnitState.Product, bakery.unitState);
         EconomySupport.Wait(31);
