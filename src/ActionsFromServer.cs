@@ -11,7 +11,7 @@ public static class ActionsFromServer
     private static JsonData actionsJsonFromPrefs;
     private static bool isReady;
     public static bool IsReady { get { return isReady; } }
-    private static MainThread.Function bdb;
+    private static MainThread.Function requestActionsCallback;
 
 
     public static void TryLoadActions(int lastUpdateTime, string updateID)

@@ -40,7 +40,7 @@ public class BankWindow : Window, SuperBank.IBankSection
     private bool firstTime = true;
 
     public event Action<int, int> OnScroll;
-    static Func<GameDataModel.BankItemData, int> bgc;
+    static Func<GameDataModel.BankItemData, int> sidSelector;
 
     // Use this for initialization
     void Start() 

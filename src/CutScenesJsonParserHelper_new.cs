@@ -25,7 +25,7 @@ using TutorialScripts.NewCutScene.Event;
 
 public class CutScenesJsonParserHelper_new : JsonParserHelper
 {
-    static Dictionary<string, int> bak;
+    static Dictionary<string, int> actSwitchMap;
 
     public CutScenesJsonParserHelper_new(LitJson.JsonData dataToSearch)
     {

@@ -17,7 +17,7 @@ public static class JsonDataExtended
 
     public delegate bool CheckForConcreteType(JsonData data);
 
-    static private CheckForConcreteType bbj;
+    static private CheckForConcreteType checkForIntCallback;
 
     static private bool CanGetZero(JsonData data)
     {

@@ -29,7 +29,7 @@ public class SalesPresenter : MonoBehaviour
 
     }
 
-    static Comparison<Transform> axf;
+    static Comparison<Transform> customSort;
     public void UpdateSalesScroll(Dictionary<string, SalesItem> sales)
     {
          salesGrid.Reposition();
