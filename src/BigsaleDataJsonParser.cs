@@ -49,9 +49,9 @@ public class BigsaleDataJsonParser
             saleData.items = new System.Collections.Generic.List<BigsaleItemData>();
 
             // Each item needs sID, c, po and pn plus an "items" map.
-            for(int jikz = 0; jikz < data["items"].Count; jikz++)
+            for(int itemIndex = 0; itemIndex < data["items"].Count; itemIndex++)
             {
-                helper = new QuestJsonParserHelper(data["items"][jikz]);
+                helper = new QuestJsonParserHelper(data["items"][itemIndex]);
                 BigsaleItemData bigsaleItem = new BigsaleItemData();
                 bigsaleItem.sid = helper.GetIntFromJson("sID");
                 bigsaleItem.count = helper.GetIntFromJson("c");

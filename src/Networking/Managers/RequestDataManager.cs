@@ -37,10 +37,10 @@ namespace Networking.Managers
 		{
 			// Units without a replace component yield an empty string plus a warning instead of
 			// throwing.
-			var ffu = unit.replace;
-			if(ffu != null)
+			var replace = unit.replace;
+			if(replace != null)
 			{
-				return ffu.id.ToString();
+				return replace.id.ToString();
 			}
 			else
 			{
