@@ -248,11 +248,11 @@ public class ProductionWindow : Window
         if (_pickedUnit.currentlySelectedFid > 0)
         {
             // The stored selection is reapplied a moment later, after the grid has laid out.
-            StartCoroutine(WTF());
+            StartCoroutine(SelectStoredRecipeLater());
         }
     }
 
-    private IEnumerator WTF()
+    private IEnumerator SelectStoredRecipeLater()
     {
         yield return new WaitForSeconds(0.1f);
 
