@@ -580,7 +580,7 @@ public class Animal : Unit, IHandCaller, IProduct
 				spriteRenderer.sortingLayerName = sr.sortingLayerName;
 				// Marker sprites are sorted above the animal by adding its order plus 2 to their
 				// own; cloud sprites keep their settings.
-				spriteRenderer.sortingOrder = (int) (sr.sortingOrder + spriteRenderer.sortingOrder + 2);
+				spriteRenderer.sortingOrder = sr.sortingOrder + spriteRenderer.sortingOrder + 2;
 			}
 		}
 

@@ -46,7 +46,7 @@ public class CameraScale : MonoSingleton<CameraScale>
         }
         // The saved depth is stored as an int, and 0 means nothing was saved yet, which falls back
         // to the closest zoom.
-        cameraPosition.z = (int)(int)PrefsManager.GetObj(PrefsTypes.CameraPosition);
+        cameraPosition.z = (int)PrefsManager.GetObj(PrefsTypes.CameraPosition);
 
         if (cameraPosition.z==0)
         {

@@ -42,7 +42,7 @@ public class FireworkLauncher : MonoBehaviour
             {
                 GameObject newFirework = NGUITools.AddChild(gameObject, fireworks[Random.Range(0, fireworks.Length)]);
                 // Position is in local NGUI units: x from -500 to 499 and y from 200 to 399.
-                newFirework.GetComponent<Transform>().localPosition = new Vector3((float)Random.Range(-500, 500), (float)Random.Range(200, 400), 0F);
+                newFirework.GetComponent<Transform>().localPosition = new Vector3(Random.Range(-500, 500), Random.Range(200, 400), 0F);
                 fireworkPoint.Add(newFirework);
                 yield return new WaitForSeconds(Random.Range(delayFromOneToAnother.x, delayFromOneToAnother.y));
             }

@@ -214,7 +214,7 @@ public class FriendsPresenterNew : MonoBehaviour
 				// Moves the last container one cell to the left of the first and fills it with the
 				// four friends before the new first index.
 				Vector3 localPosition = last.transform.localPosition;
-				localPosition.x = first.transform.localPosition.x - (float)grid.GetComponent<UIGrid>().cellWidth;
+				localPosition.x = first.transform.localPosition.x - grid.GetComponent<UIGrid>().cellWidth;
 				last.transform.localPosition = localPosition;
 				for (int i = 0; i < last.FriendsItems.Length; i++)
 				{
@@ -246,7 +246,7 @@ public class FriendsPresenterNew : MonoBehaviour
 				// the page after the new first one. With the first index at 4 it gets friends 8 to
 				// 11.
 				Vector3 localPosition2 = first.transform.localPosition;
-				localPosition2.x = last.transform.localPosition.x + (float)grid.GetComponent<UIGrid>().cellWidth;
+				localPosition2.x = last.transform.localPosition.x + grid.GetComponent<UIGrid>().cellWidth;
 				first.transform.localPosition = localPosition2;
 				for (int j = 0; j < first.FriendsItems.Length; j++)
 				{

@@ -13,7 +13,7 @@ public class HudTextGenerator
         }
 
         // The sprite's sorting order is passed on so the text layers with that sprite.
-        int sortingOrder = (int)TargetSpriteRenterer.sortingOrder;
+        int sortingOrder = TargetSpriteRenterer.sortingOrder;
         
         GenerateHudText(TargetSpriteRenterer.transform, Message, MoveUp, sortingOrder);
     }
@@ -32,7 +32,7 @@ public class HudTextGenerator
         mousePos.z = 10f;
 
         Vector3 relativePos   = Camera.main.ScreenToWorldPoint(mousePos) - TargetTransform.position;
-        Vector3 PositionToStart = (Vector3)relativePos;
+        Vector3 PositionToStart = relativePos;
 
         GameObject goText = HUDText.CreateTextUnparent(Message, SortingOrder, PositionToStart, TargetTransform, MoveUp);
         

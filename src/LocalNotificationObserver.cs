@@ -151,7 +151,7 @@ public class LocalNotificationObserver : ILocalNotificationObserver {
         if (energyLeft >= ThresholdEnergyNotification) {
             // Fixed delay passed in milliseconds: 1,200,000 ms is 20 minutes, regardless of how
             // much energy is missing.
-            long notificationTime = (long)1200000;
+            long notificationTime = 1200000;
 
             OnAddOrUpdateNotification(type.ToNotificationId(), LocalNotificationData.Construct(notificationTime, Title, message));
         }
@@ -178,7 +178,7 @@ public class LocalNotificationObserver : ILocalNotificationObserver {
             if (workTime >= ThresholdCraftTime) {
                 // Seconds to milliseconds, e.g. 3600 s becomes 3,600,000 ms; the multiply is in
                 // int, so work time above about 24 days overflows.
-                long notificationTime = (long)(workTime * 1000);
+                long notificationTime = workTime * 1000;
                 OnAddOrUpdateNotification(type.ToNotificationId(), LocalNotificationData.Construct(notificationTime, Title, message));
             } else {
                 // Short work cancels an earlier reminder so a stale one does not fire.

@@ -105,7 +105,7 @@ public class TopPanelTreasure : MonoBehaviour, UserInterfacePanel
 			while (t < time)
 			{
 				iter_val += iter_delta;
-				action((int)Mathf.Floor((float)iter_val));
+				action((int)Mathf.Floor(iter_val));
 				yield return new WaitForSeconds(0.05f);
 				t += 0.05f;
 			}
@@ -266,7 +266,7 @@ public class TopPanelTreasure : MonoBehaviour, UserInterfacePanel
 		UIPanel component = base.GetComponent<UIPanel>();
 		// NGUI panel alpha is 0 or 1 here; the panel stays active and hidden only visually.
 		int alpha = (!isVisible) ? 0 : 1;
-		component.alpha = (float)alpha;
+		component.alpha = alpha;
 	}
 
 	public void SetActiveStopButton(bool isActive)

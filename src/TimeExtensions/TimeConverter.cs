@@ -47,8 +47,8 @@ public class TimeConverter : MonoBehaviour {
 	public static string timeToHoursAndMinutes(int time)
 	{
 		// Hours wrap at 24 here, so 90000 seconds (25 h) shows as 01:00.
-		int hours = (int) Mathf.Floor((float) GetHoursWithoutDays(time));
-		int minutes = (int) Mathf.Floor((float) CutHours(time));
+		int hours = (int) Mathf.Floor(GetHoursWithoutDays(time));
+		int minutes = (int) Mathf.Floor(CutHours(time));
 		return toFormat(hours) + ':' + toFormat(minutes);
 	}
 
@@ -71,9 +71,9 @@ public class TimeConverter : MonoBehaviour {
 		}
 		string str;
 
-		int hours = (int)Mathf.Floor((float)time.ToHours());
-		int minutes = (int)Mathf.Floor((float)CutHours(time));
-		int seconds = (int)Mathf.Floor((float)(time - hours.HoursToSeconds() - minutes.MinutesToSeconds()));
+		int hours = (int)Mathf.Floor(time.ToHours());
+		int minutes = (int)Mathf.Floor(CutHours(time));
+		int seconds = (int)Mathf.Floor(time - hours.HoursToSeconds() - minutes.MinutesToSeconds());
 		
 		if(hours >= 24) {
 			// Days round up: 24 to 47 hours shows 2, 48 hours shows 3.

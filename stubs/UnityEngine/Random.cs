@@ -11,6 +11,6 @@ namespace UnityEngine
         // Float range: both ends inclusive.
         public static float Range(float min, float max) => min + (max - min) * value;
 
-        public static float value => (float)rng.Next(0, 16777217) / 16777216f;
+        public static float value => rng.Next(0, 16777217) / 16777216f;
     }
 }

@@ -34,8 +34,8 @@ namespace TutorialScripts.NewCutScene.HighLight
             sprRenCopy.sprite = originalSprRend.sprite;
             // These textures are read from the act's own child renderer, not from the highlighted
             // object's renderer.
-            Texture baseTexture = ((MonoBehaviour)this).GetComponentInChildren<Renderer>().material.GetTexture("_MainTex");
-            Texture maskTexture = ((MonoBehaviour)this).GetComponentInChildren<Renderer>().material.GetTexture("_AlphaMask");
+            Texture baseTexture = GetComponentInChildren<Renderer>().material.GetTexture("_MainTex");
+            Texture maskTexture = GetComponentInChildren<Renderer>().material.GetTexture("_AlphaMask");
             sprRenCopy.material = TutorialResources.instance.outlineMaterial;
             sprRenCopy.material.SetTexture("_MainTex", baseTexture);
             sprRenCopy.material.SetTexture("_AlphaMask", maskTexture);
