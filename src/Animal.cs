@@ -542,7 +542,7 @@ public class Animal : Unit, IHandCaller, IProduct
 	{
 		if (_activeFeedSample == null)
 		{
-			GameObject newWalkMark = (GameObject)Instantiate(PrefabsManager.instance.feedSample, Vector3.zero, Quaternion.identity);
+			GameObject newWalkMark = Instantiate(PrefabsManager.instance.feedSample, Vector3.zero, Quaternion.identity);
 			_activeFeedSample = newWalkMark.GetComponent<FeedSample>();
 			_activeFeedSample.tag = "Cloud";
 			_activeFeedSample.background.GetComponent<SpriteRenderer>().sprite = _activeFeedSample.stage[0];

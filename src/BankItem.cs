@@ -279,7 +279,7 @@ public class BankItem : MonoBehaviour, IIapItem, IIapBonus
         {
             // A new star is created every 3 to 6 s and never destroyed here, so its prefab must
             // remove itself.
-            GameObject star = Instantiate(starVariant, Vector3.zero, Quaternion.identity) as GameObject;
+            GameObject star = Instantiate(starVariant, Vector3.zero, Quaternion.identity);
 
             star.transform.parent = sprite.transform;
             star.transform.localPosition = position;

@@ -88,7 +88,7 @@ public class CutScene : MonoBehaviour
     /// </summary>
     public GameObject CreateTutorialObject(GameObject objectToCreat, GameObject objectToParenting)
     {
-        GameObject tempObj = Instantiate(objectToCreat) as GameObject;
+        GameObject tempObj = Instantiate(objectToCreat);
         tempObj.transform.parent = objectToParenting.transform;
         // The object is reset to the parent's origin and tilted -20 degrees about x.
         tempObj.transform.localPosition = new Vector3(0f, 0f, 0f);
@@ -177,7 +177,7 @@ public class CutScene : MonoBehaviour
         }
 
         //Create particles
-        GameObject particles = Instantiate(particlesToShow) as GameObject;
+        GameObject particles = Instantiate(particlesToShow);
         // The rotation is zeroed before parenting, so the particles keep a zero world rotation.
         particles.transform.localEulerAngles = new Vector3();
         particles.transform.parent = shineObject.transform;

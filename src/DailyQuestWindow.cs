@@ -101,13 +101,13 @@ public class DailyQuestWindow : Window
 			int randomValue = UnityEngine.Random.Range (0, 3);
 			switch (randomValue) {
 			case 0:
-				GameObject fire1 = Instantiate (particlesForPersonage[0], Vector3.zero, Quaternion.identity) as GameObject;
+				GameObject fire1 = Instantiate (particlesForPersonage[0], Vector3.zero, Quaternion.identity);
 				fire1.transform.parent = characterSprite.transform;
 				fire1.transform.localPosition = new Vector3 (8, -12, 0);
 				fire1.GetComponent<Renderer> ().sortingLayerName = "OverUILayer";
 				break;
 			case 1:
-				GameObject fire2 = Instantiate (particlesForPersonage[1], Vector3.zero, Quaternion.identity) as GameObject;
+				GameObject fire2 = Instantiate (particlesForPersonage[1], Vector3.zero, Quaternion.identity);
 				fire2.transform.parent = characterSprite.transform;
 				fire2.transform.localPosition = new Vector3 (116, 25, 0);
 				fire2.GetComponent<Renderer> ().sortingLayerName = "OverUILayer";
@@ -115,27 +115,27 @@ public class DailyQuestWindow : Window
 			// Five bursts 0.7 seconds apart, so this case holds the loop about 3.5 seconds longer
 			// than the others.
 			case 2:
-				GameObject fireGroup1 = Instantiate (particlesForPersonage[2], Vector3.zero, Quaternion.identity) as GameObject;
+				GameObject fireGroup1 = Instantiate (particlesForPersonage[2], Vector3.zero, Quaternion.identity);
 				fireGroup1.transform.parent = characterSprite.transform;
 				fireGroup1.transform.localPosition = new Vector3 (0, 196, 0);
 				fireGroup1.GetComponent<Renderer> ().sortingLayerName = "OverUILayer"; 
 				yield return new WaitForSeconds (0.7f);
-				GameObject fireGroup2 = Instantiate (particlesForPersonage[2], Vector3.zero, Quaternion.identity) as GameObject;
+				GameObject fireGroup2 = Instantiate (particlesForPersonage[2], Vector3.zero, Quaternion.identity);
 				fireGroup2.transform.parent = characterSprite.transform;
 				fireGroup2.transform.localPosition = new Vector3 (20, 190, 0);
 				fireGroup2.GetComponent<Renderer> ().sortingLayerName = "OverUILayer";
 				yield return new WaitForSeconds (0.7f);
-				GameObject fireGroup3 = Instantiate (particlesForPersonage[2], Vector3.zero, Quaternion.identity) as GameObject;
+				GameObject fireGroup3 = Instantiate (particlesForPersonage[2], Vector3.zero, Quaternion.identity);
 				fireGroup3.transform.parent = characterSprite.transform;
 				fireGroup3.transform.localPosition = new Vector3 (37, 181, 0);
 				fireGroup3.GetComponent<Renderer> ().sortingLayerName = "OverUILayer";
 				yield return new WaitForSeconds (0.7f);
-				GameObject fireGroup4 = Instantiate (particlesForPersonage[2], Vector3.zero, Quaternion.identity) as GameObject;
+				GameObject fireGroup4 = Instantiate (particlesForPersonage[2], Vector3.zero, Quaternion.identity);
 				fireGroup4.transform.parent = characterSprite.transform;
 				fireGroup4.transform.localPosition = new Vector3 (48, 170, 0);
 				fireGroup4.GetComponent<Renderer> ().sortingLayerName = "OverUILayer";
 				yield return new WaitForSeconds (0.7f);
-				GameObject fireGroup5 = Instantiate (particlesForPersonage[2], Vector3.zero, Quaternion.identity) as GameObject;
+				GameObject fireGroup5 = Instantiate (particlesForPersonage[2], Vector3.zero, Quaternion.identity);
 				fireGroup5.transform.parent = characterSprite.transform;
 				fireGroup5.transform.localPosition = new Vector3 (50, 159, 0);
 				fireGroup5.GetComponent<Renderer> ().sortingLayerName = "OverUILayer";

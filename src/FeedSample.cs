@@ -170,7 +170,7 @@ public class FeedSample : Cloud, IHandCaller
     {
         SubscribeOnInterface();
 
-        GameObject magicPuff = (GameObject)Object.Instantiate(ParticleManager.instance.GetParticle(ParticleType.Misc), Vector3.zero, Quaternion.identity);
+        GameObject magicPuff = Object.Instantiate(ParticleManager.instance.GetParticle(ParticleType.Misc), Vector3.zero, Quaternion.identity);
         magicPuff.transform.parent = transform;
         magicPuff.transform.localPosition = Vector3.zero;
 

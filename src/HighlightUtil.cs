@@ -252,7 +252,7 @@ public class HighlightUtil
     public static void WithParticle(GameObject target)
     {
         
-        particle = (GameObject)GameObject.Instantiate (ParticleManager.instance.GetParticle (ParticleType.YellowStarsSelection));
+        particle = GameObject.Instantiate (ParticleManager.instance.GetParticle (ParticleType.YellowStarsSelection));
 		var unit = target.transform.GetComponentInChildren<SpriteRenderer>();
 		particle.transform.SetParent (unit.transform, false);
 		// Sorting order 3400 is just below the 3500 given by OverAll, so the stars sit under the

@@ -362,7 +362,7 @@ public class Island : MonoBehaviour
         if (!PrefabsManager.instance.ContainsUnit(pSid))
             yield return StartCoroutine(AssetBundleLoader.instance.AddToPrefabsManager(pSid, PrefabsManager.PrefabsType.Unit));
 
-        GameObject unit = Instantiate(PrefabsManager.instance.GetUnit(pSid), Vector3.zero, Quaternion.identity) as GameObject;
+        GameObject unit = Instantiate(PrefabsManager.instance.GetUnit(pSid), Vector3.zero, Quaternion.identity);
 
         PlaceOnIsland(unit, data);
     }

@@ -39,7 +39,7 @@ public class ItemTypeButtonsContainer : MonoBehaviour
     /// </summary>
     private void CreateButton(ShopItemType itemType)
     {
-        var btnDec1 = Instantiate(ButtonTemplate.gameObject) as GameObject;
+        var btnDec1 = Instantiate(ButtonTemplate.gameObject);
         btnDec1.transform.parent = transform;
         btnDec1.transform.localScale = ButtonTemplate.transform.localScale;
         var targetButtonIT = btnDec1.GetComponent<ChooseItemTypeButton>();

@@ -58,7 +58,7 @@ public class MapContainer : MonoBehaviour {
         {
             for (int j = 0; j < height; j++)
             {
-                GameObject go = (GameObject)Instantiate(cellPrefab, pos, Quaternion.identity);
+                GameObject go = Instantiate(cellPrefab, pos, Quaternion.identity);
 
                 CellEdit ce = go.GetComponent<CellEdit>();
 

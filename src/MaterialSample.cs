@@ -126,7 +126,7 @@ public class MaterialSample : Cloud
 		CameraScale.OnCamera -= Resize;
 		SubscribeOnInterface();
 
-		GameObject magicPuff = GameObject.Instantiate(ParticleManager.instance.GetParticle(ParticleType.Misc), Vector3.zero, Quaternion.identity) as GameObject;
+		GameObject magicPuff = GameObject.Instantiate(ParticleManager.instance.GetParticle(ParticleType.Misc), Vector3.zero, Quaternion.identity);
 		magicPuff.transform.parent = transform;
 		magicPuff.transform.localPosition = Vector3.zero;
 
@@ -161,7 +161,7 @@ public class MaterialSample : Cloud
 		// A temporary object converts the world hit point into camera-local space once both are
 		// parented to the camera.
 		GameObject go = new GameObject();
-		go = Instantiate(go, point, Quaternion.identity) as GameObject;
+		go = Instantiate(go, point, Quaternion.identity);
 
 		cam = Camera.main.transform;
 

@@ -35,7 +35,7 @@ public class Tip : MonoBehaviour {
 	public static Tip PutTip(GameObject parent, GameObject tipPrefab, params object[]
 	    args)
 	{
-		GameObject tipObj = (GameObject)GameObject
+		GameObject tipObj = GameObject
 		    .Instantiate(tipPrefab);
 
 		Tip tip = tipObj.GetComponent<Tip>();

@@ -35,7 +35,7 @@ public class TutorialHero : MonoBehaviour
     {
         GetComponent<SpriteRenderer>().color = new Color32(0, 0, 0, 0);
 
-        tutorialHero = Instantiate(TutorialResources.instance.tutorialHero) as GameObject;
+        tutorialHero = Instantiate(TutorialResources.instance.tutorialHero);
         tutorialHero.name = "FakeHero";
         tutorialHero.transform.parent = transform.parent;
         tutorialHero.transform.localRotation = transform.localRotation;

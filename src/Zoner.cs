@@ -309,7 +309,7 @@ public class Zoner : Unit {
             Debug.LogException(exc);
         }
         if (upgrade != 0) {
-            GameObject myPrefab = Instantiate(PrefabsManager.instance.constructConfirm, Vector3.zero, Quaternion.identity) as GameObject;
+            GameObject myPrefab = Instantiate(PrefabsManager.instance.constructConfirm, Vector3.zero, Quaternion.identity);
             myPrefab.transform.parent = transform;
 
             // Sprite height is in pixels; times 0.01 converts it to units, and 0.9 puts the marker
@@ -384,7 +384,7 @@ public class Zoner : Unit {
     }
 
     void InstantiateBonusItem() {
-        GameObject myPrefab = Instantiate(PrefabsManager.instance.bonusItem, Vector3.zero, Quaternion.identity) as GameObject;
+        GameObject myPrefab = Instantiate(PrefabsManager.instance.bonusItem, Vector3.zero, Quaternion.identity);
         myPrefab.transform.parent = transform;
 
         float offset = (GetComponent<SpriteRenderer>().sprite.rect.height * 0.01f);

@@ -128,7 +128,7 @@ namespace SuperBank {
 			{
 				// Created once per tab and kept in cash; scroll handlers are attached only at
 				// creation, so reopening adds no duplicates.
-				currentSection = Instantiate (current.contentPrefab, grid.transform) as GameObject;
+				currentSection = Instantiate (current.contentPrefab, grid.transform);
 				currentSection.transform.localPosition = Vector3.zero;
 
 				script = currentSection.GetComponent<IBankSection> ();

@@ -270,7 +270,7 @@ namespace WorkerFeed
             for(int i = 0; i < _foodsRequire[6]; i++)
             {
                 int time = 2;
-                var go = Instantiate( flyingFood, _foodFlyFromPosition, Quaternion.identity ) as GameObject;
+                var go = Instantiate( flyingFood, _foodFlyFromPosition, Quaternion.identity );
                 var move = go.GetComponent<MiracleMove>();
 
                 int side = 1;

@@ -80,7 +80,7 @@ namespace TutorialScripts.NewCutScene.HighLight
 
         IEnumerator MakeShine(GameObject shineObject)
         {
-            particle = GameObject.Instantiate(ParticleManager.instance.GetParticle(ParticleType.YellowStarsSelection)) as GameObject;
+            particle = GameObject.Instantiate(ParticleManager.instance.GetParticle(ParticleType.YellowStarsSelection));
             ParticleSystem[] partSyst = particle.GetComponentsInChildren<ParticleSystem>();
 
             SpriteRenderer sprite = shineObject.transform.GetComponentInChildren<SpriteRenderer>();

@@ -72,7 +72,7 @@ namespace TutorialScripts.NewCutScene.Instantiate
 
             }
 
-            GameObject unit = (GameObject)GameObject.Instantiate(PrefabsManager.instance.GetUnit(pSid), Vector3.zero, Quaternion.identity);
+            GameObject unit = GameObject.Instantiate(PrefabsManager.instance.GetUnit(pSid), Vector3.zero, Quaternion.identity);
 
             Island.FindObjectOfType<Island>().PlaceOnIsland(unit, data);
 
