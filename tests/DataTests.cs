@@ -97,7 +97,7 @@ public class DataTests
         Assert.Null(CutSceneNew.CurrentScene);
     }
 
-    [Fact] // issue 24: the unit kinds that island 692 holds
+    [Fact] // the unit kinds that island 692 holds
     public void EachUnitKindStandsOnTheIslandAndReactsToAClick()
     {
         StartOn("692");

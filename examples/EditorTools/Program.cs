@@ -1,4 +1,4 @@
-// The editor's part for the tools of job 74 (the engine's editor is not on these machines): for the tool
+// The editor's part for the editor tools (the engine's editor is not on these machines): for the tool
 // named on the command line, it creates the tool's object on the engine stand-in (in the island scene of
 // the program's start where the tool reads the island), sets the fields an editor user sets, calls what
 // the editor calls (Start or the [ContextMenu] method), runs the frames and prints what the tool produced.

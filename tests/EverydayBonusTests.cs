@@ -6,7 +6,7 @@ using UnityEngine;
 using Workers;
 using Xunit;
 
-public class GapsTests
+public class EverydayBonusTests
 {
     static int Count(int sid) => Stock.instance.GetMaterialCount(sid);
 
@@ -17,7 +17,7 @@ public class GapsTests
     [Fact] // job 35
     public void EverydayBonusCardPaysTheDaysCoinsOnceTheCardsAreDealt()
     {
-        GapsSupport.StartIsland();
+        EverydayBonusSupport.StartIsland();
         SystemSupport.CloseWindows();
         int coins = Count(Stock.COINS);
 

@@ -3,9 +3,9 @@ using LitJson;
 using UnityEngine;
 
 /// <summary>
-/// What the tests of the last jobs share: the island that EconomySupport starts, with the start's windows closed.
+/// What the everyday bonus test shares: the island that EconomySupport starts, with the start's windows closed.
 /// </summary>
-public static class GapsSupport
+public static class EverydayBonusSupport
 {
     /// <summary>EconomySupport's island for a player who declined the rate prompt, with what the start left on screen closed.</summary>
     public static void StartIsland(Action<JsonData> save = null, Action<JsonData> units = null)
