@@ -183,7 +183,7 @@ public class DuckShooterMainWindow : Window
         {
             // The number of lives is the held material 631 plus the free start lives that remain
             // in the save.
-            return (Stock.instance.GetMaterialCount(631) + miniGame.miniGameSave.startLifes);
+            return (Stock.instance.GetMaterialCount(Stock.DUCK_SHOOTER_LIFE) + miniGame.miniGameSave.startLifes);
         }
     }
 

@@ -164,7 +164,7 @@ public class DuckShooterRewardWindow : Window
         Debug.Log("CURENTSCORELABEL : " + currentScore);
         currentResultScoreLabel.text = currentScore.ToString();
         // Shown lives are bought or refilled lives (stock 631) plus the remaining start lives.
-        lifeCountLabel.text = (Stock.instance.GetMaterialCount(631) + miniGame.miniGameSave.startLifes).ToString();
+        lifeCountLabel.text = (Stock.instance.GetMaterialCount(Stock.DUCK_SHOOTER_LIFE) + miniGame.miniGameSave.startLifes).ToString();
         commonScoreLabel.text = Stock.instance.GetMaterialCount(gameRatingData.RatingMaterialSid).ToString();
     }
 
@@ -175,7 +175,7 @@ public class DuckShooterRewardWindow : Window
     private void UpdateTimer()
     {
 
-        if (Stock.instance.GetMaterialCount(631) + miniGame.miniGameSave.startLifes > MINIMUM_LIFE)
+        if (Stock.instance.GetMaterialCount(Stock.DUCK_SHOOTER_LIFE) + miniGame.miniGameSave.startLifes > MINIMUM_LIFE)
         {
             NGUITools.SetActive(lifeTimerLabel.gameObject, false);
         }

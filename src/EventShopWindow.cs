@@ -63,7 +63,7 @@ public class EventShopWindow : Window
 
     private void Stock_OnStockUpdate()
     {
-        countLabel.text = Stock.instance.GetMaterialCount(828).ToString();
+        countLabel.text = Stock.instance.GetMaterialCount(Stock.WINTER_SPIRIT).ToString();
     }
 
     private void Timer_OnTick()

@@ -83,7 +83,7 @@ public class HutUpgradeWindow : Window
 	{
 		SetSprites();
 		currentHut = hut;
-		int materialCount = Stock.instance.GetMaterialCount(312);
+		int materialCount = Stock.instance.GetMaterialCount(Stock.WINESKIN);
 		int num = currentHut.GetImproveRequire()[312];
 		// The progress label caps "have" at "need", so 8 owned of 5 needed reads 5/5.
 		int val = ((materialCount < num) ? materialCount : num);
@@ -134,7 +134,7 @@ public class HutUpgradeWindow : Window
 
 	private void CheckButtonState()
 	{
-		if (Stock.instance.GetMaterialCount(312) >= currentHut.GetImproveRequire()[312])
+		if (Stock.instance.GetMaterialCount(Stock.WINESKIN) >= currentHut.GetImproveRequire()[Stock.WINESKIN])
 		{
 			improveButton.GetComponentInChildren<UISprite>().spriteName = YELLOW_BUTTON;
 			improveButton.GetComponent<UIButton>().normalSprite = YELLOW_BUTTON;

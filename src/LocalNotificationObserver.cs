@@ -146,7 +146,7 @@ public class LocalNotificationObserver : ILocalNotificationObserver {
         var message = Lang.localeDictionary["flash:1544534005014"];
 
         // Material id 4 is read as current energy; energyLeft is how far it sits below the limit.
-        int energyLeft = Stock.instance.energyLimit - Stock.instance.GetMaterialCount(4);
+        int energyLeft = Stock.instance.energyLimit - Stock.instance.GetMaterialCount(Stock.ENERGY);
         //Check the minimum energy threshold for sending notifications;
         if (energyLeft >= ThresholdEnergyNotification) {
             // Fixed delay passed in milliseconds: 1,200,000 ms is 20 minutes, regardless of how

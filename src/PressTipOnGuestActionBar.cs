@@ -81,6 +81,6 @@ public class PressTipOnGuestActionBar : MonoBehaviour
 
     int GetCurrentGuestEnergy
     {
-        get { return Stock.instance.GetMaterialCount(5) + Stock.instance.freeGuestAction; }
+        get { return Stock.instance.GetMaterialCount(Stock.GUEST_ACTIONS) + Stock.instance.freeGuestAction; }
     }
 }

@@ -74,7 +74,7 @@ public class PrestigeManager : MonoBehaviour
         UnitPool.OnAllUnitsLoad -= init;
         model = GameData.GetModel<PrestigeDataModel>();
         prestige = CalculateMyPrestige();
-        additionalPrestige = Stock.instance.GetMaterialCount(1018);
+        additionalPrestige = Stock.instance.GetMaterialCount(Stock.ADDITIONAL_PRESTIGE);
         // Persisted before the listeners attach, so the stored value matches the freshly computed
         // total.
         Save();
@@ -142,7 +142,7 @@ public class PrestigeManager : MonoBehaviour
 
     private void OnStockUpdate()
     {
-        int additional = Stock.instance.GetMaterialCount(1018);
+        int additional = Stock.instance.GetMaterialCount(Stock.ADDITIONAL_PRESTIGE);
         // Saves and raises the event only on a real change.
         if (additional != additionalPrestige)
         {

@@ -91,7 +91,7 @@ public class SpeedWindowField : Window
         if (Stock.instance.CheckMaterial(259))
         {
             fertilizeOnStockCount.color = Color.white;
-            fertilizeOnStockCount.text = Stock.instance.GetMaterialCount(259).ToString();
+            fertilizeOnStockCount.text = Stock.instance.GetMaterialCount(Stock.MANURE).ToString();
         }
         else
         {

@@ -774,8 +774,8 @@ public class StockWindow : Window
 
 	private void UpdateMoneyLabel()
 	{
-		_dolarCountLabel.text = Stock.instance.GetMaterialCount(3).ToString();
-		_coinCountLabel.text = Stock.instance.GetMaterialCount(2).ToString();
+		_dolarCountLabel.text = Stock.instance.GetMaterialCount(Stock.GEMS).ToString();
+		_coinCountLabel.text = Stock.instance.GetMaterialCount(Stock.COINS).ToString();
 	}
 
 	#region search

@@ -47,17 +47,17 @@ public class TopPanelTreasure : MonoBehaviour, UserInterfacePanel
 	/// </summary>
 	public void InitRefresh()
 	{
-		this.coinsOld = Stock.instance.GetMaterialCount(2);
-		this.coinsLabel.text = Stock.instance.GetMaterialCount(2).ToString();
-		this.expOld = Stock.instance.GetMaterialCount(1);
-		this.expLabel.text = Stock.instance.GetMaterialCount(1).ToString() + "/" + User.instance.needExp;
-		this.energyOld = Stock.instance.GetMaterialCount(4);
-		this.energyLabel.text = Stock.instance.GetMaterialCount(4).ToString() + "/" + Stock.instance.energyLimit;
-		this.gemsOld = Stock.instance.GetMaterialCount(3);
-		this.gemsLabel.text = Stock.instance.GetMaterialCount(3).ToString();
+		this.coinsOld = Stock.instance.GetMaterialCount(Stock.COINS);
+		this.coinsLabel.text = Stock.instance.GetMaterialCount(Stock.COINS).ToString();
+		this.expOld = Stock.instance.GetMaterialCount(Stock.EXP);
+		this.expLabel.text = Stock.instance.GetMaterialCount(Stock.EXP).ToString() + "/" + User.instance.needExp;
+		this.energyOld = Stock.instance.GetMaterialCount(Stock.ENERGY);
+		this.energyLabel.text = Stock.instance.GetMaterialCount(Stock.ENERGY).ToString() + "/" + Stock.instance.energyLimit;
+		this.gemsOld = Stock.instance.GetMaterialCount(Stock.GEMS);
+		this.gemsLabel.text = Stock.instance.GetMaterialCount(Stock.GEMS).ToString();
 		this.userLevel.text = User.instance.userLevel.ToString();
-		this.expProgressBar.fillAmount = (float)(Stock.instance.GetMaterialCount(1) - User.instance.prevNeedExp) / (float)(User.instance.needExp - User.instance.prevNeedExp);
-		this.energyProgressBar.fillAmount = (float)Stock.instance.GetMaterialCount(4) / (float)Stock.instance.energyLimit;
+		this.expProgressBar.fillAmount = (float)(Stock.instance.GetMaterialCount(Stock.EXP) - User.instance.prevNeedExp) / (float)(User.instance.needExp - User.instance.prevNeedExp);
+		this.energyProgressBar.fillAmount = (float)Stock.instance.GetMaterialCount(Stock.ENERGY) / (float)Stock.instance.energyLimit;
 	}
 
 	/// <summary>
@@ -156,7 +156,7 @@ public class TopPanelTreasure : MonoBehaviour, UserInterfacePanel
 	/// </summary>
 	public void Refresh()
 	{
-		int materialCount = Stock.instance.GetMaterialCount(2);
+		int materialCount = Stock.instance.GetMaterialCount(Stock.COINS);
 		int num = materialCount - this.coinsOld;
 		if (num != 0)
 		{
@@ -168,7 +168,7 @@ public class TopPanelTreasure : MonoBehaviour, UserInterfacePanel
 			base.StartCoroutine(coroutine);
 		}
 		this.coinsOld = materialCount;
-		int materialCount2 = Stock.instance.GetMaterialCount(1);
+		int materialCount2 = Stock.instance.GetMaterialCount(Stock.EXP);
 		num = materialCount2 - this.expOld;
 		if (num != 0)
 		{
@@ -194,7 +194,7 @@ public class TopPanelTreasure : MonoBehaviour, UserInterfacePanel
 			this.expProgressBar.fillAmount = (float)(this.expOld - User.instance.prevNeedExp) / (float)(User.instance.needExp - User.instance.prevNeedExp);
 		}
 		this.expLimitOld = needExp;
-		int materialCount3 = Stock.instance.GetMaterialCount(4);
+		int materialCount3 = Stock.instance.GetMaterialCount(Stock.ENERGY);
 		num = materialCount3 - this.energyOld;
 		if (num != 0)
 		{
@@ -216,7 +216,7 @@ public class TopPanelTreasure : MonoBehaviour, UserInterfacePanel
 			this.energyLabel.text = this.energyOld.ToString() + "/" + Stock.instance.energyLimit;
 		}
 		this.energyLimitOld = energyLimit;
-		int materialCount4 = Stock.instance.GetMaterialCount(3);
+		int materialCount4 = Stock.instance.GetMaterialCount(Stock.GEMS);
 		num = materialCount4 - this.gemsOld;
 		if (num != 0)
 		{
@@ -500,7 +500,7 @@ public class PressTipOnEnergy : MonoBehaviour
 			{
 				Locale.Concat("flash:1504088146265", new string[]
 				{
-					Stock.instance.GetMaterialCount(4).ToString(),
+					Stock.instance.GetMaterialCount(Stock.ENERGY).ToString(),
 					Stock.instance.energyLimit.ToString()
 				}),
 				"\n",
@@ -511,7 +511,7 @@ public class PressTipOnEnergy : MonoBehaviour
 			});
 			this.fullEnergyMessage = Locale.Concat("flash:1504088146265", new string[]
 			{
-				Stock.instance.GetMaterialCount(4).ToString(),
+				Stock.instance.GetMaterialCount(Stock.ENERGY).ToString(),
 				Stock.instance.energyLimit.ToString()
 			}) + "\n" + Lang.localeDictionary["flash:1505230147533"];
 			toolTip = this.CheckEnergy();
@@ -530,11 +530,11 @@ public class PressTipOnEnergy : MonoBehaviour
 	private ToolTipWindow CheckEnergy()
 	{
 		ToolTipWindow result = null;
-		if (Stock.instance.GetMaterialCount(4) == Stock.instance.energyLimit || Stock.instance.GetMaterialCount(4) > Stock.instance.energyLimit)
+		if (Stock.instance.GetMaterialCount(Stock.ENERGY) == Stock.instance.energyLimit || Stock.instance.GetMaterialCount(Stock.ENERGY) > Stock.instance.energyLimit)
 		{
 			result = ToolTipManager.instance.ShowToolTipMessage(this.window, base.gameObject, this.fullEnergyMessage, Vector2.one, new Vector2(0f, 50f), true, true);
 		}
-		else if (Stock.instance.GetMaterialCount(4) < Stock.instance.energyLimit)
+		else if (Stock.instance.GetMaterialCount(Stock.ENERGY) < Stock.instance.energyLimit)
 		{
 			result = ToolTipManager.instance.ShowToolTipMessage(this.window, base.gameObject, this.message, Vector2.one, new Vector2(0f, 50f), true, true);
 		}
@@ -554,7 +554,7 @@ public class PressTipOnEnergy : MonoBehaviour
 			string minutes = (this.time / 60).ToString();
 			string seconds = (this.time % 60 <= 9) ? ("0" + (this.time % 60).ToString()) : (this.time % 60).ToString();
 			this.leftTime = minutes + ":" + seconds;
-			if (Stock.instance.GetMaterialCount(4) == Stock.instance.energyLimit || Stock.instance.GetMaterialCount(4) > Stock.instance.energyLimit)
+			if (Stock.instance.GetMaterialCount(Stock.ENERGY) == Stock.instance.energyLimit || Stock.instance.GetMaterialCount(Stock.ENERGY) > Stock.instance.energyLimit)
 			{
 				this.toolTipLabel.text = this.textTemp;
 			}

@@ -38,7 +38,7 @@ public class User : MonoBehaviour, IStartManager
     {
         userID = SystemInfo.deviceUniqueIdentifier;
         userLevel = int.Parse(SceneGameData.instance.userJsonFile["levels"].ToString());
-        currentExp = Stock.instance.GetMaterialCount(1);
+        currentExp = Stock.instance.GetMaterialCount(Stock.EXP);
 
         if(userLevel > 1) {
             prevNeedExp = GameData.GetModel<GameDataModel.LevelsDataModels>().GetLevel(userLevel).Experience;
@@ -81,9 +81,9 @@ public class User : MonoBehaviour, IStartManager
 
         // After a one second delay material 4 is topped up to the energy limit that was refreshed
         // in LevelUp; an amount already over the limit is left unchanged.
-        if(Stock.instance.GetMaterialCount(4) < Stock.instance.energyLimit)
+        if(Stock.instance.GetMaterialCount(Stock.ENERGY) < Stock.instance.energyLimit)
         {
-            Stock.instance.Add(4, Stock.instance.energyLimit - Stock.instance.GetMaterialCount(4));
+            Stock.instance.Add(Stock.ENERGY, Stock.instance.energyLimit - Stock.instance.GetMaterialCount(Stock.ENERGY));
         }
 
         Hashtable table = new Hashtable();

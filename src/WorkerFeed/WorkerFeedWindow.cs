@@ -243,7 +243,7 @@ namespace WorkerFeed
 
         private void UpdateFoodCount()
         {
-            foodCountLabel.text = Stock.instance.GetMaterialCount(6).ToString();
+            foodCountLabel.text = Stock.instance.GetMaterialCount(Stock.WorkersEnergy).ToString();
         }
 
         private void UpdateWorkersCount(int workersCount)
