@@ -31,13 +31,13 @@ public class WindowManagerHelper {
             table = new System.Collections.Hashtable();
             switch (sid)
             {
-                case 7:
+                case Stock.Worker:
                     table.Add("view", "workers");
                     table.Add("title", Lang.localeDictionary["flash:1382952379828"]);
                     table.Add("message", Lang.localeDictionary["flash:1382952380030"]);
                     break;
 
-                case 6:
+                case Stock.WorkersEnergy:
                     table.Add("view", "food");
                     table.Add("title", Lang.GetTitle(6));
                     table.Add("message", Lang.localeDictionary["flash:1382952380030"]);
@@ -45,7 +45,7 @@ public class WindowManagerHelper {
 
                 // sid 4 opens the bank on its energy tab instead of the purchase window. Nothing
                 // is queued if the bank is already open.
-                case 4:
+                case Stock.ENERGY:
                     if (!WindowManager.instance.IsWindowOpen(WindowUtility.superBankWindow))
                     {
                         table.Add("section", SuperBank.BankTabsList.Energy);
@@ -54,19 +54,19 @@ public class WindowManagerHelper {
 
                     return;
 
-                case 5:
+                case Stock.GUEST_ACTIONS:
                     table.Add("view", "GuestEnergyGolden");
                     table.Add("title", Lang.GetTitle(5));
                     table.Add("message", Lang.localeDictionary["flash:1382952379907"]);
                     break;
 
-                case 148:
+                case Stock.WATER:
                     table.Add("view", "bucket");
                     table.Add("title", Lang.GetTitle(148));
                     table.Add("message", Lang.localeDictionary["flash:1477932332732"]);
                     break;
 
-                case 259:
+                case Stock.MANURE:
                     table.Add("view", "fertilizer");
                     table.Add("title", Lang.GetTitle(259));
                     table.Add("message", Lang.localeDictionary["flash:1477932332732"]);
@@ -74,7 +74,7 @@ public class WindowManagerHelper {
 
                 // sid 893 empties the queue and hands off to FindUtil. No window is queued from
                 // here.
-                case 893:
+                case Stock.PERMISSION_BUY_FIRE_TOWER:
                     WindowManager.instance.ClearQueue();
                     Others.FindUtil.Find(sid);
                     return;
@@ -92,8 +92,8 @@ public class WindowManagerHelper {
         // so a passed table for sid 2 or 3 must not already hold "currency" or "section".
         switch (sid)
         {
-            case 2:
-            case 3:
+            case Stock.COINS:
+            case Stock.GEMS:
                 string currency = sid == 2 ? "Coins" : "Gems";
                 table.Add("currency", currency);
                 table.Add("section", SuperBank.BankTabsList.Bank);
