@@ -247,8 +247,7 @@ public class ApplicationLoader : MonoBehaviour {
             return "150";
 
 		JsonData row = JsonMapper.ToObject(userStats);
-		string currLevel = row["lastLevel"].ToString();
-		return currLevel;
+		return row["lastLevel"].ToString();
 	}
 
     void OpenNoInternetInPregame() {

@@ -51,8 +51,7 @@ public class FacebookFriendData
     /// </summary>
     public override string ToString()
     {
-        string resString = "aka:" + aka + " uid:" + uid + " level:" + level + " photolink:" + photoLink;
-        return resString;
+        return "aka:" + aka + " uid:" + uid + " level:" + level + " photolink:" + photoLink;
     }
 
 }

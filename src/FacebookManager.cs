@@ -223,8 +223,7 @@ public class FacebookManager : MonoBehaviour
         var photo = "https://graph.facebook.com/" + id + "/picture?width=75&height=75";
         var photoLink = SocialNetworking.EncodingPhotoLink(photo);
 
-        var friendUserData = new FacebookFriendData {aka = name, uid = id, level = 0, photoLink = photoLink};
-        return friendUserData;
+        return new FacebookFriendData {aka = name, uid = id, level = 0, photoLink = photoLink};
     }
 
 

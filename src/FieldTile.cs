@@ -750,8 +750,7 @@ public class FieldTile : Unit, IHandCaller, IDuplicated, IProduct
         else
             _findArgs = CreateCraftArgs();
 
-        var res = SearchUnit.SearchUnitModule.Instance.ChooseUnitBySids(sids, _findArgs, string.Empty);
-        return res;
+        return SearchUnit.SearchUnitModule.Instance.ChooseUnitBySids(sids, _findArgs, string.Empty);
     }
 
     #endregion

@@ -77,7 +77,6 @@ public class FinishedItem : MonoBehaviour
         GameDataModel.CraftingData crData = GameData.GetModel<GameDataModel.CraftingDataModels>().GetCrafting(targetCrID);
         
         
-        int sid = crData.Out;
-        return sid;
+        return crData.Out;
     }
 }

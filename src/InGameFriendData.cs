@@ -52,8 +52,7 @@ public class InGameFriendData
     /// </summary>
     public override string ToString()
     {
-        string resString = "aka:" + aka + " uid:" + uid + " level:" + level + " photolink:" + photoLink;
-        return resString;
+        return "aka:" + aka + " uid:" + uid + " level:" + level + " photolink:" + photoLink;
     }
 
 }

@@ -623,8 +623,7 @@ public class Island : MonoBehaviour
     public bool IsThisGridIsOpen(int i, int j)
     {
         int mapId = grid[i, j].zoneId;
-        bool isThisID = openZones != null && openZones.Contains(mapId);
-        return isThisID;
+        return openZones != null && openZones.Contains(mapId);
     }
 
     /// <summary>
@@ -661,8 +660,7 @@ public class Island : MonoBehaviour
         x += offsetX;
         y += offsetY;
 
-        Vector2 vectorPosition = new Vector2(Mathf.Abs((int)Mathf.Clamp(x, -(cells - 1), 0)), Mathf.Abs((int)Mathf.Clamp(y, -(rows - 1), 0)));
-        return vectorPosition;
+        return new Vector2(Mathf.Abs((int)Mathf.Clamp(x, -(cells - 1), 0)), Mathf.Abs((int)Mathf.Clamp(y, -(rows - 1), 0)));
     }
 
     private void OnDisable()

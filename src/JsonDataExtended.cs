@@ -11,8 +11,7 @@ public static class JsonDataExtended
     public static int GetZeroInt(this JsonData data)
     {
         JsonData forInt = data[0];
-        int buffer = int.Parse(forInt.ToString());
-        return buffer;
+        return int.Parse(forInt.ToString());
     }
 
     public delegate bool CheckForConcreteType(JsonData data);

@@ -48,8 +48,7 @@ public class LocalGrid : MonoBehaviour
 
         // The destination cell is walled when occupying it; otherwise the start cell is freed.
         SetWall(needOccupy ? localPath.Last() : localPath.First(), needOccupy);
-        var worldPath = ConvertToWorldPath(localPath, this.positionInGrid);
-        return worldPath;
+        return ConvertToWorldPath(localPath, this.positionInGrid);
     }
 
     public void CreateRandomPositionsOnGrid(int positionsCount)

@@ -171,8 +171,7 @@ public class ProductFieldWindow : Window, IProductableWindow
 
     private float GetAngle(Vector2 center, Vector3 position)
     {
-        float angle = -Mathf.Atan2(center.y - position.y, position.x - center.x) * Mathf.Rad2Deg;
-        return angle;
+        return -Mathf.Atan2(center.y - position.y, position.x - center.x) * Mathf.Rad2Deg;
     }
 
     public UIScrollView ScrollView { get { return scrollView; } }

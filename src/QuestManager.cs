@@ -864,8 +864,7 @@ public class QuestManager : MonoBehaviour
       finishKey = "finished";
     }
     string finished = questInfo[finishKey].ToString();
-    int finish = int.Parse(finished);
-    return finish;
+    return int.Parse(finished);
   }
 
   private static int LoadUserLevel(JsonData questInfo)

@@ -135,8 +135,7 @@ public class QuestWindowController : Window
     bool IsQuestAvailable(int qId) {
         // The current world name must parse as an integer or this throws.
         int worldId = Int32.Parse(WorldManager.instance.currentWorldName);
-        bool available = questData.QuestAvailableInWorld(qId, worldId);
-        return available;
+        return questData.QuestAvailableInWorld(qId, worldId);
     }
 
     /// <summary>

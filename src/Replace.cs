@@ -1830,8 +1830,7 @@ public class Replace : MonoBehaviour, IClickable
         
         // Straight line through (x0,y0) and (x1,y1), with no clamping, so an x outside [x0,x1]
         // extrapolates. If x0 equals x1 this divides by zero.
-        var coefficient = y0 + ((y1 - y0) / (x1 - x0)) * (x - x0);
-        return coefficient;
+        return y0 + ((y1 - y0) / (x1 - x0)) * (x - x0);
     }
 
     #endregion
@@ -1840,8 +1839,7 @@ public class Replace : MonoBehaviour, IClickable
     {
         get
         {
-            bool isDecor = unit is Decor;
-            return isDecor;
+            return unit is Decor;
         }
     }
 
@@ -1849,8 +1847,7 @@ public class Replace : MonoBehaviour, IClickable
     {
         get
         {
-            bool isDecor = unit is Golden;
-            return isDecor;
+            return unit is Golden;
         }
     }
 
@@ -1867,8 +1864,7 @@ public class Replace : MonoBehaviour, IClickable
         // True only on the four corners: x at either end and y at either end.
         if ((int) positionInGrid.x == 0 || (int) positionInGrid.x == xMax)
         {
-            var result = (int) positionInGrid.y == 0 || (int) positionInGrid.y == yMax;
-            return result;
+            return (int) positionInGrid.y == 0 || (int) positionInGrid.y == yMax;
         }
         return false;
     }

@@ -171,8 +171,7 @@ public class SceneGameData : MonoBehaviour
             JsonData jsonFile = JsonMapper.ToObject(worldData);
             // Expects the layout {island: {units: {island: ...}}}. Any error, including a missing
             // key, is logged and returns null.
-            JsonData islandData = jsonFile[island]["units"][island];
-            return islandData;
+            return jsonFile[island]["units"][island];
         }
         catch (Exception e)
         {

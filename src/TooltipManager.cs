@@ -83,8 +83,7 @@ public class ToolTipManager : MonoBehaviour
     public ToolTipWindow ShowToolTipMessage(GameObject globalParent, GameObject parent, string message, Vector2 parSize, Vector2 offset, bool flipSide = false, bool flipTop = false)
     {
         string toolTipText = message;
-        ToolTipWindow tooltipWnd = ShowToolTip(parent, toolTipText, parSize, offset, true, false);
-        return tooltipWnd;
+        return ShowToolTip(parent, toolTipText, parSize, offset, true, false);
     }
     
     public void ShowToolTipBySidAutoTitle(GameObject globalParent, GameObject parent, string sid, Vector2 parSize, Vector2 offset)

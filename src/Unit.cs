@@ -794,8 +794,7 @@ public abstract class Unit : MonoBehaviour, EventDrivenCore.IEventDrivenUnit
             Iter = 3;
         }
         args[Iter] = new SearchUnit.SearchUnitModule.findUnitArg() { argEnum = SearchUnit.SearchUnitModule.findUnitEnum.BLOCKED, addArg = null, del = null, };
-        var result = SearchUnit.SearchUnitModule.Instance.ChooseUnitBySids(sids, args, string.Empty);
-        return result;
+        return SearchUnit.SearchUnitModule.Instance.ChooseUnitBySids(sids, args, string.Empty);
 
     }
 
@@ -827,8 +826,7 @@ public abstract class Unit : MonoBehaviour, EventDrivenCore.IEventDrivenUnit
             Iter = 3;
         }
         args[Iter] = new SearchUnit.SearchUnitModule.findUnitArg() { argEnum = SearchUnit.SearchUnitModule.findUnitEnum.BLOCKED, addArg = null, del = null, };
-        var result = SearchUnit.SearchUnitModule.Instance.ChooseUnitBySids(sids, args, string.Empty);
-        return result;
+        return SearchUnit.SearchUnitModule.Instance.ChooseUnitBySids(sids, args, string.Empty);
 
     }
 

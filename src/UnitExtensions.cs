@@ -17,16 +17,14 @@ public static class UnitExtensions
     public static int GetLeftTimeForCurrentRecipe(this Unit unit)
     {
         var algorithm = ChooseLeftTimeAlghoritm(unit);
-        var result = algorithm(unit);
-        return result;
+        return algorithm(unit);
     }
 
     private static int SingleGetLeftTimeForCurrentRecipe(Unit unit)
     {
         var crafted = unit.crafted;
         var now = UnixTime.instance.GetNowTime();
-        var timeLeft = crafted - now;
-        return timeLeft;
+        return crafted - now;
     }
 
     /// <summary>
@@ -92,8 +90,7 @@ public static class UnitExtensions
         }
 
         var timeData = data["time"].ToString();
-        var time = int.Parse(timeData);
-        return time;
+        return int.Parse(timeData);
     }
 
     private static System.Collections.Generic.List<int> GetCraftedListDurations(Unit unit)
@@ -128,8 +125,7 @@ public static class UnitExtensions
         var unitCap = int.Parse(unitCapKeyStringDate);
         var temp = start + timeCap / unitCap * capasity;
         var now = UnixTime.instance.GetNowTime();
-        var timeLeft = temp - now;
-        return timeLeft;
+        return temp - now;
     }
 
     private static GetLeftTimeForCurrentRecipeDelegate ChooseLeftTimeAlghoritm(Unit unit)

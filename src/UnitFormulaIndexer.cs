@@ -79,19 +79,16 @@ public class UnitFormulaIndexer : IEnumerable<string>
     public List<string> Clone()
     {
         // Returns a new list, so changes to it do not reach the unit data.
-        var list = this.formulaId.Select(item => (string)item.Clone()).ToList();
-        return list;
+        return this.formulaId.Select(item => (string)item.Clone()).ToList();
     }
 
     public IEnumerator<string> GetEnumerator()
     {
-        var getEnumerator = this.formulaId.GetEnumerator();
-        return getEnumerator;
+        return this.formulaId.GetEnumerator();
     }
 
     IEnumerator IEnumerable.GetEnumerator()
     {
-        var iEnumerator = this.GetEnumerator();
-        return iEnumerator;
+        return this.GetEnumerator();
     }
 }

@@ -193,8 +193,7 @@ public class UnitsManager : MonoBehaviour
     public List<Unit> FindAllBySid(int sid) {
         if(sidsAndUnits.ContainsKey(sid)) {
             // Returns a new list each call, or null for an unknown sid rather than an empty list.
-            List<Unit> units = sidsAndUnits[sid].Values.Select(u => u).ToList<Unit>();
-                return units;
+            return sidsAndUnits[sid].Values.Select(u => u).ToList<Unit>();
         }
         return null;
     }
@@ -214,8 +213,7 @@ public class UnitsManager : MonoBehaviour
 
     public List<Unit> GetAllUnits()
     {
-        List<Unit> units = sidsAndUnits.SelectMany(keyValue => keyValue.Value, (keyValue, unit) => unit.Value).ToList<Unit>();
-        return units;
+        return sidsAndUnits.SelectMany(keyValue => keyValue.Value, (keyValue, unit) => unit.Value).ToList<Unit>();
     }
 
     private void PushUnit(Unit unit, Replace unitReplace) {
@@ -272,8 +270,7 @@ public class UnitsManager : MonoBehaviour
     }
 
     private Unit GetUnitComponent(GameObject unit) {
-        Unit unitScript = unit.GetComponent<Unit>();
-        return unitScript;
+        return unit.GetComponent<Unit>();
     }
 
     

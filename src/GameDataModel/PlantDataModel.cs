@@ -40,8 +40,7 @@ namespace GameDataModel
 
         public List<int> GetKeys()
         {
-            List<int> keys = _plantData.Keys.ToList();
-            return keys;
+            return _plantData.Keys.ToList();
         }
 
         protected override void ParseData(LitJson.JsonData jsonData)

@@ -28,8 +28,7 @@ namespace GameDataModel
 		/// </summary>
 		public QuestIndexData GetControllerData (string controllerID)
 		{
-			QuestIndexData quest = _questIndexData.SingleOrDefault (index => index.controllerID == controllerID);
-			return quest;
+			return _questIndexData.SingleOrDefault (index => index.controllerID == controllerID);
 		}
 
 		/// <summary>

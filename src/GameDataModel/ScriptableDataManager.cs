@@ -181,8 +181,7 @@ namespace GameDataModel
             {
                 resultPath = incorrectPath.Substring(indexOfCorrectPath);
             }
-            string convertedPath = resultPath.Replace("\\", "/");
-            return convertedPath;
+            return resultPath.Replace("\\", "/");
         }
         private static string OldGetFilePathForResourcesLoad(string incorrectPath)
         {

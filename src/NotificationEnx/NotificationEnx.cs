@@ -52,8 +52,7 @@ namespace NotificationEnx
         /// Masking the sign bit keeps ids non-negative, matching NotificationManager.CalcHash.
         /// </summary>
         private int CalcHash(string target) {
-            int id = target.GetHashCode() & int.MaxValue;
-            return id;
+            return target.GetHashCode() & int.MaxValue;
         }
     }
 }

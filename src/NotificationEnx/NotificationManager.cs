@@ -216,8 +216,7 @@ namespace NotificationEnx {
         private int CalcHash(string target) {
             // Masking the sign bit keeps ids non-negative, and the same string always maps to the
             // same id within a run.
-            int id = target.GetHashCode() & int.MaxValue;
-            return id;
+            return target.GetHashCode() & int.MaxValue;
         }
     }
 }

@@ -163,8 +163,7 @@ namespace SaveManagerNamespace {
 
         public static object GetObj(PrefsTypes type)
         {
-            var result = GetChoosePrefsReturnType(type);
-            return result;
+            return GetChoosePrefsReturnType(type);
         }
         
         

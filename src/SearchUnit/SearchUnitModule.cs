@@ -117,8 +117,7 @@ namespace SearchUnit
         //Проверка на объект класса Unit - свободный или нет.
         private static bool CheckForFree(Unit unit)
         {
-            bool result = unit.unitState == Unit.UnitState.None && unit.replace.isBlocked == false;
-            return result;
+            return unit.unitState == Unit.UnitState.None && unit.replace.isBlocked == false;
         }
 
         /// <summary>

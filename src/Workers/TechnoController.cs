@@ -399,8 +399,7 @@ namespace Workers
             {
                 var timeleft = this.model.satietyTimeEnd - UnixTime.instance.GetNowTime();
                 // Clamped at zero so the display never shows negative time.
-                var mathfTimeLeft = Mathf.Max(0, timeleft);
-                return mathfTimeLeft;
+                return Mathf.Max(0, timeleft);
             }
         }
 
