@@ -160,8 +160,8 @@ public class WorldManager : MonoBehaviour
                 JsonData unitData = t[unit];
                 UnitData uData = ParseUnitData(unitData);
                 AddUnitData(territoryName, uData);
-                // Ends as the id of the last unit parsed, not necessarily the largest id; BuyUnit
-                // increments from it.
+                // The id's setter keeps only a larger value, so it ends as the largest id parsed;
+                // BuyUnit increments from it.
                 UnitsManager.instance.id = uData.id;
             }
         }

@@ -39,8 +39,8 @@ public class WorldManagerHelper {
                     } else {
                         if (change.Value.id != 0) {
                             WorldManager.instance.unitData[island].Add(change.Key, change.Value);
-                            // After the merge, UnitsManager holds the id of the last new unit
-                            // added.
+                            // After the merge, UnitsManager holds the largest id of the units
+                            // added, as the id's setter keeps the larger value.
                             UnitsManager.instance.id = change.Value.id;
                         }
                     }
