@@ -107,14 +107,7 @@ public class TravelEventsTests
         SystemSupport.CloseWindows();
         var caves = UnityEngine.Object.FindObjectsOfType<CavesUnit>();
         Assert.Equal(2, caves.Length);
-        caves[0].Clicked();
-        var window = SystemSupport.Opened<CavesWindow>(WindowUtility.cavesWindow);
-        SystemSupport.Press(Assert.Single(window.GetComponentsInChildren<Caves.Item>()), "Give");
-        SystemSupport.Press(window, "Begin");
-
-        int coins = Stock.instance.GetMaterialCount(Stock.COINS);
-        EngineLoop.RealTime = false;
-        EconomySupport.Wait(601);
+        int coins = ExpeditionBack(caves[0]);
         caves[1].Clicked();
         EconomySupport.Wait(1);
         Assert.Equal(coins, Stock.instance.GetMaterialCount(Stock.COINS));
@@ -131,13 +124,7 @@ public class TravelEventsTests
         EconomySupport.StartIsland(units: units => { EconomySupport.Put(units, 20, 79, 12, 3); units["20"]["capacity"] = 1; });
         SystemSupport.CloseWindows();
         var cave = EconomySupport.Unit<CavesUnit>();
-        cave.Clicked();
-        var window = SystemSupport.Opened<CavesWindow>(WindowUtility.cavesWindow);
-        SystemSupport.Press(Assert.Single(window.GetComponentsInChildren<Caves.Item>()), "Give");
-        SystemSupport.Press(window, "Begin");
-        int coins = Stock.instance.GetMaterialCount(Stock.COINS);
-        EngineLoop.RealTime = false;
-        EconomySupport.Wait(601);
+        int coins = ExpeditionBack(cave);
         cave.Clicked();
         EconomySupport.Wait(1);
         Assert.Equal(coins + 50, Stock.instance.GetMaterialCount(Stock.COINS));
@@ -149,6 +136,19 @@ public class TravelEventsTests
         EconomySupport.Unit<CavesUnit>().Clicked();
         EconomySupport.Wait(1);
         Assert.False(WindowManager.instance.IsWindowOpen(WindowUtility.cavesWindow));
+    }
+
+    // Opens the cave's window, hands in its requirement and begins the expedition, and waits until it is back; gives the coins before.
+    static int ExpeditionBack(CavesUnit cave)
+    {
+        cave.Clicked();
+        var window = SystemSupport.Opened<CavesWindow>(WindowUtility.cavesWindow);
+        SystemSupport.Press(Assert.Single(window.GetComponentsInChildren<Caves.Item>()), "Give");
+        SystemSupport.Press(window, "Begin");
+        int coins = Stock.instance.GetMaterialCount(Stock.COINS);
+        EngineLoop.RealTime = false;
+        EconomySupport.Wait(601);
+        return coins;
     }
 
     // Job 50: the character goes one route at a time, chest by chest; a chest pays once, when reached.
