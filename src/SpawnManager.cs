@@ -175,17 +175,13 @@ public class SpawnManager : MonoBehaviour
     private void SpawnUnit(int sid, Island island, Vector2 pos, Vector2 size)
     {
         Debug.Log("Spawn unit " + sid + " to " + pos.ToString());
-        UnitsCreator.CreateUnit(sid, pos, unit =>
-        {
-            unit.replace.SetToPosition(unit.replace._positionInGrid, island);
-            WorldManager.instance.UpdateUnit(island.islandName, unit);
-            unit.gameObject.GetComponent<ISpawnable>().SpawnInit();
-        });
+        UnitsCreator.CreateUnit(sid, pos, unit => OnUnitSpawn(unit, island));
     }
 
-    private void OnUnitSpawn(Unit unit)
+    private void OnUnitSpawn(Unit unit, Island island)
     {
-        unit.replace.SetToPosition(unit.replace._positionInGrid, unit.replace.unitIsland);
+        unit.replace.SetToPosition(unit.replace._positionInGrid, island);
+        WorldManager.instance.UpdateUnit(island.islandName, unit);
         unit.gameObject.GetComponent<ISpawnable>().SpawnInit();
     }
 
