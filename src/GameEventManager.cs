@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using GameDataModel;
 using System.Collections.Generic;
+using System.Linq;
 
 public class GameEventManager : MonoBehaviour, IStartManager
 {
@@ -82,15 +83,8 @@ public class GameEventManager : MonoBehaviour, IStartManager
     private bool CheckAccessToEvent()
     {
         // One configured world must match the current world name. An empty Worlds map passes this check.
-        bool hasWorlds = false;
-        bool inWorld = false;
-        foreach (KeyValuePair<int, int> kvp in GetEventData.eventData.Worlds)
-        {
-            hasWorlds = true;
-            if (kvp.Value.ToString() == WorldManager.instance.currentWorldName)
-                inWorld = true;
-        }
-        if (hasWorlds && !inWorld)
+        if (GetEventData.eventData.Worlds.Any() &&
+            !GetEventData.eventData.Worlds.Any(kvp => kvp.Value.ToString() == WorldManager.instance.currentWorldName))
             return false;
 
         if (User.instance.userLevel < level)
