@@ -326,10 +326,10 @@ using UnityEngine.Purchasing;
             }
 
             // The stored counters belong to the last day saved with them.
-            string savedLog = PrefsManager.GetObj(PrefsTypes.StatisticsLog).ToString();
+            string lastSavedDay = PrefsManager.GetObj(PrefsTypes.StatisticsLog).ToString().Split(',').Last();
             foreach (int logentry in _statLog)
             {
-                if (logentry.ToString() != savedLog.Split(',').Last())
+                if (logentry.ToString() != lastSavedDay)
                     continue;
 
                 // Если данных по статистике нет, то делать нечего
