@@ -111,9 +111,7 @@ public class MaterialsPriceWindow: Window
 		}
 		
 		// Listeners get the sid passed in at open, raised only after every material was taken.
-		Action<int> handler = MaterialsTakenEvent;
-		if (handler != null)
-			handler(sid);
+		MaterialsTakenEvent?.Invoke(sid);
 		
 		CloseWindow();
 
