@@ -57,7 +57,7 @@ public class EventShopDataParser
 			EventShopDataItem _itemAll = new EventShopDataItem ();
 			_itemAll.Sid = int.Parse(keyMat);
 			// Reads the price value stored under the 828 key of the price object.
-			_itemAll.Price = int.Parse(data["price"][(828).ToString()].ToString());
+			_itemAll.Price = int.Parse(data["price"][Stock.WINTER_SPIRIT.ToString()].ToString());
 			_itemAll.CountOnMap = parseHelper.GetIntFromJson("gcount");
 			_itemAll.Order = parseHelper.GetIntFromJson("order");
 			_dataObjAll.Items.Add(_itemAll);		

@@ -84,7 +84,7 @@ public class HutUpgradeWindow : Window
 		SetSprites();
 		currentHut = hut;
 		int materialCount = Stock.instance.GetMaterialCount(Stock.WINESKIN);
-		int num = currentHut.GetImproveRequire()[312];
+		int num = currentHut.GetImproveRequire()[Stock.WINESKIN];
 		// The progress label caps "have" at "need", so 8 owned of 5 needed reads 5/5.
 		int val = ((materialCount < num) ? materialCount : num);
 		inStockCountLabel.text = materialCount.ToString();

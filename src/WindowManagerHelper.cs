@@ -94,7 +94,7 @@ public class WindowManagerHelper {
         {
             case Stock.COINS:
             case Stock.GEMS:
-                string currency = sid == 2 ? "Coins" : "Gems";
+                string currency = sid == Stock.COINS ? "Coins" : "Gems";
                 table.Add("currency", currency);
                 table.Add("section", SuperBank.BankTabsList.Bank);
                 WindowManager.instance.ClearQueue();
