@@ -168,6 +168,7 @@ namespace TutorialScripts.NewCutScene.Mark
         public IEnumerator Rewind()
         {
             yield return new WaitForSeconds(QuestManager.instance.currentQuestCompleteDelay);
+            // If the point was reached during the wait, this act is kept and no rewind runs.
             if (pointWasAchieved)
                 yield break;
             if (CutSceneNew.CurrentScene != null && dragParams.rewind)
@@ -175,7 +176,6 @@ namespace TutorialScripts.NewCutScene.Mark
                 CutSceneNew.CurrentScene.Rewind(dragParams.rewindNum);
             }
 
-            // If the point was reached during the wait, this act is kept and no rewind runs.
             if (pointWasAchieved)
                 yield break;
 
