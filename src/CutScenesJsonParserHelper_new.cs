@@ -438,7 +438,7 @@ public class CutScenesJsonParserHelper_new : JsonParserHelper
             }
             if (jsonData["params"].Keys.Contains("onMove"))
             {
-                parameters.rewind = (bool.Parse(jsonData["params"]["onMove"].ToString()));
+                parameters.listenOnMove = (bool.Parse(jsonData["params"]["onMove"].ToString()));
             }
             if (jsonData.Keys.Contains("params"))
             {

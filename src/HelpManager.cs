@@ -65,9 +65,10 @@ public class HelpManager
         {
             HelpBuffer.Instance.Sid = sid.ToString();
             TopPanelBridge.UIPanel.HomeButtonLightning(true);
-          
-                HelpBuffer.Instance.Clear();
-            
+        }
+        else
+        {
+            HelpBuffer.Instance.Clear();
         }
     }
 }

@@ -98,7 +98,7 @@ public class MapContainer : MonoBehaviour {
                     try
                     {
                         if(j<mapOld.MapWidth)
-                            map.SetMapBlock(i, j, mapOld.Grid[i, j]);
+                            map.SetMapBlock(j, i, mapOld.Grid[i, j]);
                         else
                         {
                             break;

@@ -154,6 +154,7 @@ public class MissionTargetItem : MonoBehaviour
 			Controller = "quests",
 			Action = "skip"
 		};
+		Stock.instance.Take(3, missionData.skip, stat);
 		
 		//Although the target would not be completed via call of checkQuest, 99999 number should help with checkQuest.
 		QuestManager.instance.openQuests[currentQuestID].missionAndCount[missionData.ID] = 99999;

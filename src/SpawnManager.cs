@@ -93,9 +93,10 @@ public class SpawnManager : MonoBehaviour
     public void TrySpawnUnit(SpawnerBase spawner)
     {
         int sid = spawner.GetSidToSpawn();
-        // trySpawnSids holds sids whose spawn is in progress. This stops a second spawn of the
-        // same sid before the first unit registers.
-        if (sid == 0 || trySpawnSids.Contains(sid)) return;
+        // trySpawnSids holds sids whose spawn is in progress. While one of the spawner's sids is
+        // in progress no other spawn starts, so the spawn counts towards the spawner's cap before
+        // its unit registers.
+        if (sid == 0 || trySpawnSids.Any(spawner.IsContainsUnit)) return;
         trySpawnSids.Add(sid);
         SpawnUnit(sid);
     }

@@ -85,9 +85,10 @@ using UnityEngine.Purchasing;
             if (_statLog.Count > 0)
             {
                 // A last log entry equal to today means the saved counters belong to the current
-                // day and are reloaded; any other value starts a new day while older days stay in
-                // the log for upload.
-                if (_statLog[_statLog.Count - 1] == UnixTime.instance.GetTodayTime())
+                // day and are reloaded. Counters of an earlier day that are not yet uploaded are
+                // reloaded too, so they are kept until the upload; otherwise a new day starts.
+                if (_statLog[_statLog.Count - 1] == UnixTime.instance.GetTodayTime()
+                    || !string.IsNullOrEmpty(PrefsManager.GetObj(PrefsTypes.CurStatLog).ToString()))
                 {
                     ReadFromPlayerPrefs();
                 }

@@ -184,6 +184,19 @@ public class EconomyTests
         Assert.NotSame(rock, rocks[0]);
     }
 
+    [Fact] // job 5
+    public void ASpawnStillSearchingForACellCountsTowardsItsSpawnersCap()
+    {
+        // One unit at most of sids 64 and 65: the hut holds the spawner's one cell, (10, 10), so the
+        // first spawn goes on searching frame after frame.
+        EconomySupport.StartIsland();
+        var spawner = new SpawnerBase(new List<int> { 64, 65 }, false, 1, 1, new List<string> { "150" }, null, false, 0, 0);
+        for (int i = 0; i < 20; i++)
+            SpawnManager.instance.TrySpawnUnit(spawner);
+
+        Assert.Single(GoalsSupport.Field<List<int>>(SpawnManager.instance, "trySpawnSids"), spawner.IsContainsUnit);
+    }
+
     [Fact] // job 6
     public void CraftInABuildingAndCollectTheGoods()
     {

@@ -253,6 +253,17 @@ public class GoalsTests
         Assert.True(QuestManager.instance.questDataDictionary.ContainsKey(3));
     }
 
+    // Job 28: a drag step's onMove is its own setting and leaves the step's rewind as given
+    [Fact]
+    public void ADragStepKeepsItsRewindAndItsOnMoveApart()
+    {
+        var scenes = new CutScenesDataParser_new(JsonMapper.ToObject(
+            "{\"5\": {\"replicas\": [{\"act\": \"Drag\", \"target\": \"Main Camera\", \"params\": {\"rewind\": false, \"onMove\": true}}]}}")).GetCutScenesData();
+        var drag = scenes[5].dragParameters.Single();
+        Assert.False(drag.rewind);
+        Assert.True(drag.listenOnMove);
+    }
+
     // Job 32: update news
     [Fact]
     public void UpdateNewsShowsOnceForTheNewUpdateWithItsItemsAndMarksItsQuest()

@@ -1,4 +1,6 @@
 using System.Linq;
+using System.Reflection;
+using SaveManagerNamespace;
 using UnityEngine;
 using Xunit;
 
@@ -14,6 +16,33 @@ public class SceneTests
         SystemSupport.ReloadIsland();
         Assert.Single(AppsFlyer.TrackedEvents, e => e.Key == "af_bundles_downloaded");
         Assert.Single(AppsFlyer.TrackedEvents, e => e.Key == "af_first_app_run");
+    }
+
+    // Job 73: the next start on a new day without a connection keeps the last day's unsent statistics.
+    [Fact]
+    public void AnEarlierDaysUnsentStatisticsAreKept()
+    {
+        EconomySupport.StartIsland();
+        string kept = System.Environment.GetEnvironmentVariable("INTERNET_CHECK_HOST");
+        try
+        {
+            System.Environment.SetEnvironmentVariable("INTERNET_CHECK_HOST", "no-such-host.invalid");
+            PrefsManager.SetObj(PrefsTypes.StatisticsLog, "1577836800");
+            PrefsManager.SetObj(PrefsTypes.CurStatLog, "{\"crafts\":{\"24\":{\"1\":3,\"count\":3}}}");
+            // The next start's collector.
+            Object.Destroy(Object.FindObjectOfType<StatisticsCollector>()?.gameObject);
+            typeof(StatisticsCollector).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            Assert.NotNull(StatisticsCollector.instance);
+            EconomySupport.Wait(1);
+
+            StatisticsCollector.AddToCraftsStatistic(25, 2);
+        }
+        finally
+        {
+            System.Environment.SetEnvironmentVariable("INTERNET_CHECK_HOST", kept);
+        }
+        var crafts = (System.Collections.Generic.Dictionary<string, object>)((System.Collections.Generic.Dictionary<string, object>)MiniJSON.Json.Deserialize(PrefsManager.GetObj(PrefsTypes.CurStatLog).ToString()))["crafts"];
+        Assert.Equal(new[] { "24", "25" }, crafts.Keys.OrderBy(k => k));
     }
 
     // A level-up brings the top panel's sales scroll up to date: an item for each running sale.

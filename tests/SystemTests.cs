@@ -518,6 +518,27 @@ public class SystemTests
         Assert.Contains("LoadMap 3x2:\n  0 0 0\n  0 0 5\n", text);
     }
 
+    // Job 74: the map editor's new map of another size keeps the old map's cells where they stood.
+    [Fact]
+    public void MapEditorKeepsTheOldCellsInANewSize()
+    {
+        TestGame.Reset();
+        var cell = new GameObject("Cell");
+        cell.AddComponent<SpriteRenderer>();
+        cell.AddComponent<CellEdit>();
+        var map = new GameObject("Map");
+        map.SetActive(false);
+        var editor = map.AddComponent<MapEditor>();
+        editor.cellPrefab = cell;
+        map.SetActive(true);
+        editor.mapCont.CreateNewMap(3, 2);
+        editor.mapCont.map.SetMapBlock(2, 1, 5);
+
+        editor.mapCont.CreateNewMap(4, 3, editor.mapCont.map);
+
+        Assert.Equal(5, editor.mapCont.map.Grid[1, 2]);
+    }
+
     // Job 74: the stock admin tool of the editor adds and removes items.
     [Fact]
     public void StockAdminToolAddsAndRemovesItems()

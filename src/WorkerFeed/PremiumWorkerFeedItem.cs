@@ -228,9 +228,10 @@ namespace WorkerFeed {
 			} else {
 				// Opens the purchase window when the required materials are missing.
 				WindowManager.instance.helper.OpenPurchaseWindow(3, WindowPriority.Normal, null);
+				return;
 			}
-			// Integer minutes, so 150 s counts as 2. The progress is reported whether or not
-			// feeding succeeded.
+			// Integer minutes, so 150 s counts as 2. The progress is reported only once the
+			// worker is fed.
 			var workingMinutes = _techno.SatietyTime / 60;
 			IngameAchievementManager.SetIngameAchievementProgress("techno", "feed", 0, workingMinutes, true);
 		}
